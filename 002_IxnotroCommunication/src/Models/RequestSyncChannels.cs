@@ -1,0 +1,11 @@
+namespace Ixnotro.Communication.Models
+{
+    public class RequestSyncChannels
+    {
+        #region json API
+
+        public string[] channels { get; set; }
+
+        #endregion 
+    }
+}

@@ -1,0 +1,41 @@
+using Ixnotro.Common.Models;
+using System;
+using System.Collections.Generic;
+using UtilsCommon;
+using Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings;
+
+namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
+{
+    /// <summary>
+    /// Maps each detection preset to the counter and live-time types built for it; presets with no
+    /// entry fall back to the None entry.
+    /// </summary>
+    static class CounterFactory
+    {
+        private static readonly Dictionary<PresetTypes,Func<Guid, CounterHistogram>> _map = new Dictionary<PresetTypes, Func<Guid, CounterHistogram>>
+        {
+            { PresetTypes.None,(Guid id)=>new CounterHistogram(id) },
+            { PresetTypes.AI,  (Guid id)=>new AiPresetCounter(id) },
+            { PresetTypes.AIOverhead,  (Guid id)=>new AiOverheadPresetCounter(id) },
+            { PresetTypes.FACE, (Guid id)=>new FacePresetCounter(id) },
+        };
+
+        private static readonly Dictionary<PresetTypes,Func<CommonLiveTime>> _liveTymeMap= new Dictionary<PresetTypes, Func<CommonLiveTime>>
+        {
+            { PresetTypes.None, ()=>new CommonLiveTime() },
+            { PresetTypes.AI,   ()=>new AiLiveTime() },
+            { PresetTypes.AIOverhead,   ()=>new AiOverheadLiveTime() },
+            { PresetTypes.FACE, ()=>new FaceLiveTime() },
+        };
+
+        /// <summary>
+        /// An unmapped preset yields a plain CounterHistogram rather than throwing, so None must
+        /// stay in the map.
+        /// </summary>
+        public static CounterHistogram Create(Guid id,PresetTypes preset) =>
+            _map.Get(preset, _map[PresetTypes.None])(id);
+
+        public static CommonLiveTime CreateLiveTime(PresetTypes preset) =>
+            _liveTymeMap.Get(preset, _liveTymeMap[PresetTypes.None])();
+    }
+}

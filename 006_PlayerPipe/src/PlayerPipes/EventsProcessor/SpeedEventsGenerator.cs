@@ -1,0 +1,18 @@
+using Ixnotro.Common.Models;
+using System.Linq;
+
+namespace Player.Pipe.PlayerPipes.EventsProcessor
+{
+    internal class SpeedEventsGenerator
+    {
+        EventModel[] _candidated = new EventModel[] { };
+
+        /// <summary>
+        /// Each call copies the whole array, so the cost grows with the number of stored events.
+        /// </summary>
+        internal void AddStart(EventModel[] sbeg)
+        {
+            _candidated = _candidated.Concat(sbeg).ToArray();
+        }
+    }
+}

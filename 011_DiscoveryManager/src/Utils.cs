@@ -1,0 +1,9 @@
+namespace DiscoveryManager
+{
+    /// <summary>
+    /// No members.
+    /// </summary>
+    class Utils
+    {
+    }
+}

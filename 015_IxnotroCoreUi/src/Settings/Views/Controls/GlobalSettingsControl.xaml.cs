@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace Ixnotro.Core.Ui.Settings.Views.Controls
+{
+    /// <summary>
+    /// Panel for the speed unit choice, bound to GlobalSettingsViewModel through DataContext.
+    /// </summary>
+    public class GlobalSettingsControl :  UserControl
+    {
+        public GlobalSettingsControl()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace Ixnotro.Core.Ui.Settings.Views
+{
+    /// <summary>
+    /// Empty placeholder control for the core settings page.
+    /// </summary>
+    internal class CoreSettingsControl : Control
+    {
+        public CoreSettingsControl()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Ixnotro.Common.Models
+{
+	/// <summary>
+	/// Numeric values may be persisted; keep them stable.
+	/// </summary>
+	[Serializable]
+	public enum MarkerTypes
+	{
+		Top = 0,
+		Tiled = 1
+	}
+}

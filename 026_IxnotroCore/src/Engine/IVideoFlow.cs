@@ -1,0 +1,19 @@
+using System;
+using System.Reactive;
+
+namespace Ixnotro.Core.Engine
+{
+    /// <summary>
+    /// Controls a channel's video pipeline and reports when it is initialised.
+    /// </summary>
+    public interface IVideoFlow
+    {
+        IObservable<Unit> ObserveInit { get; }
+
+        void Restart();
+        
+        void StartPipe();
+
+        void StopPipe();
+    }
+}

@@ -1,0 +1,23 @@
+using Ixnotro.Common.Types;
+
+namespace Ixnotro.Core.Configs.PlayBack
+{
+	/// <summary>
+	/// Stored manual-pattern settings with the pattern parts kept as separate fields, including
+	/// Port as an int.
+	/// </summary>
+	public class ManualPatternPlaybackConfigv2 : PlaybackConfig
+	{
+		public StreamTypes StreamType { get; set; }
+		public StreamFormates StreamFormat { get; set; }
+		public bool IsHardWare { get; set; }
+		
+		public string Prefix { get; set; }
+		public string IpAddr { get; set; }
+		public int Port { get; set; }
+		public string Uri { get; set; }
+		public string Width { get; set; }
+		public string Height { get; set; }
+		public string Channel { get; set; }
+	}
+}

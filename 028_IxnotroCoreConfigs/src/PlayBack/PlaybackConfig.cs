@@ -1,0 +1,7 @@
+using System.Xml.Serialization;
+using Ixnotro.Common.Types;
+using UtilsCommon;
+
+namespace Ixnotro.Core.Configs.PlayBack
+{
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Reactive;
+using System.Windows;
+using DravoDor.Results;
+
+namespace DravoDor.FeedbackDialog.ViewModel
+{
+	/// <summary>
+	/// Returns an empty merged result stream, so starting it produces no close result.
+	/// </summary>
+	class FeedbackViewModel : DependencyObject
+	{
+		void Match(Unit close)
+		{
+		}
+
+
+		public IObservable<Result> Start()
+		{
+			return Result.Merge();
+		}
+	}
+}

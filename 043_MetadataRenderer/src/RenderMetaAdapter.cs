@@ -1,0 +1,205 @@
+namespace MetadataRenderer
+{
+  using System;
+  using System.Linq;
+  using System.Windows;
+  using BrandContract;
+  using Ixnotro.Common.Models;
+  using Loggers;
+  using MetadataRenderer.Models;
+  using UtilsDisposables;
+  using VAnalytics.Types;
+
+  /// <summary>
+  /// Converts archive, snapshot and event analytics into render models for the overlay. Absent
+  /// sources produce empty arrays, and an item whose conversion throws is logged by SafeSelect.
+  /// </summary>
+  public class RenderMetaAdapter
+  {
+    private CaptionsMap _captionMap;
+
+    private readonly IFaceAnnotate _faceAnnotate;
+
+    /// <summary>
+    /// Maps a normalized coordinate from -1..1 to 0..1, so -1 becomes 0, 0 becomes 0.5 and 1
+    /// becomes 1.
+    /// </summary>
+    private double X(double x) => (x + 1) / 2;
+
+    /// <summary>
+    /// Maps -1..1 to 0..1 with the axis flipped so that up becomes down. For example, y = 1 becomes
+    /// 0 (top) and y = -1 becomes 1 (bottom).
+    /// </summary>
+    private double Y(double y) => 1 - ((y + 1) / 2);
+
+    public RenderMetaAdapter(IServiceResources serviceResources)
+    {
+      this._captionMap = new CaptionsMap();
+      this._faceAnnotate = serviceResources.GetSpecificInstance<IFaceAnnotate>();
+    }
+
+    public RenderModel ConvertArchive(
+      ArchiveMetadata meta,
+      double ms)
+    {
+      // Both bounds are strict, so an object is not shown at exactly its Appear or Disappear time.
+      var meta1 = meta == null ? null : meta.Objects?.Where(i => i.Appear < ms && i.Disappear > ms).ToArray();
+      RendererRectModel[] array1 = (meta1 == null ? null : meta1.SafeSelect(it =>
+      {
+        // TakeWhile stops at the first entry at or after ms, so this only finds the latest box if
+        // the timeline is ordered by FromStart. When no entry starts before ms the result is null,
+        // and the Where below drops it.
+        TimingRect timingRect = it.ObjectsTimeline != null ? it.ObjectsTimeline.TakeWhile(i => i.FromStart < ms).LastOrDefault() : null;
+        return timingRect;
+      }, e => Loggers.LoggerEx.Log(e)).Where(i => i != null)
+      .SafeSelect(obj =>
+      {
+        Position position = new Position(obj.Rect.Left, obj.Rect.Top);
+        Position position2 = new Position(obj.Rect.Right, obj.Rect.Bottom);
+        Dimension dimension = new Dimension(position2.X - position.X, position2.Y - position.Y);
+        return new RendererRectModel(obj.Name ?? "", RenderLevels.Alarm, RenderTypes.ObjectFrame, position, dimension);
+      }, e => Loggers.LoggerEx.Log(e)))?.ToArray() ?? new RendererRectModel[0];
+      RendererPathModel[] array2 = (meta1 == null ? null : meta1.Where(i => i.ObjectsTimeline?.Length > 0))
+        ?.SafeSelect(it =>
+        {
+          // The trajectory holds the box centres up to ms, and its start point is also kept as the
+          // first element of the array.
+          Position[] points = it.ObjectsTimeline.TakeWhile(i => i.FromStart < ms).Select(p => new Position(p.Rect.MidX, p.Rect.MidY)).ToArray();
+          return new RendererPathModel("", RenderLevels.Alarm, RenderTypes.ObjectTrajectory, points[0], points, false);
+        }, e => Loggers.LoggerEx.Log(e))
+        .ToArray() ?? new RendererPathModel[0];
+      ArchiveRule[] rules = meta == null ? null : meta.Rules;
+      RendererPathModel[] array3 = (rules != null ? rules.Where(i => i.Appear < ms && i.Disappear > ms).ToArray() : null)
+        ?.SafeSelect(i =>
+        {
+          Position[] array4 = (i.RuleTimeline.Region.Points.Select(item => new Position(item.Left, item.Top))).ToArray();
+          return new RendererPathModel(i.Name, RenderLevels.Info, RenderTypes.RuleZone, array4[0], array4, !i.RuleTimeline.Region.IsPath);
+        }, e => Loggers.LoggerEx.Log(e))
+        .ToArray() ?? new RendererPathModel[0];
+      // Archive data carries no lines, speeds or texts, so those slots are empty.
+      return new RenderModel(PresetTypes.ObjectDetect, array3, new RendererLineModel[0], new RendererSpeedModel[0], array2, array1, new RendererTextModel[0]);
+    }
+
+    public RenderModel ConvertSnapshot(
+      AnalyticsModel model)
+    {
+      RendererPathModel[] array1 = model.RuleRegions
+        ?.SafeSelect(renderer =>
+        {
+          // When Points is null, this gives one default position, so the zone still has a start
+          // point.
+          Position[] points = (renderer.Points?.Select(i => new Position(X(i.X), Y(i.Y))).ToArray() ?? new Position[1]);
+          Position position = points.FirstOrDefault();
+          // Unlike archive zones, snapshot zones pass the start point separately and leave it out
+          // of the remaining points.
+          Position[] rest = points.Skip(1).ToArray();
+          return new RendererPathModel("", RenderLevels.Snapshot, RenderTypes.RuleZone, position, rest, true);
+        }, e => Loggers.LoggerEx.Log(e))
+        .ToArray();
+      RendererPathModel[] array2 = array1 ?? new RendererPathModel[0];
+      TripWireModel[] tripWires = model.TripWires;
+      RendererLineModel[] array3 = (tripWires != null ? tripWires.SafeSelect(it => new RendererLineModel("", RenderLevels.Snapshot, RenderTypes.RuleLine, new Position(X(it.Points[0].X), Y(it.Points[0].Y)), new Position(X(it.Points[1].X), Y(it.Points[1].Y))), e => Loggers.LoggerEx.Log(e)) : null)?.ToArray() ?? new RendererLineModel[0];
+      SpeedWireModel[] speedWires = model.SpeedWires;
+      // Convert can return several model kinds per wire. Only the speed models are kept, and all
+      // wires are flattened into one array.
+      RendererSpeedModel[] array4 = (speedWires != null ? speedWires.SafeSelect(sw => RenderSpeedAdapter.Convert(sw, 0, 0, RenderLevels.Snapshot, false, false).OfType<RendererSpeedModel>().ToArray(), e => Loggers.LoggerEx.Log(e)).SelectMany(i => i) : null)?.ToArray() ?? new RendererSpeedModel[0];
+      return new RenderModel((PresetTypes?)model.PresetType, array2, array3, array4, new RendererPathModel[0], new RendererRectModel[0], new RendererTextModel[0]);
+    }
+
+    public RenderModel Convert(
+      EventModel model,
+      AnalyticsModel analytics,
+      string localTime,
+      bool useCounter,
+      string culture)
+    {
+      string timeText = localTime;
+      BaseModel[] objes = this.GetObject(model.Object, RenderLevels.Alarm, culture);
+      BaseModel[] rules = this.GetRules(model.Rule, analytics, RenderLevels.Alarm, useCounter);
+      // Events are captioned through the resource key "EventsTipDetails_" plus the event type.
+      // When the key has no resource, the raw key is shown.
+      string localized = this.GetLocalized("EventsTipDetails_" + model.EventType);
+      RendererTextModel[] texts = new RendererTextModel[]
+      {
+        new RendererTextModel(localized, RenderLevels.Alarm, RenderTypes.Text),
+        new RendererTextModel(timeText, RenderLevels.Warning, RenderTypes.Text)
+      };
+      PresetTypes? presetType = analytics?.PresetType;
+      RendererPathModel[] paths = rules.OfType<RendererPathModel>().ToArray();
+      RendererLineModel[] lines = rules.OfType<RendererLineModel>().ToArray();
+      RendererSpeedModel[] speeds = rules.OfType<RendererSpeedModel>().ToArray();
+      RendererPathModel[] paths2 = objes.OfType<RendererPathModel>().ToArray();
+      RendererRectModel[] rects = objes.OfType<RendererRectModel>().ToArray();
+      return new RenderModel(presetType, paths, lines, speeds, paths2, rects, texts);
+    }
+
+    private BaseModel[] GetObject(
+      ObjectModel meta,
+      RenderLevels level,
+      string culture)
+    {
+      if (meta == null)
+        return new BaseModel[0];
+      // Only motion and face objects get a caption; all other origins get an empty label.
+      string text = meta.Origin == OriginsModels.Motion ? this._captionMap.GetCaption(meta.SubOrigin.ToString(), culture) : "";
+      if (meta.Origin == OriginsModels.Face)
+      {
+        string caption = this._captionMap.GetCaption(meta.Gender.ToString(), culture);
+        // Without a face annotator, only the gender caption is shown. Probe values are formatted
+        // to two decimals, for example "0.87".
+        text = this._faceAnnotate?.GetCaption(caption, $"{meta.Age} [{meta.Probe1:f2}:{meta.Probe2:f2}]") ?? caption;
+      }
+      RendererRectModel item1 = new RendererRectModel(text, level, RenderTypes.ObjectFrame, new Position(meta.Rect.Left, meta.Rect.Top), new Dimension(meta.Rect.Right - meta.Rect.Left, meta.Rect.Bottom - meta.Rect.Top));
+      Position[] array = meta.ObjectPath.SafeSelect(i => new Position(i.X, i.Y), e => Loggers.LoggerEx.Log(e)).ToArray();
+      RendererPathModel item2 = new RendererPathModel("", level, RenderTypes.ObjectTrajectory, new Position(meta.Start.X, meta.Start.Y), array, false);
+      return new BaseModel[2]
+      {
+        item1,
+        item2
+      };
+    }
+
+    private BaseModel[] GetRules(
+      RuleModel meta,
+      AnalyticsModel analytics,
+      RenderLevels level,
+      bool useCounter)
+    {
+      if (meta == null)
+        return new BaseModel[0];
+      BaseModel[] array = null;
+      // A speed rule is drawn from the snapshot wire whose Guid matches the rule Id. Without
+      // analytics, nothing is drawn for it.
+      if (meta.RuleType == RuleTypesModels.Speed)
+        array = analytics == null ? new BaseModel[0] : (analytics.SpeedWires.FirstOrDefault(s => s.Guid == meta.Id) is SpeedWireModel speedWireModel ? RenderSpeedAdapter.Convert(speedWireModel, 0, 0, level, false, true) : null);
+      else if (meta.RuleType == RuleTypesModels.Line)
+      {
+        // With useCounter, the counter is appended to the name, for example "Gate (3)".
+        BaseModel[] baseModelArray1 = new RendererLineModel[1]
+        {
+          new RendererLineModel(meta.Name + (useCounter ? $" ({meta.Counter})" : ""), level, RenderTypes.RuleLine, new Position(meta.Points[0].X, meta.Points[0].Y), new Position(meta.Points[1].X, meta.Points[1].Y))
+        };
+        array = baseModelArray1;
+      }
+      else if (meta.Points.Length > 2)
+      {
+        // Only rules with more than two points are drawn as closed zones; the first point is the
+        // start and the rest follow.
+        Position[] array2 = (meta.Points.SafeSelect(i => new Position(i.X, i.Y), e => Loggers.LoggerEx.Log(e))).ToArray();
+        Position position = array2.FirstOrDefault();
+        Position[] array3 = array2.Skip(1).ToArray();
+        BaseModel[] baseModelArray1 = new RendererPathModel[1]
+        {
+          new RendererPathModel(meta.Name + (useCounter ? $" ({meta.Counter})" : ""), level, RenderTypes.RuleZone, position, array3, true)
+        };
+        array = baseModelArray1;
+      }
+      return array;
+    }
+
+    /// <summary>
+    /// TryFindResource gives null for a missing key, and the key itself is then used as the text.
+    /// </summary>
+    private string GetLocalized(string key) => Application.Current.TryFindResource((object)key)?.ToString() ?? key;
+  }
+}

@@ -1,0 +1,8 @@
+namespace UtilsIPC
+{
+  public enum EPDirectionType
+  {
+    ServerSend,
+    ServerReceive,
+  }
+}

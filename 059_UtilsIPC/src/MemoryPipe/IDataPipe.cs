@@ -1,0 +1,19 @@
+using System;
+
+namespace UtilsIPC.MemoryPipe
+{
+    public interface IDataSend : IDataPipe, IDisposable
+    {
+        IDisposable Send<T>(T data);
+    }
+
+    public interface IDataSendReceive : IDataPipe, IDisposable
+    {
+        IObservable<R> SendReceive<T, R>(T data);
+    }
+
+    public interface IDataReceive : IDataPipe, IDisposable
+    {
+        IObservable<T> GetObserve<T>();
+    }
+}

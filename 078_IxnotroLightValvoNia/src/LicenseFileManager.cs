@@ -1,0 +1,77 @@
+using Ixnotro.Common.Configs;
+using ValvoNia.Config;
+using ValvoNia.Interfaces.Types;
+using Loggers;
+using System;
+using System.IO;
+using System.Reactive.Concurrency;
+using System.Reactive.Subjects;
+using UtilsCommon;
+using UtilsDisposables;
+
+namespace Ixnotro.Light.ValvoNia
+{
+    public class LicenseFileManager : DisposableBase
+    {
+        private readonly ReplaySubject<LightLicense> _subjConfig;
+
+        private readonly CompositeTrack _disposables;
+        private readonly FileManager<LightLicenseData> _confManager;
+        private static readonly IScheduler _ctx = new EventLoopScheduler();
+
+        public IObservable<LightLicense> ObserveLicenseState => _subjConfig;
+
+        private string ConfigPath => Path.Combine(LicenseEnvironmentConfig.LicenseConfigDir, EnvironmentConfig.ConfigName);
+
+        static LicenseFileManager()
+        {
+
+        }
+
+        public void SaveConfig(LightLicense model)
+        {
+            _ctx.Invoke(() => _confManager.Save(LightLicenseEx.Convert(model))
+            , e => e.Log());
+        }
+
+        private LightLicenseData DefaultConfig()
+        {
+            return new LightLicenseData
+            {
+                Id = null,
+                UserName = null,
+                Email = null,
+                LicenseLightState = LicenseLightStates.LIGHT_STATE_REMOVED
+            };
+        }
+
+        public void SetLicenseData(string id, string name, string email, LicenseLightStates state)
+        {
+            LightLicense dat = new LightLicense(id, name, email, state);
+            _ctx.Invoke(() => _confManager.Save(LightLicenseEx.Convert(dat))
+            , e => e.Log());
+        }
+
+        private void PreparePath()
+        {
+            try
+            {
+                Directory.CreateDirectory(LicenseEnvironmentConfig.LicenseConfigDir);
+                Directory.CreateDirectory(LicenseEnvironmentConfig.LicenseDataDir);
+            }
+            catch (Exception e)
+            {
+                e.Log();
+            }
+
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _disposables.Dispose(e => e.Log());
+            }
+        }
+    }
+}
