@@ -21,7 +21,7 @@ namespace DiscoveryManager
         {
             // FileInfo reduces the full source path to its file name.
             FileInfo info = new FileInfo(filepath);
-            DiscoveryManager.LogConsole.Console(string.Format("{0} : {1}  {2}  {3}",
+            global::DiscoveryManager.LogConsole.Console(string.Format("{0} : {1}  {2}  {3}",
                                                msg, member, num, info.Name));
 
             return msg;
@@ -33,7 +33,7 @@ namespace DiscoveryManager
                                            , [CallerLineNumber] int num = 0)
         {
             FileInfo info = new FileInfo(filepath);
-            DiscoveryManager.LogConsole.Console(err, string.Format(" : {0}  {1}  {2}",
+            global::DiscoveryManager.LogConsole.Console(err, string.Format(" : {0}  {1}  {2}",
                                                        member, num, info.Name));
 
             return err;

@@ -157,7 +157,7 @@ namespace DiscoveryManager
         /// Polls every 60 seconds, starting immediately, but the subscription disposes itself after
         /// the first completed attempt.
         /// </summary>
-        internal IObservable<OnvifMediaUri> ObserveStreamUri(Uri[] uris
+        public IObservable<IMediaUri> ObserveStreamUri(Uri[] uris
           , string profileToken = null
           , Action<Exception> onErr = null
           )

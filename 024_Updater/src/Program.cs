@@ -95,7 +95,7 @@ namespace Updater
                     new BehaviorSubject<bool>(false);
                 
                 Ixnotro.Resources.ResourceManager.InitResource();
-                Ixnotro.Resources.ResourceManager.SetLocale(UiConfigManager.LoadConfig()?.Locale ?? Locales.ru);
+                Ixnotro.Resources.ResourceManager.SetLocale(UiConfigManager.LoadConfig()?.Locale ?? Locales.RuRU);
                 
 
                 _initialCulture = CultureInfo.CurrentCulture;

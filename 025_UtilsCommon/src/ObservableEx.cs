@@ -15,6 +15,11 @@ using UtilsDisposables;
 
 namespace UtilsCommon
 {
+    /// <summary>
+    /// Older twin of ObservableExt. Members that ObservableExt repeats with the same signature
+    /// (Share, Switch, TakeUntilCancelled, CombineLatestLeft, ToTask) are plain static methods
+    /// here, so extension calls resolve to ObservableExt instead of being ambiguous.
+    /// </summary>
     public static class ObservableEx
     {
         class Wrap<R>
@@ -301,12 +306,12 @@ namespace UtilsCommon
         /// <summary>
         /// publish & refcount
         /// </summary>
-        public static IObservable<T> Share<T>(this IObservable<T> self)
+        public static IObservable<T> Share<T>(IObservable<T> self)
         {
             return self.Publish().RefCount();
         }
 
-        public static IObservable<R> Switch<T, R>(this IEnumerable<T> source
+        public static IObservable<R> Switch<T, R>(IEnumerable<T> source
             , IObservable<Unit> collectionChanged
             , Func<T, IObservable<R>> observableGetter
             )
@@ -364,7 +369,7 @@ namespace UtilsCommon
         /// <summary>
         /// ob completes when ct is cancelled.
         /// </summary>
-        public static IObservable<T> TakeUntilCancelled<T>(this IObservable<T> ob, CancellationToken ct)
+        public static IObservable<T> TakeUntilCancelled<T>(IObservable<T> ob, CancellationToken ct)
         {
             return ob.TakeUntil(
                 Observable.Create<Unit>(o =>
@@ -399,7 +404,7 @@ namespace UtilsCommon
         /// <summary>
         /// onNext(result) occurs iff 'left.Last() != null' and 'right.OnPush is invoked'
         /// </summary>
-        public static IObservable<R> CombineLatestLeft<TL, TR, R>(this IObservable<TL> left, IObservable<TR> right, Func<TL, TR, R> selector)
+        public static IObservable<R> CombineLatestLeft<TL, TR, R>(IObservable<TL> left, IObservable<TR> right, Func<TL, TR, R> selector)
             where TL : class
             where R : class
         {
@@ -438,7 +443,7 @@ namespace UtilsCommon
         /// <summary>
         /// (most likely) thread unsafe.
         /// </summary>
-        public static Task<T> ToTask<T>(this IObservable<T> source, CancellationToken ct)
+        public static Task<T> ToTask<T>(IObservable<T> source, CancellationToken ct)
         {
             var disp = new CompositeTrack();
             ct.Register(() => disp.Dispose(e => LoggerEx.Log(e)));

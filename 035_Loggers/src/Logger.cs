@@ -56,6 +56,19 @@ namespace Loggers
         }
 
         /// <summary>
+        /// For subclasses that map loggers and add appenders in their own Initialize(basePath):
+        /// only the root level and the Configured flag are set here, as Start does.
+        /// </summary>
+        protected Logger()
+        {
+            var hierarchy = (Hierarchy)LogManager.GetRepository();
+            hierarchy.Root.Level = log4net.Core.Level.Info;
+            hierarchy.Configured = true;
+        }
+
+        protected static IAppender CreateAppender(string basePath, string name, PatternLayout layout) => CreateAppender(basePath, name, "", layout);
+
+        /// <summary>
         /// The file is basePath + pref + name + ".txt", rolled by size and keeping two backups;
         /// ImmediateFlush writes each event straight to disk.
         /// </summary>
@@ -121,6 +134,14 @@ namespace Loggers
             // Concat followed by ToDictionary throws on a key that is already mapped, so each key
             // can be registered only once.
             _namespaceMap = _namespaceMap.Concat(map).ToDictionary(k => k.Key, v => v.Value);
+        }
+
+        /// <summary>
+        /// Each key maps to a LogModel over the logger of the same name as the given ILog.
+        /// </summary>
+        protected static void SetMap(Dictionary<string, ILog> map)
+        {
+            SetMap(map.ToDictionary(k => k.Key, v => new LogModel(v.Value.Logger.Name, v.Key, "")));
         }
 
         internal static LogModel GetLogger(string name)

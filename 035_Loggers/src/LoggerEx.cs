@@ -33,7 +33,7 @@ namespace Loggers
         /// <summary>
         /// Log the <c>Exception</c>
         /// </summary>
-        public static Exception Log(this Exception extErr, string pref = null, [CallerFilePath] string caller = "", [CallerLineNumber] int ln = 0)
+        public static Exception Log(this Exception extErr, string pref = null, [CallerFilePath] string caller = "", [CallerLineNumber] int ln = 0, string methodName = null)
         {
             // The caller path is shortened here and shortened again in the message, so GetFileName
             // is applied to its own 40-character output.
@@ -42,7 +42,7 @@ namespace Loggers
             {
                 var callingFunction = new StackTrace(1).GetFrame(0)?.GetMethod()?.DeclaringType?.FullName;
                 var logger = Logger.GetLogger(callingFunction);
-                var msg = $"{extErr}{Environment.NewLine}{pref}{Environment.NewLine}{LogUtils.GetFileName(caller)}:Ln {ln}";
+                var msg = $"{extErr}{Environment.NewLine}{pref}{Environment.NewLine}{LogUtils.GetFileName(caller)}{methodName}:Ln {ln}";
                 Logger.Log(logger, msg, Logger.Level.Error);
             }
             catch (Exception e)
@@ -78,7 +78,7 @@ namespace Loggers
             return self;
         }
 
-        public static T Log<T>(this T self, string msg = "", [CallerFilePath] string Caller = "", [CallerLineNumber] int ln = 0)
+        public static T Log<T>(this T self, string msg = "", [CallerFilePath] string Caller = "", [CallerLineNumber] int ln = 0, string methodName = null)
         {
             Caller = LogUtils.GetFileName(Caller);
             try
@@ -93,9 +93,58 @@ namespace Loggers
 
                 // The line number is right-aligned in five columns, for example "Ln    42", so
                 // entries line up.
-                var message = $"{Caller}:Ln {ln,5} : {msg}{self}";
+                var message = $"{Caller}{methodName}:Ln {ln,5} : {msg}{self}";
 
                 Logger.Log(Logger.GetLogger(callingFunction), message, Logger.Level.Info);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
+            return self;
+        }
+
+        /// <summary>
+        /// Same as Log(Exception): the error goes to the caller's log at Error level.
+        /// </summary>
+        public static Exception LogError(this Exception err, string msg = null, [CallerFilePath] string caller = "", [CallerLineNumber] int ln = 0)
+            => WriteError(err, msg, caller, ln, new StackTrace(1).GetFrame(0)?.GetMethod()?.DeclaringType?.FullName);
+
+        public static Exception LogE(this Exception err, string msg = null, [CallerFilePath] string caller = "", [CallerLineNumber] int ln = 0)
+            => WriteError(err, msg, caller, ln, new StackTrace(1).GetFrame(0)?.GetMethod()?.DeclaringType?.FullName);
+
+        public static Exception LogEx(this Exception err, string msg = null, [CallerFilePath] string caller = "", [CallerLineNumber] int ln = 0)
+            => WriteError(err, msg, caller, ln, new StackTrace(1).GetFrame(0)?.GetMethod()?.DeclaringType?.FullName);
+
+        private static Exception WriteError(Exception err, string pref, string caller, int ln, string callingFunction)
+        {
+            try
+            {
+                var msg = $"{err}{Environment.NewLine}{pref}{Environment.NewLine}{LogUtils.GetFileName(caller)}:Ln {ln}";
+                Logger.Log(Logger.GetLogger(callingFunction), msg, Logger.Level.Error);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                Console.WriteLine(err);
+            }
+            return err;
+        }
+
+        /// <summary>
+        /// Like Log, at Verbose level (written as Info).
+        /// </summary>
+        public static T LogDebug<T>(this T self, string msg = "", [CallerFilePath] string Caller = "", [CallerLineNumber] int ln = 0)
+        {
+            try
+            {
+                if (self == null)
+                {
+                    return self;
+                }
+                var callingFunction = new StackTrace(1).GetFrame(0)?.GetMethod()?.DeclaringType?.FullName;
+                var message = $"{LogUtils.GetFileName(Caller)}:Ln {ln,5} : {msg}{self}";
+                Logger.Log(Logger.GetLogger(callingFunction), message, Logger.Level.Verbose);
             }
             catch (Exception e)
             {

@@ -9,25 +9,25 @@ namespace UtilsWpf {
     /// </summary>
     public static class MediaPlayerEx {
         public static IObservable<EventArgs> ObserveBufferingStarted(this MediaPlayer source) {
-            return Observable.FromEventPattern(
+            return Observable.FromEventPattern<EventHandler, EventArgs>(
                 h => source.BufferingStarted += h,
                 h => source.BufferingStarted -= h).Select(it => it.EventArgs);
         }
 
         public static IObservable<EventArgs> ObserveBufferingEnded(this MediaPlayer source) {
-            return Observable.FromEventPattern(
+            return Observable.FromEventPattern<EventHandler, EventArgs>(
                 h => source.BufferingEnded += h,
                 h => source.BufferingEnded -= h).Select(it => it.EventArgs);
         }
 
         public static IObservable<EventArgs> ObserveMediaOpened(this MediaPlayer source) {
-            return Observable.FromEventPattern(
+            return Observable.FromEventPattern<EventHandler, EventArgs>(
                 h => source.MediaOpened += h,
                 h => source.MediaOpened -= h).Select(it => it.EventArgs);
         }
 
         public static IObservable<EventArgs> ObserveMediaEnded(this MediaPlayer source) {
-            return Observable.FromEventPattern(
+            return Observable.FromEventPattern<EventHandler, EventArgs>(
                 h => source.MediaEnded += h,
                 h => source.MediaEnded -= h).Select(it => it.EventArgs);
         }

@@ -6,7 +6,7 @@ namespace MetadataRenderer
   using BrandContract;
   using Ixnotro.Common.Models;
   using Loggers;
-  using MetadataRenderer.Models;
+  using global::MetadataRenderer.Models;
   using UtilsDisposables;
   using VAnalytics.Types;
 
@@ -77,7 +77,7 @@ namespace MetadataRenderer
         }, e => Loggers.LoggerEx.Log(e))
         .ToArray() ?? new RendererPathModel[0];
       // Archive data carries no lines, speeds or texts, so those slots are empty.
-      return new RenderModel(PresetTypes.ObjectDetect, array3, new RendererLineModel[0], new RendererSpeedModel[0], array2, array1, new RendererTextModel[0]);
+      return new RenderModel(PresetTypes.VaPreset, array3, new RendererLineModel[0], new RendererSpeedModel[0], array2, array1, new RendererTextModel[0]);
     }
 
     public RenderModel ConvertSnapshot(
@@ -140,8 +140,8 @@ namespace MetadataRenderer
     {
       if (meta == null)
         return new BaseModel[0];
-      // Only motion and face objects get a caption; all other origins get an empty label.
-      string text = meta.Origin == OriginsModels.Motion ? this._captionMap.GetCaption(meta.SubOrigin.ToString(), culture) : "";
+      // Only vehicles (by their sub-origin) and faces get a caption; all other origins get an empty label.
+      string text = meta.Origin == OriginsModels.Vehicle ? this._captionMap.GetCaption(meta.SubOrigin.ToString(), culture) : "";
       if (meta.Origin == OriginsModels.Face)
       {
         string caption = this._captionMap.GetCaption(meta.Gender.ToString(), culture);
@@ -170,9 +170,9 @@ namespace MetadataRenderer
       BaseModel[] array = null;
       // A speed rule is drawn from the snapshot wire whose Guid matches the rule Id. Without
       // analytics, nothing is drawn for it.
-      if (meta.RuleType == RuleTypesModels.Speed)
+      if (meta.RuleType == RuleTypesModels.Speedwire)
         array = analytics == null ? new BaseModel[0] : (analytics.SpeedWires.FirstOrDefault(s => s.Guid == meta.Id) is SpeedWireModel speedWireModel ? RenderSpeedAdapter.Convert(speedWireModel, 0, 0, level, false, true) : null);
-      else if (meta.RuleType == RuleTypesModels.Line)
+      else if (meta.RuleType == RuleTypesModels.Tripwire)
       {
         // With useCounter, the counter is appended to the name, for example "Gate (3)".
         BaseModel[] baseModelArray1 = new RendererLineModel[1]

@@ -30,7 +30,7 @@ namespace MetadataRenderer
             var pTo0 = new Position(oldTo0.X, oldTo0.Y);
             var pTo1 = new Position(oldTo1.X, oldTo1.Y);
             // Both sets both arrows; any other direction value sets neither.
-            return new RendererSpeedModel(caption, level, RenderTypes.RuleLine, pFrom0, pFrom1, pTo0, pTo1, direction == ETripwireDirectionModel.Left || direction == ETripwireDirectionModel.Both, direction == ETripwireDirectionModel.Right || direction == ETripwireDirectionModel.Both);
+            return new RendererSpeedModel(caption, level, RenderTypes.RuleLine, pFrom0, pFrom1, pTo0, pTo1, direction == ETripwireDirectionModel.FromLeft || direction == ETripwireDirectionModel.AllDirection, direction == ETripwireDirectionModel.FromRight || direction == ETripwireDirectionModel.AllDirection);
         }
 
         public static BaseModel[] Convert(SpeedWireModel sw, int firstCounter, int secondCounter, RenderLevels level, bool showCounter, bool showCaption)

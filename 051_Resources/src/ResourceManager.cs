@@ -15,13 +15,13 @@ namespace Resources
 
         static ResourceManager()
         {
-            _localesMap = new Dictionary<Locales, ResourceDictionary> { { Locales.en_EN, new ResourceDictionary { Source = new System.Uri($"pack://application:,,,/{typeof(ResourceManager).Assembly.GetName().Name};component/Resources/Culture.en-EN.xaml") } } };
+            _localesMap = new Dictionary<Locales, ResourceDictionary> { { Locales.EnEN, new ResourceDictionary { Source = new System.Uri($"pack://application:,,,/{typeof(ResourceManager).Assembly.GetName().Name};component/Resources/Culture.en-EN.xaml") } } };
         }
 
         public static void InitResource()
         {
-            Application.Current.Resources.MergedDictionaries.Add(_localesMap[Locales.en_EN]);
-            _locale = Locales.en_EN;
+            Application.Current.Resources.MergedDictionaries.Add(_localesMap[Locales.EnEN]);
+            _locale = Locales.EnEN;
 
             var resource = new ResourceDictionary { Source = new System.Uri($"pack://application:,,,/{typeof(ResourceManager).Assembly.GetName().Name};component/General.xaml") };
             Application.Current.Resources.MergedDictionaries.Add(resource);
@@ -35,7 +35,7 @@ namespace Resources
 
             // English is never removed, so it stays loaded underneath as the fallback for keys
             // another locale lacks.
-            if (_locale != Locales.en_EN && Application.Current.Resources.MergedDictionaries.Contains(_localesMap[_locale]))
+            if (_locale != Locales.EnEN && Application.Current.Resources.MergedDictionaries.Contains(_localesMap[_locale]))
                 Application.Current.Resources.MergedDictionaries.Remove(_localesMap[_locale]);
 
             // A later merged dictionary wins on duplicate keys, so the new locale overrides

@@ -49,7 +49,7 @@ namespace UtilsIPC {
 			}
 		}
 
-		public ReceiveMemoryPipe(string name, long buffer, bool open, bool reset) : base(name) {
+		public ReceiveMemoryPipe(string name, long buffer, bool open, bool reset = true) : base(name) {
 			var json = new DataContractJsonSerializerSettings {
 				DateTimeFormat = new DateTimeFormat("yyyy-MM-ddTHH:mm:ss.fffZ")
 			};
@@ -73,7 +73,7 @@ namespace UtilsIPC {
 
 		public void Init() {
 			try {
-				var everyone = new MemoryMappedFileAccessRule(
+				var everyone = new AccessRule<MemoryMappedFileRights>(
 					new SecurityIdentifier(WellKnownSidType.WorldSid, null),
 					MemoryMappedFileRights.ReadWrite,
 					AccessControlType.Allow);

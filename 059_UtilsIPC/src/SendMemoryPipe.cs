@@ -32,7 +32,7 @@ namespace UtilsIPC
     public IObservable<bool> ObserveReady => _subjReady;
     private readonly CompositeTrack _disposables = new();
     public SendMemoryPipe(string chanId, string pipe, long buffer, bool open) : this($"{chanId}_{pipe}", buffer, open) { }
-    public SendMemoryPipe(string pipe, long buffer, bool open)
+    public SendMemoryPipe(string pipe, long buffer, bool open = false)
       : base(pipe)
     {
       Name = pipe;
@@ -48,7 +48,7 @@ namespace UtilsIPC
     //  и если сразу после констурктора отправлять данные, то конструктор не успевает выставить эвент в чтение
     public void Init()
     {
-      _ctx.Invoke(() =>
+      // synchronous, so a failure to open reaches PipeWrapper, which then retries
       {
         try
         {
@@ -75,7 +75,7 @@ namespace UtilsIPC
         {
           throw new Exception("pipe name: " + (Name ?? "null"), e);
         }
-      }, e => e.LogDebug(), _disposables);
+      }
     }
     class Trigger
     {
@@ -175,14 +175,13 @@ namespace UtilsIPC
       try
       {
         byte[] bytesTobeSent;
-        var formatter = new BinaryFormatter();
         using (var stream = new MemoryStream())
         {
-          formatter.Serialize(stream, val);
+          _serializer.WriteObject(stream, val);
           bytesTobeSent = stream.ToArray();
         }
         var bytesLenthToSend = MemoryPipeUtils.ConvertToBytes(bytesTobeSent.Length);
-        var totalbytes = bytesTobeSent.StartWith(bytesLenthToSend).ToArray();
+        var totalbytes = bytesLenthToSend.Concat(bytesTobeSent).ToArray();
         using (var accessor = _memFile.CreateViewAccessor(0, _bufferBytes)) // We are writing to shared memory, so start from begining
         {
           accessor.WriteArray(0, totalbytes, 0, totalbytes.Length);

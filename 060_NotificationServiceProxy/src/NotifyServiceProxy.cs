@@ -63,7 +63,7 @@ namespace NotificationService.Proxy
 
         public void RequestInitialInto()
         {
-            _ipcClient.SendRequestInitialInfo();
+            _ipcClient.SendRequestInitialInfo(true);
         }
 
         public void RemoveNotification(Id<NotifyModel> id, [CallerMemberName] string Caller = "", int ln = 0)

@@ -264,6 +264,8 @@ namespace Player.Interfaces
         Format_B8G8R8 = PIX_FMT_BGR24,// BGR顺序
         Format_Yuv420p = PIX_FMT_YUV420P,	//YUV420格式
         Format_YuvJ420p = PIX_FMT_YUVJ420P,//full range YUV420 similar420p
+        BGRA = PIX_FMT_BGRA,
+        Rgb32 = PIX_FMT_BGRA, // RGB32 is BGRA in memory on little-endian machines
     }
 
     /// <summary>

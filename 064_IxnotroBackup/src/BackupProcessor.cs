@@ -99,13 +99,12 @@ namespace Ixnotro.Backup
                 using (var db = new LiteDatabase(_connectionStr))
                 {
                     var col = db.GetCollection<Configs>();
-                    var conf = col.FindOne(i => i.ConfigName == name);
-                    // A name with no existing entry is skipped, and no new entry is added.
-                    if (conf != null)
-                    {
-                        conf.Config = config;
-                        conf.ConfigTime = DateTime.UtcNow;
-                    }
+                    var conf = col.FindOne(i => i.ConfigName == name) ?? new Configs { ConfigName = name };
+                    conf.Config = config;
+                    conf.ConfigTime = DateTime.UtcNow;
+                    // Configs carries no id of its own, so an entry is replaced rather than updated.
+                    col.DeleteMany(i => i.ConfigName == name);
+                    col.Insert(conf);
                 }
             }
             catch (Exception e)

@@ -143,7 +143,7 @@ namespace DravoDor.Config
 		private UiConfig DefaultConfig()
 		{
 			// First-start values: idle timeout 0 and a render rate of 10 frames per second.
-			return UiConfig.Create(Locales.Ru, Themes.Black, PlayerType.PlayLabCd1L1, 10, 0);
+			return UiConfig.Create(Locales.RuRU, Themes.Black, PlayerType.PlayLabCd1L1, 10, 0);
 		}
 
 		private void PreparePath()

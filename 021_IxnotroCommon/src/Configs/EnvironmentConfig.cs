@@ -21,6 +21,11 @@ namespace Ixnotro.Common.Configs
         public static string LegacyConfigPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationName);
 
 		/// <summary>
+		/// path to legacy config folder
+		/// </summary>
+		public static string LegacyBaseConfigDir => Path.Combine(LegacyConfigPath, ConfigBaseDirName);
+
+		/// <summary>
 		/// path to share config
 		/// </summary>
 		public static string ServiceConfigPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), ApplicationName);

@@ -12,6 +12,11 @@ namespace Ixnotro.Common.Types
 		p480 = 4,
 		p720 = 5,
 		p1080 = 6,
-		p1440 = 7
+		p1440 = 7,
+		/// <summary>
+		/// Start step of new channels: the largest size a web camera offers, mapped by
+		/// ResolutionNameUtil.GetResolution for network cameras.
+		/// </summary>
+		HighResolution = 8
 	}
 }

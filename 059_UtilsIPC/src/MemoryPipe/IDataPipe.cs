@@ -2,6 +2,10 @@ using System;
 
 namespace UtilsIPC.MemoryPipe
 {
+    public interface IDataPipe
+    {
+    }
+
     public interface IDataSend : IDataPipe, IDisposable
     {
         IDisposable Send<T>(T data);

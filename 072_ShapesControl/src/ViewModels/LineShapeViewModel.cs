@@ -6,10 +6,6 @@ using UtilsWpf;
 namespace ShapesControl.ViewModels
 {
     /// <summary>
-    /// A and B are the two crossing directions of a line; Both means either side counts.
-    /// </summary>
-    public enum Directions {A= 0, B=1, Both=2}
-    /// <summary>
     /// Straight two-point shape; Points holds StartPoint then StopPoint, and HasDirections marks
     /// lines that draw crossing directions.
     /// </summary>

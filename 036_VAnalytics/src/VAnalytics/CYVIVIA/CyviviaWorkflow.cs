@@ -12,7 +12,6 @@ using VAnalytics.CYVIVIA.VaConfig;
 using System.Runtime.InteropServices;
 using VAnalytics.CYVIVIA.Flow;
 using VAnalytics.Types;
-using Microsoft.Xaml.Behaviors.Layout;
 using ShapesControl.Props.Template.Serializer;
 using System.Linq;
 

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Ixnotro.Common.Configs;
-using Ixnotro.Resources.Defines.Bindings;
 using DravoDor.Configs.PanelVideoChannelsConfig;
 using DravoDor.Utils;
 using Loggers;

@@ -1,0 +1,13 @@
+using System;
+
+namespace Ixnotro.Resources.Defines
+{
+	/// <summary>
+	/// UI colour themes.
+	/// </summary>
+	[Serializable]
+	public enum Themes
+	{
+		Black = 0
+	}
+}
