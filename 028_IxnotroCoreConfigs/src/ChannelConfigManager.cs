@@ -24,6 +24,7 @@ namespace Ixnotro.Core.Configs
         readonly CompositeTrack _disposables = new CompositeTrack();
         private readonly string _chanName;
         private readonly IScheduler _ctx;
+        private static IDisposable Invoke(IScheduler ctx, Action act, Action<Exception> onErr) => ctx.Invoke(act, onErr);
         
 
 

@@ -99,7 +99,7 @@ namespace Ixnotro.Core.Configs
     /// <summary>
     /// Immutable channel settings; every change builds a new instance.
     /// </summary>
-    public class CoreChannelConfigModel 
+    public class CoreChannelConfigModel : ICoreChannelConfigModel
     {
 
         public bool HistogramDisabled { get; }

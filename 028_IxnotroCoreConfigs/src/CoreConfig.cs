@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using Ixnotro.Common.Configs;
 using Ixnotro.Common.Types;
 using Ixnotro.Common.Utils;
+using Loggers;
 using UtilsCommon;
 
 namespace Ixnotro.Core.Configs

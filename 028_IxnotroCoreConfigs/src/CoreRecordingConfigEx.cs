@@ -1,5 +1,4 @@
 using System.Linq;
-using Ixnotro.Common.Extensions;
 
 namespace Ixnotro.Core.Configs
 {
@@ -14,8 +13,8 @@ namespace Ixnotro.Core.Configs
 			// from that result and not from the raw value.
 			var cfg = CoreRecordingConfig.GetValid(dev);
 
-			return new CoreRecordingConfigModel(cfg.FileFormat, cfg.SingleEventTypes, cfg.LongEventPairs, cfg.Status,
-			                                    cfg.TimeIntervals.ToArray((it) => new WeekDayInterval() {Day = it.Day, Interval = it.Interval.ToArray()}),
+			return new CoreRecordingConfigModel(cfg.FileFormat, cfg.SingleEventTypes, cfg.LongEventPairs, (Ixnotro.Common.Types.ERecordingStatuses) cfg.Status,
+			                                    cfg.TimeIntervals.Select((it) => new WeekDayInterval() {Day = it.Day, Interval = it.Interval.ToArray()}).ToArray(),
 			                                    cfg.Origin, cfg.NewRecordOnSingleEvent, cfg.TimedEventsRecording,
 			                                    cfg.Bitrate, cfg.Fps, cfg.ChunkSize);
 		}
@@ -24,7 +23,7 @@ namespace Ixnotro.Core.Configs
 		{
 			// Intervals are copied again so the stored config does not share arrays with the
 			// model.
-			return CoreRecordingConfig.Create(dev.Bitrate, dev.FileFormat, dev.Fps, dev.Status, dev.LongEventPairs, dev.SingleEventTypes,
+			return CoreRecordingConfig.Create(dev.Bitrate, dev.FileFormat, dev.Fps, (ERecStatuses) dev.Status, dev.LongEventPairs, dev.SingleEventTypes,
 			                                  dev.TimeIntervals.Select((it) => new WeekDayInterval() {Day = it.Day, Interval = it.Interval.ToArray()}).ToArray(),
 			                                  dev.Origin, dev.NewRecordOnSingleEvent, dev.TimedEventsRecording,
 			                                  dev.ChunkSize);

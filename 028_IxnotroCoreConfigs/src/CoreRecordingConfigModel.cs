@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Ixnotro.Common.Extensions;
 using Ixnotro.Common.Models;
 using JetBrains.Annotations;
 

@@ -22,6 +22,18 @@ namespace Player.Interfaces
         PasswordRequest,
         InternalError,
         Disabled,
+        // Names the playback states use; each stands for the member above with the same meaning.
+        FramesNormal = Normal,
+        NoSignalStream = NoSignal,
+        StreamSetSourceError = SetSourceError,
+        Unauthorized = PasswordRequest,
+        StreamInternalError = InternalError,
+        SwitchOffState = Disabled,
+        // Channel states of the player window and its subscription.
+        Enabled = 6,
+        Active = 7,
+        Recording = 8,
+        NotHaveSubscription = 9,
     }
 
 
@@ -50,7 +62,13 @@ namespace Player.Interfaces
         ConvertException = -1008,
         CancelledException = -1009,
         Synchronization = -1010,
-        Unknown = -1099
+        Unknown = -1099,
+        // Names the playback and recording code uses for the codes above.
+        E_Ok = Ok,
+        RESULT_OK = Ok,
+        E_UNAUTHORIZED = PasswordRequired,
+        E_FAIL = BaseError,
+        RESULT_UNKNOWN_ERROR = Unknown
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Ixnotro.Common.Configs;
-using Ixnotro.Common.Extensions;
 using Ixnotro.Common.Types;
 using JetBrains.Annotations;
 

@@ -44,7 +44,7 @@ namespace ShapesControl.Behaviors {
                     ShiftPoint c = new() {
                         DataContext = i
                     };
-                    _ = subscrDisp.Add (Subscribe (c, i));
+                    subscrDisp.Add (Subscribe (c, i));
                     return c;
                 }).ToArray ().ForEach (c => AssociatedObject.Children.Add (c), e => Console.WriteLine (e));
             }, e => Console.WriteLine (e), d);

@@ -7,7 +7,6 @@ using System.Reactive.Subjects;
 using Ixnotro.Common.Models;
 using Ixnotro.Common.Types;
 using Ixnotro.Core.Interfaces;
-using Ixnotro.Core.Types;
 using Ixnotro.Player.IPC;
 using Loggers;
 using UtilsCommon;
@@ -277,7 +276,11 @@ namespace Player.Contracts
 			/// here.
 			/// </summary>
 			STAND_ALONE,
-			GARLEBEX_SERVICE
+			GARLEBEX_SERVICE,
+			/// <summary>
+			/// The live player of a channel is the one the service starts.
+			/// </summary>
+			RealTime = GARLEBEX_SERVICE
 		}
 
 		/// <summary>
