@@ -112,7 +112,7 @@ namespace Ixnotro.Service.Proxy
         public IVideoChannel GetVideoChannel(Id<ICoreChannelConfigModel> channelId)
             => _channels.FirstOrDefault(i=>i.Id == channelId);
 
-        public IObservable<GlobalConfigIpc> GetGlobalConfig() => _ipcClient.SendGetGlobalConfig();
+        public IObservable<GlobalConfigIpc> GetGlobalConfig() => _ipcClient.SendGetGlobalConfig(true);
 
         public void CreateNewChannel(CoreChannelConfigModelIpc model)
         {
@@ -145,14 +145,14 @@ namespace Ixnotro.Service.Proxy
         {
             _ctx.Schedule(() =>
             {
-                _ipcClient.SendRequestInitialize();
+                _ipcClient.SendRequestInitialize(true);
             }, i => i.Log(), _disposables);
         }
 
         public void PingUi()
         {
             // Sent directly on the calling thread, unlike the scheduled commands.
-            _ipcClient.SendPingUi();
+            _ipcClient.SendPingUi(true);
         }
 
         public void SetGlobalStoragePathes(string snapPath, string recPath)

@@ -113,7 +113,7 @@ namespace Ixnotro.Service.Proxy
         {
             // Does nothing before Run or after its handle is disposed, because _client is null
             // then.
-            _client?.SendRequestServiceReady();
+            _client?.SendRequestServiceReady(true);
         }
 
         protected override void Dispose(bool disposing)
@@ -171,12 +171,12 @@ namespace Ixnotro.Service.Proxy
 
         public void RequestUiPassword()
         {
-            _ipcClient.SendRequestUiPassword();
+            _ipcClient.SendRequestUiPassword(true);
         }
 
         public void RequestLocationPermission()
         {
-            _ipcClient.SendRequestLocationPermissions();
+            _ipcClient.SendRequestLocationPermissions(true);
         }
 
         public NotificationService.Contract.INotificationService GetNotifyService()

@@ -32,6 +32,7 @@ namespace Ixnotro.Service.Proxy
         public IObservable<SnapshotModel> ObserveSnapshot { get; }
         public IObservable<SnapshotModel> ObserveTrackMap { get; }
         public IObservable<AnalyticsModel> ObserveAnalyticsModel { get; }
+        public IObservable<AnalyticsInfoModel> ObservePresetModel { get; }
         public IObservable<PlayerServiceResult.Result> ObserveChannelRequest { get; }
         public IObservable<RecordingStatusModel> ObserveRecordingState { get; }
         public IObservable<string> ObserveDrop { get; }
@@ -110,6 +111,11 @@ namespace Ixnotro.Service.Proxy
 
 
             ObserveAnalyticsModel = obsReady.Select(_ => _ipcClient.ObserveAnalyticsModel)
+                .Concat()
+                .Select(i => i.Value1,
+                    e => LoggerEx.Log(e)).ReplayShare().ObserveOnSafe(ctx);
+
+            ObservePresetModel = obsReady.Select(_ => _ipcClient.ObservePresetModel)
                 .Concat()
                 .Select(i => i.Value1,
                     e => LoggerEx.Log(e)).ReplayShare().ObserveOnSafe(ctx);

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Windows;
 using BrandContract;
-using UtilsCommon.Extensions;
 using UtilsWpf;
 
 namespace Ixnotro.Common.Ui

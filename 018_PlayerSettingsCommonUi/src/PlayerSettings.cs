@@ -4,8 +4,6 @@ using System.Reactive;
 using System.Reactive.Linq;
 using Ixnotro.Common.Ui.Interfaces;
 using Ixnotro.Common.Ui.Results;
-using Ixnotro.Common.Ui.Results.SettingsResult;
-using Ixnotro.Common.Ui.Results.YesNoResult;
 using Ixnotro.Core.Configs;
 using Ixnotro.Core.Interfaces.Permissions;
 using Loggers;

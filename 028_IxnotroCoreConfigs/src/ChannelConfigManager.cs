@@ -59,7 +59,7 @@ namespace Ixnotro.Core.Configs
             {
                 Directory.CreateDirectory(CoreEnvironmentConfig.VaConfigDir);
                 string chanDir = System.IO.Path.Combine(CoreEnvironmentConfig.CoreConfigDir, chanId);
-                string newConfigPath = System.IO.Path.Combine(chanDir, "config.xml");
+                string newConfigPath = System.IO.Path.Combine(chanDir, EnvironmentConfig.ConfigName);
                 var conf = model.Convert();
 
                 System.Xml.Serialization.XmlSerializer xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof

@@ -194,7 +194,7 @@ namespace Ixnotro.Core.Configs {
                             .Select(it => new DirectoryInfo(it))
                             .Where(it => {
                                            var r = Guid.TryParse(it.Name, out _);
-                                           var c = new FileInfo(Path.Combine(it.FullName, "config.xml"));
+                                           var c = new FileInfo(Path.Combine(it.FullName, EnvironmentConfig.ConfigName));
                                            return r && c.Exists && c.Length > 0;
                                        }, e => e.Log())
                             .Select(i => i.Name)

@@ -7,15 +7,8 @@ namespace Ixnotro.Storage.Configs
 	/// Mutable settings shape that is saved to disk; HeatmapConfigModel is the immutable form the
 	/// rest of the code works with.
 	/// </summary>
-	public class HeatmapConfig
+	public partial class HeatmapConfig
 	{
-		public int ResetInterval { get; set; }
-		public int XCells { get; set; }
-		public int YCells { get; set; }
-		public bool SaveHeatmap { get; set; }
-		public bool TransparentHeatmapImage { get; set; }
-		public int SaveHeatmapFileIntervalHours { get; set; }
-
 	}
 
 	public static class HeatmapEx

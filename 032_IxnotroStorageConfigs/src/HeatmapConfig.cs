@@ -5,7 +5,7 @@ namespace Ixnotro.Storage.Configs
     /// <summary>
     /// Serialised heatmap settings; the default grid is 32 x 24 cells with ResetInterval 30.
     /// </summary>
-    public class HeatmapConfig
+    public partial class HeatmapConfig
     {
         public int XCells { get; set; }
         public int YCells { get; set; }

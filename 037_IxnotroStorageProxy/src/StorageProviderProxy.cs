@@ -49,7 +49,7 @@ namespace Ixnotro.Storage.Proxy
 
             // Logs the event count and any error without altering the sequence, so callers still
             // receive failures.
-            return _ipcClient.SendStorageGetEvents(idValue, getEventsFilter).DoSafe(i => this.LogDebug("Events received: " + i?.Length), e => this.Log(e));
+            return _ipcClient.SendStorageGetEvents(idValue, getEventsFilter).DoSafe(i => this.LogDebug("Events received: " + i?.Length), e => e.Log());
         }
 
         public IObservable<MediaStoragePackModel[]> GetRecordings(string idValue, StatisticsFiltersModel filter)
@@ -88,7 +88,7 @@ namespace Ixnotro.Storage.Proxy
             if (!disposing) return;
 
             // Errors raised while disposing are logged rather than rethrown.
-            _disposables.Dispose(e => this.Log(e));
+            _disposables.Dispose(e => e.Log());
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Windows.Input;
 
 namespace UtilsWpf {
     public interface IObservableCommand<out T> : ICommand, IObservable<T> {
+        void SetCanExecute(bool canExecute);
     }
 
     /// <summary>

@@ -10,7 +10,6 @@ using Ixnotro.Communication.Core.Messages.Cache;
 using Ixnotro.Communication.Core.Messages.MessagesQueues;
 using Ixnotro.Communication.Core.Models;
 using Ixnotro.Communication.Interfaces;
-using Ixnotro.Player.Interfaces;
 using UtilsCommon;
 using UtilsDisposables;
 

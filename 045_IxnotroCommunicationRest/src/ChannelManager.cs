@@ -311,12 +311,12 @@ namespace Ixnotro.Communication.Rest
                             if (it == null)
                             {
                                 notificationService.RemoveAddWrongPresetNotification(
-                                    PresetTypes.PresetAI,
+                                    PresetTypes.AiPreset,
                                     InternalId);
                                 notificationService.RemoveAddWrongPresetNotification(
-                                    PresetTypes.PresetFaceClassifierAI, InternalId);
+                                    PresetTypes.FacePreset, InternalId);
                                 notificationService.RemoveAddWrongPresetNotification(
-                                    PresetTypes.PresetHumanOverhead, InternalId);
+                                    PresetTypes.AiPeoplePreset, InternalId);
                             }
                             else
                             {
@@ -332,52 +332,52 @@ namespace Ixnotro.Communication.Rest
                                 // nothing to report.
                                 var dict = new Dictionary<PresetTypes, int[]>
                                 {
-                                    { PresetTypes.PresetAI, rsp.result.Get(((int)PresetTypes.PresetAI).ToString()) },
-                                    { PresetTypes.PresetFaceClassifierAI, rsp.result.Get(((int)PresetTypes.PresetFaceClassifierAI).ToString()) },
-                                    { PresetTypes.PresetHumanOverhead, rsp.result.Get(((int)PresetTypes.PresetHumanOverhead).ToString()) }
+                                    { PresetTypes.AiPreset, rsp.result.Get(((int)PresetTypes.AiPreset).ToString()) },
+                                    { PresetTypes.FacePreset, rsp.result.Get(((int)PresetTypes.FacePreset).ToString()) },
+                                    { PresetTypes.AiPeoplePreset, rsp.result.Get(((int)PresetTypes.AiPeoplePreset).ToString()) }
                                 };
 
                                 // Each preset type is handled on its own. One type's notification
                                 // can be added while another's is removed in the same reply.
-                                if (dict[PresetTypes.PresetAI] == null)
+                                if (dict[PresetTypes.AiPreset] == null)
                                 {
                                     notificationService.RemoveAddWrongPresetNotification(
-                                        PresetTypes.PresetAI, InternalId);
+                                        PresetTypes.AiPreset, InternalId);
                                 }
                                 else
                                 {
                                     notificationService.AddNotification(
                                         new WrongPresetAiModel(
                                             $"{InternalId}", msg.SupportsAi,
-                                            dict[PresetTypes.PresetAI]),
+                                            dict[PresetTypes.AiPreset]),
                                         string.Empty);
                                 }
 
-                                if (dict[PresetTypes.PresetFaceClassifierAI] == null)
+                                if (dict[PresetTypes.FacePreset] == null)
                                 {
                                     notificationService.RemoveAddWrongPresetNotification(
-                                        PresetTypes.PresetFaceClassifierAI, InternalId);
+                                        PresetTypes.FacePreset, InternalId);
                                 }
                                 else
                                 {
                                     notificationService.AddNotification(
                                         new WrongPresetFaceModel(
                                             $"{InternalId}", msg.SupportsAi,
-                                            dict[PresetTypes.PresetFaceClassifierAI]),
+                                            dict[PresetTypes.FacePreset]),
                                         string.Empty);
                                 }
 
-                                if (dict[PresetTypes.PresetHumanOverhead] == null)
+                                if (dict[PresetTypes.AiPeoplePreset] == null)
                                 {
                                     notificationService.RemoveAddWrongPresetNotification(
-                                        PresetTypes.PresetHumanOverhead, InternalId);
+                                        PresetTypes.AiPeoplePreset, InternalId);
                                 }
                                 else
                                 {
                                     notificationService.AddNotification(
                                         new WrongPresetAiOverheadModel(
                                             $"{InternalId}", msg.SupportsAi,
-                                            dict[PresetTypes.PresetHumanOverhead]),
+                                            dict[PresetTypes.AiPeoplePreset]),
                                         string.Empty);
                                 }
                             }
@@ -476,7 +476,9 @@ namespace Ixnotro.Communication.Rest
             // The request is run on the channel loop like every other channel operation.
             _insideCtx.Schedule(() =>
             {
-                _chan.RequestSnapshotModel();
+                // Lets the next snapshot of the channel through to the cloud.
+                _snapClutch.Arm();
+                _chan.RequestSnapshot();
             }, err => LoggerEx.Log(err), _disposables);
         }
 

@@ -100,12 +100,14 @@ namespace Ixnotro.Communication.Rest
 
                     if (lic.Item2?.Email != null)
                     {
-                        // This instance is never run or kept, so no time sync loop starts from it.
-                        var _ = new HostConnectionManager(_brandName, baseUri, _connectionDb);
+                        // Runs with the account: stores the time of each answered time sync as the
+                        // last contact.
+                        var hostConnection = new HostConnectionManager(_brandName, baseUri, _connectionDb);
 
                         var crunner = new CompositeTrack();
                         pdisp.Disposable = crunner;
                         crunner.Add(locMngr.Run(lic.Item2));
+                        crunner.Add(hostConnection.Run());
 
                         _subjPing.OnNext(locMngr.ObservePing);
                         _subjIsOnline.OnNext(locMngr.ObserveIsOnline);

@@ -14,7 +14,7 @@ namespace Ixnotro.Communication.Rest
         /// A null condition means always switch; the condition is checked on the scheduler, at the
         /// moment the switch runs.
         /// </summary>
-        protected void Switch(IScheduler ctx, T s, Func<bool>? cond)
+        protected void Switch(IScheduler ctx, T s, Func<bool>? cond = null)
         {
             LoggerEx.LogDebug1("Switch state machine " + s?.ToString());
 

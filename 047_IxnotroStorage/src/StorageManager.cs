@@ -7,6 +7,7 @@ using System.Reactive.Subjects;
 using BrandContract;
 using Loggers;
 using NotificationService.Contract;
+using INotificationService = NotificationService.Contract.INotificationService;
 using Ixnotro.Common;
 using Ixnotro.Common.Configs;
 using Ixnotro.Common.Models;
@@ -20,7 +21,7 @@ using Ixnotro.Storage.FileStorage;
 using Ixnotro.Storage.Interfaces;
 using Ixnotro.Storage.Interfaces.Types;
 using Ixnotro.Storage.IPC;
-using Ixnotro.Storage.Results.DataRecyclerResult;
+using static Ixnotro.Storage.Results.DataRecyclerResult;
 using UtilsCommon;
 using UtilsDisposables;
 
@@ -63,6 +64,10 @@ namespace Ixnotro.Storage
             // ReplayShare lets late subscribers still see the last readiness value the IPC server
             // reported.
             ObserveReady = _ipcServer.ObserveReady.ReplayShare();
+            // Snapshot requests from the client have no reply pipe: the answer goes out on
+            // ObserveStorageSnapshot.
+            _ipcServer.ObserveRequestStorageSnapshot.Select(i => i.Value1)
+                .Subscribe(i => RequestStoredSnapshot(i.ChanId, i.Index, i.CloudIndex, i.CloudTime, i.Time), e => e.Log(), _disposables);
             ObserveStorageEvens = _fileStorageManager.ObserveStorageEvents;
         }
 
@@ -90,7 +95,7 @@ namespace Ixnotro.Storage
                                                                                  it =>
                                                                                  {
                                                                                      _disposables.Add(_dbManager?.InvokeSafe(it.Id.Value,
-                                                                                                                             () => { _dbManager?.RemoveOlder(it.Id.ToString(), it.Value); }));
+                                                                                                                             () => { _dbManager?.RemoveOlder(it.Id.Value, it.Value); }));
                                                                                      return Unit.Default;
                                                                                  }));
             var databaseWork = _dbManager.Start(obsCollectionChanged, _fileStorageManager.ObserveStorageEvents).Select(_ => Unit.Default);

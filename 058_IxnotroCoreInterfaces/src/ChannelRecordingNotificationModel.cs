@@ -1,5 +1,6 @@
 using System.Reactive.Linq;
 
+using Ixnotro.Common.Types;
 using Ixnotro.Core.Configs;
 
 using UtilsCommon;
@@ -42,12 +43,12 @@ namespace Ixnotro.Core.Interfaces
         public override void FillObservable(ILorvetiaEngine engine)
         {
             base.FillObservable(engine);
-            var id = Id<CoreChannelConfigModel>.NewId(_chanId);
+            var id = Id<ICoreChannelConfigModel>.NewId(_chanId);
             // Re-emits the message each time the channel is renamed.
             Data = engine
                 .GetVideoChannel(id)
                 .ObserveName
-                .Select(name => new[] { "ChangeRecordingsInfo1", name, "ChangeRecordingsInfo2" }, e => Log(e));
+                .Select(name => new[] { "ChangeRecordingsInfo1", name, "ChangeRecordingsInfo2" }, e => e.Log());
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reactive.Linq;
 
+using Ixnotro.Common.Types;
 using Ixnotro.Core.Configs;
 
 using UtilsCommon;
@@ -26,7 +27,7 @@ namespace Ixnotro.Core.Interfaces
             // Yields the header keys plus the current channel names, one per line, and re-emits
             // whenever any name changes. A null channel array gives an empty stream instead of
             // throwing.
-            Data = _channels?.Select(i => engine.GetVideoChannel(new Id<CoreChannelConfigModel>(i.ToString()))?.ObserveName, e => Log(e))
+            Data = _channels?.Select(i => engine.GetVideoChannel(new Id<ICoreChannelConfigModel>(i.ToString()))?.ObserveName, e => e.Log())
                         .CombineLatest()
                         .Select(it => new[] { "NotifyDuplicateChannels", " ", string.Join(Environment.NewLine, it) })
                    ?? Observable.Empty<string[]>();

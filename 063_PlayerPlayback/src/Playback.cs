@@ -129,7 +129,7 @@ namespace Player.Playback
         /// Replaces the current list of processors. The list is not locked, although the frame
         /// callback reads it on the native thread.
         /// </summary>
-        public void AddFrameProсessors(IFrameProcessor[] processors)
+        public void AddFrameProсessors(params IFrameProcessor[] processors)
         {
             _frameProcessors.Clear();
             _frameProcessors.AddRange(processors);

@@ -63,7 +63,15 @@ namespace VAnalytics.Types
         /// <summary>
         /// Мотоцикл
         /// </summary>
-        Bike = 32
+        Bike = 32,
+
+        Tricycle = 64,
+
+        Bigtruck = 128,
+
+        Smalltruck = 256,
+
+        Trailer = 512
     }
 
     /// <summary>

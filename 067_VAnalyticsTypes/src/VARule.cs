@@ -19,6 +19,8 @@ namespace VAnalytics.Types
             /// Открытое правило - пересечение линии
             /// </summary>
             Tripwire = 1,
+
+            Count = 2,
             
             /// <summary>
             /// Замкнутое правило – очередь

@@ -192,7 +192,7 @@ namespace PanelDevices.Config
                 var conf = Load();
                 // Removes every device with the given id; an id that is not present leaves the
                 // list as it was but still triggers a save.
-                var toSave = new DevicesPanelConfigModel(conf.ManualDevices.Remove(it => it.Id == id), conf.StoredAddresses ?? new IpAddressModel[0]);
+                var toSave = new DevicesPanelConfigModel(conf.ManualDevices.Where(it => it.Id != id).ToArray(), conf.StoredAddresses ?? new IpAddressModel[0]);
                 _confManager.Save(toSave.Convert());
             }, e => LoggerEx.Log(e));
         }

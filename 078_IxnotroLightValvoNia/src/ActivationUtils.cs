@@ -44,7 +44,7 @@ namespace Ixnotro.Light.ValvoNia
             return Observable.Return(0).ObserveOnSafe(new NewThreadScheduler())
                 .Select((int _) =>
                 {
-                    var ret = StatusCodes.ERROR_INTERNET_CONNECT;
+                    var ret = StatusCodes.unknown;
                     var dataObj = new LiRequest
                     {
                         username = model.Name,
@@ -74,20 +74,20 @@ namespace Ixnotro.Light.ValvoNia
                             ret = (StatusCodes)resObj.code;
                             if (_demo)
                             {
-                                if (ret == StatusCodes.ERROR_NO_LICENCE)
+                                if (ret == StatusCodes.noActivationsLeft)
                                 {
-                                    ret = StatusCodes.OK;
+                                    ret = StatusCodes.success;
                                 }
                                 Loggers.LoggerEx.Log("DEMO ACCOUNT");
                             }
 
-                            if (ret == StatusCodes.OK || ret == StatusCodes.STATE_NOT_ACTIVE)
+                            if (ret == StatusCodes.success || ret == StatusCodes.notVerified)
                             {
                            
                                 var dataRet = new ActivateData
                                     (model.Name,
                                     resObj.user.name, model.Password, resObj.user.GetStringId(),
-                                    ret == StatusCodes.OK ? LicenseLightStates.LIGHT_STATE_ACTIVE : LicenseLightStates.LIGHT_STATE_NOT_ACTIVE
+                                    ret == StatusCodes.success ? LicenseLightStates.Active : LicenseLightStates.NeedConfirmation
                                 );
                                 return new KeyValuePair<StatusCodes, ActivateData>(ret, dataRet);
                             }
@@ -96,7 +96,7 @@ namespace Ixnotro.Light.ValvoNia
                     catch (Exception e)
                     {
                         e.Log();
-                        ret = StatusCodes.ERROR_INTERNET_CONNECT;
+                        ret = StatusCodes.unknown;
                     }
                     return new KeyValuePair<StatusCodes, ActivateData>(ret, null);
                 }
@@ -111,7 +111,7 @@ namespace Ixnotro.Light.ValvoNia
             NewThreadScheduler.Default.Schedule(() =>
             {
 
-                var eRet = StatusCodes.ERROR_INTERNET_CONNECT;
+                var eRet = StatusCodes.unknown;
                 try
                 {
                     using (var wb = new WebClient())
@@ -125,18 +125,18 @@ namespace Ixnotro.Light.ValvoNia
                         eRet = (StatusCodes)resObj.code;
                         if (_demo)
                         {
-                            if (eRet == StatusCodes.ERROR_NO_LICENCE)
+                            if (eRet == StatusCodes.noActivationsLeft)
                             {
-                                eRet = StatusCodes.OK;
+                                eRet = StatusCodes.success;
                             }
                             Loggers.LoggerEx.Log("DEMO ACCOUNT");
                         }
-                        if (eRet == StatusCodes.OK || eRet == StatusCodes.STATE_NOT_ACTIVE)
+                        if (eRet == StatusCodes.success || eRet == StatusCodes.notVerified)
                         {
                             var dataRet = new ActivateData
                                 (email,
                                 resObj.user.name, "", resObj.user.GetStringId(),
-                                eRet == StatusCodes.OK ? LicenseLightStates.LIGHT_STATE_ACTIVE : LicenseLightStates.LIGHT_STATE_NOT_ACTIVE
+                                eRet == StatusCodes.success ? LicenseLightStates.Active : LicenseLightStates.NeedConfirmation
                             );
 
                             ret.OnNext(new KeyValuePair<StatusCodes, ActivateData>(eRet, dataRet));

@@ -5,6 +5,7 @@ using Loggers;
 using System;
 using System.IO;
 using System.Reactive.Concurrency;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using UtilsCommon;
 using UtilsDisposables;
@@ -28,6 +29,28 @@ namespace Ixnotro.Light.ValvoNia
 
         }
 
+        /// <summary>
+        /// Reads Data\LicenseData\License.lic (AES XML) and watches it; a missing or unreadable
+        /// file gives the not-logged default, which FileManager writes in its place.
+        /// </summary>
+        public LicenseFileManager()
+        {
+            _subjConfig = new ReplaySubject<LightLicense>(1);
+            _disposables = new CompositeTrack();
+
+            PreparePath();
+
+            _confManager = _disposables.AddNew(new FileManager<LightLicenseData>(
+                LicenseEnvironmentConfig.LicenseDataDir,
+                LicenseEnvironmentConfig.LicenseFileName,
+                DefaultConfig,
+                _ctx));
+
+            _confManager.ObserveLicense
+                .Select(it => it.Convert(), e => e.Log())
+                .Subscribe(_subjConfig.OnNext, e => e.Log(), _disposables);
+        }
+
         public void SaveConfig(LightLicense model)
         {
             _ctx.Invoke(() => _confManager.Save(LightLicenseEx.Convert(model))
@@ -41,7 +64,7 @@ namespace Ixnotro.Light.ValvoNia
                 Id = null,
                 UserName = null,
                 Email = null,
-                LicenseLightState = LicenseLightStates.LIGHT_STATE_REMOVED
+                LicenseLightState = LicenseLightStates.NotLogged
             };
         }
 

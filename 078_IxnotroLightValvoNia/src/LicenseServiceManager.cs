@@ -73,7 +73,7 @@ namespace Ixnotro.Light.ValvoNia
         public void RemoveLicense()
         {
             Loggers.LoggerEx.LogDebug1("Remove license.");
-            _licFileManager.SetLicenseData(null, null, null, LicenseLightStates.LIGHT_STATE_REMOVED);
+            _licFileManager.SetLicenseData(null, null, null, LicenseLightStates.NotLogged);
         }
 
         protected override void Dispose(bool disposing)

@@ -14,6 +14,7 @@ namespace Player.Pipe.PlayerPipes
 
 	using Loggers;
 	using Garlebex.NetworkUtilities;
+	using CredentialsUtils = Garlebex.NetworkUtilities.CredentialsUtils;
 	using Ixnotro.Core.Configs.PlayBack;
 	using Ixnotro.Common.Utils;
 	using Ixnotro.Common.Types;

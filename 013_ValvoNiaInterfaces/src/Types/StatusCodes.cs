@@ -12,6 +12,15 @@ namespace ValvoNia.Interfaces.Types
         wrongFormat = -4,
         notVerified = -5,
         demoAccount = -6,
-        unknown = -7
+        unknown = -7,
+
+        // The names the licence dialog (049) uses for the same answers, and the two it adds for
+        // itself: NothingToDo when the user cancelled the wait, AlreadyActivated.
+        Success = success,
+        UserNotExists = userNotExists,
+        WrongPassword = wrongCredentials,
+        NotVerified = notVerified,
+        NothingToDo = 1,
+        AlreadyActivated = 2
     }
 }

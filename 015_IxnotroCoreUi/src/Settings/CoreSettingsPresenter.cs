@@ -5,8 +5,6 @@ using Ixnotro.Core.Ui.Settings.ViewModels;
 
 using Ixnotro.Common.Ui.Interfaces;
 using Ixnotro.Common.Ui.Results;
-using Ixnotro.Common.Ui.Settings.ViewModels;
-using Ixnotro.Common.Ui.Settings;
 
 using System.Reactive;
 using System.Reactive.Linq;

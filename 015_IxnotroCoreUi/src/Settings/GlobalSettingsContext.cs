@@ -6,8 +6,6 @@ using Ixnotro.Core.Ui.Settings.ViewModels;
 
 using Ixnotro.Common.Ui.Interfaces;
 using Ixnotro.Common.Ui.Results;
-using Ixnotro.Common.Ui.Settings.ViewModels;
-using Ixnotro.Common.Ui.Settings;
 using Ixnotro.Core.Interfaces;
 using UtilsDisposables;
 using static Loggers.LoggerEx;

@@ -17,5 +17,9 @@ namespace Ixnotro.Common.Ui.Interfaces
     void Show(DialogWindow dlg, bool useOwner, bool showIcon = false);
     void Close(DialogWindow dlg, object result = null);
     T ShowModal<T>(DialogWindow dlg);
+    /// <summary>
+    /// Native handle of the window that owns the dialogs, zero when there is none.
+    /// </summary>
+    long Owner { get; }
   }
 }

@@ -15,11 +15,11 @@ namespace Ixnotro.Common.Ui.Types
     {
       return obsState.Select(i =>
       {
-        // Disabled recording and NoSpace both show no indicator.
-        if (i.Status == ERecordingStatuses.Disable || i.Status == ERecordingStatuses.NoSpace)
+        // Disabled recording shows no indicator.
+        if (i.Status == ERecordingStatuses.Disabled)
           return RecordingNotifyStates.None;
 
-        if (i.Status == ERecordingStatuses.PassivePermanent)
+        if (i.Status == ERecordingStatuses.Permanent)
           return RecordingNotifyStates.Permanent;
 
         if (i.Status == ERecordingStatuses.OnSchedule)

@@ -9,6 +9,9 @@ namespace Ixnotro.Common.Models
 	public enum MarkerTypes
 	{
 		Top = 0,
-		Tiled = 1
+		Tiled = 1,
+
+		// The top camera marker measures the average object size.
+		Avg = Top
 	}
 }

@@ -13,6 +13,11 @@ namespace Ixnotro.Common.Models
         /// </summary>
         Overhead = 0,
         Tiled = 1,
-        Unlnown = 2
+        Unlnown = 2,
+
+        // Names the preset tables use.
+        TopdownOnly = Overhead,
+        NotDirected = Tiled,
+        NotSpecified = Unlnown
     }
 }

@@ -15,6 +15,14 @@ namespace Ixnotro.Common.Models
         AiPreset = 1,
         FacePreset = 2,
         AiPeoplePreset = 3,
-        Unknown = 10
+        Unknown = 10,
+
+        // Names the analytics module uses: a classic (non-AI) preset, with its full calibration
+        // mode, and the AI detector model types.
+        None = VaPreset,
+        FullMode = VaPreset,
+        Vehicle = AiPreset,
+        Person = AiPeoplePreset,
+        Body = 4
     }
 }

@@ -11,12 +11,17 @@ namespace Ixnotro.Common.Models
     public enum RuleTypesModels
     {
         /// <summary>
-        /// Value 2 is unused; keep the existing numbers unchanged.
+        /// Keep the existing numbers unchanged.
         /// </summary>
         [EnumMember]
         Scene = 0,
         [EnumMember]
         Tripwire = 1,
+        /// <summary>
+        /// Closed region rule (AnalyticsModel.RuleRegions).
+        /// </summary>
+        [EnumMember]
+        Zone = 2,
         [EnumMember]
         Queue = 3,
         [EnumMember]

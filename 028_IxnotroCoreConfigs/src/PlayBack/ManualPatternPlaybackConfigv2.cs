@@ -6,6 +6,7 @@ namespace Ixnotro.Core.Configs.PlayBack
 	/// Stored manual-pattern settings with the pattern parts kept as separate fields, including
 	/// Port as an int.
 	/// </summary>
+	[System.Xml.Serialization.XmlType(Namespace = "http://vendor.example/ixnotro/s60development-3.3.8-sp/Core.Config.Xml")]
 	public class ManualPatternPlaybackConfigv2 : PlaybackConfig
 	{
 		public StreamTypes StreamType { get; set; }

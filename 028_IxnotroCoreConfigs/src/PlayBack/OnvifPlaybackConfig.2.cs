@@ -140,13 +140,16 @@ namespace Ixnotro.Core.Configs.PlayBack
 
     /// <summary>
     /// XmlInclude lets XmlSerializer write and read these subclasses through a PlaybackConfig-typed
-    /// member. A stored subtype missing here cannot be read back.
+    /// member. A stored subtype missing here cannot be read back. The base and every subtype name
+    /// the config namespace as their XML type namespace (the one they are written in anyway), so
+    /// that Mono's serializer also matches the subtypes.
     /// </summary>
     [XmlInclude(typeof(ManualPlaybackConfig))]
     [XmlInclude(typeof(ManualPatternPlaybackConfig))]
     [XmlInclude(typeof(ManualPatternPlaybackConfigv2))]
     [XmlInclude(typeof(WebCamPlaybackConfig))]
     [XmlInclude(typeof(OnvifPlaybackConfig))]
+    [XmlType(Namespace = "http://vendor.example/ixnotro/s60development-3.3.8-sp/Core.Config.Xml")]
     public class PlaybackConfig
     {
         public Resolutions ReducedResolution { get; set; }

@@ -5,6 +5,7 @@ namespace Ixnotro.Core.Configs.PlayBack
 	/// <summary>
 	/// Stored ONVIF source settings, keeping profile and source tokens plus a list of stream URIs.
 	/// </summary>
+	[System.Xml.Serialization.XmlType(Namespace = "http://vendor.example/ixnotro/s60development-3.3.8-sp/Core.Config.Xml")]
 	public class OnvifPlaybackConfig : PlaybackConfig
 	{
 		public StreamTypes   StreamType   { get; set; }

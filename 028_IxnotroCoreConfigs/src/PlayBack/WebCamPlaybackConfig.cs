@@ -9,6 +9,7 @@ namespace Ixnotro.Core.Configs.PlayBack
     /// Stored form of a local webcam. SelectedResolution is kept alongside the inherited
     /// ReducedResolution.
     /// </summary>
+    [System.Xml.Serialization.XmlType(Namespace = "http://vendor.example/ixnotro/s60development-3.3.8-sp/Core.Config.Xml")]
     public class WebCamPlaybackConfig : PlaybackConfig
     {
         public string          Address            { get; set; }

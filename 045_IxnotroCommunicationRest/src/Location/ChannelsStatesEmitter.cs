@@ -54,8 +54,8 @@ namespace Ixnotro.Communication.Rest.Location
             {
                 _ctx.Schedule(() =>
                 {
-                    // The entry is keyed by states.Id, while the stored record carries channelId.
-                    _statesMap[states.Id] = new CloudChannelState(channelId, cloudId, sorted);
+                    // Keyed by the channel the record carries, so Reset drops it with its channel.
+                    _statesMap[channelId] = new CloudChannelState(channelId, cloudId, sorted);
                 });
             }
             else

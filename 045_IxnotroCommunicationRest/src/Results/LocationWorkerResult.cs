@@ -2,10 +2,7 @@ using System;
 using System.Reactive;
 using System.Reactive.Linq;
 using Ixnotro.Common.Records;
-using Ixnotro.Communication.Common.Sessions.Event;
 using Ixnotro.Communication.Common.Types;
-using Ixnotro.Communication.Common.Types.Events;
-using Type = Ixnotro.Communication.Common.Communicator.Type;
 
 namespace Ixnotro.Communication.Rest.Results
 {

@@ -136,15 +136,15 @@ namespace Ixnotro.Storage.DataBase
                 }
                 mod.TripWires.ForEach(i =>
                                       {
-                                          SetRule(col, RuleTypesModels.TripWire, i.Guid, i.Name, i.SerializeJson());
+                                          SetRule(col, RuleTypesModels.Tripwire, i.Guid, i.Name, i.SerializeJson());
                                       }, e => { e.Log(); });
                 mod.RuleRegions.ForEach(i =>
                                         {
-                                            SetRule(col, RuleTypesModels.Area, i.Guid, i.Name, i.SerializeJson());
+                                            SetRule(col, RuleTypesModels.Zone, i.Guid, i.Name, i.SerializeJson());
                                         }, e => { e.Log(); });
                 mod.SpeedWires.ForEach(i =>
                                        {
-                                           SetRule(col, RuleTypesModels.SpeedLine, i.Guid, i.Name, i.SerializeJson());
+                                           SetRule(col, RuleTypesModels.Speedwire, i.Guid, i.Name, i.SerializeJson());
                                        }, e => { e.Log(); });
             }
             catch (Exception er) { er.Log(); }
@@ -413,6 +413,10 @@ namespace Ixnotro.Storage.DataBase
             timer.Start();
             try
             {
+                // A rule map whose entries all lack event types selects nothing.
+                if (filter.SourceData != null && filter.SourceData.All(kv => (kv.Value?.Length ?? 0) == 0))
+                    return new StorageEventModel[0];
+
                 var conn = GetDB();
                 var info = conn.GetCollection<Events>();
                 var exp = Query.Between(Events.EventTimeName, filter.From, filter.To);
@@ -420,6 +424,7 @@ namespace Ixnotro.Storage.DataBase
                 // Include resolves the Rule reference. Without it, only the rule id would be
                 // loaded.
                 var events = info.Include(i => i.Rule).Find(exp, 0, int.MaxValue)
+                                 .Where(i => Matches(filter, i))
                                  .OrderByDescending(i => i.EventTime).Take(count)
                                  .Select(i =>
                                          {
@@ -444,7 +449,7 @@ namespace Ixnotro.Storage.DataBase
                                                                                                         .RecordingTime,
                                                                                                  FileName = i.Recording
                                                                                                         .FileName,
-                                                                                                 MType = MimeType.Record
+                                                                                                 MType = MimeType.Video
                                                                                              }, i.Snapshot == null
                                                                                                     ? null
                                                                                                     : new
@@ -460,7 +465,7 @@ namespace Ixnotro.Storage.DataBase
                                                                                                                  .Snapshot
                                                                                                                  .FileName,
                                                                                                           MType = MimeType
-                                                                                                                 .Snapshot
+                                                                                                                 .Image
                                                                                                       }
                                              );
                                          }).ToArray();
@@ -473,7 +478,7 @@ namespace Ixnotro.Storage.DataBase
                                             new LiteDB.BsonValue(filter.To));
 
                 var snapDic = snapshotColl.Find(snapExp, 0, int.MaxValue).Select(i =>
-                                                                                     MediaStoragePack.MediaStoragePackCreate(MimeType.Snapshot,
+                                                                                     MediaStoragePack.MediaStoragePackCreate(MimeType.Image,
                                                                                                 i.SnapshotsId,
                                                                                                 i.FileName,
                                                                                                 i.SnapshotTime).Convert(),
@@ -485,7 +490,7 @@ namespace Ixnotro.Storage.DataBase
                                            new LiteDB.BsonValue(filter.To));
 
                 var recordDic = recordColl.Find(recExp, 0, int.MaxValue).Select(i =>
-                                                                                     MediaStoragePack.MediaStoragePackCreate(MimeType.Record,
+                                                                                     MediaStoragePack.MediaStoragePackCreate(MimeType.Video,
                                                                                                 i.RecordingsId,
                                                                                                 i.FileName,
                                                                                                 i.RecordingTime).Convert(),
@@ -516,6 +521,18 @@ namespace Ixnotro.Storage.DataBase
             return new StorageEventModel[0];
         }
 
+        /// <summary>
+        /// Origins, when given, and the rule map (rule id to event types, Guid.Empty for events
+        /// without a rule), when given, narrow the time range.
+        /// </summary>
+        private static bool Matches(StatisticsFiltersModel filter, Events e)
+        {
+            if (filter.Origins != null && filter.Origins.Length != 0 && !filter.Origins.Contains(e.Origin))
+                return false;
+            return filter.SourceData == null
+                   || filter.SourceData.Any(kv => kv.Key == (e.Rule?.Uid ?? Guid.Empty) && (kv.Value?.Contains((int)e.EventType) ?? false));
+        }
+
         public MediaStoragePackModel[] GetRecordings(DateTime @from, DateTime to)
         {
             try
@@ -525,7 +542,7 @@ namespace Ixnotro.Storage.DataBase
                 var exp = Query.Between("RecordingTime", new LiteDB.BsonValue(from), new LiteDB.BsonValue(to));
 
                 return recordColl.Find(exp, 0, int.MaxValue).Select(i =>
-                                                                        MediaStoragePack.MediaStoragePackCreate(MimeType.Record, i.RecordingsId,
+                                                                        MediaStoragePack.MediaStoragePackCreate(MimeType.Video, i.RecordingsId,
                                                                                    i.FileName, i.RecordingTime).Convert(),
                                                                     e => { e.Log(); }).ToArray();
             }
@@ -546,7 +563,7 @@ namespace Ixnotro.Storage.DataBase
                 var exp = Query.Between("SnapshotTime", new LiteDB.BsonValue(from), new LiteDB.BsonValue(to));
 
                 return snapshotColl.Find(exp, 0, int.MaxValue).Select(i =>
-                                                                          MediaStoragePack.MediaStoragePackCreate(MimeType.Snapshot, i.SnapshotsId,
+                                                                          MediaStoragePack.MediaStoragePackCreate(MimeType.Image, i.SnapshotsId,
                                                                                      i.FileName, i.SnapshotTime)
                                                                              .Convert(),
                                                                       e => { e.Log(); }).ToArray();
@@ -570,7 +587,7 @@ namespace Ixnotro.Storage.DataBase
                 if (data == null)
                     return null;
 
-                return MediaStoragePack.MediaStoragePackCreate(MimeType.Snapshot, index, data.FileName, data.SnapshotTime);
+                return MediaStoragePack.MediaStoragePackCreate(MimeType.Image, index, data.FileName, data.SnapshotTime);
             }
             catch (Exception e)
             {
@@ -624,8 +641,8 @@ namespace Ixnotro.Storage.DataBase
             var colsn = conn.GetCollection<Snapshots>();
             var colre = conn.GetCollection<Recordings>();
 
-            var snaps = value.Where(i => i.MType == MimeType.Snapshot).ToArray();
-            var recs = value.Where(i => i.MType == MimeType.Record).ToArray();
+            var snaps = value.Where(i => i.MType == MimeType.Image).ToArray();
+            var recs = value.Where(i => i.MType == MimeType.Video).ToArray();
 
             snaps.ForEach(i => { colsn.Delete(i.Index); }, e => { e.Log(); });
             recs.ForEach(i => { colre.Delete(i.Index); }, e => { e.Log(); });

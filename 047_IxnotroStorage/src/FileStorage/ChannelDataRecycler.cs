@@ -76,9 +76,9 @@ namespace Ixnotro.Storage.FileStorage
                                                                     return new ChannelDataModel(RecordingsPath, chconf.VideoArchiveSize, chunk);
                                                                 })
                                         .ObserveOnSafe(_ctx);
-            // Snapshots are recycled as Png and recordings as Mp4, each in its own folder.
-            var _pathRecyms = _disposables.AddNew(new PathRecycler(MimeType.Png, ch_dat_snap));
-            var _pathRecymv = _disposables.AddNew(new PathRecycler(MimeType.Mp4, ch_dat_rec));
+            // Snapshots are recycled as Image and recordings as Video, each in its own folder.
+            var _pathRecyms = _disposables.AddNew(new PathRecycler(MimeType.Image, ch_dat_snap));
+            var _pathRecymv = _disposables.AddNew(new PathRecycler(MimeType.Video, ch_dat_rec));
             // Pairs removed media from both folders with this channel's id, so downstream code
             // knows which channel's database records to remove.
             ObserveRemoveMedia = Observable.Merge(_pathRecyms.ObservableRemovedMedia, _pathRecymv.ObservableRemovedMedia)

@@ -1,7 +1,5 @@
 using NotificationService.Contract;
-using Ixnotro.Communication.Common.Info;
 using Ixnotro.Core.Interfaces.Records;
-using Ixnotro.Storage.Interfaces.Chanels;
 using Ixnotro.Storage.Results;
 using Loggers;
 using System;
@@ -10,7 +8,6 @@ using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using UtilsCommon;
-using UtilsCommon.ServicesBase;
 using UtilsDisposables;
 using Ixnotro.Common.Types;
 

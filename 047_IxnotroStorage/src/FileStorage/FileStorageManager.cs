@@ -75,11 +75,11 @@ namespace Ixnotro.Storage.FileStorage
 				.Select(it =>
 				{
 					Guid id = new Guid(channel.Id.Value);
-					var video = string.IsNullOrWhiteSpace(it.RecordingPath) ? null : new MediaStoragePack(MimeType.Mp4, it.RecordingName, it.RecordingStart);
+					var video = string.IsNullOrWhiteSpace(it.RecordingPath) ? null : new MediaStoragePack(MimeType.Video, it.RecordingName, it.RecordingStart);
 					// The snapshot time comes from the first event; an empty batch falls back to
 					// the current UTC time.
 					var serverTime = it.Events.FirstOrDefault()?.EventTime ?? DateTime.UtcNow;
-					var snapshot = string.IsNullOrWhiteSpace(it.StorageSnapshotName) ? null : new MediaStoragePack(MimeType.Png96, it.StorageSnapshotName, serverTime);
+					var snapshot = string.IsNullOrWhiteSpace(it.StorageSnapshotName) ? null : new MediaStoragePack(MimeType.Image, it.StorageSnapshotName, serverTime);
 					var events = it.Events.Select(e => new AnalyticsEvent(e, snapshot, video)).ToArray();
 					return new AnalyticsEventsPack(events, id, it.Counters, it.TypedCounters);
 				}, e => Logger.Log(e));

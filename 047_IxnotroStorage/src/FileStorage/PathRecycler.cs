@@ -107,9 +107,10 @@ namespace Ixnotro.Storage.FileStorage
                                    .DistinctBy(i => i.FullName).ToArray();
 
                 // Each failed delete is logged and the rest go on; the report still lists every
-                // chosen file.
+                // chosen file. The media index is taken from the name without extension, as the
+                // stored rows were indexed.
                 files.ForEach(i => i.Delete(), e => e.Log());
-                _subjRemovedMedia.OnNext(files.Select(i => new MediaStoragePack(_mtype, i.Name, i.CreationTimeUtc)).ToArray());
+                _subjRemovedMedia.OnNext(files.Select(i => new MediaStoragePack(_mtype, Path.GetFileNameWithoutExtension(i.Name), i.CreationTimeUtc)).ToArray());
             }
             catch (Exception fi)
             {

@@ -6,6 +6,11 @@ namespace Ixnotro.Communication.Core.Messages
 	public class HeaderBuilder
 	{
 		/// <summary>
+		/// Name of the header that carries the event pack id.
+		/// </summary>
+		public const string ConstXEventPack = "X-EventPack";
+
+		/// <summary>
 		/// The sign bit is masked off so the counter starts non-negative.
 		/// </summary>
 		private static long _cacheCounter = RandomInt64() & long.MaxValue;
@@ -21,6 +26,11 @@ namespace Ixnotro.Communication.Core.Messages
 
 		public HeaderBuilder(long preffix)
 			=> _preffix = preffix;
+
+		/// <summary>
+		/// Live messages: ids are plain milliseconds since 2020-01-01 UTC.
+		/// </summary>
+		public HeaderBuilder() : this(0) { }
 
 		/// <summary>
 		/// With prefix long.MinValue ids come from a shared counter; otherwise they are

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using Ixnotro.Common.Utils;
 using Ixnotro.Communication.Core.Models;
-using Ixnotro.Storage.Interfaces.Channels;
 using Newtonsoft.Json;
 
 namespace Ixnotro.Communication.Core.Messages

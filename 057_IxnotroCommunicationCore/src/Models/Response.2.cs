@@ -32,6 +32,53 @@ namespace Ixnotro.Communication.Core.Models
         CHANNEL_MISSING = 13,
         INVALID_SOURCE = 14,
         DUPLICATE_EVENT = 15,
+
+        // Names the Rest state machines branch on, joined to the codes above by what each branch
+        // does with the reply.
+        Success = SUCCESS,
+        Ok = SUCCESS,
+        OK = SUCCESS,
+        /// <summary>
+        /// No reply came back; the send is kept for later (queues, disk cache).
+        /// </summary>
+        Undefined = CONNECTION_FAIL,
+        ConnectionError = CONNECTION_FAIL,
+        Done = CONNECTION_FAIL,
+        NoData = CONNECTION_FAIL,
+        SyncChannelsAccessErrors = CONNECTION_FAIL,
+        /// <summary>
+        /// The reply could not be read.
+        /// </summary>
+        ERROR = UNKNOWN_ERROR,
+        CacheCannotBeDeserialized = UNKNOWN_ERROR,
+        GENERAL_ERROR = INTERNAL,
+        BUSY = MAINTENANCE,
+        NoReceivers = MAINTENANCE,
+        IncorrectDate = VALIDATION,
+        /// <summary>
+        /// The account may no longer use the cloud: the location logs out.
+        /// </summary>
+        AccessDenied = ACCESS_DENIED,
+        AuthInvalid = ACCESS_DENIED,
+        Logout = ACCESS_DENIED,
+        /// <summary>
+        /// The nonce (local unix time) was refused: the location syncs its time.
+        /// </summary>
+        WrongTime = INVALID_NONCE,
+        ServerTime = INVALID_NONCE,
+        AnotherCashdeskError = INVALID_NONCE,
+        EXPIRED = INVALID_NONCE,
+        SyncChannelsValidationErrors = DUPLICATE_CHANNEL,
+        InvalidToken = USER_DISABLED,
+        NEED_SET_PRESETS = WRONG_CHANNEL_PROFILE,
+        /// <summary>
+        /// The server does not know the channel: the location syncs its channels again.
+        /// </summary>
+        NOT_STARTED = CHANNEL_MISSING,
+        /// <summary>
+        /// The server does not know a source of the channel: the channel is initialised again.
+        /// </summary>
+        RESTART = INVALID_SOURCE,
     }
     
 

@@ -7,16 +7,11 @@ using System.Reactive;
 using System.Reactive.Linq;
 
 using Newtonsoft.Json;
-using Ixnotro.Common.Logging;
-using Ixnotro.Communications.Common;
 using Ixnotro.Communication.Core.Models;
 using Ixnotro.Storage.Interfaces;
 using Ixnotro.Common;
 using Ixnotro.Common.Models;
 using Ixnotro.Communication.Core.Messages.Cache;
-using Ixnotro.Communications.Common.Extension;
-using Ixnotro.Storage.Common.Enums;
-using Ixnotro.Storage.Interfaces.Single;
 using Loggers;
 using UtilsCommon;
 using UtilsDisposables;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive;
 using Ixnotro.Communication.Core.Models;
 using Ixnotro.Communication.Core.Results;
 using Loggers;

@@ -71,9 +71,9 @@ namespace Ixnotro.Core.Interfaces.Records
         public EVideoState State { get; }
         public string Note { get; }
         /// <summary>
-        /// Every state other than Playing or Stopped counts as an error.
+        /// Every state other than Normal (playing) or Disabled (stopped) counts as an error.
         /// </summary>
-        public bool Error => State != EVideoState.Playing && State != EVideoState.Stopped;
+        public bool Error => State != EVideoState.Normal && State != EVideoState.Disabled;
 
         public ChannelState(EVideoState state, string note = null)
         {

@@ -8,7 +8,6 @@ using Ixnotro.Common.Models;
 using Ixnotro.Core.Interfaces;
 using Loggers;
 using UtilsCommon;
-using UtilsIPC.Enums;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;

@@ -59,12 +59,12 @@ namespace Ixnotro.Service.IPC
 
             _observeRequestUiPassword = SafeEx.Select(_receiveRequestUiPassword.ObservePipe,
                     i => i.ObserveValue,
-                    e => Log(e))
+                    e => e.Log())
                 .Switch();
 
             _observeRequestLocationPermissions = SafeEx.Select(_receiveRequestLocationPermissions.ObservePipe,
                     i => i.ObserveValue,
-                    e => Log(e))
+                    e => e.Log())
                 .Switch();
 
             this.ObserveReady = Observable.CombineLatest(_receiveRequestUiPassword.ObserveReady,
@@ -80,11 +80,11 @@ namespace Ixnotro.Service.IPC
 
             _sendUiPasswordDisposable.Disposable = _sendUiPassword.ObservePipe
                 .Take(1)
-                .FinallySafe(() => { _sendUiPasswordDisposable.Disposable = null; }, e => Log(e))
+                .FinallySafe(() => { _sendUiPasswordDisposable.Disposable = null; }, e => e.Log())
                 .Subscribe(it =>
                 {
                     it.Send(new IPCValueWrapper<uint>(value1, ""));
-                }, e => Log(e));
+                }, e => e.Log());
         }
 
         public void SendLocationPermissions(uint value1)
@@ -93,18 +93,18 @@ namespace Ixnotro.Service.IPC
 
             _sendLocationPermissionsDisposable.Disposable = _sendLocationPermissions.ObservePipe
                 .Take(1)
-                .FinallySafe(() => { _sendLocationPermissionsDisposable.Disposable = null; }, e => Log(e))
+                .FinallySafe(() => { _sendLocationPermissionsDisposable.Disposable = null; }, e => e.Log())
                 .Subscribe(it =>
                 {
                     it.Send(new IPCValueWrapper<uint>(value1, ""));
-                }, e => Log(e));
+                }, e => e.Log());
         }
 
 
         protected override void Dispose(bool disposing)
         {
             if (!disposing) return;
-            ((DisposableBase)this._disposables).Dispose(e => { Log(e); });
+            ((DisposableBase)this._disposables).Dispose(e => { e.Log(); });
         }
     }
 
@@ -154,12 +154,12 @@ namespace Ixnotro.Service.IPC
 
             _observeUiPassword = SafeEx.Select(_receiveUiPassword.ObservePipe,
                     i => i.ObserveValue,
-                    e => Log(e))
+                    e => e.Log())
                 .Switch();
 
             _observeLocationPermissions = SafeEx.Select(_receiveLocationPermissions.ObservePipe,
                     i => i.ObserveValue,
-                    e => Log(e))
+                    e => e.Log())
                 .Switch();
 
             this.ObserveReady = Observable.CombineLatest(_receiveUiPassword.ObserveReady,
@@ -175,11 +175,11 @@ namespace Ixnotro.Service.IPC
 
             _sendRequestUiPasswordDisposable.Disposable = _sendRequestUiPassword.ObservePipe
                 .Take(1)
-                .FinallySafe(() => { _sendRequestUiPasswordDisposable.Disposable = null; }, e => Log(e))
+                .FinallySafe(() => { _sendRequestUiPasswordDisposable.Disposable = null; }, e => e.Log())
                 .Subscribe(it =>
                 {
                     it.Send(new IPCValueWrapper<bool>(value1, ""));
-                }, e => Log(e));
+                }, e => e.Log());
         }
 
         public void SendRequestLocationPermissions(bool value1)
@@ -188,18 +188,18 @@ namespace Ixnotro.Service.IPC
 
             _sendRequestLocationPermissionsDisposable.Disposable = _sendRequestLocationPermissions.ObservePipe
                 .Take(1)
-                .FinallySafe(() => { _sendRequestLocationPermissionsDisposable.Disposable = null; }, e => Log(e))
+                .FinallySafe(() => { _sendRequestLocationPermissionsDisposable.Disposable = null; }, e => e.Log())
                 .Subscribe(it =>
                 {
                     it.Send(new IPCValueWrapper<bool>(value1, ""));
-                }, e => Log(e));
+                }, e => e.Log());
         }
 
 
         protected override void Dispose(bool disposing)
         {
             if (!disposing) return;
-            ((DisposableBase)this._disposables).Dispose(e => { Log(e); });
+            ((DisposableBase)this._disposables).Dispose(e => { e.Log(); });
         }
     }
 }

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using BrandContract;
+using Ixnotro.Tests.Foundation;
 using Xunit;
 
 namespace Ixnotro.Tests.Common
@@ -19,22 +19,13 @@ namespace Ixnotro.Tests.Common
         [Fact]
         public void ServiceResourcesDllGivesBrandAndAddresses()
         {
-            var asm = typeof(BrandProbe).Assembly.Location;
-            var domain = AppDomain.CreateDomain("brand", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(asm) });
-            try
-            {
-                var res = ((BrandProbe)domain.CreateInstanceFromAndUnwrap(asm, typeof(BrandProbe).FullName)).Run();
+            var res = BinDomain.Run((BrandProbe p) => p.Run());
 
-                Assert.Equal("Brightlane", res[ResourceNames.BrandName]);
-                Assert.Equal("27", res[ResourceNames.BrandId]);
-                Assert.Equal("Brightlane", res[ResourceNames.ConfigDirName]);
-                Assert.StartsWith("https://", res[ResourceNames.CloudBaseUri]);
-                Assert.StartsWith("https://", res[ResourceNames.ActivateUri]);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            Assert.Equal("Brightlane", res[ResourceNames.BrandName]);
+            Assert.Equal("27", res[ResourceNames.BrandId]);
+            Assert.Equal("Brightlane", res[ResourceNames.ConfigDirName]);
+            Assert.StartsWith("https://", res[ResourceNames.CloudBaseUri]);
+            Assert.StartsWith("https://", res[ResourceNames.ActivateUri]);
         }
     }
 }

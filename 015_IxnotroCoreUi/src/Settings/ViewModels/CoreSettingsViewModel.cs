@@ -13,7 +13,7 @@ namespace Ixnotro.Core.Ui.Settings.ViewModels
         /// Backing property for how many days the database is kept.
         /// </summary>
         public static readonly DependencyProperty DatabaseLifetimeDaysProperty =
-            Register(nameof(DatabaseLifetimeDays));
+            PropDpEx.Register(nameof(DatabaseLifetimeDays));
 
         public int DatabaseLifetimeDays
         {

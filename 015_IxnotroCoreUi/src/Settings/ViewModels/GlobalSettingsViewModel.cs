@@ -12,7 +12,7 @@ namespace Ixnotro.Core.Ui.Settings.ViewModels
 {
     public class GlobalSettingsViewModel : DependencyObject
     {
-        public static readonly DependencyProperty UseMetricProperty = Register(nameof(UseMetric));
+        public static readonly DependencyProperty UseMetricProperty = PropDpEx.Register(nameof(UseMetric));
 
         public GlobalSettingsViewModel()
         {

@@ -5,10 +5,11 @@ namespace Ixnotro.Core.Ui.Settings.Views
     /// <summary>
     /// Empty placeholder control for the core settings page.
     /// </summary>
-    internal class CoreSettingsControl : Control
+    internal partial class CoreSettingsControl : Control
     {
         public CoreSettingsControl()
         {
+            InitializeComponent();
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Ixnotro.Common.Ui.Control.ArchivePlayer
     /// Playback bar that shows the current time and position and lets the user seek. Selected times
     /// are published through ObserveSelectTime.
     /// </summary>
-    public class PlaybackProgress : System.Windows.Controls.Control
+    public partial class PlaybackProgress : System.Windows.Controls.Control
     {
         private DateTime _startTime;
 

@@ -21,7 +21,6 @@ using VAnalytics.Config;
 using VAnalytics.CYVIVIA.Flow;
 using VAnalytics.CYVIVIA.VaConfig;
 using VAnalytics.CYVIVIA.Model;
-using VAnalytics.PresetModels;
 using VAnalytics.Types;
 
 using VAConfig = VAnalytics.CYVIVIA.VaConfig;
@@ -183,7 +182,7 @@ namespace VAnalytics.CYVIVIA
 		/// Classifies a preset only when workingMode is 3 and detectorType is 4; modelType 0, 2 and
 		/// 1 then give Vehicle, Body and Person. Any missing group or other value gives None.
 		/// </summary>
-		public PresetTypes GetPresetType(VaPreset preset)
+		public PresetTypes GetPresetType(VAConfig.VaPreset preset)
 		{
 			var config = GetPresetConfig(preset, null);
 			if (config == null) return PresetTypes.None;
@@ -215,12 +214,12 @@ namespace VAnalytics.CYVIVIA
 
 		
 
-		public void SetPresetValue(VaPreset preset, PresetValueModel[] values)
+		public void SetPresetValue(VAConfig.VaPreset preset, PresetValueModel[] values)
 		{			
 			_confManager.SetValues(preset.Name, values);						
 		}
 
-		public Property GetPresetValue(VaPreset preset, string name, VAnalyticsConfigModel conf)
+		public Property GetPresetValue(VAConfig.VaPreset preset, string name, VAnalyticsConfigModel conf)
 		{
 			$"{Environment.NewLine}____________________________________________________________________________________________".Log();
 
@@ -269,7 +268,7 @@ namespace VAnalytics.CYVIVIA
 		/// presetsDir. Per-channel values whose names match are then written over the preset's
 		/// properties.
 		/// </summary>
-		VeldaNia.Config.Config GetPresetConfig(VaPreset preset, VAnalyticsConfigModel conf)
+		VeldaNia.Config.Config GetPresetConfig(VAConfig.VaPreset preset, VAnalyticsConfigModel conf)
 		{
 			if (preset == null) return null;
 

@@ -12,7 +12,6 @@ using VAnalytics.CYVIVIA.VaConfig;
 using System.Runtime.InteropServices;
 using VAnalytics.CYVIVIA.Flow;
 using VAnalytics.Types;
-using ShapesControl.Props.Template.Serializer;
 using System.Linq;
 
 using VAConfig = VAnalytics.CYVIVIA.VaConfig;

@@ -5,7 +5,6 @@ using Ixnotro.Communication.Core.Models;
 using Ixnotro.Communication.Rest.Location.States;
 using Ixnotro.Communication.Rest.Results;
 using ChannelWorkerResult = Ixnotro.Communication.Rest.Results.ChannelWorkerResult;
-using OperationResult = Ixnotro.Communication.Rest.Results.OperationResult;
 
 namespace Ixnotro.Communication.Rest.Channel.States
 {

@@ -9,7 +9,6 @@ using UtilsDisposables;
 using Loggers;
 using Ixnotro.Communication.Rest.Results;
 using ChannelWorkerResult = Ixnotro.Communication.Rest.Results.ChannelWorkerResult;
-using OperationResult = Ixnotro.Communication.Rest.Results.OperationResult;
 
 namespace Ixnotro.Communication.Rest.Channel.States
 {

@@ -70,7 +70,7 @@ namespace Ixnotro.Communication.Rest.Location.States
                                switch (i.Response.Code)
                                {
                                    case ResponseCodes.SyncChannelsAccessErrors:
-                                       return null;
+                                       return (LocationState?)null;
                                    case ResponseCodes.SyncChannelsValidationErrors:
                                        // The parse result may be null if the response is not a
                                        // Response, and it is passed on as is.
@@ -86,7 +86,7 @@ namespace Ixnotro.Communication.Rest.Location.States
                                        // logout request instead of a state change.
                                        SetResult(LocationWorkerResult.Result
                                                                      .ReturnWithLogout(Unit.Default));
-                                       return null;
+                                       return (LocationState?)null;
                                    case ResponseCodes.IncorrectDate:
                                        return LocationState.InvalidState;
                                    default:

@@ -62,7 +62,7 @@ namespace Ixnotro.Communication.Rest.Location.States
 
                                        // Null emits no state, so the location stays in this state
                                        // while the clock is wrong.
-                                       return null;
+                                       return (LocationState?)null;
                                    }
 
                                    // Time within the allowed drift clears any earlier wrong-time

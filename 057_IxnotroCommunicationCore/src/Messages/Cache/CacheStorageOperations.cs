@@ -7,7 +7,6 @@ using Ixnotro.Common.Models;
 using Ixnotro.Common.Utils;
 using Ixnotro.Communication.Core.Models;
 using System.Reactive.Linq;
-using Ixnotro.Communication.Channels;
 using UtilsCommon;
 using UtilsDisposables;
 using Loggers;
@@ -182,7 +181,7 @@ namespace Ixnotro.Communication.Core.Messages.Cache
                 
                 LoggerEx.LogDebug1("Serialize pref" + pref + subpath);
                 
-                var fileName = path + "\\" + subpath;
+                var fileName = Path.Combine(path, subpath);
                 var msgs = ConvertMessageDynamic(msg);
                 // For message types whose converter returns null, the file is still written and
                 // indexed, and on read it fails to convert and is deleted.

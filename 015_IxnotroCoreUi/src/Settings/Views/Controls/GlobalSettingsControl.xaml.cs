@@ -5,10 +5,11 @@ namespace Ixnotro.Core.Ui.Settings.Views.Controls
     /// <summary>
     /// Panel for the speed unit choice, bound to GlobalSettingsViewModel through DataContext.
     /// </summary>
-    public class GlobalSettingsControl :  UserControl
+    public partial class GlobalSettingsControl :  UserControl
     {
         public GlobalSettingsControl()
         {
+            InitializeComponent();
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Windows;
+
 namespace Ixnotro.Common.Ui.Control.VerticalItemsList.Controls
 {
     /// <summary>
@@ -6,5 +8,9 @@ namespace Ixnotro.Common.Ui.Control.VerticalItemsList.Controls
     /// </summary>
     public interface IListItem
     {
+        /// <summary>
+        /// The event's box in fractions (0..1) of the snapshot; an empty size means no box.
+        /// </summary>
+        Rect Frame { get; }
     }
 }

@@ -10,7 +10,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Loggers;
 using UtilsCommon;
-using UtilsCommon.Enums;
 using UtilsDisposables;
 using UtilsWpf;
 

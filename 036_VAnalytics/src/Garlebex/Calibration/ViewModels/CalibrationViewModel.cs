@@ -3,7 +3,6 @@ namespace Garlebex.Calibration.ViewModels
     using Ixnotro.Common;
     using Ixnotro.Common.Models;
     using Ixnotro.Common.Ui.Converters;
-    using Ixnotro.Common.Ui.Model;
     using Ixnotro.Common.Utils;
     using Garlebex.Calibration.Results;
     using Loggers;
@@ -126,7 +125,7 @@ namespace Garlebex.Calibration.ViewModels
             {
                 var p0 = new Point(mar.Shape.StartPoint.X, mar.Shape.StartPoint.Y);
                 var p1 = new Point(mar.Shape.StopPoint.X, mar.Shape.StopPoint.Y);
-                markerLine = new LineModel(p0.ToOnvif(), p1.ToOnvif());
+                markerLine = new LineModel(OnvifUtils.ToOnvif(p0), OnvifUtils.ToOnvif(p1));
             }
             else
             {
@@ -165,7 +164,7 @@ namespace Garlebex.Calibration.ViewModels
         {
             var points = shapePoints.Select(it => new Point(it.X, it.Y))
                 .Select(OnvifUtils.ToOnvif).ToArray();
-            return new TripWireModel(id, guid, name, tailgating, points, direction);
+            return new TripWireModel(id, guid, name, tailgating, points, (ETripwireDirectionModel)direction);
         }
 
         private IDisposable SubscribeCommands()
@@ -537,8 +536,8 @@ namespace Garlebex.Calibration.ViewModels
         {
             var d = i.Direction;
             // Assumes each tripwire model has at least two points; only the first two are used.
-            var x = new TripWireViewModel(i.Points[0].FromOnvif(), i.Points[1].FromOnvif(),
-                d, i.Name, i.Id, i.Guid, i.Taigating, _selectCommand, _deleteCommand);
+            var x = new TripWireViewModel(OnvifUtils.FromOnvif(i.Points[0]), OnvifUtils.FromOnvif(i.Points[1]),
+                (Directions)d, i.Name, i.Id, i.Guid, i.Taigating, _selectCommand, _deleteCommand);
             return x;
         }
     }

@@ -23,7 +23,7 @@ namespace Garlebex.Calibration.ViewModels
             var start = OnvifUtils.FromOnvif(points[0]);
             var stop = OnvifUtils.FromOnvif(points[1]);
 
-            return new LineViewModel(start, stop, line.Direction, line.Name, line.Id, line.Guid, select, delete);
+            return new LineViewModel(start, stop, (Directions)line.Direction, line.Name, line.Id, line.Guid, select, delete);
         }
 
         #endregion

@@ -34,7 +34,7 @@ namespace Garlebex.Calibration.ViewModels
         /// <summary>
         /// The shape is highlighted only when this rule and its parent group are both selected.
         /// </summary>
-        public override void Select(bool select)
+        public override void Select(bool select = true)
         {
             SetValue(RuleViewModel.SelectedProperty, select);
             Shape.Select(select && ParentSelected);
@@ -43,13 +43,13 @@ namespace Garlebex.Calibration.ViewModels
         /// <summary>
         /// Keeps the parent flag so a later Select call can combine it with this rule's own state.
         /// </summary>
-        public override void ParentSelect(bool select)
+        public override void ParentSelect(bool select = true)
         {
             ParentSelected = select;
             Shape.Select(Selected && ParentSelected);
         }
 
-        public override void Enable(bool enable)
+        public override void Enable(bool enable = true)
         {
             Shape.Enable(enable);
         }

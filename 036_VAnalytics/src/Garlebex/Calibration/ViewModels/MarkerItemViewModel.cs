@@ -33,13 +33,13 @@ namespace Garlebex.Calibration.ViewModels
 
         public MarkerShapeViewModel[] GetShapes() => new[] { Shape };
 
-        public override void Select(bool v)
+        public override void Select(bool v = true)
         {
             base.Select(v);
             Shape.Select(v);
         }
 
-        public override void Enable(bool v)
+        public override void Enable(bool v = true)
         {
             Shape.Enable(v);
         }

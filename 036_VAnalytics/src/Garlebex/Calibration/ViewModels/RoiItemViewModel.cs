@@ -35,13 +35,13 @@ namespace Garlebex.Calibration.ViewModels
 
         public RoiShapeViewModel[] GetShapes() => new[] { Shape };
 
-        public override void Select(bool v)
+        public override void Select(bool v = true)
         {
             base.Select(v);
             Shape.Select(v);
         }
 
-        public override void Enable(bool v)
+        public override void Enable(bool v = true)
         {
             Shape.Enable(v);
         }

@@ -1,5 +1,8 @@
 #nullable enable
 
+using System;
+using UtilsWpf;
+
 namespace Garlebex.Calibration.ViewModels
 {
     /// <summary>
@@ -7,6 +10,10 @@ namespace Garlebex.Calibration.ViewModels
     /// </summary>
     public class RuleSpeedsViewModel : RuleItemViewModel
     {
+        public RuleSpeedsViewModel(RuleViewModel[] items, IObservableCommand<Type> addItemCommand) : base(items, addItemCommand)
+        {
+        }
+
         #region Properties
 
         public override string Title => "TSpeedWires";

@@ -61,9 +61,9 @@ namespace Garlebex.Calibration.ViewModels
 
         #region Public methods
 
-        public abstract void Select(bool select);
-        public abstract void Enable(bool select);
-        public abstract void ParentSelect(bool select);
+        public abstract void Select(bool select = true);
+        public abstract void Enable(bool select = true);
+        public abstract void ParentSelect(bool select = true);
         public abstract void SetShapeName(string shapeName);
 
         #endregion

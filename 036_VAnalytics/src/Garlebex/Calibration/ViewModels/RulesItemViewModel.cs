@@ -30,13 +30,13 @@ namespace Garlebex.Calibration.ViewModels
 
         #region Public methods
 
-        public override void Select(bool v)
+        public override void Select(bool v = true)
         {
             base.Select(v);
             Items.ForEach(i => i.ParentSelected(v));
         }
 
-        public override void Enable(bool v)
+        public override void Enable(bool v = true)
         {
             Items.ForEach(i => i.Enable(v));
         }

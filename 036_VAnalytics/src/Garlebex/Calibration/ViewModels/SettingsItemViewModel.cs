@@ -45,13 +45,13 @@ namespace Garlebex.Calibration.ViewModels
         /// <summary>
         /// Notifies the stream before setting the property, so subscribers see the change first.
         /// </summary>
-        public virtual void Select(bool v)
+        public virtual void Select(bool v = true)
         {
             _subjSelected.OnNext(v);
             SetValue(SelectedProperty, v);
         }
 
-        public abstract void Enable(bool v);
+        public abstract void Enable(bool v = true);
 
         #endregion
     }

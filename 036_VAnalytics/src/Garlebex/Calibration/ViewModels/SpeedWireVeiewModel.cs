@@ -86,19 +86,19 @@ namespace Garlebex.Calibration.ViewModels
 
         #region Public methods
 
-        public override void Select(bool select)
+        public override void Select(bool select = true)
         {
             SetValue(RuleViewModel.SelectedProperty, select);
             Shape.Select(select && ParentSelected);
         }
 
-        public override void ParentSelect(bool select)
+        public override void ParentSelect(bool select = true)
         {
             ParentSelected = select;
             Shape.Select(Selected && ParentSelected);
         }
 
-        public override void Enable(bool enable)
+        public override void Enable(bool enable = true)
         {
             Shape.Enable(enable);
         }

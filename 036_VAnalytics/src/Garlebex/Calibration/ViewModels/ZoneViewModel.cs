@@ -111,7 +111,7 @@ namespace Garlebex.Calibration.ViewModels
             return _model;
         }
 
-        public override void Select(bool select)
+        public override void Select(bool select = true)
         {
             SetValue(RuleViewModel.SelectedProperty, select);
             // Uses Selected, which was set on the line above, so this matches the other rule
@@ -119,13 +119,13 @@ namespace Garlebex.Calibration.ViewModels
             Shape.Select(Selected && ParentSelected);
         }
 
-        public override void ParentSelect(bool select)
+        public override void ParentSelect(bool select = true)
         {
             ParentSelected = select;
             Shape.Select(Selected && ParentSelected);
         }
 
-        public override void Enable(bool enable)
+        public override void Enable(bool enable = true)
         {
             Shape.Enable(enable);
         }

@@ -9,7 +9,7 @@ namespace VAnalytics.CYVIVIA.Adapters
     /// Edits a length value and two points in view space. Apply copies them into the model,
     /// truncating to ints, and Back restores the editor from the model.
     /// </summary>
-    public sealed class HorizontalMarker : Adapter<Model.HorizontalMarker>
+    public sealed class HorizontalMarker : Adapter<CYVIVIA.Model.HorizontalMarker>
     {
         private double _length;
         private Ellipse _point1;
@@ -24,7 +24,7 @@ namespace VAnalytics.CYVIVIA.Adapters
             _length = 1000;
             _point1 = new Ellipse {X = 10, Y = 10};
             _point2 = new Ellipse {X = 50, Y = 50};
-            _data = new Model.HorizontalMarker();
+            _data = new CYVIVIA.Model.HorizontalMarker();
 
             Apply();
         }
@@ -33,7 +33,7 @@ namespace VAnalytics.CYVIVIA.Adapters
         /// _point1 and _point2 are not set here. Back() dereferences them and fails unless they are
         /// assigned first.
         /// </summary>
-        public HorizontalMarker(Model.HorizontalMarker horizontalMarker)
+        public HorizontalMarker(CYVIVIA.Model.HorizontalMarker horizontalMarker)
         {
             Data = horizontalMarker;
         }

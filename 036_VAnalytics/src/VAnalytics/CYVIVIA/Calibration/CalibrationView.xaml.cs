@@ -104,7 +104,7 @@ namespace VAnalytics.CYVIVIA.Calibration
                 {
                     // Every list item is cast to Tripwire; an item of another type yields null and
                     // this line throws.
-                    if ((item as Tripwire).guid == e)
+                    if ((item as Adapters.Tripwire).guid == e)
                     {
                         modelSettings.tripwireList.SelectedIndex = index;
                         return;

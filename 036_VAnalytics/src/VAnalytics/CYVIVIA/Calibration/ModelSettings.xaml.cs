@@ -51,10 +51,10 @@ namespace VAnalytics.CYVIVIA.Calibration
                                         new PropertyMetadata(null, PropertySourceChanged));
 
         public static readonly DependencyProperty TripwireSourceProperty =
-            DependencyProperty.Register("TripwireSource", typeof(ObservableCollection<Tripwire>), typeof(ModelSettings));
+            DependencyProperty.Register("TripwireSource", typeof(ObservableCollection<Adapters.Tripwire>), typeof(ModelSettings));
 
         public static readonly DependencyProperty RuleSourceProperty =
-            DependencyProperty.Register("RuleSource", typeof(ObservableCollection<RuleRegion>), typeof(ModelSettings));
+            DependencyProperty.Register("RuleSource", typeof(ObservableCollection<Adapters.RuleRegion>), typeof(ModelSettings));
 
         public static readonly DependencyProperty IsEditableRoiProperty =
             DependencyProperty.Register("IsEditableRoi", typeof(bool), typeof(ModelSettings), new PropertyMetadata(false));
@@ -149,9 +149,9 @@ namespace VAnalytics.CYVIVIA.Calibration
             get { return (ObservableCollection<Adapters.Tripwire>)GetValue(TripwireSourceProperty); }
             set { SetValue(TripwireSourceProperty, value); }
         }
-        public ObservableCollection<RuleRegion> RuleSource
+        public ObservableCollection<Adapters.RuleRegion> RuleSource
         {
-            get { return (ObservableCollection<RuleRegion>)GetValue(RuleSourceProperty); }
+            get { return (ObservableCollection<Adapters.RuleRegion>)GetValue(RuleSourceProperty); }
             set { SetValue(RuleSourceProperty, value); }
         }
         /// <summary>
@@ -247,6 +247,7 @@ namespace VAnalytics.CYVIVIA.Calibration
         /// </summary>
         public void Apply()
         {
+            Source.Apply();
             _model = Source.Data;
             // Both radio buttons are expected to have a value; IsChecked.Value throws if it is
             // null.

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Player.Interfaces.Analytics;
 using VAnalytics.CYVIVIA.Model;
-using Rectangle = VAnalytics.VaCommon.Rectangle;
 using VAnalytics.VaCommon.Shapes;
 namespace VAnalytics.CYVIVIA.Calibration
 {

@@ -9,8 +9,13 @@ namespace Ixnotro.Resources.Theme.Controls.ModelControls;
 /// The getters unbox directly, so StrokeThickness must hold a double, Stroke a Brush or null, and
 /// Value an int, or reading throws.
 /// </summary>
-internal class CpuBarControl : Control
+internal partial class CpuBarControl : Control
 {
+	public CpuBarControl()
+	{
+		InitializeComponent();
+	}
+
 	public static readonly DependencyProperty StrokeThicknessProperty =
 		PropDpEx.Register(nameof(StrokeThickness));
 

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using Loggers;
+
+namespace UtilsDisposables;
+
+/// <summary>
+/// The Select/Where of SafeEx under their Safe names; without an onErr the failures are logged.
+/// </summary>
+public static class SafeSelectEx
+{
+    public static IEnumerable<R> SafeSelect<T, R>(this IEnumerable<T> source, Func<T, R> action, Action<Exception> onErr = null)
+        => source.Select(action, onErr ?? (e => LoggerEx.Log(e)));
+
+    public static IObservable<R> SafeSelect<T, R>(this IObservable<T> source, Func<T, R> action, Action<Exception> onErr = null)
+        => source.Select(action, onErr ?? (e => LoggerEx.Log(e)));
+
+    public static IObservable<R> SafeSelect<T, R>(this IObservable<T> source, Func<T, int, R> action, Action<Exception> onErr = null)
+        => source.Select(action, onErr ?? (e => LoggerEx.Log(e)));
+
+    public static IEnumerable<T> SafeWhere<T>(this IEnumerable<T> source, Func<T, bool> criteria, Action<Exception> onErr = null)
+        => source.Where(criteria, onErr ?? (e => LoggerEx.Log(e)));
+}
