@@ -36,7 +36,7 @@ namespace PanelDevices
     /// Turns a chosen device into a new analytics channel config and hands it to the engine;
     /// playback settings depend on the device's camera type.
     /// </summary>
-    public class PanelDevicesPresenter
+    public partial class PanelDevicesPresenter
     {
         private readonly ILorvetiaEngine _engine;
         private readonly IObservable<bool> _observeChannelsManagementPermission;
@@ -157,7 +157,7 @@ namespace PanelDevices
             // mismatched model throws InvalidCastException.
             switch (dev.PlaybackModel.CameraType)
             {
-                case CameraTypes.Pattern:
+                case CameraTypes.ManualPattern:
                     
                     var patternData = (ManualPatternPlaybackModel) dev.PlaybackModel;
                     var dataIpc = new PatternDataIpc()
@@ -182,7 +182,7 @@ namespace PanelDevices
                         FramesToSkip = 0
                 };
                     
-                case CameraTypes.Web:
+                case CameraTypes.Webcam:
                     var webdata = (WebPlaybackModel) dev.PlaybackModel;
                     var webConfig = new WebCamPlaybackConfigIpc
                     {

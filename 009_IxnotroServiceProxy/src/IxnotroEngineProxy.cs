@@ -69,6 +69,8 @@ namespace Ixnotro.Service.Proxy
             // Not replayed: only subscribers present when a config message arrives receive it.
             ObserveGlobalConfig = _ipcClient.ObserveGlobalConfig.Select(i => i.Value1, e => e.Log());
             ObserveRequestUiConfig = _ipcClient.ObserveRequestUiConfig.Select(i => i.Value1, e => e.Log());
+            // The service sends one global config, which is also the config the UI shows.
+            ObserveUiConfig = ObserveGlobalConfig;
             // Marshalled to _ctx first so that all reads and writes of _channels in this pipeline
             // run on one scheduler.
             ObserveCollectionChanged = _ipcClient.ObserveCollectionChanged

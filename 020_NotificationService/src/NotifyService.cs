@@ -120,15 +120,19 @@ namespace NotificationService
 		}
 		public void RemoveAddWrongPresetNotification(PresetTypes ptype, Id<ICoreChannelConfigModel> internalId)
 		{
-			// Only AI and Face presets have a notification to remove; other preset types do
-			// nothing.
-			if (ptype == PresetTypes.AI)
+			// AI, Face and AI people (overhead) presets each have a notification to remove; other
+			// preset types do nothing.
+			if (ptype == PresetTypes.AiPreset)
 			{
 				RemoveNotification(WrongPresetAiModel.GetId(internalId.Value));
 			}
-			if (ptype == PresetTypes.Face)
+			if (ptype == PresetTypes.FacePreset)
 			{
 				RemoveNotification(WrongPresetFaceModel.GetId(internalId.Value));
+			}
+			if (ptype == PresetTypes.AiPeoplePreset)
+			{
+				RemoveNotification(WrongPresetAiOverheadModel.GetId(internalId.Value));
 			}
 		}
 		private void ResponseDuplicateChannel(MsgResponse resp)

@@ -176,7 +176,7 @@ namespace Updater
         {
             try
             {
-                var app = new UpdaterApp(args.Any() ? args[0] : "", args.Any() ? args[1] : "");
+                var app = new UpdaterApp(args.Any() ? args[0] : "", args.Length > 1 ? args[1] : "");
                 app.Run();
             }
             catch

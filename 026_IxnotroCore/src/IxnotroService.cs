@@ -10,15 +10,11 @@ using System.Reactive.Threading.Tasks;
 using System.ServiceProcess;
 using Ixnotro.Common;
 using Ixnotro.Common.Configs;
-using Ixnotro.Common.Enums;
 using Ixnotro.Common.Types;
 using Ixnotro.Common.Utils.HardwareInfo;
 using Ixnotro.Communication.Common.Types;
-using Ixnotro.Communication.Core.Data;
 using Ixnotro.Communication.Core.Messages;
-using Ixnotro.Communication.Core.Parsers;
 using Ixnotro.Communication.Core.Services;
-using Ixnotro.Communication.Core.Settings;
 using Ixnotro.Communication.Interfaces;
 using Ixnotro.Communication.Rest;
 using Ixnotro.Core.Configs;
@@ -214,6 +210,16 @@ namespace Ixnotro.Core
         {
             return _engine.PrepareShutdown();
         }
+
+        public IObservable<uint> ObserveUiPassword => _confManager.ObserveUiPassword;
+
+        public IObservable<uint> ObserveLocationPermissions => _confManager.ObserveLocationPermissions;
+
+        /// <summary>
+        /// Goes the way of the engine's own request, so the reset pipeline in Run resends the
+        /// password.
+        /// </summary>
+        public void RequestUiPassword() => _engine.RequestUiPassword();
 
         public ILorvetiaEngine GetEngine()
         {

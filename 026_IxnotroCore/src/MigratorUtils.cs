@@ -35,7 +35,7 @@ namespace Ixnotro.Core
         public IDisposable Start(IScheduler serviceScheduler)
         {
             var track = new CompositeTrack();
-            track.AddNew(new CoreConfigManager());
+            track.AddNew(CoreConfigManager.Get());
             return track;
         }
     }

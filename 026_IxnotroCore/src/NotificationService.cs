@@ -1,4 +1,4 @@
-using Ixnotro.Core.Interfaces;
+using NotificationService.Contract;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Subjects;
@@ -9,17 +9,17 @@ namespace Ixnotro.Core
     /// Holds the current notification list and republishes a full snapshot after every add or
     /// remove, so subscribers never need to apply deltas.
     /// </summary>
-    public class NotificationService : INotificationService
+    public class NotificationService : global::NotificationService.Contract.INotificationService
     {
         /// <summary>
         /// Buffer of one lets a late subscriber get the latest snapshot at once.
         /// </summary>
-        private ReplaySubject<NotificationModel[]> _subjNotification = new ReplaySubject<NotificationModel[]>(1);
-        private readonly List<NotificationModel> _notifications = new List<NotificationModel>();
+        private ReplaySubject<NotifyModel[]> _subjNotification = new ReplaySubject<NotifyModel[]>(1);
+        private readonly List<NotifyModel> _notifications = new List<NotifyModel>();
 
-        public System.IObservable<NotificationModel[]> ObserveNotifications => _subjNotification;
+        public System.IObservable<NotifyModel[]> ObserveNotifications => _subjNotification;
 
-        public void AddNotification(NotificationModel notif)
+        public void AddNotification(NotifyModel notif, [System.Runtime.CompilerServices.CallerMemberName] string Caller = "")
         {
             // Adding with an existing Id replaces that entry, which then moves to the end of the
             // list.
@@ -31,7 +31,7 @@ namespace Ixnotro.Core
             _subjNotification.OnNext(_notifications.ToArray());
         }
 
-        public void RemoveNotification(UtilsCommon.Id<NotificationModel> id)
+        public void RemoveNotification(UtilsCommon.Id<NotifyModel> id, [System.Runtime.CompilerServices.CallerMemberName] string Caller = "", [System.Runtime.CompilerServices.CallerLineNumber] int ln = 0)
         {
             var listed = _notifications.FirstOrDefault(i => i.Id == id);
             if (listed != null)
@@ -41,5 +41,10 @@ namespace Ixnotro.Core
             // snapshot.
             _subjNotification.OnNext(_notifications.ToArray());
         }
+
+        /// <summary>
+        /// Republishes the current list, so a client that asks at start gets the full snapshot.
+        /// </summary>
+        public void RequestInitialInto() => _subjNotification.OnNext(_notifications.ToArray());
     }
 }

@@ -101,7 +101,10 @@ namespace Ixnotro.Core.Configs {
             ObserveLocationPermissions = ObserveConfig.Select(i => i.Current.Perm);
         }
 
-        public void Refresh() { }
+        /// <summary>
+        /// Rescans the channel folders, for example right after a channel config was written.
+        /// </summary>
+        public void Refresh() => _subjectRefresh.OnNext("");
 
         /// <summary>
         /// Only writes defaults when no config file exists; an existing one, even with old values,
@@ -250,6 +253,10 @@ namespace Ixnotro.Core.Configs {
         private static string LicenseDirName => CoreConfigDirName;
 
         public static string CoreConfigDir => Path.Combine(EnvironmentConfig.ServiceBaseConfigDir, CoreConfigDirName);
+        /// <summary>
+        /// The core config folder of older versions, kept per user under the legacy base.
+        /// </summary>
+        public static string LegacyCoreConfigDir => Path.Combine(EnvironmentConfig.LegacyBaseConfigDir, CoreConfigDirName);
         /// <summary>
         /// VaConfig sits inside CoreConfig, so any folder there is also seen by the channel watcher
         /// but dropped because its name is not a GUID.

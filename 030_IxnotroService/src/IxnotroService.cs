@@ -76,6 +76,9 @@ namespace Ixnotro.Service
 
 			InitLogger();
 
+			// Installed by ServiceUtil under the brand's name.
+			ServiceName = _brandName + ServiceName;
+
 			try
 			{
 				ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -357,7 +360,7 @@ namespace Ixnotro.Service
                     // If anything here throws, the catch logs it and the partly filled composite
                     // is still returned and later disposed.
                     var brandId = (int)serviceRes.ResourceDictionary.Get<string, object>("BrandId");
-                    var notificationService         =   disposables.AddNew	(new NotifyService(brandId));
+                    var notificationService         =   disposables.AddNew	(new NotificationService.NotifyService(brandId));
 					var license                     =   disposables.AddNew  (new LicenseServiceManager(brandId));
 					
                     var storageProvider             =   new StorageManager(scheduler, notificationService, serviceRes);

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Ixnotro.Common.Configs;
 using System.Runtime.CompilerServices;
 using Loggers;
 
@@ -23,8 +25,27 @@ namespace Ixnotro.Service
 			WriteToFile(inf, caller, ln);
 		}
 
+		static readonly Object _sync = new Object();
+
+		/// <summary>
+		/// Appends one line to ServiceLog.txt in the service's Logs folder. Lines written before the
+		/// brand resources name that folder go to the console.
+		/// </summary>
 		static void WriteToFile(string msg, string caller, int ln)
 		{
+			try
+			{
+				lock (_sync)
+				{
+					Directory.CreateDirectory(EnvironmentConfig.ServiceBaseLogsDir);
+					File.AppendAllText(Path.Combine(EnvironmentConfig.ServiceBaseLogsDir, "ServiceLog.txt"),
+						$"{DateTime.Now:yyyy-MM-dd HH:mm:ss,fff} {LogUtils.GetFileName(caller)}:Ln {ln,5} : {msg}{Environment.NewLine}");
+				}
+			}
+			catch (Exception)
+			{
+				Console.WriteLine(msg);
+			}
 		}
 
 		#endregion

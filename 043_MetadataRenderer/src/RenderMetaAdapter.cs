@@ -198,6 +198,53 @@ namespace MetadataRenderer
     }
 
     /// <summary>
+    /// Converts one frame of live analytics: every tracked object (frame and trajectory), every
+    /// rule with points, and the speed wires of the analytics model, all at the Info level.
+    /// useCounter appends rule counters to the names; showCaption names the speed wires.
+    /// </summary>
+    public RenderModel Convert(
+      VAMetadata meta,
+      AnalyticsModel analytics,
+      bool useCounter,
+      bool showCaption,
+      string culture)
+    {
+      BaseModel[] objes = (meta?.VaObjects ?? new VAObject[0])
+        .SafeSelect(o => this.GetObject(new ObjectModel
+        {
+          Id = o.Id,
+          Num = o.Num,
+          Origin = (OriginsModels)o.VaOrigin,
+          SubOrigin = (OriginsSubModels)o.VaVehType,
+          Gender = (GenderModels)o.VaGenderType,
+          Age = o.FaceAge,
+          ObjectPath = (o.ObjectPath ?? new VAPoint[0]).Select(i => new PointModel(i.X, i.Y)).ToArray(),
+          Position = new PointModel(o.Position.Point.X, o.Position.Point.Y),
+          Start = new PointModel(o.Start.Point.X, o.Start.Point.Y),
+          Rect = new RectModel { Left = o.Rect.Left, Top = o.Rect.Top, Right = o.Rect.Right, Bottom = o.Rect.Bottom },
+          Probe1 = o.Probe1,
+          Probe2 = o.Probe2
+        }, RenderLevels.Info, culture), e => Loggers.LoggerEx.Log(e))
+        .SelectMany(i => i).ToArray();
+      BaseModel[] rules = (meta?.VaRules ?? new VARule[0])
+        .Where(r => r.Points != null)
+        .SafeSelect(r => this.GetRules(new RuleModel
+        {
+          Id = r.Id,
+          Name = r.Name,
+          RuleType = (RuleTypesModels)r.RuleType,
+          Counter = r.Counter,
+          Points = r.Points.Select(i => new PointModel(i.X, i.Y)).ToArray()
+        }, analytics, RenderLevels.Info, useCounter) ?? new BaseModel[0], e => Loggers.LoggerEx.Log(e))
+        .SelectMany(i => i).ToArray();
+      RendererSpeedModel[] speeds = (analytics?.SpeedWires ?? new SpeedWireModel[0])
+        .SafeSelect(sw => RenderSpeedAdapter.Convert(sw, 0, 0, RenderLevels.Info, useCounter, showCaption), e => Loggers.LoggerEx.Log(e))
+        .SelectMany(i => i).OfType<RendererSpeedModel>().ToArray();
+      return new RenderModel(analytics?.PresetType, rules.OfType<RendererPathModel>().ToArray(), rules.OfType<RendererLineModel>().ToArray(), speeds,
+        objes.OfType<RendererPathModel>().ToArray(), objes.OfType<RendererRectModel>().ToArray(), new RendererTextModel[0]);
+    }
+
+    /// <summary>
     /// TryFindResource gives null for a missing key, and the key itself is then used as the text.
     /// </summary>
     private string GetLocalized(string key) => Application.Current.TryFindResource((object)key)?.ToString() ?? key;

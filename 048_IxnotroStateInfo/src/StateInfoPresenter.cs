@@ -41,7 +41,7 @@ namespace Ixnotro.StateInfo
                 // If the service is not yet running, readiness is delayed by one 4-second tick
                 // instead of polling; the later ready signal from the service still gates the data
                 // streams.
-                if (!ServiceUtil.ServiceExistAndRunning(brandId.ToString()))
+                if (!ServiceUtil.ServiceExistAndRunning(brandName))
                 {
                     Loggers.LoggerEx.LogDebug1("Service not running wait");
                     Observable.Interval(TimeSpan.FromSeconds(4)).Take(1).ObserveOn(SynchronizationContext.Current)

@@ -10,6 +10,7 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Windows;
 using Result = PanelNotify.Results.PanelNotifyPresenter.Result;
+using PanelNotifyViewModel = PanelNotify.ViewModels.PanelNotifyViewModel;
 
 namespace PanelNotify
 {

@@ -9,7 +9,7 @@ namespace Ixnotro.Core.Interfaces
         /// Single and long event arrays are copied; time intervals and origins are passed by
         /// reference. Null event arrays throw ArgumentNullException.
         /// </summary>
-        public static CoreRecordingConfigModel CreateCoreRecordingModel(CoreRecordingConfigIpc record)
+        public static CoreRecordingConfigModel CreateCoreRecordingModel(this CoreRecordingConfigIpc record)
         {
             return new CoreRecordingConfigModel(
                 record.FileFormat,
@@ -22,7 +22,7 @@ namespace Ixnotro.Core.Interfaces
                 record.TimedEventsRecording, record.Bitrate, record.Fps, record.ChunkSize);
         }
 
-        public static CoreRecordingConfigIpc CreateCoreRecordingModel(CoreRecordingConfigModel record)
+        public static CoreRecordingConfigIpc CreateCoreRecordingModel(this CoreRecordingConfigModel record)
         {
             // The transfer constructor deep-copies the time intervals, so only origins stay shared
             // in this direction.

@@ -71,7 +71,7 @@ namespace Ixnotro.Core.Interfaces
         /// the direction from the static type passed. A null argument throws
         /// NullReferenceException.
         /// </summary>
-        public static StorageConfigModel CreateStorageConfigModel(StorageConfigIpc storage)
+        public static StorageConfigModel CreateStorageConfigModel(this StorageConfigIpc storage)
         {
             var recordingPath = storage.RecordingPath;
             var snapshotPath = storage.SnapshotPath;
@@ -82,7 +82,7 @@ namespace Ixnotro.Core.Interfaces
             return new StorageConfigModel(recordingPath, snapshotPath, heatMapPath, storage.TrackMapPath, dbPath);
         }
 
-        public static StorageConfigIpc CreateStorageConfigModel(StorageConfigModel storage)
+        public static StorageConfigIpc CreateStorageConfigModel(this StorageConfigModel storage)
         {
             var recordingPath = storage.RecordingPath;
             var snapshotPath = storage.SnapshotPath;
@@ -98,7 +98,7 @@ namespace Ixnotro.Core.Interfaces
         /// EventsTypesToStore is copied with ToArray, so the model and the transfer object never
         /// share the array; a null array throws ArgumentNullException.
         /// </summary>
-        public static ChannelStorageConfigModel CreateStorageConfigModel(ChannelStorageConfigIpc storage)
+        public static ChannelStorageConfigModel CreateStorageConfigModel(this ChannelStorageConfigIpc storage)
             => new ChannelStorageConfigModel (
                 storage.VideoArchiveSize,
                 storage.SnapshotArchiveSize,
@@ -107,7 +107,7 @@ namespace Ixnotro.Core.Interfaces
                 storage.SnapshotsArchivePath,
                 storage.RemoveMediaOnDelete);
 
-        public static ChannelStorageConfigIpc CreateStorageConfigModel(ChannelStorageConfigModel storage)
+        public static ChannelStorageConfigIpc CreateStorageConfigModel(this ChannelStorageConfigModel storage)
             => new ChannelStorageConfigIpc(
                 storage.VideoArchiveSize,
                 storage.SnapshotArchiveSize,

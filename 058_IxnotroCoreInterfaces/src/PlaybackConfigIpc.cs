@@ -175,7 +175,7 @@ namespace Ixnotro.Core.Interfaces
         /// Maps by runtime type; the subclasses share no common base beyond the root, so check
         /// order does not matter. Null or an unknown subclass gives null.
         /// </summary>
-        public static PlaybackConfigModel CreatePlaybackModel(PlaybackConfigModelIpc playback)
+        public static PlaybackConfigModel CreatePlaybackModel(this PlaybackConfigModelIpc playback)
         {
             if (playback == null)
             {
@@ -231,7 +231,7 @@ namespace Ixnotro.Core.Interfaces
             return null;
         }
 
-        public static PlaybackConfigModelIpc CreatePlaybackModel(PlaybackConfigModel playback)
+        public static PlaybackConfigModelIpc CreatePlaybackModel(this PlaybackConfigModel playback)
         {
             if (playback == null)
             {

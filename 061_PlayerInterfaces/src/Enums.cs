@@ -34,6 +34,8 @@ namespace Player.Interfaces
         Active = 7,
         Recording = 8,
         NotHaveSubscription = 9,
+        // No state reported yet.
+        Unknown = 10,
     }
 
 
@@ -63,6 +65,9 @@ namespace Player.Interfaces
         CancelledException = -1009,
         Synchronization = -1010,
         Unknown = -1099,
+        // Event recording: a new file was started for the event, or no recording was running.
+        RecordingStarted = 2,
+        RecordingNotStarted = 3,
         // Names the playback and recording code uses for the codes above.
         E_Ok = Ok,
         RESULT_OK = Ok,

@@ -4,8 +4,7 @@ using System.Linq;
 namespace VAnalytics.Types
 {
     /// <summary>
-    /// A detection rule with its counters. RuleTypes has no member for 0 or 2, so
-    /// default(RuleTypes) is not a valid rule type.
+    /// A detection rule with its counters. default(RuleTypes) is TrackingObjects.
     /// </summary>
     public class VARule : VAItem
     {
@@ -15,6 +14,11 @@ namespace VAnalytics.Types
 	    /// </summary>
         public enum RuleTypes
         {
+            /// <summary>
+            /// The scene rule that only tracks objects; it has no counter of its own.
+            /// </summary>
+            TrackingObjects = 0,
+
             /// <summary>
             /// Открытое правило - пересечение линии
             /// </summary>

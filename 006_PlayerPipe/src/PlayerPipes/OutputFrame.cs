@@ -2,7 +2,6 @@ using System.Reactive.Subjects;
 using Loggers;
 using Player.Interfaces;
 using UtilsIPC;
-using static Player.Interfaces.PlayerLib;
 
 namespace Player.Pipe.PlayerPipes
 {

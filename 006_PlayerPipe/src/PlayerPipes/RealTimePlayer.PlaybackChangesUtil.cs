@@ -48,7 +48,7 @@ namespace Player.Pipe.PlayerPipes
 			// The marked address is the stream type in brackets, with "(jpeg)" appended for jpeg
 			// streams, followed by the address with credentials included. The plain Uri in the
 			// result keeps the address without credentials.
-			var resultMarkedUri = $"[{curr.StreamType}{(curr.StreamFormat == StreamFormates.jpeg ? "(jpeg)" : string.Empty)}]{source_uri}";
+			var resultMarkedUri = $"[{curr.StreamType}{(curr.StreamFormat == StreamFormates.MJPEG ? "(jpeg)" : string.Empty)}]{source_uri}";
 
 			return Observable.Return<CheckResult>(new CheckResult(resultMarkedUri
 					, curr.StreamUri
@@ -62,7 +62,7 @@ namespace Player.Pipe.PlayerPipes
 		{
 			var source_uri = PatternUriConstructor.GetUri(curr.PatternData, curr.Credential);
 
-			var resultMarkedUri = $"[{curr.StreamType}{(curr.StreamFormat == StreamFormates.jpeg ? "(jpeg)" : string.Empty)}]{source_uri}";
+			var resultMarkedUri = $"[{curr.StreamType}{(curr.StreamFormat == StreamFormates.MJPEG ? "(jpeg)" : string.Empty)}]{source_uri}";
 
 
 			return Observable.Return<CheckResult>(new CheckResult(resultMarkedUri
@@ -130,7 +130,7 @@ namespace Player.Pipe.PlayerPipes
 					if (muri != null)
 					{
 						var source_uri = CredentialsUtils.SetCredentialsToUri(muri.Uri, curr.Credential);
-						var resultMarkedUri = $"[{curr.StreamType}{(curr.StreamFormat == StreamFormates.jpeg ? "(jpeg)" : string.Empty)}]{source_uri}";
+						var resultMarkedUri = $"[{curr.StreamType}{(curr.StreamFormat == StreamFormates.MJPEG ? "(jpeg)" : string.Empty)}]{source_uri}";
 
 						var res = new CheckResult(resultMarkedUri
 									, null

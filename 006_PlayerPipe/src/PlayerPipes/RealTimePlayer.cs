@@ -587,7 +587,7 @@ public class RealTimePlayer
         // react to permission changes while open.
         videoProcessor.ObserveRecordingSettings.SafeSubscribe(_ => settingsProc.OpenRecordingSettings(obsPermissions), e => LoggerEx.Log(e), disp);
         videoProcessor.ObserveEventsSettings.SafeSubscribe(_ => settingsProc.OpenEventsSettings(obsPermissions), e => LoggerEx.Log(e), disp);
-        videoProcessor.ObserveCalibrate.SafeSubscribe(_ => settingsProc.OpenCalibrationSettings(ECalibrationPage.Targets), e => LoggerEx.Log(e), disp);
+        videoProcessor.ObserveCalibrate.SafeSubscribe(_ => settingsProc.OpenCalibrationSettings(ECalibrationPage.Rules), e => LoggerEx.Log(e), disp);
         videoProcessor.ObserveHeatmap.SafeSubscribe(_ => settingsProc.OpenHeatmapSettings(), e => LoggerEx.Log(e), disp);
         videoProcessor.ObserveAnalyticsProfiles.SafeSubscribe(_ => settingsProc.OpenAnalyticsProfilesSettings(), e => LoggerEx.Log(e), disp);
 

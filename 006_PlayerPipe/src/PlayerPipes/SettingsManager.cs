@@ -18,7 +18,6 @@ using Player.Pipe.Dialogs.EventsSettings;
 using Player.Pipe.Dialogs.HeatmapSettings;
 using Player.Pipe.Dialogs.RecordingSettings;
 using Player.Pipe.PlayerPipes.SnapshotProcessors;
-using Player.Results;
 using UtilsCommon;
 using UtilsDisposables;
 using VAnalytics.Config;
@@ -106,22 +105,22 @@ namespace Player.Pipe.PlayerPipes
             Loggers.LoggerEx.Log($"{Environment.NewLine}Settings requested: {model.SettingsType}");
             switch (model.SettingsType)
             {
-                case SettingsType.ChannelInfoSettings:
+                case SettingsType.Info:
                     OpenChannelInfoSettings();
                     break;
-                case SettingsType.GeometrySettings:
+                case SettingsType.Calibration:
                     OpenCalibrationSettings();
                     break;
-                case SettingsType.HeatmapSettings:
+                case SettingsType.Heatmap:
                     OpenHeatmapSettings();
                     break;
-                case SettingsType.ProfilesSettings:
+                case SettingsType.AnalyticsProfiles:
                     OpenAnalyticsProfilesSettings();
                     break;
-                case SettingsType.RecordingSettings:
+                case SettingsType.Recording:
                     OpenRecordingSettings(_observePermissions);
                     break;
-                case SettingsType.EventsSettings:
+                case SettingsType.Events:
                     OpenEventsSettings(_observePermissions);
                     break;
             }
@@ -271,7 +270,7 @@ namespace Player.Pipe.PlayerPipes
                                             // This replaces the wizard's own dialog subscription,
                                             // because opening calibration resets
                                             // _dialogsDisposables.
-                                            OpenCalibrationSettings(ECalibrationPage.SceneSelection);
+                                            OpenCalibrationSettings(ECalibrationPage.ROI);
                                         }
                                         catch (Exception e)
                                         {
@@ -303,7 +302,7 @@ namespace Player.Pipe.PlayerPipes
         }
 
 
-        public void OpenCalibrationSettings(ECalibrationPage page = ECalibrationPage.PointsCalibration)
+        public void OpenCalibrationSettings(ECalibrationPage page = ECalibrationPage.ROI)
         {
             // Hops onto the synchronization context captured at construction before touching
             // dialogs. This lets the method be called from any thread. The hop subscription is

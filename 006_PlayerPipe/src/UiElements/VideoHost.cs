@@ -9,7 +9,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using static Player.Interfaces.PlayerLib;
 using UtilsDisposables;
 using UtilsWpf;
 

@@ -13,7 +13,7 @@ using Ixnotro.Common.Utils.DevicesManagement;
 using DiscoveryManagerContract;
 using Loggers;
 using PanelDevices.Config;
-using PanelDevices.Results.PanelDevicesViewModels;
+using static PanelDevices.Results.PanelDevicesViewModels;
 using UtilsCommon;
 using UtilsDisposables;
 using UtilsWpf;
@@ -88,7 +88,7 @@ namespace PanelDevices.ViewModels
                         // A new Guid on every add means a device that drops out and reappears
                         // comes back with a different Id.
                         var id = Guid.NewGuid();
-                        var streamType = StreamTypes.Rtsp;
+                        var streamType = StreamTypes.Auto;
                         var playbackModel = CreateOnvifPlaybackModel(i.Name, i.IpAddresses);
 
                         // Discovered devices have no creation time, so DateTime.MinValue stands in
@@ -112,14 +112,14 @@ namespace PanelDevices.ViewModels
             var webCamChanged = observeWebCams
                 .DoSafe(it =>
                 {
-                    var webCamUpdateInfo = Devices.Where(i => i.CameraType == CameraTypes.WebCam)
+                    var webCamUpdateInfo = Devices.Where(i => i.CameraType == CameraTypes.Webcam)
                         .ToArray()
                         .UpdateJoin(it, i => i.Uri, i => i.Address);
 
                     webCamUpdateInfo.ToAdd.ForEach(i =>
                     {
                         var id = Guid.NewGuid();
-                        var streamType = StreamTypes.Rtsp;
+                        var streamType = StreamTypes.Auto;
                         var playbackModel = CreateWebCamPlaybackModel(i);
                         var videoDeviceModel =
                             new VideoDeviceModel(id, DateTime.MinValue, streamType, i.Name, playbackModel);
@@ -140,16 +140,16 @@ namespace PanelDevices.ViewModels
                 .DoSafe(it =>
                 {
                     var manualDeviceInfo = Devices.Where(i =>
-                            i.CameraType == CameraTypes.NetworkSimpleUri ||
-                            i.CameraType == CameraTypes.NetworkPatternUri ||
-                            i.CameraType == CameraTypes.NetworkOnvif)
+                            i.CameraType == CameraTypes.Manual ||
+                            i.CameraType == CameraTypes.ManualPattern ||
+                            i.CameraType == CameraTypes.ManualOnvif)
                         .ToArray()
                         .UpdateJoin(it, i => i.Id, i => i.Id);
 
                     manualDeviceInfo.ToAdd.ForEach(i =>
                         {
                             var id = i.Id;
-                            var streamType = StreamTypes.Rtsp;
+                            var streamType = StreamTypes.Auto;
                             // The argument is passed as dynamic, so the typed overload is picked
                             // at run time from the config's actual type.
                             var playbackModel = CreatePlaybackModel(i);
@@ -170,9 +170,9 @@ namespace PanelDevices.ViewModels
             // Only manually configured cameras produce a remove result. Webcams and discovered
             // ONVIF devices map to SkipReturn, because their rows follow their sources.
             var onRemove = RemoveCommand
-                .Select(it => it.CameraType == CameraTypes.NetworkOnvif ||
-                              it.CameraType == CameraTypes.NetworkSimpleUri ||
-                              it.CameraType == CameraTypes.NetworkPatternUri
+                .Select(it => it.CameraType == CameraTypes.ManualOnvif ||
+                              it.CameraType == CameraTypes.Manual ||
+                              it.CameraType == CameraTypes.ManualPattern
                     ? Result.ReturnWithRemoveDevice(it.Id)
                     : Result.SkipReturn(), e => e.Log());
 

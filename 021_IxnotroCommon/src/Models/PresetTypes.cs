@@ -23,6 +23,8 @@ namespace Ixnotro.Common.Models
         FullMode = VaPreset,
         Vehicle = AiPreset,
         Person = AiPeoplePreset,
-        Body = 4
+        Body = 4,
+        // A preset drawn at the frame resolution rather than the display resolution.
+        Master = 5
     }
 }

@@ -16,6 +16,11 @@ namespace Ixnotro.Common.Models
         [EnumMember]
         Show = 0,
         [EnumMember]
-        Hide
+        Hide,
+        /// <summary>
+        /// No context yet: the channel has not been placed in any window.
+        /// </summary>
+        [EnumMember]
+        None
     }
 }

@@ -79,7 +79,7 @@ namespace Ixnotro.Common.Utils
         /// ones, ACPI only if neither exists. With processor P1 and MACs A and B, the plain text is
         /// "P1_A_B" before encryption.
         /// </summary>
-        private static string GetSystemId()
+        public static string GetSystemId()
         {
             var softwareElements = GetClass("Win32_Processor")
                 .Where(m => m.ContainsKey("ProcessorId"), e => e.Log())

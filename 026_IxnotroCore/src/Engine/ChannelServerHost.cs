@@ -112,6 +112,8 @@ namespace Ixnotro.Core.Engine
         #region Ipc Publish Handlers
         internal void SendAnalyticsModel(AnalyticsModel i) => _ipcHost.SendAnalyticsModel(i);
 
+        internal void SendPresetModel(AnalyticsInfoModel i) => _ipcHost.SendPresetModel(i);
+
         internal void SendDoubleClick(bool i) => _ipcHost.SendDoubleClick(i);
 
         internal void SendDrop(string i) => _ipcHost.SendDrop(i);

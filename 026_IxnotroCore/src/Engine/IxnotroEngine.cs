@@ -21,7 +21,6 @@ using Ixnotro.Service.IPC;
 using Ixnotro.Storage.Configs;
 using Ixnotro.Storage.Interfaces;
 using ValvoNia.Interfaces;
-using Logger;
 using NotificationService.Contract;
 using Player.Interfaces;
 using UtilsCommon;
@@ -67,6 +66,16 @@ namespace Ixnotro.Core.Engine
 
         private readonly CompositeTrack _disposables = new CompositeTrack();
 
+        private readonly IStorageServiceProvider _storage;
+        private readonly ISubject<bool> _subjIsOnline = new ReplaySubject<bool>(1);
+        private readonly ISubject<bool> _subjPingUi = new Subject<bool>();
+        private readonly ISubject<EventTypeModels[]> _subjRecentEventsTypes = new Subject<EventTypeModels[]>();
+
+        public IObservable<GlobalConfigIpc> ObserveGlobalConfig => _confManager.ObserveConfig.Select(it => new GlobalConfigIpc(it.Current.ConvertIpc()));
+        public IObservable<GlobalConfigIpc> ObserveUiConfig => ObserveGlobalConfig;
+        public IObservable<bool> ObserveRequestUiConfig => _uiConfMngr.ObserveRequestUiConfig;
+        public IObservable<bool> ObserveIsOnline => _subjIsOnline;
+
         public IxnotroEngine(int brandId,
                              IServiceLicense licenseManager,
                              IObservable<SessionChangeReason> obsSessions,
@@ -83,6 +92,7 @@ namespace Ixnotro.Core.Engine
             Loggers.LoggerEx.Log(Environment.NewLine + "Current version: " + VersionPlatform.GetVersion().Version.ToString());
 
             _confManager = confManager;
+            _storage = storage;
             // IPC requests for the global config are answered from a single snapshot of the
             // current config.
             var serverModel = new EngineIPCServerModel(_ => _confManager.ObserveConfig
@@ -236,6 +246,7 @@ namespace Ixnotro.Core.Engine
         {
             _stateInfoServer.SendInfoIsOnline(isOnline);
             _server.SendIsOnline(isOnline);
+            _subjIsOnline.OnNext(isOnline);
         }
 
         private void Clear()
@@ -322,10 +333,11 @@ namespace Ixnotro.Core.Engine
             //create recent video types
             IObservable<EventTypeModels[]> ob_rectypes = _server.ObserveRecentEventsTypes
                 .Select(i => i.Value1, e => Loggers.LoggerEx.Log(e))
+                .Merge(_subjRecentEventsTypes)
                 .StartWith(new EventTypeModels[][] { new EventTypeModels[0] });
 
             //translate recent video types to UIservice
-            _server.ObservePingUi
+            _server.ObservePingUi.Select(i => i.Value1).Merge(_subjPingUi)
                 .Buffer(TimeSpan.FromSeconds(4))
                 .CombineLatestRight(ob_rectypes, (b, e) => new { pings = b.Count, evntTypes = e })
                 .ObserveOnSafe(_ctx)
@@ -379,6 +391,40 @@ namespace Ixnotro.Core.Engine
             }, e => Loggers.LoggerEx.Log(e));
         }
 
+        public IObservable<GlobalConfigIpc> GetGlobalConfig()
+            => _confManager.ObserveConfig.Take(1).Select(it => new GlobalConfigIpc(it.Current.ConvertIpc()));
+
+        public void SetGlobalConfig(GlobalConfigIpc c)
+        { _confManager.SetUseMetricUnits(c.UseMetricUnits); }
+
+        public void SetGlobalStoragePathes(string snapPath, string recPath)
+        {
+            _storage.SetSnapshotsPath(snapPath);
+            _storage.SetRecordingsPath(recPath);
+        }
+
+        /// <summary>
+        /// Same answer as to an initialize request over IPC: the initialized flag and the channel
+        /// list, once the engine has initialized.
+        /// </summary>
+        public void RequestInitialize()
+        {
+            ObserveInitialized.Take(1).ObserveOnSafe(_ctx).Subscribe(_ =>
+            {
+                _server.SendInitialised(true);
+                NotifyCollectionChanged();
+            }, e => Loggers.LoggerEx.Log(e), _disposables);
+        }
+
+        public void SetRecentEventsTypes(EventTypeModels[] eventTypes)
+        { _subjRecentEventsTypes.OnNext(eventTypes); }
+
+        public void PingUi()
+        { _subjPingUi.OnNext(true); }
+
+        internal void RequestUiPassword()
+        { _subjRequestUIPassword.OnNext(Unit.Default); }
+
         public void SetLocationPermissions(uint p)
         { _confManager.SetLocationPermission(p); }
 
@@ -416,6 +462,7 @@ namespace Ixnotro.Core.Engine
             CompositeTrack disp = new CompositeTrack();
             _notifyTrack.Disposable = disp;
 
+            _videoChannels.ForEach(i => i.Channel.ChannelsCount = _videoChannels.Count);
             Core.Interfaces.IVideoChannel[] coreChans2 = _videoChannels.Select(i => i.Channel).ToArray();
             // Core subscribers get the channel array before the UI does. The behavior subject
             // starts with an empty array, so late subscribers always receive the latest set.
@@ -578,12 +625,15 @@ namespace Ixnotro.Core.Engine
             var chanConf = new Ixnotro.Core.Configs.CoreChannelConfigModel
                                                    (id: ipc.Id,
                                                     name: ipc.Name,
-                                                    creationTime: System.DateTime.UtcNow,
+                                                    createTime: System.DateTime.UtcNow,
                                                     cameraTypes: ipc.CameraTypes,
-                                                    playbackConfig: ipc.Playback.CreatePlaybackModel(),
-                                                    analyticsConfig: new AnalyticsConfigModel(ipc.Analytics.EnableAnalytics),
+                                                    playback: ipc.Playback.CreatePlaybackModel(),
+                                                    analytics: new AnalyticsConfigModel(ipc.Analytics.EnableAnalytics),
                                                     online: ipc.Online,
-                                                    permissions: ipc.Permissions);
+                                                    permissions: ipc.Permissions,
+                                                    noRestart: ipc.NoRestart,
+                                                    configured: ipc.Configured,
+                                                    histogramDisabled: false);
 
             Loggers.LoggerEx.Log("chan config manager " + chanConf.Id.Value);
             ChannelConfigManager.Create(chanConf.Id.Value, chanConf);

@@ -20,7 +20,7 @@ namespace Ixnotro.Core.Engine
         {
             // Buffer size comes from the Ping method signature, so both sides of the pipe agree on
             // it.
-            var pingRecive = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(chanId, nameof(IPipePing.Ping), MemoryPipeUtils.GetBufferSize(typeof(IPipePing).GetMethod(nameof(IPipePing.Ping)))));
+            var pingRecive = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(chanId, nameof(IPipePing.Ping), MemoryPipeUtils.GetBufferSize(typeof(IPipePing).GetMethod(nameof(IPipePing.Ping))), false));
             // Null messages are dropped; errors are logged under the channel id, and values are
             // delivered on the given scheduler.
             ObservePing = pingRecive.ObserveValue.Where(i => i != null).Select(it => it.Value, e => e.LogChannel(chanId)).ObserveOnSafe(ctx);

@@ -48,34 +48,34 @@ namespace Ixnotro.Core.Engine
             // renaming a contract method changes the pipe name on this side. Every pipe goes into
             // _disposables and is closed together with the service.
             _videoContextSender = _disposables.AddNew(new SendMemoryPipe<VideoPipeContext>(Id.Value,
-		        nameof(IPipeCallBack.SetVideoContext), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetVideoContext)))));
+		        nameof(IPipeCallBack.SetVideoContext), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetVideoContext))), false));
 		    _permissionSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<int>>(Id.Value,
-		        nameof(IPipeCallBack.SetPermission), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetPermission)))));
+		        nameof(IPipeCallBack.SetPermission), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetPermission))), false));
 		    _stopSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.Stop), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.Stop)))));
+		        nameof(IPipeCallBack.Stop), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.Stop))), false));
 		    _deleteSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.DeleteChannel), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.DeleteChannel)))));
+		        nameof(IPipeCallBack.DeleteChannel), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.DeleteChannel))), false));
 		    _setUserIdSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<string>>(Id.Value,
-		        nameof(IPipeCallBack.SetUserId), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetUserId)))));
+		        nameof(IPipeCallBack.SetUserId), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetUserId))), false));
 		    _enableAnalyticsSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.SetAnalyticsEnabled), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetAnalyticsEnabled)))));
+		        nameof(IPipeCallBack.SetAnalyticsEnabled), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetAnalyticsEnabled))), false));
 		    _requestSnapshotSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.RequestSnapshot), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestSnapshot)))));
+		        nameof(IPipeCallBack.RequestSnapshot), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestSnapshot))), false));
 		    _requestTrackmapSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.RequestTracMap), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestTracMap)))));
+		        nameof(IPipeCallBack.RequestTracMap), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestTracMap))), false));
 		    _resetTrackmapSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-                nameof(IPipeCallBack.ResetTrackMap), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.ResetTrackMap)))));
+                nameof(IPipeCallBack.ResetTrackMap), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.ResetTrackMap))), false));
 		    _requestInitialConfigSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<long>>(Id.Value,
-		        nameof(IPipeCallBack.RequestInitialConfigure), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestInitialConfigure)))));
+		        nameof(IPipeCallBack.RequestInitialConfigure), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestInitialConfigure))), false));
 		    _requestChannelSettings = _disposables.AddNew(new SendMemoryPipe<ChannelSettingsModel>(Id.Value,
-		        nameof(IPipeCallBack.RequestChannelSettings), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestChannelSettings)))));
+		        nameof(IPipeCallBack.RequestChannelSettings), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestChannelSettings))), false));
 		    _requestAnalyticsModelSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.RequestAnalyticsModel), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestAnalyticsModel)))));
+		        nameof(IPipeCallBack.RequestAnalyticsModel), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestAnalyticsModel))), false));
 
 			// Receive pipes follow the same rule as the senders, but they are named after
 			// IHostContract methods, with the buffer size taken from that method.
 			var started = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(Id.Value, nameof(IHostContract.SetStarted),
-				MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetStarted)))));
+				MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetStarted))), false));
 			// The replay buffer of one lets subscribers that arrive after the player signalled
 			// start still see that signal. Only the fact of starting is kept: the bool carried by
 			// SetStarted is dropped, so a false value also counts as started.
@@ -91,21 +91,21 @@ namespace Ixnotro.Core.Engine
 
             {
                 //EventModel
-                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<EventModelsCollection>(Id.Value, nameof(IHostContract.SetEvents), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetEvents)))));
+                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<EventModelsCollection>(Id.Value, nameof(IHostContract.SetEvents), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetEvents))), false));
                 // Events, heatmaps and analytics models are passed on as received, including
                 // nulls; only the switch to the scheduler is applied.
                 ObserveEvents = pipe.ObserveValue.ObserveOnSafe(_ctx);
             }
             {
                 //HeatMapModel
-                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<HeatMapModel>(Id.Value, nameof(IHostContract.SetHeatmap), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetHeatmap)))));
+                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<HeatMapModel>(Id.Value, nameof(IHostContract.SetHeatmap), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetHeatmap))), false));
 	            ObserveHeatmap = pipe.ObserveValue.ObserveOnSafe(_ctx);
             }
 
             {
                 //SetNoSignal
                 var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-					nameof(IHostContract.ShowNoSignal), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.ShowNoSignal)))));
+					nameof(IHostContract.ShowNoSignal), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.ShowNoSignal))), false));
                 // Null wrappers are dropped and the bool inside is unwrapped. Errors are logged
                 // against this channel's id.
                 ObserveNoSignal =
@@ -114,7 +114,7 @@ namespace Ixnotro.Core.Engine
             }
             {
                 //Recording State
-                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<ERecStatuses>>(Id.Value, nameof(IHostContract.RecordingState), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RecordingState)))));
+                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<ERecStatuses>>(Id.Value, nameof(IHostContract.RecordingState), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RecordingState))), false));
                 // Null wrappers are dropped and the recording status inside is unwrapped before it
                 // is moved onto the scheduler.
                 ObserveRecordingState = pipe.ObserveValue.Where(i => i != null).Select(it => it.Value, e => e.LogChannel(Id.Value))
@@ -122,13 +122,13 @@ namespace Ixnotro.Core.Engine
             }
             {
                 //AnalyticsModel
-				var pipe = _disposables.AddNew(new ReceiveMemoryPipe<AnalyticsModel>(Id.Value, nameof(IHostContract.SetAnalyticsModel), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetAnalyticsModel)))));
+				var pipe = _disposables.AddNew(new ReceiveMemoryPipe<AnalyticsModel>(Id.Value, nameof(IHostContract.SetAnalyticsModel), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetAnalyticsModel))), false));
 				ObserveAnalyticsModel = pipe.ObserveValue.ObserveOnSafe(_ctx);
             }
             {
                 //AuthorizationRequest
 				var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(Id.Value, 
-					nameof(IHostContract.AuthorizationRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.AuthorizationRequest)))));
+					nameof(IHostContract.AuthorizationRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.AuthorizationRequest))), false));
 				
                 // Only a wrapped true raises a request. Null wrappers and false values are
                 // dropped, and subscribers receive Unit with no payload.
@@ -138,7 +138,7 @@ namespace Ixnotro.Core.Engine
             {
                 //Histogram
                 var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<HistogramModel[]>>(Id.Value, nameof(IHostContract.SetHistogram),
-                    MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetHistogram)))));
+                    MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetHistogram))), false));
                 // Only a null wrapper is dropped here; a wrapper holding a null array is still
                 // passed on as null.
                 ObserveHistogram = pipe.ObserveValue.Where(i => i != null).Select(it => it.Value, e => e.LogChannel(Id.Value)).ObserveOnSafe(_ctx);
@@ -148,19 +148,19 @@ namespace Ixnotro.Core.Engine
 
             // The NewRecording, RecordingDone and DropRequest streams each drop null wrappers and
             // pass on the raw string inside, which may itself be null.
-            var newRecordingPipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.NewRecording), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.NewRecording)))));
+            var newRecordingPipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.NewRecording), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.NewRecording))), false));
             ObserveNewRecording = newRecordingPipe.ObserveValue
                 .Where(i => i != null)
                 .Select(it => it.Value, e => e.LogChannel(Id.Value))
                 .ObserveOnSafe(_ctx);
 
-            var recordingDonePipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.RecordingDone), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RecordingDone)))));
+            var recordingDonePipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.RecordingDone), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RecordingDone))), false));
             ObserveRecordingDone = recordingDonePipe.ObserveValue
                 .Where(i => i != null)
                 .Select(it => it.Value, e => e.LogChannel(Id.Value))
                 .ObserveOnSafe(_ctx);
 
-            var drop = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.DropRequest),  MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.DropRequest)))));
+            var drop = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.DropRequest),  MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.DropRequest))), false));
             ObserveDrop = drop.ObserveValue
                 .Where(i => i != null)
                 .Select(it => it.Value, e => e.LogChannel(Id.Value))
@@ -169,13 +169,13 @@ namespace Ixnotro.Core.Engine
 	        {
                 //WindowChannelResults
 				var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value,
-							nameof(IHostContract.SetSourceError), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetSourceError)))));
+							nameof(IHostContract.SetSourceError), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetSourceError))), false));
 				var doubleClick = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-					nameof(IHostContract.DoubleClickRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.DoubleClickRequest)))));
+					nameof(IHostContract.DoubleClickRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.DoubleClickRequest))), false));
 				var requestRemove = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-					nameof(IHostContract.RemoveRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RemoveRequest)))));
+					nameof(IHostContract.RemoveRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RemoveRequest))), false));
 				var videoArchive = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<Guid>>(Id.Value,
-					nameof(IHostContract.VideoArchiveRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.VideoArchiveRequest)))));
+					nameof(IHostContract.VideoArchiveRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.VideoArchiveRequest))), false));
 
 				// Four receive pipes are merged into one stream of PlayerServiceResult.Result
 				// values. The source error carries its string and the archive request its Guid;
@@ -194,7 +194,7 @@ namespace Ixnotro.Core.Engine
             #region SnapShot, TrackMap pipes
 
             var snapShotPipe = _disposables.AddNew(new ReceiveMemoryPipe<SnapshotInfo>(Id.Value, nameof(IHostContract.SetSnapshot),
-				MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetSnapshot)))));
+				MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetSnapshot))), false));
             ObserveSetSnapshot =
 				snapShotPipe.ObserveValue.Where(i => i != null)
 					.Select(it =>
@@ -207,7 +207,7 @@ namespace Ixnotro.Core.Engine
 						return res;
 					}, e => e.LogChannel(Id.Value)).ObserveOnSafe(_ctx);
 
-            var setTrackMapPipe = _disposables.AddNew(new ReceiveMemoryPipe<SnapshotInfo>(Id.Value, nameof(IHostContract.SetTrackMap), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetTrackMap)))));
+            var setTrackMapPipe = _disposables.AddNew(new ReceiveMemoryPipe<SnapshotInfo>(Id.Value, nameof(IHostContract.SetTrackMap), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetTrackMap))), false));
             ObserveSetTrackMap =
 				setTrackMapPipe.ObserveValue.Where(i => i != null)
 					.Select(it=>

@@ -10,6 +10,13 @@ namespace Ixnotro.Core.Engine
         readonly EngineIPCServer _server;
 
         public IObservable<UiConfigIpc> ObserveUiConfig => _subjConfig;
+
+        /// <summary>
+        /// Fires on every Update, when the UI is asked for its config.
+        /// </summary>
+        public IObservable<bool> ObserveRequestUiConfig => _subjRequest;
+
+        readonly ISubject<bool> _subjRequest = new Subject<bool>();
         
         /// <summary>
         /// Buffer size 1 lets a late subscriber receive the most recent settings without waiting
@@ -28,7 +35,10 @@ namespace Ixnotro.Core.Engine
         /// <summary>
         /// The reply is expected to arrive through SetUiConfig rather than being returned here.
         /// </summary>
-        public void Update() =>
+        public void Update()
+        {
             _server.SendRequestUiConfig(true);
+            _subjRequest.OnNext(true);
+        }
     }
 }

@@ -123,13 +123,18 @@ namespace Ixnotro.Core.Engine
         public IObservable<bool> ObserveShutdownReady => _subjShutdownReady;
 
         public bool Configured { get; private set; }
+
+        /// <summary>
+        /// Number of channels the engine holds, set by the engine whenever its list changes.
+        /// </summary>
+        public int ChannelsCount { get; internal set; }
         /// <summary>
         /// Starts as an empty context (None, zero handle, no menu items) so the first
         /// SetVideoContext sent to the player is never null.
         /// </summary>
         private VideoPipeContext
             _lastContext = new VideoPipeContext(VideoContextType.None, 0, new MenuItemModel[0], 0);
-        private readonly NotificationService.Contract.INotificationService _notificationService;
+        private readonly global::NotificationService.Contract.INotificationService _notificationService;
         private readonly IServiceResources _resources;
         private readonly IScheduler _ctx;
         private readonly IScheduler _syncCtx;
@@ -144,7 +149,7 @@ namespace Ixnotro.Core.Engine
         public static VideoChannel Create(Id id, string path,
             IObservable<ConfigsPair<CoreConfigModel>> obsGlobalConfig,
             IObservable<SessionChangeReason> obsSessions,
-            NotificationService.Contract.INotificationService notificationService,
+            global::NotificationService.Contract.INotificationService notificationService,
             IUiCfgManager uiCfgMngr,
             IServiceResources resources, IObservable<string> observeUserId,
             CoreChannelConfigModel conf, IScheduler ctx)
@@ -159,7 +164,7 @@ namespace Ixnotro.Core.Engine
         protected VideoChannel(CoreChannelConfigModel model, string path,
             IObservable<ConfigsPair<CoreConfigModel>> obsGlobalConfig,
             IObservable<SessionChangeReason> obsSessions,
-            NotificationService.Contract.INotificationService notificationService,
+            global::NotificationService.Contract.INotificationService notificationService,
             IUiCfgManager uiCfgMngr,
             IServiceResources resources,
             IObservable<string> observeUserId,
@@ -523,6 +528,12 @@ namespace Ixnotro.Core.Engine
                         LoggerEx.Log(e);
                     }, _disposables);
 
+                ObservePresetModel
+                    .Subscribe(i => _serviceIpcServer.SendPresetModel(i), (Exception e) =>
+                    {
+                        LoggerEx.Log(e);
+                    }, _disposables);
+
                 _playerIpcServer.ObserveDropRequest.ObserveOnSafe(_ctx)
                     .Subscribe(i => _serviceIpcServer.SendDrop(i), (Exception e) =>
                     {
@@ -644,6 +655,22 @@ namespace Ixnotro.Core.Engine
                 OwnerHandle = ownerHandle,
                 SettingsType = settingsType
             });
+        }
+
+        /// <summary>
+        /// In-process counterpart of the client's video context message: the context is kept for
+        /// later resends and passed to the player.
+        /// </summary>
+        public void SetVideoPipeContext(VideoPipeContext context)
+        {
+            _lastContext = context ?? new VideoPipeContext(
+                VideoContextType.None, 0, new MenuItemModel[0], 0);
+            _playerIpcServer.SendSetVideoContext(_lastContext);
+        }
+
+        public void SetWainWindowOn(bool ison)
+        {
+            _playerIpcServer.SendMainWindow(ison);
         }
 
         public void RequestSnapshot()

@@ -24,10 +24,10 @@ namespace Ixnotro.StateInfo.ViewModles
         public string StateName { get { return _state.ToString(); } }
 
         /// <summary>
-        /// Null while the channel is still in Init, so the view can show an undetermined colour;
-        /// afterwards, any state other than Started counts as an error.
+        /// Null while the channel has no state yet (Unknown), so the view can show an undetermined colour;
+        /// afterwards, any state other than Normal counts as an error.
         /// </summary>
-        public bool? IsError => _state == EVideoState.Init ? default(bool?) : _state != EVideoState.Started; 
+        public bool? IsError => _state == EVideoState.Unknown ? default(bool?) : _state != EVideoState.Normal; 
 
         public FastObservableCollection<MenuItemViewModel> MenuItems { get; }
 

@@ -180,15 +180,15 @@ namespace Ixnotro.StateInfo.ViewModles
             }, e => e.Log(), tr);
 
             // All six menu actions are funnelled into one stream of settings requests; plain
-            // channel settings use the request's default type.
+            // channel settings use the Info type.
             var openSettings = Observable.Merge
                 (
-                OpenInfoCommand.Select(id => new InfoSettingsRequest(id)),
+                OpenInfoCommand.Select(id => new InfoSettingsRequest(id, SettingsType.Info)),
                 OpenCalibrationCommand.Select(id => new InfoSettingsRequest(id, SettingsType.Calibration)),
                 OpenHeatmapCommand.Select(id => new InfoSettingsRequest(id, SettingsType.Heatmap)),
                 ObserveAnalyticsProfiles.Select(id => new InfoSettingsRequest(id, SettingsType.AnalyticsProfiles)),
                 ObserveRecordingSettings.Select(id => new InfoSettingsRequest(id, SettingsType.Recording)),
-                ObserveEventsSettings.Select(id => new InfoSettingsRequest(id, SettingsType.Snapshots))
+                ObserveEventsSettings.Select(id => new InfoSettingsRequest(id, SettingsType.Events))
                 );
 
             return Result.Merge

@@ -5,10 +5,11 @@ namespace Ixnotro.StateInfo.Views
     /// <summary>
     /// Code-behind holds no logic; the view is driven entirely by bindings to the view models.
     /// </summary>
-    internal class StateInfoControl : UserControl
+    internal partial class StateInfoControl : UserControl
     {
         public StateInfoControl()
         {
+            InitializeComponent();
         }
     
     }

@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Ixnotro.Core.Interfaces;
 using Ixnotro.Common.Types;
-using PanelNotify.Loggers;
+using Loggers;
 using System.Windows;
 using System.Threading;
 using UtilsCommon;

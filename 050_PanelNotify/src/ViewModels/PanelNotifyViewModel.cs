@@ -31,7 +31,7 @@ namespace PanelNotify.ViewModels
             set => SetValue(HasNotificationsProperty, value);
         }
 
-        public ObservableRangeCollection<NotificationViewModel> Notifications { get; } = new ObservableRangeCollection<NotificationViewModel>();
+        public ObservableRangeCollection<Notifications.NotificationViewModel> Notifications { get; } = new ObservableRangeCollection<Notifications.NotificationViewModel>();
         public IObservableCommand<Action> ExecuteCommand { get; }
 
         public PanelNotifyViewModel()
@@ -67,8 +67,8 @@ namespace PanelNotify.ViewModels
                     // Matches current items to incoming models by Id: new ids are created, missing
                     // ids removed, and shared ids updated in place so item state survives.
                     var by = Notifications.UpdateJoin(it, i => i.Id, i => i.Id);
-                    Notifications.AddCollection(by.ToAdd.Select(i => NotificationViewModel.Create(i, engine, flags), e => e.Log()).ToArray());
-                    NotificationViewModel[] toremove = by.ToRemove.ToArray();
+                    Notifications.AddCollection(by.ToAdd.Select(i => ViewModels.Notifications.NotificationViewModel.Create(i, engine, flags), e => e.Log()).ToArray());
+                    Notifications.NotificationViewModel[] toremove = by.ToRemove.ToArray();
                     // Items are removed from the list before disposal, so the view never binds to
                     // a disposed item.
                     Notifications.RemoveCollection(toremove);

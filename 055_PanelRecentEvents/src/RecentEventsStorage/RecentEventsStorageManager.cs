@@ -4,7 +4,6 @@ using System.Reactive.Linq;
 using Ixnotro.Common.Utils;
 using Ixnotro.Core.Interfaces;
 using UtilsCommon;
-using Ixnotro.Common.Helpers;
 using Ixnotro.Common.Models;
 using Ixnotro.Common.Types;
 using System.IO;

@@ -17,6 +17,7 @@ using PanelRecentEvents.Models;
 using Ixnotro.Common.Types;
 using Loggers;
 using static Loggers.LoggerEx;
+using static Loggers.Logger;
 
 
 /////////////////////////////////////////

@@ -66,7 +66,7 @@ public class EventViewModel : DependencyObject, IListItem, IDisposable
     EventOrigin = model.Origin.ToString();
     EventTypeModel = model.EventType;
     // The sub-origin only means something for camera events; other origins get an empty string.
-    EventSubOrigin = model.Origin == OriginsModels.Camera ? model.SubOrigin.ToString() : "";
+    EventSubOrigin = model.Origin == OriginsModels.Vehicle ? model.SubOrigin.ToString() : "";
     FaceGender = model.Gender.ToString();
     FaceAge = model.Age;
     DataDir = snapshotDir;

@@ -33,5 +33,14 @@ namespace Ixnotro.Tests.Foundation
             Directory.CreateDirectory(dir);
             return dir;
         }
+
+        public static int FreePort()
+        {
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            var port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
     }
 }

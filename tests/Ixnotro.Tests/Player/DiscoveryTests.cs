@@ -50,19 +50,10 @@ namespace Ixnotro.Tests.Player
             });
         }
 
-        private static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         [Fact]
         public void FactoryHandsOutOnvifManagerThatResolvesStreamUri()
         {
-            var port = FreePort();
+            var port = TestDirs.FreePort();
             using var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();

@@ -13,6 +13,8 @@ using Player.Pipe.Dialogs.AnalyticsProfilesSettings.Controls;
 using Player.Pipe.Dialogs.AnalyticsProfilesSettings.Model;
 using Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels;
 using Player.Results;
+using AddProfileViewModel = Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels.AddProfileViewModel;
+using AnalyticsProfilesSettingsViewModel = Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels.AnalyticsProfilesSettingsViewModel;
 using UtilsCommon;
 using UtilsDisposables;
 using UtilsWpf;

@@ -50,7 +50,7 @@ internal class CalibrationSettingsPresenter(Action requestSnapshotCallBack)
 
         // The window is shown before the model check, so a missing model still puts it on screen
         // and gives a cancel result.
-        iPresenter.Show(dialogWindow);
+        iPresenter.Show(dialogWindow, true);
 
         var analyticsModel = cyvivia.GetAnalyticsModel();
         if (analyticsModel == null)

@@ -6,16 +6,12 @@ using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Windows;
-using DravoDor.View.Behavior;
 using Ixnotro.Common.Ui;
 using Ixnotro.Common.Ui.Control;
 using Ixnotro.Common.Ui.Control.Dialogs;
 using Ixnotro.Common.Ui.Interfaces;
 using Ixnotro.Common.Utils;
 using Ixnotro.Common.Utils.DevicesManagement;
-using Lorvetia.View.Pages.Settings;
-using Lorvetia.ViewModel.Pages.Settings;
-using Lorvetia.ViewModel.Pages.Settings.Types;
 using Loggers;
 using Ixnotro.Core.Configs.PlayBack;
 using Ixnotro.Common.Types;
@@ -25,7 +21,6 @@ using Player.Pipe.Dialogs.ChannelInfoSettings.Controls;
 using Player.Pipe.Dialogs.ChannelInfoSettings.Models;
 using Player.Pipe.Dialogs.ChannelInfoSettings.ViewModels;
 using UtilsCommon;
-using UtilsCommon.UI;
 using UtilsDisposables;
 using UtilsWpf;
 using Application = System.Windows.Application;
@@ -115,7 +110,7 @@ namespace Player.Pipe.Dialogs.ChannelInfoSettings
 
                             LoggerEx.LogDebug1("start viewmodel");
                             dialogWindow.Content = view;
-                            iPresenter.Show(dialogWindow);
+                            iPresenter.Show(dialogWindow, true);
                             return viewModel.Start(obsPlayback, obsName, observeStreamUri,
                                 subjWebResolution.Merge(obsInitResolutions), deviceInfo.AvailableResolutions);
                         }
@@ -123,7 +118,7 @@ namespace Player.Pipe.Dialogs.ChannelInfoSettings
                     var viewModelCommon = new CommonChannelInfoSettingsViewModel(_channelId);
                     view.DataContext = viewModelCommon;
                     dialogWindow.Content = view;
-                    iPresenter.Show(dialogWindow);
+                    iPresenter.Show(dialogWindow, true);
 
                     // The user's preset choice and the reduced resolution from each playback
                     // config share one stream, so whichever arrives last is what the view model
@@ -193,7 +188,7 @@ namespace Player.Pipe.Dialogs.ChannelInfoSettings
                                                         new ChooseViewModel(res,
                                                                             ResolutionNameUtil.GetName(res, originName),
                                                                             cur == res,
-                                                                            res == Resolutions.P720), e => e.Log()).ToArray();
+                                                                            res == Resolutions.p720), e => e.Log()).ToArray();
 
                                             var viewD = new ChooseDialog { Title = Application.Current.TryFindResource("Choose")?.ToString(), Caption = Application.Current.TryFindResource("Resolution")?.ToString(), Items = chooseViewModels };
 

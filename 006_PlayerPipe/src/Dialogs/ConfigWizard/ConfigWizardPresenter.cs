@@ -6,6 +6,7 @@ using Loggers;
 using Player.Pipe.Dialogs.ConfigWizard.Views;
 using Player.Pipe.Dialogs.ConfigWizard.ViewModels;
 using Player.Results;
+using ConfigWizardViewModel = Player.Pipe.Dialogs.ConfigWizard.ViewModels.ConfigWizardViewModel;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Windows;

@@ -13,6 +13,7 @@ using Player.Contracts;
 using Player.Pipe.Dialogs.EventsSettings.Controls;
 using Player.Pipe.Dialogs.EventsSettings.ViewModels;
 using Player.Results;
+using EventsSettingsViewModel = Player.Pipe.Dialogs.EventsSettings.ViewModels.EventsSettingsViewModel;
 using UtilsCommon;
 using UtilsDisposables;
 using static Player.Results.EventsSettingsPresenter;

@@ -8,6 +8,7 @@ using Ixnotro.Storage.Configs;
 using Player.Pipe.Dialogs.HeatmapSettings.Controls;
 using Player.Pipe.Dialogs.HeatmapSettings.ViewModels;
 using Player.Results;
+using HeatmapSettingsViewModel = Player.Pipe.Dialogs.HeatmapSettings.ViewModels.HeatmapSettingsViewModel;
 using UtilsCommon;
 using UtilsDisposables;
 using UtilsWpf;

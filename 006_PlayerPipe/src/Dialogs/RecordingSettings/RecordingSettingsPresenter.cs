@@ -50,7 +50,7 @@ namespace Player.Pipe.Dialogs.RecordingSettings
             ui.DataContext = vm;
             // The view is shown before the config managers exist; the view model fills in once
             // their configs arrive.
-            iPresenter.Show(view, showModal: true, immersive: false);
+            iPresenter.Show(view, true, false);
 
 
             // Owns both config managers for the dialog's lifetime and is disposed in FinallySafe.

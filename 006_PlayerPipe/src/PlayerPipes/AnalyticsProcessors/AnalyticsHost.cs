@@ -1,25 +1,15 @@
 using System;
 using Ixnotro.Common.Models;
-using Ixnotro.Common.VA;
 using Loggers;
-using Player.Contracts.PlayerPipes;
 using System.Reactive;
 using VAnalytics.CYVIVIA;
 using VAnalytics.CYVIVIA.VaConfig;
-using NetworkUtilities;
-using Player.Contracts.AnalyticsConfigurations;
-using Ixnotro.Common.Configurations;
-using Player.Playback.PlayerPipeProcessors;
 using VAnalytics.Types;
-using VAnalytics.Interfaces;
-using IProcessor = Player.Contracts.PlayerPipes.IProcessor;
 
 using System.Collections.Concurrent;
 using UtilsCommon;
 using UtilsWpf;
 using VAnalytics.Config;
-using Ixnotro.Common.Converters;
-using VAnalytics.Utils;
 using UtilsDisposables;
 using Ixnotro.Resources;
 

@@ -16,7 +16,6 @@ using Ixnotro.Core.Configs;
 using Ixnotro.Storage.Configs;
 using Ffmpeg;
 using Player.Contracts;
-using Player.Contracts.Interfaces;
 using Player.Interfaces;
 using Player.Playback;
 using UtilsCommon;
@@ -31,6 +30,7 @@ using IFrame = Player.Interfaces.IFrame;
 using VAPreset = VAnalytics.CYVIVIA.VaConfig.VaPreset;
 using VaPresetModel = VAnalytics.CYVIVIA.VaConfig.VaPresetModel;
 using static Loggers.LoggerEx;
+using Loggers;
 
 namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
 {
@@ -64,10 +64,10 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
         public IObservable<Unit>                  ObserveAnalyticsReset   => _subjResetAnalytics;
         public IObservable<VAMetadata>            ObserveMetadata         => ObservwMetadata;
         public IObservable<EventModelsCollection> ObserveEvents           => ObservwMetadata
-            .Select(_eventConverter.Convert, e => Log(e)).Share();
+            .Select(_eventConverter.Convert, e => LoggerEx.Log(e)).Share();
         public IObservable<HeatMapModel>          ObserveHeatmap          => _subjHeatmap;
         public IObservable<VaPresetModel[]>       ObservePresetsCollection => _subjPresetsCollection.Switch();
-        public IObservable<PresetDescription>     ObserveActivePreset      => _subjActivePreset.Switch().Select(i => new PresetDescription(i, CyviviaModule.GetPresetType(i.Preset)), e => Log(e)).Share();
+        public IObservable<PresetDescription>     ObserveActivePreset      => _subjActivePreset.Switch().Select(i => new PresetDescription(i, CyviviaModule.GetPresetType(i.Preset)), e => LoggerEx.Log(e)).Share();
         /// <summary>
         /// Switch drops the previous module's metadata stream as soon as Init or StopMetadate
         /// pushes a new one.
@@ -114,7 +114,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             // still triggers no restart.
             _statConfManager.ObserveConfig.CombineLatest(obsHistogramDisabled, (stat, histDisabled) => new { stat, histDisabled })
                 .ObserveOnSafe(_uiContext)
-                .DoSafe(i=> Loggers.LoggerEx.LogDebug1(Environment.NewLine + $"Histogram disabled: {i}"), e=> Log(e))
+                .DoSafe(i=> Loggers.LoggerEx.LogDebug1(Environment.NewLine + $"Histogram disabled: {i}"), e=> LoggerEx.Log(e))
                 .DoOnce(it =>
                     {
                         // The running statistics are disposed before new ones start, so two runs
@@ -125,7 +125,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                             statisticsDisposable.Disposable = RunStatistics(it.stat.Current);
                         }
                     
-                }, e=> Log(e))
+                }, e=> LoggerEx.Log(e))
                 .Skip(1)
                 .Subscribe(it =>
                     {
@@ -137,7 +137,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                                 statisticsDisposable.Disposable = RunStatistics(it.stat.Current);
                             }
                         }
-                    }, e => Log(e),
+                    }, e => LoggerEx.Log(e),
                     _disposables);
         }
 
@@ -214,14 +214,14 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             if (m == null) return;
 
 
-            Log(Environment.NewLine + "Set analytics model");
+            LoggerEx.Log(Environment.NewLine + "Set analytics model");
 
             _subjAnalyticsModel.OnNext(m);
         }
 
         public PresetTypes GetPresetType(VAPreset preset)
         {
-            PresetTypes res = PresetTypes.Other;
+            PresetTypes res = PresetTypes.Unknown;
             _rwLock.EnterWriteLock();
             try
             {
@@ -281,7 +281,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             {
                 _rwLock.ExitWriteLock();
             }
-            Log($"{Environment.NewLine}Is Ai enabled: {res}");
+            LoggerEx.Log($"{Environment.NewLine}Is Ai enabled: {res}");
             return res;
         }
 
@@ -405,25 +405,25 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 {
                     // Failures while deleting individual entries are logged and do not stop the
                     // rest of the deletion.
-                    IOExtensions.DeleteAll(dir, e => Log(e));
+                    IOExtensions.DeleteAll(dir, e => LoggerEx.Log(e));
                 }
             }
             catch (Exception e)
             {
-                Log(e);
+                LoggerEx.Log(e);
             }
         }
 
         public HeatMapModel GetHeatMap()
         {
             HeatMap heatmap = null;
-            Log("Collect heatmap");
+            LoggerEx.Log("Collect heatmap");
             _rwLock.EnterWriteLock();
             try
             {
                 if (!(CyviviaModule?.Config.Enabled ?? false))
                 {
-                    Log($"(CyviviaModule?.Config.Enabled ?? false" +
+                    LoggerEx.Log($"(CyviviaModule?.Config.Enabled ?? false" +
                         $"  CyviviaModule == null ? {CyviviaModule == null}" +
                         $"   CyviviaModule?.Config.Enabled? {CyviviaModule?.Config.Enabled}     skip");
                     // Returns null when there is no module or analytics is disabled.
@@ -569,7 +569,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             }
             catch (Exception e)
             {
-                Log(e);
+                LoggerEx.Log(e);
             }
         }
 
@@ -585,9 +585,9 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                     var prest = CyviviaModule.Config.ActivePreset;
                     var type = CyviviaModule.GetPresetType(prest);
                     // Orientation comes only from the preset name, through PresetDefines.
-                    var orientation = GetPresetOrientation(prest) == PresetOrientations.Vertical
-                        ? MarkerTypes.Vertical
-                        : MarkerTypes.Horizontal;
+                    var orientation = GetPresetOrientation(prest) == PresetOrientations.Overhead
+                        ? MarkerTypes.Top
+                        : MarkerTypes.Tiled;
 
                     LineModel l = null;
                     if (model?.HorizontalMarker?.Line != null)
@@ -603,7 +603,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 }
                 catch (Exception e)
                 {
-                    Log(e);
+                    LoggerEx.Log(e);
                 }
             }
             finally
@@ -726,7 +726,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 CyviviaModule.Config.ObserveAnalytcsEnabled
                     .Subscribe(i =>
                     {
-                        LogDebug1("Reset analytics      ObserveAnalytcsEnabled");
+                        LoggerEx.LogDebug1("Reset analytics      ObserveAnalytcsEnabled");
                         _subjResetAnalytics.OnNext(Unit.Default);
 
 
@@ -735,13 +735,13 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                             StartMetadata();
                         else
                             StopMetadate();
-                    }, e => Log(e), comp);
+                    }, e => LoggerEx.Log(e), comp);
                 CyviviaModule.Config.ObserveActivePreset
                     .Subscribe(i =>
                     {
-                        LogDebug1("Reset analytics      ObserveActivePreset");
+                        LoggerEx.LogDebug1("Reset analytics      ObserveActivePreset");
                         _subjResetAnalytics.OnNext(Unit.Default);
-                    }, e => Log(e), comp);
+                    }, e => LoggerEx.Log(e), comp);
                 // The inner observables are pushed into replaying subjects that are switched, so
                 // subscribers move to the new module's streams without having to resubscribe.
                 _subjPresetsCollection.OnNext(CyviviaModule.Config.ObservePresetsCollection);
@@ -752,7 +752,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             }
             catch (Exception e)
             {
-                Log(e);
+                LoggerEx.Log(e);
             }
         }
 
@@ -774,14 +774,14 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             IFrame res = null;
             var f = new Frame1(input);
 
-            CyviviaModule.NextFrame(f, ref res, cdat);
+            CyviviaModule.NextFrame(f, out res, cdat);
         }
 
         public void Dispose()
         {
             // The lock is disposed last, after everything that might still take it has been
             // disposed.
-            _disposables.Dispose(e => Log(e));
+            _disposables.Dispose(e => LoggerEx.Log(e));
             _rwLock.Dispose();
         }
     }

@@ -178,7 +178,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 it.name,
                 it.doubleCrossingEnable > 0,
                 it.points?.Select(p => { return new PointModel(p.X, p.Y); }).ToArray(),
-                it.direction);
+                (ETripwireDirectionModel)it.direction);
         }
         
         private TripwireOnvif ConvertTripWire(TripWireModel it)
@@ -190,7 +190,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 guid = it.Guid,
                 name = it.Name,
                 doubleCrossingEnable = it.Taigating ? 1 : 0,
-                direction = it.Direction,
+                direction = (TripwireDirectionType)it.Direction,
                 crossingNotification = true,
             };
             points.ForEach(i => two.points.Add(i), e => LoggerEx.Log(e));

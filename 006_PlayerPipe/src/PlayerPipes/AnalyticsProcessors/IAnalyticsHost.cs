@@ -1,14 +1,7 @@
 using System;
 using System.Reactive;
 using Ixnotro.Common.Models;
-using Ixnotro.Common.Plugins;
-using Player.Contracts.VariousAnalytics.Remote;
 using VAnalytics.Types;
-using VAnalytics.Types.Commands;
-using VAnalytics.Types.Events;
-using VAnalytics.Types.RulesEngine.Common;
-using VAnalytics.Types.RulesEngine.IO.Parameters;
-using AnalyticsUtils = Player.Pipe.PlayerPipes.AnalyticsProcessors.Utils.AnalyticsUtils;
 
 namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
 {

@@ -45,7 +45,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                         var title = $"{evnt.VaEventType}{evnt.Time.GetPosix()} {_counter}";
                         _counter++;
                         var num = _counter;
-                        return new EventModel(title, num, evnt.VaEventType, VAProcessor.GetOrigin(meta, evnt.ObjectId), VAProcessor.GetVehicleType(meta, evnt.ObjectId),
+                        return new EventModel(title, num, (EventTypeModels)evnt.VaEventType, VAProcessor.GetOrigin(meta, evnt.ObjectId), VAProcessor.GetVehicleType(meta, evnt.ObjectId),
                             VAProcessor.GetGenderType(meta, evnt.ObjectId), 0, VAProcessor.GetGenderAge(meta, evnt.ObjectId),
                             rule, obj, VAProcessor.GetNumber(meta, evnt.ObjectId), evnt.Description, evnt.Time, evnt.Timestamp);
                     }, e => { LoggerEx.Log(e); })
@@ -64,7 +64,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             }
 
             // Events is empty whenever VaEvents is null or any step before it threw.
-            return new EventModelsCollection(events, counters, new TypedCounter[] { }, DateTime.UtcNow);
+            return new EventModelsCollection(events, counters, new TypedCounter[] { }, DateTime.UtcNow, "", "", "", "");
         }
     }
 }

@@ -7,12 +7,10 @@ using System.Reactive.Subjects;
 using Ixnotro.Common.Models;
 using Ixnotro.Common.Types;
 using Loggers;
-using Player.Pipe.PlayerPipes.AnalyticsProcessors.AiProfileProcessors;
 using UtilsCommon;
 using UtilsDisposables;
 using VAnalytics.Config;
 using VAnalytics.Types;
-using VAnalytics.Types.Enums;
 
 namespace Player.Pipe.PlayerPipes.EventsProcessor
 {

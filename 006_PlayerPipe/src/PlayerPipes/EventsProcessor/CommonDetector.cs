@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Ixnotro.Common.Models;
-using Event = VAnalytics.Types.Enums.Event;
 
 namespace Player.Pipe.PlayerPipes.EventsProcessor
 {

@@ -4,7 +4,6 @@ using Ixnotro.Common.Types;
 using Loggers;
 using UtilsDisposables;
 using VAnalytics.Types;
-using VAnalytics.Types.Enums;
 
 namespace Player.Pipe.PlayerPipes.EventsProcessor
 {

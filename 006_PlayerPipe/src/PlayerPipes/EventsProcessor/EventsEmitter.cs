@@ -60,7 +60,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor {
             obsActivePreset
                 .ObserveOn(_ctx)
                 .Subscribe(i => {
-                    if (i.PresetType == PresetTypes.Face) {
+                    if (i.PresetType == PresetTypes.FacePreset) {
                         LoggerEx.LogDebug1("Active preset type: Face");
                         _subjGen.OnNext(new FaceDetectorEventsGenerator(observeEvents, obsMetadata));
 

@@ -51,10 +51,10 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor {
                 return;
             }
 
-            Gender    = obj.VaGenderType;
+            Gender    = (GenderModels)obj.VaGenderType;
             Age       = obj.FaceAge;
-            Origin    = obj.VaOrigin;
-            Suborigin = obj.VaVehType;
+            Origin    = (OriginsModels)obj.VaOrigin;
+            Suborigin = (OriginsSubModels)obj.VaVehType;
         }
 
         private bool InTime() {
@@ -144,9 +144,9 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor {
 
             public ObjectCandidateFace(int num) : base(num) {
                 _map = new Dictionary<VaGenderType, GenderProbe>() {
-                    [VaGenderType.WOMAN]   = new GenderProbe(GenderModels.Female),
-                    [VaGenderType.MAN]     = new GenderProbe(GenderModels.Male),
-                    [VaGenderType.UNKNOWN] = new GenderProbe(GenderModels.Unknown)
+                    [VaGenderType.Female]   = new GenderProbe(GenderModels.Female),
+                    [VaGenderType.Male]     = new GenderProbe(GenderModels.Male),
+                    [VaGenderType.Unknown] = new GenderProbe(GenderModels.Unknown)
                 };
             }
 

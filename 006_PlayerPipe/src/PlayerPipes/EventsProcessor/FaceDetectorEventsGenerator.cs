@@ -15,7 +15,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor
         /// <summary>
         /// Makes every tracked object a face candidate.
         /// </summary>
-        protected override EventsGenerator.ObjectCandidate ObjectCandidateCtor(int num) =>
+        protected override ObjectCandidate ObjectCandidateCtor(int num) =>
             new ObjectCandidateFace(num);
     }
 }

@@ -116,8 +116,8 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor
             {
                 var counter = new SpeedCounter();
 
-                var inf1 = new SpeedwireRule(rule, counter, ETripwireDirectionModel.Forward);
-                var inf2 = new SpeedwireRule(rule, counter, ETripwireDirectionModel.Backward);
+                var inf1 = new SpeedwireRule(rule, counter, ETripwireDirectionModel.FromLeft);
+                var inf2 = new SpeedwireRule(rule, counter, ETripwireDirectionModel.FromRight);
                 return new[] { inf1, inf2 };
             }
 
@@ -130,7 +130,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor
                 Direction = direction;
                 // Backward measures from the first wire to the second, and Forward from the second
                 // to the first.
-                if (direction == ETripwireDirectionModel.Backward)
+                if (direction == ETripwireDirectionModel.FromRight)
                 {
                     FromTripWire = rule.Descriptor.FirstTripWire;
                     ToTripWire = rule.Descriptor.SecondTripWire;
@@ -199,7 +199,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor
                             var rule = candidate.Rule;
                             rule.Id = Rule.Guid;
                             rule.Name = Rule.Name;
-                            rule.RuleType = RuleTypesModels.Speed;
+                            rule.RuleType = RuleTypesModels.Speedwire;
                             // Points holds the first wire's points followed by the second's, so
                             // the violation event can draw both lines.
                             rule.Points = Rule.Descriptor.FirstTripWire.Points

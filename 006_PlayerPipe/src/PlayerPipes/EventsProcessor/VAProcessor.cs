@@ -13,11 +13,11 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor
         /// </summary>
         public static OriginsSubModels GetVehicleType(VAMetadata m, Guid?id)
         {
-            if (!id.HasValue) return OriginsSubModels.Auto;
+            if (!id.HasValue) return OriginsSubModels.Unknown;
 
             var origType = m.VaObjects?.FirstOrDefault(o => o.Id == id)?.VaVehType;
             var origType2 = origType.HasValue ? (int?)origType : null;
-            return origType2.HasValue ? (OriginsSubModels)origType2 : OriginsSubModels.Auto;
+            return origType2.HasValue ? (OriginsSubModels)origType2 : OriginsSubModels.Unknown;
         }
 
         /// <summary>
@@ -25,11 +25,11 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor
         /// </summary>
         public static GenderModels GetGenderType(VAMetadata m, Guid?id)
         {
-            if (!id.HasValue) return GenderModels.Undefined;
+            if (!id.HasValue) return GenderModels.Unknown;
 
             var origType = m.VaObjects?.FirstOrDefault(o => o.Id == id)?.VaGenderType;
             var origType2 = origType.HasValue ? (int?)origType : null;
-            return origType2.HasValue ? (GenderModels)origType2 : GenderModels.Undefined;
+            return origType2.HasValue ? (GenderModels)origType2 : GenderModels.Unknown;
         }
 
         /// <summary>
@@ -48,11 +48,11 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor
         /// </summary>
         public static OriginsModels GetOrigin(VAMetadata m, Guid?id)
         {
-            if (!id.HasValue) return OriginsModels.NoMatter;
+            if (!id.HasValue) return OriginsModels.Unknown;
 
             var origType = m.VaObjects?.FirstOrDefault(o => o.Id == id)?.VaOrigin;
             var origType2 = origType.HasValue ? (int?)origType : null;
-            return origType2.HasValue ? (OriginsModels)origType2 : OriginsModels.NoMatter;
+            return origType2.HasValue ? (OriginsModels)origType2 : OriginsModels.Unknown;
         }
 
         /// <summary>
@@ -71,9 +71,9 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor
             {
                 Id = o.Id,
                 Num = o.Num,
-                Origin = o.VaOrigin,
-                SubOrigin = o.VaVehType,
-                Gender = o.VaGenderType,
+                Origin = (OriginsModels)o.VaOrigin,
+                SubOrigin = (OriginsSubModels)o.VaVehType,
+                Gender = (GenderModels)o.VaGenderType,
                 Age = o.FaceAge
             };
 
@@ -100,7 +100,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor
             var md = new RuleModel
             {
                 Counter = r.Counter,
-                RuleType = r.RuleType,
+                RuleType = (RuleTypesModels)r.RuleType,
 
                 Id = r.Id,
                 Name = r.Name,

@@ -57,14 +57,14 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 						LoggerEx.Log($"{Environment.NewLine}___ CREATING Permanent Recording{Environment.NewLine}rec == null > {rec == null}");
 						processor = new PermanentRecording(rec, conf);
 						break;
-					case ERecordingStatuses.Scheduler:
+					case ERecordingStatuses.OnSchedule:
 						LoggerEx.Log("___ CREATING SchedulerRecording");
 						processor = new SchedulerRecording(rec, conf);
 						break;
-					case ERecordingStatuses.SingleEvent:
+					case ERecordingStatuses.OnEventsSingle:
 						processor = new SingleEventRecording(rec, conf, videoFps);
 						break;
-					case ERecordingStatuses.LongEvent:
+					case ERecordingStatuses.OnEventsLong:
 						processor = new LongEventRecording(rec, conf);
 						break;
 					default:
@@ -87,12 +87,12 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 			// Scheduled recording needs bit 25 of the permission mask and event modes need bit 24;
 			// Permanent needs no bit. Any mode whose bit is missing falls back to None, so a
 			// denied mode records nothing instead of failing.
-			if (stat == ERecordingStatuses.Scheduler && (perm & (1 << 25)) > 0)
+			if (stat == ERecordingStatuses.OnSchedule && (perm & (1 << 25)) > 0)
 			{
 				return stat;
 			}
 
-			if (stat == ERecordingStatuses.LongEvent || stat == ERecordingStatuses.SingleEvent)
+			if (stat == ERecordingStatuses.OnEventsLong || stat == ERecordingStatuses.OnEventsSingle)
 			{
 				if ((perm & (1 << 24)) > 0)
 					return stat;
@@ -101,7 +101,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 			if (stat == ERecordingStatuses.Permanent)
 				return stat;
 
-			return ERecordingStatuses.None;
+			return ERecordingStatuses.Disabled;
 		}
 
 		public virtual void Flash()
@@ -120,7 +120,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 			var now = DateTime.Now;
 			var timeOfDay = now.TimeOfDay;
 			var day = now.DayOfWeek;
-			var interval = conf.TimeIntervals.FirstOrDefault(i => i.Day == day)?.Interval;
+			var interval = conf.TimeIntervals.FirstOrDefault(i => (DayOfWeek)i.Day == day)?.Interval;
 			
 			return interval?.Any(i => i == timeOfDay.Hours) == true;
 		}
@@ -150,12 +150,12 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 				lastInTime = (!_conf.TimedEventsRecording || InTimeInterval(_conf));
 				_subjRecModel =
 					new System.Reactive.Subjects.BehaviorSubject<RecordingStatusModel>(
-						new RecordingStatusModel(ERecordingStatuses.LongEvent,
+						new RecordingStatusModel(ERecordingStatuses.OnEventsLong,
 												 _conf.TimedEventsRecording,
 												 lastInTime));
 				RecordingState = _subjRecModel;
 
-				rec.InitEncoder(conf.Bitrate, conf.Fps, conf.FileFormat, ERecStatuses.LongEvent);
+				rec.InitEncoder(conf.Bitrate, conf.Fps, conf.FileFormat, ERecStatuses.OnEventsLong);
 			}
 
 
@@ -172,7 +172,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 				if(lastInTime != inTime)
 				{
 					_subjRecModel.OnNext(
-						new RecordingStatusModel(ERecordingStatuses.LongEvent,
+						new RecordingStatusModel(ERecordingStatuses.OnEventsLong,
 												 _conf.TimedEventsRecording,
 												 inTime));
 					lastInTime = inTime;
@@ -206,7 +206,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 											select e.Rule == null ? $"[Scene] {startStopText}" :
 													string.Format("[{0}{1}] {2}",
                                                                     e.Rule.RuleType == RuleTypesModels.Scene ? "Scene" 
-                                                                        : (e.Rule.RuleType == RuleTypesModels.Line ? "Line" : "Zone"),
+                                                                        : (e.Rule.RuleType == RuleTypesModels.Tripwire ? "Line" : "Zone"),
 																	e.Rule.Id.GetHashCode(),
 																	startStopText)).FirstOrDefault();
 
@@ -287,13 +287,13 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 
 				_subjRecModel =
 					new System.Reactive.Subjects.BehaviorSubject<RecordingStatusModel>(
-						new RecordingStatusModel(ERecordingStatuses.SingleEvent,
+						new RecordingStatusModel(ERecordingStatuses.OnEventsSingle,
 												 _conf.TimedEventsRecording,
 												 false));
 				RecordingState = _subjRecModel;
 
 				rec.SetVideoFps(videoFps);
-				rec.InitEncoder(conf.Bitrate, conf.Fps, conf.FileFormat, ERecStatuses.SingleEvent);
+				rec.InitEncoder(conf.Bitrate, conf.Fps, conf.FileFormat, ERecStatuses.OnEventsSingle);
 
 				CheckIsRecording();
 			}
@@ -319,7 +319,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 				{
 					metCriterya = isReadyToStart;
 					_subjRecModel.OnNext(
-						new RecordingStatusModel(ERecordingStatuses.SingleEvent,
+						new RecordingStatusModel(ERecordingStatuses.OnEventsSingle,
 												 _conf.TimedEventsRecording,
 												 isReadyToStart));
 				}
@@ -368,7 +368,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 						var ruleId = e.Rule.Id;
 						int ruleHash = ruleId.GetHashCode();
 						var ruleTypeName = e.Rule.RuleType == RuleTypesModels.Scene ? "Scene"
-							: (e.Rule.RuleType == RuleTypesModels.Line ? "Line" : "Zone");
+							: (e.Rule.RuleType == RuleTypesModels.Tripwire ? "Line" : "Zone");
 						rulename = $"{ruleTypeName}{ruleHash}";
 					}
 					var fileNamePart = $"[{evName}] [{rulename}]" +
@@ -440,12 +440,12 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 				_conf = conf;
 				_subjRecModel =
 					new System.Reactive.Subjects.BehaviorSubject<RecordingStatusModel>(
-						new RecordingStatusModel(ERecordingStatuses.Scheduler,
+						new RecordingStatusModel(ERecordingStatuses.OnSchedule,
 												 true,
 												 false));
 				RecordingState = _subjRecModel;
 
-				rec.InitEncoder(conf.Bitrate, conf.Fps, conf.FileFormat, ERecStatuses.Scheduler);
+				rec.InitEncoder(conf.Bitrate, conf.Fps, conf.FileFormat, ERecStatuses.OnSchedule);
 			}
 
 			public override void NewFrame(int size, string path)
@@ -457,7 +457,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 						if (!conditionsMet)
 						{
 							conditionsMet = true;
-							_subjRecModel.OnNext(new RecordingStatusModel(ERecordingStatuses.Scheduler, true, conditionsMet));
+							_subjRecModel.OnNext(new RecordingStatusModel(ERecordingStatuses.OnSchedule, true, conditionsMet));
 						}
 
 						// A new file starts when none is open, or when the current file has
@@ -477,7 +477,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 						if (conditionsMet)
 						{
 							conditionsMet = false;
-							_subjRecModel.OnNext(new RecordingStatusModel(ERecordingStatuses.Scheduler, true, conditionsMet));
+							_subjRecModel.OnNext(new RecordingStatusModel(ERecordingStatuses.OnSchedule, true, conditionsMet));
 						}
 
 						_recJob.FlashRecording();
@@ -632,7 +632,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 			public NoRecording(RecordingJob rec, CoreRecordingConfigModel conf) : base(rec)
 			{
 				RecordingState = 
-					Observable.Return(new RecordingStatusModel(ERecordingStatuses.None, false, true));
+					Observable.Return(new RecordingStatusModel(ERecordingStatuses.Disabled, false, true));
 			}
 
 			public override EventModelsCollection SetEvent(EventModelsCollection evcollection)

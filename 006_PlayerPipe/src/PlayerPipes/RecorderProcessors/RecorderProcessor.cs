@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
-using Ffmpeg.PlayflowDll;
+using static Ffmpeg.PlayflowDll;
 using static System.Runtime.InteropServices.Marshal;
 using System.Reactive.Linq;
 using System.IO;
@@ -15,7 +15,6 @@ using Player.Playback;
 using System.Reactive.Subjects;
 using UtilsCommon;
 using UtilsDisposables;
-using ObservableExtensionsEx = UtilsIPC.ObservableExtensionsEx;
 
 namespace Player.Pipe.PlayerPipes.RecorderProcessors
 {

@@ -6,7 +6,7 @@ using System.Reactive.Disposables;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Reactive.Linq;
-using Ffmpeg.PlayflowDll;
+using static Ffmpeg.PlayflowDll;
 using Loggers;
 using Player.Interfaces;
 using UtilsCommon;
@@ -93,7 +93,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 
             // Only rec_common switches the encoder into recordingMode 1; every other status leaves
             // it at 0.
-            parameters.recordingMode = status == ERecStatuses.rec_common ? 1 : 0;
+            parameters.recordingMode = status == ERecStatuses.Permanent ? 1 : 0;
 
             SetEncodingParameters(parameters);
         }        

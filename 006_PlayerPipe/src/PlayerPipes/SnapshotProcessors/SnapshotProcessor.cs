@@ -6,12 +6,10 @@ using Ffmpeg;
 using Player.Contracts;
 using Player.Interfaces;
 using Player.Playback;
-using Player.Pipe.PlayerPipes.VisualProcessors;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Windows.Media;
 using Ixnotro.Common.Models;
-using Ixnotro.Common.PlatformFunctions;
 using Loggers;
 using UtilsDisposables;
 using UtilsWinApi;
@@ -128,7 +126,7 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
                 PlayflowDll.Frame_GetHeader(input, out int p, out int count, out int width, out int height,
                     out double timestamp);
 
-                var outputPtr = PlayflowDll.Frame_GetConvertedResizeCopy(input, (int) AVPixelFormat.AV_PIX_FMT_BGRA,
+                var outputPtr = PlayflowDll.Frame_GetConvertedResizeCopy(input, (int) Player.Interfaces.PixelFormat.BGRA,
                     width, height);
                 var frame = GetPlane(outputPtr, count, width, height, timestamp);
                 // The converted native frame is destroyed when the using block ends, after its

@@ -2,8 +2,6 @@ using System;
 using System.Reactive.Concurrency;
 using System.Xml.Serialization;
 using Ixnotro.Common.Models;
-using Ixnotro.Common.PlatformFunctions;
-using Ixnotro.Common.Tracer;
 using Ixnotro.Common.Utils;
 using Ixnotro.Storage.Configs;
 using Loggers;

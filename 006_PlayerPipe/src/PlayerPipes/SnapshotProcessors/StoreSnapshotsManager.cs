@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using Ixnotro.Common.Models;
 using Ixnotro.Storage.Configs;
 using Loggers;
+using Player.Interfaces;
 using Player.Pipe.PlayerPipes.EventsProcessor;
 using UtilsCommon;
 using UtilsDisposables;

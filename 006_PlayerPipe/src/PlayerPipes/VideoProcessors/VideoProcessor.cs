@@ -19,7 +19,6 @@ using Ixnotro.Common.Models;
 using Ixnotro.Common.Types;
 using Ixnotro.Core.Configs;
 using Ixnotro.Core.Interfaces.Permissions;
-using Ixnotro.Storage.Models;
 using Ffmpeg;
 using ValvoNia.Interfaces.Types;
 using Loggers;
@@ -31,13 +30,11 @@ using Player.Pipe.UiElements;
 using Player.Pipe.UiElements.Control;
 using Player.Pipe.ViewModels;
 using Player.Playback;
-using Player.Results;
 using UtilsCommon;
 using UtilsDisposables;
 using UtilsWinApi;
 using UtilsWpf;
 using VAnalytics.Types;
-using DataModel = VAnalytics.Types.DataModel;
 
 namespace Player.Pipe.PlayerPipes.VideoProcessors
 {
@@ -121,7 +118,7 @@ namespace Player.Pipe.PlayerPipes.VideoProcessors
            
             var obsLvMeterTempl = obsConfig.Select(i => i.Locale.ToString()).ObserveOnSafe(SynchronizationContext.Current).DoSafe(name => name.Log(), e => e.Log());
 
-            var metaAdapter = new RenderModelAdapter(serviceResources);
+            var metaAdapter = new RenderMetaAdapter(serviceResources);
             // Rendering waits until metadata, locale and analytics model have each produced at
             // least one value. After that, any of them changing re-converts the latest
             // combination.
@@ -251,11 +248,11 @@ namespace Player.Pipe.PlayerPipes.VideoProcessors
 
         private OutputFrame GetPlane(IntPtr framePtr)
         {
-            // Only plane 0 is read. The header's format and align values are ignored.
-            PlayflowDll.Frame_GetHeader(framePtr, out int format, out int width, out int height, out int align, out double ts);
+            // Only plane 0 is read. The header's format and plane count are ignored.
+            PlayflowDll.Frame_GetHeader(framePtr, out int format, out int count, out int width, out int height, out double ts);
 
             Plane plane = new Plane();
-            PlayflowDll.Frame_GetPlane(framePtr, 0, ref plane.bytes, ref plane.stride, ref plane.size);
+            PlayflowDll.Frame_GetPlane(framePtr, 0, out plane.bytes, out plane.stride, out plane.size);
 
             return new OutputFrame(width, height, plane, ts);
         }
@@ -265,6 +262,16 @@ namespace Player.Pipe.PlayerPipes.VideoProcessors
         {
             _videoViewModel.SetDisabled(state.State == EVideoState.NotHaveSubscription);
             _videoViewModel.ShowNoSignal = state.ErrorState;
+        }
+
+        /// <summary>
+        /// Applies a video context from the host: the picture is attached to its window and the
+        /// host's menu items go to the tile menu.
+        /// </summary>
+        internal void SetContext(VideoPipeContext context)
+        {
+            SetHwnd(context.Hwnd);
+            _videoViewModel.AppendMenuItems(context.Items);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace PanelDevices.Views.Behaviors
                 disposables);
             // Only these types have manually added devices. A change in the number of those
             // devices reopens the group so the change is visible.
-            if (CameraType == CameraTypes.UvcIr ||  CameraType == CameraTypes.UvcColor || CameraType == CameraTypes.Rtsp)
+            if (CameraType == CameraTypes.Manual ||  CameraType == CameraTypes.ManualPattern || CameraType == CameraTypes.ManualOnvif)
                 SafeEx.Subscribe(
                     g.ObserveConfig.Where(i => i.Previous != null).ObserveOnSafe(SynchronizationContext.Current)
                         .Where(it => (it.Current.ManualDevices?.Length??0) != (it.Previous.ManualDevices?.Length??0)),

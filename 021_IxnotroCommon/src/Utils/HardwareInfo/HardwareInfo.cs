@@ -11,7 +11,7 @@ using Loggers;
 
 namespace Ixnotro.Common.Utils.HardwareInfo
 {
-    public class HardwareInfo : IHardwareInfo
+    public class HardwareInfo : IHardwareInfo, IDisposable
     {
         private CancellationTokenSource _cts = new CancellationTokenSource();
 

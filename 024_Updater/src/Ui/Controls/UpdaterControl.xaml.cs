@@ -3,11 +3,11 @@ using System.Windows.Controls;
 
 namespace Updater.Ui.Controls
 {
-    class UpdaterControl : Control
+    partial class UpdaterControl : Control
     {
         public UpdaterControl()
         {
-            
+            InitializeComponent();
         }
     }
 }

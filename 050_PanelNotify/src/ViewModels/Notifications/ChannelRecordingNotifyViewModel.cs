@@ -42,7 +42,7 @@ namespace PanelNotify.ViewModels.Notifications
                 // must be built on that thread.
                 ObserveChanelName = chan.ObserveName.ObserveOn(SynchronizationContext.Current);
 
-                ChangeSettingsCommand = new ActionCommand(() => chan.RequestChannelSettings(0, SettingsType.Model));
+                ChangeSettingsCommand = new ActionCommand(() => chan.RequestChannelSettings(0, SettingsType.Recording));
             }
 
             // A missing OpenLocationsBaseUri resource falls back to empty, leaving only the query

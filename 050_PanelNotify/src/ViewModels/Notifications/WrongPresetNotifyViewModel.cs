@@ -25,7 +25,7 @@ namespace PanelNotify.ViewModels.Notifications
         public static readonly DependencyProperty ChannelNameProperty =
           PropDpEx.Register<WrongPresetNotifyViewModel, string>(nameof(ChannelName));
 
-        private readonly CompositeTrack _disposables;
+        private readonly CompositeTrack _disposables = new CompositeTrack();
 
         public string ChannelName
         {
@@ -62,7 +62,7 @@ namespace PanelNotify.ViewModels.Notifications
             // A model without reports yields an empty link list.
             Links = new ObservableRangeCollection<LinkModel>(links ?? new LinkModel[0]);
             // If the channel is not found, the command does nothing.
-            ChangeSettingsCommand = new ActionCommand(() => chan?.RequestChannelSettings(0, SettingsType.Channel));
+            ChangeSettingsCommand = new ActionCommand(() => chan?.RequestChannelSettings(0, SettingsType.AnalyticsProfiles));
         }
 
         public override void Update(NotifyModel m)

@@ -264,7 +264,7 @@ namespace PanelNotify.ViewModels.Notifications
   /// </summary>
   public class WrongPresetAiNotifyViewModel : NotificationViewModel
   {
-    private readonly CompositeTrack _disposables;
+    private readonly CompositeTrack _disposables = new CompositeTrack();
 
     #region dependency properties
 
@@ -326,7 +326,7 @@ namespace PanelNotify.ViewModels.Notifications
       Links = new ObservableRangeCollection<LinkModel>(links);
 
       // Captures chan, so the command does nothing when the channel was not found.
-      ChangeSettingsCommand = new ActionCommand(() => chan?.RequestChannelSettings(0, SettingsType.VIDEO));
+      ChangeSettingsCommand = new ActionCommand(() => chan?.RequestChannelSettings(0, SettingsType.AnalyticsProfiles));
       
       UpdatePermissions(permissions);
     }
@@ -373,7 +373,7 @@ namespace PanelNotify.ViewModels.Notifications
   /// </summary>
   public class WrongPresetAiOverheadNotifyViewModel : NotificationViewModel
   {
-    private readonly CompositeTrack _disposables;
+    private readonly CompositeTrack _disposables = new CompositeTrack();
 
     #region depProps
 
@@ -424,7 +424,7 @@ namespace PanelNotify.ViewModels.Notifications
 
       Links = new ObservableRangeCollection<LinkModel>(links);
 
-      ChangeSettingsCommand = new ActionCommand(() => chan?.RequestChannelSettings(0, SettingsType.VIDEO));
+      ChangeSettingsCommand = new ActionCommand(() => chan?.RequestChannelSettings(0, SettingsType.AnalyticsProfiles));
 
       UpdatePermissions(permissions);
     }
@@ -466,7 +466,7 @@ namespace PanelNotify.ViewModels.Notifications
   /// </summary>
   public class WrongPresetFaceNotifyViewModel : NotificationViewModel
   {
-    private readonly CompositeTrack _disposables;
+    private readonly CompositeTrack _disposables = new CompositeTrack();
 
     #region depProps
 
@@ -518,7 +518,7 @@ namespace PanelNotify.ViewModels.Notifications
 
       Links = new ObservableRangeCollection<LinkModel>(links);
 
-      ChangeSettingsCommand = new ActionCommand(() => chan?.RequestChannelSettings(0, SettingsType.VIDEO));
+      ChangeSettingsCommand = new ActionCommand(() => chan?.RequestChannelSettings(0, SettingsType.AnalyticsProfiles));
 
       UpdatePermissions(permissions);
     }

@@ -35,7 +35,7 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.Models
 				preset: preset,
 				selectProfileCommand: selectProfileCommand,
 				orient: orient,
-				aiSupported: true)
+				isAi: true)
 		{
 			HasThresholdHuman = true;
 			HasThresholdVehicle = false;
@@ -59,7 +59,7 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.Models
 			// Reset restores the default parsed once at construction, not a value re-read from the
 			// current config.
 			ResetCommand = new SimpleCommand<object>(
-				executeAction: _ =>
+				execute: _ =>
 				{
 					DetectThresholdHuman = defHuman;
 				});

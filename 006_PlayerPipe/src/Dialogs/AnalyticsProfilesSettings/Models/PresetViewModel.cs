@@ -54,8 +54,8 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.Models
          Name = preset.Preset.TranslatedName ?? preset.Name;
          FileName = preset.Filename;
          External = preset.External;
-         IsTitled = orient == Ixnotro.Common.Models.PresetOrientations.titled;
-         IsTop = orient == Ixnotro.Common.Models.PresetOrientations.static_top;
+         IsTitled = orient == Ixnotro.Common.Models.PresetOrientations.Tiled;
+         IsTop = orient == Ixnotro.Common.Models.PresetOrientations.Overhead;
 
          // Selected and Active are set 100 ms later on the constructing thread's
          // SynchronizationContext, so construction needs one to be current; until then both hold

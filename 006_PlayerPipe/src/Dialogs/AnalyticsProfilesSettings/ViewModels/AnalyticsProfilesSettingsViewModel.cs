@@ -147,11 +147,11 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels
 										.Preset))
 									{
 										case Ixnotro.Common.Models.
-											PresetTypes.face:
+											PresetTypes.FacePreset:
 										case Ixnotro.Common.Models.PresetTypes
-											.digiclass:
+											.AiPreset:
 										case Ixnotro.Common.Models.PresetTypes
-											.overhead:
+											.AiPeoplePreset:
 											{
 												return AiSupported;
 											}
@@ -175,7 +175,7 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels
 									switch (ivaModule.GetPresetType(i.Preset))
 									{
 										case Ixnotro.Common.Models.PresetTypes
-											.face:
+											.FacePreset:
 											{
 												var thresholdHuman = ivaModule
 													.GetPresetValue(i.Preset,
@@ -194,11 +194,11 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels
 												presetVm =
 													new FacePresetViewModel(
 														preset: i,
-														detectThreshold:
+														thresholdDetect:
 														thresholdHuman,
-														malethreshold:
+														thresholdMale:
 														thresholdMale,
-														femaleThreshold:
+														thresholdFemale:
 														thresholdFemale,
 														selectProfileCommand:
 														SelectProfileCommand,
@@ -206,7 +206,7 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels
 											}
 											break;
 										case Ixnotro.Common.Models.PresetTypes
-											.digiclass:
+											.AiPreset:
 											{
 												// For digiclass, index 1 is read as human, index 0
 												// as fish and index 2 as vehicle. GetPresets writes
@@ -236,7 +236,7 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels
 											}
 											break;
 										case Ixnotro.Common.Models.PresetTypes
-											.overhead:
+											.AiPeoplePreset:
 											{
 												var thresholdHuman = ivaModule
 													.GetPresetValue(i.Preset,
@@ -273,7 +273,7 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels
 
 									return presetVm;
 								},
-								errFunc: (e) =>
+								OnError: (e) =>
 								{
 									e.Log();
 								}));
@@ -282,7 +282,7 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels
 						SelectProfileCommand?
 							.Execute(parameter: ActiveProfile);
 					},
-					errFunc: (e) =>
+					OnError: (e) =>
 					{
 						e.Log();
 					});
@@ -293,14 +293,14 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels
 					// Clears the selection on every profile before marking the chosen one, so at
 					// most one stays selected. A null parameter leaves none selected.
 					Profiles.ForEach(
-						pr => pr.Select(value: false),
+						pr => pr.Select(selected: false),
 						(e) =>
 						{
 							e.Log();
 						});
-					p?.Select(value: true);
+					p?.Select(selected: true);
 				},
-				errFunc: (e) =>
+				OnError: (e) =>
 				{
 					e.Log();
 				});
@@ -450,7 +450,7 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.ViewModels
 
 						return newPreset;
 					},
-					errFunc: (e) =>
+					OnError: (e) =>
 					{
 						e.Log();
 					})

@@ -10,7 +10,6 @@ using Ixnotro.Core.Configs.PlayBack;
 using static Player.Results.ChannelInfoSettingsViewModel;
 using System.Reactive.Linq;
 using Ixnotro.Common.Types;
-using Ixnotro.Core.Interfaces.ConfigProvider;
 using Player.Pipe.Dialogs.ChannelInfoSettings.Models;
 using Ixnotro.Common.Utils.DevicesManagement;
 using Ixnotro.Common.Utils;
@@ -120,19 +119,19 @@ internal class ChannelInfoSettingsViewModel : DependencyObject
 
     private PlaybackConfigModelViewModel GetPlaybackViewModelInternal(ManualPlaybackConfigModel model, IObservable<string?> observeStreamUri)
     {
-        return new ManualPlaybackConfigModelViewModel(CameraTypes.Default, model);
+        return new ManualPlaybackConfigModelViewModel(CameraTypes.Manual, model);
     }
     private PlaybackConfigModelViewModel GetPlaybackViewModelInternal(ManualPatternPlaybackConfigModel model, IObservable<string?> observeStreamUri)
     {
-        return new ManualPatternPlaybackConfigModelViewModel(CameraTypes.IpPattern, model);
+        return new ManualPatternPlaybackConfigModelViewModel(CameraTypes.ManualPattern, model);
     }
     private PlaybackConfigModelViewModel GetPlaybackViewModelInternal(OnvifPlaybackConfigModel model, IObservable<string?> observeStreamUri)
     {
-        return new OnvifPlaybackConfigModelViewModel(CameraTypes.IpCameraAndRecorder, model, observeStreamUri);
+        return new OnvifPlaybackConfigModelViewModel(CameraTypes.Onvif, model, observeStreamUri);
     }
     private PlaybackConfigModelViewModel GetPlaybackViewModelInternal(WebCamPlaybackConfigModel model, IObservable<string?> observeStreamUri)
     {
-        return new WebCamPlaybackConfigModelViewModel(CameraTypes.WebCam, model);
+        return new WebCamPlaybackConfigModelViewModel(CameraTypes.Webcam, model);
     }
 }
 internal class WebChannelInfoSettingsViewModel : ChannelInfoSettingsViewModel

@@ -126,7 +126,7 @@ internal class NetworkStreamingPlaybackViewModel : DependencyObject
                 StreamUDP = true;
                 break;
 
-            case StreamTypes.UDPMulticast:
+            case StreamTypes.UDP_MULTICAST:
                 StreamUDPMulticast = true;
                 break;
 
@@ -162,7 +162,7 @@ internal class NetworkStreamingPlaybackViewModel : DependencyObject
 
         if (StreamUDPMulticast)
         {
-            return StreamTypes.UDPMulticast;
+            return StreamTypes.UDP_MULTICAST;
         }
 
         return StreamTypes.Auto;
@@ -179,6 +179,6 @@ internal class NetworkStreamingPlaybackViewModel : DependencyObject
             return StreamFormates.MJPEG;
         }
 
-        return StreamFormates.Undefined;
+        return StreamFormates.Auto;
     }
 }

@@ -63,7 +63,7 @@ internal class WebCamPlaybackConfigModelViewModel : PlaybackConfigModelViewModel
             name,
             StreamTypes.Auto,
             resolution,
-            StreamFormates.Undefined,
+            StreamFormates.Auto,
             IsHardware,
             FramesToSkip,
             Disable);

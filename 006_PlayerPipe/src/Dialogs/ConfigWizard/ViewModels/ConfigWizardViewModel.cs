@@ -11,7 +11,6 @@ using System.Windows;
 using UtilsWpf;
 using VAnalytics.CYVIVIA;
 using VAnalytics.CYVIVIA.Model;
-using VAnalytics.CYVIVIA.Model.Rules;
 using Result = Player.Results.ConfigWizardViewModel.Result;
 
 namespace Player.Pipe.Dialogs.ConfigWizard.ViewModels

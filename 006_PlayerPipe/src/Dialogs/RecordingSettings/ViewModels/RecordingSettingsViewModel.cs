@@ -1,7 +1,6 @@
 using Ixnotro.Core.Configs;
 using Ixnotro.Common.Configs;
 using Ixnotro.Common.Types;
-using Ixnotro.Common.Types.UI;
 using System.Reactive.Subjects;
 using System.Windows;
 using System.Windows.Controls;
@@ -15,7 +14,6 @@ using UtilsWpf;
 using UtilsDisposables;
 using UtilsCommon;
 using System.Collections.Generic;
-using Player.Pipe.UI.Views.RecordingSettings;
 using System.Linq;
 using Player.Results;
 
@@ -214,27 +212,27 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
       // NoRecording and any other status fall through with valid still true, so they always pass.
       switch (conf.RecConf.Status)
       {
-        case ERecordingStatuses.PermanentRecording:
+        case ERecordingStatuses.Permanent:
           // Bitrate must be 100..20000 and fps 1..40 inclusive. For example, a bitrate of 99 or an
           // fps of 41 fails.
           valid = (conf.RecConf.Bitrate >= 100) && conf.RecConf.Bitrate <= 20000;
           valid = valid && (conf.RecConf.Fps >= 1) && conf.RecConf.Fps <= 40;
           break;
-        case ERecordingStatuses.ScheduledRecording:
+        case ERecordingStatuses.OnSchedule:
           valid = (conf.RecConf.Bitrate >= 100) && conf.RecConf.Bitrate <= 20000;
           valid = valid && (conf.RecConf.Fps >= 1) && conf.RecConf.Fps <= 40;
           // At least one weekday must have a non-empty interval. A schedule with every slot off is
           // rejected.
           valid = valid && conf.RecConf.TimeIntervals.Any(i => i.Interval.Length > 0);
           break;
-        case ERecordingStatuses.LongEventsRecording:
+        case ERecordingStatuses.OnEventsLong:
           valid = (conf.RecConf.Bitrate >= 100) && conf.RecConf.Bitrate <= 20000;
           valid = valid && (conf.RecConf.Fps >= 1) && conf.RecConf.Fps <= 40;
           valid = valid && conf.RecConf.TimeIntervals.Any(i => i.Interval.Length > 0);
           // Long-event recording also needs at least one start/stop pair.
           valid = valid && (conf.RecConf.LongEventPairs != null && conf.RecConf.LongEventPairs.Length > 0); 
           break;
-        case ERecordingStatuses.SingleEventsRecording:
+        case ERecordingStatuses.OnEventsSingle:
           valid = (conf.RecConf.Bitrate >= 100) && conf.RecConf.Bitrate <= 20000;
           valid = valid && (conf.RecConf.Fps >= 1) && conf.RecConf.Fps <= 40;
           // The schedule is required only when timed recording is switched on for single events.
@@ -262,13 +260,13 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
           case NoRecordingState noRecM:
             noRecM.StorageModel.ArchiveSize = storConf.VideoArchiveSize;
             noRecM.StorageModel.ChunkSize = conf.ChunkSize;
-            if (conf.Status == ERecordingStatuses.NoRecording) SelectedState = state;
+            if (conf.Status == ERecordingStatuses.Disabled) SelectedState = state;
             break;
 
           case PermanentRecording perRecM:
             perRecM.EncodingModel.Bitrate = conf.Bitrate;
             perRecM.EncodingModel.Fps = conf.Fps;
-            if (conf.Status == ERecordingStatuses.PermanentRecording) SelectedState = state;
+            if (conf.Status == ERecordingStatuses.Permanent) SelectedState = state;
             break;
 
           case ScheduledRecording schRecM:
@@ -278,17 +276,17 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
             {
               it.vmodel.EnabledTime.ForEach(i => i.Enabled = it.cmodel.Interval.Any(ci => ci == i.From));
             }, e => Loggers.LoggerEx.Log(e));
-            if (conf.Status == ERecordingStatuses.ScheduledRecording) SelectedState = state;
+            if (conf.Status == ERecordingStatuses.OnSchedule) SelectedState = state;
             break;
 
           case RecordingOnEvents recOnEv:
             // The two flags are kept mutually exclusive. Any status other than
             // SingleEventsRecording leaves long events selected.
-            recOnEv.IsSingleEvents = conf.Status == ERecordingStatuses.SingleEventsRecording;
+            recOnEv.IsSingleEvents = conf.Status == ERecordingStatuses.OnEventsSingle;
             recOnEv.IsLongEvents = !recOnEv.IsSingleEvents;
             // Only one event list is loaded. The list for the other event mode keeps its previous
             // contents.
-            if (conf.Status == ERecordingStatuses.LongEventsRecording)
+            if (conf.Status == ERecordingStatuses.OnEventsLong)
               recOnEv.UpdateLongEventTypes(conf.LongEventPairs);
             else
               recOnEv.UpdateSingleEventTypes(conf.SingleEventTypes);
@@ -302,7 +300,7 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
             recOnEv.NewRecordingOnSingleEvent = conf.NewRecordOnSingleEvent;
 
             // Both event statuses map to the single RecordingOnEvents state.
-            if (conf.Status == ERecordingStatuses.LongEventsRecording || conf.Status == ERecordingStatuses.SingleEventsRecording)
+            if (conf.Status == ERecordingStatuses.OnEventsLong || conf.Status == ERecordingStatuses.OnEventsSingle)
               SelectedState = state;
 
             break;
@@ -338,7 +336,7 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
           initial.FileFormat,
           initial.SingleEventTypes.ToArray(),
           initial.LongEventPairs.ToArray(),
-          ERecordingStatuses.NoRecording,
+          ERecordingStatuses.Disabled,
           initial.TimeIntervals.ToArray(),
           initial.Origin,
           initial.NewRecordOnSingleEvent,
@@ -365,7 +363,7 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
           initial.FileFormat,
           initial.SingleEventTypes.ToArray(),
           initial.LongEventPairs.ToArray(),
-          ERecordingStatuses.PermanentRecording,
+          ERecordingStatuses.Permanent,
           initial.TimeIntervals.ToArray(),
           initial.Origin,
           initial.NewRecordOnSingleEvent,
@@ -388,7 +386,7 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
           initial.FileFormat,
           initial.SingleEventTypes.ToArray(),
           initial.LongEventPairs.ToArray(),
-          ERecordingStatuses.ScheduledRecording,
+          ERecordingStatuses.OnSchedule,
           data.ScheduleModel.DaysCollection.Select(it => new WeekDayInterval
           {
             Day = it.Day,
@@ -412,7 +410,7 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
     {
       // The status follows the single/long toggle. The list for the inactive mode is written as
       // empty, so it is cleared on save.
-      var status = data.IsSingleEvents ? ERecordingStatuses.SingleEventsRecording : ERecordingStatuses.LongEventsRecording;
+      var status = data.IsSingleEvents ? ERecordingStatuses.OnEventsSingle : ERecordingStatuses.OnEventsLong;
 
       var getSingleEvents = data.IsSingleEvents
                             ? data.SingleEventTypes.Where(i => i.Enabled).Select(i => i.Type).ToArray()

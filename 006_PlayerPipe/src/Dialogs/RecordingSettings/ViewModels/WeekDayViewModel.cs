@@ -4,7 +4,6 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
     using System.Windows;
     using System.Windows.Input;
     using Ixnotro.Common.Types;
-    using Common;
     using UtilsCommon;
     using UtilsWpf;
 

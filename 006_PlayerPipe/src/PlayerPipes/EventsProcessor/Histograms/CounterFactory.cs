@@ -15,17 +15,17 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
         private static readonly Dictionary<PresetTypes,Func<Guid, CounterHistogram>> _map = new Dictionary<PresetTypes, Func<Guid, CounterHistogram>>
         {
             { PresetTypes.None,(Guid id)=>new CounterHistogram(id) },
-            { PresetTypes.AI,  (Guid id)=>new AiPresetCounter(id) },
-            { PresetTypes.AIOverhead,  (Guid id)=>new AiOverheadPresetCounter(id) },
-            { PresetTypes.FACE, (Guid id)=>new FacePresetCounter(id) },
+            { PresetTypes.AiPreset,  (Guid id)=>new AiPresetCounter(id) },
+            { PresetTypes.AiPeoplePreset,  (Guid id)=>new AiOverheadPresetCounter(id) },
+            { PresetTypes.FacePreset, (Guid id)=>new FacePresetCounter(id) },
         };
 
         private static readonly Dictionary<PresetTypes,Func<CommonLiveTime>> _liveTymeMap= new Dictionary<PresetTypes, Func<CommonLiveTime>>
         {
             { PresetTypes.None, ()=>new CommonLiveTime() },
-            { PresetTypes.AI,   ()=>new AiLiveTime() },
-            { PresetTypes.AIOverhead,   ()=>new AiOverheadLiveTime() },
-            { PresetTypes.FACE, ()=>new FaceLiveTime() },
+            { PresetTypes.AiPreset,   ()=>new AiLiveTime() },
+            { PresetTypes.AiPeoplePreset,   ()=>new AiOverheadLiveTime() },
+            { PresetTypes.FacePreset, ()=>new FaceLiveTime() },
         };
 
         /// <summary>

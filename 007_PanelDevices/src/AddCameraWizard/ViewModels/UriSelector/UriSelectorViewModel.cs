@@ -4,8 +4,6 @@ using System.Reactive.Linq;
 using System.Windows;
 using Ixnotro.Common.Types;
 using Ixnotro.Common.Utils.CameraWizard;
-using DiscoveryProxy.TypesProxy;
-using DiscoveryTypesContract;
 using Loggers;
 using UtilsCommon;
 using UtilsDisposables;

@@ -10,8 +10,8 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
     {
         public AiLiveTime()
         {
-            _liveTimes.Add(CounterType.Ai, new LiveTimeData(CounterType.Ai, new AiFilterCriteria()));
-            _liveTimes.Add(CounterType.Movement, new LiveTimeData(CounterType.Movement, new AiFilterCriteria()));
+            _liveTimes.Add(CounterType.AiPedestrian, new LiveTimeData(CounterType.AiPedestrian, new AiFilterCriteria()));
+            _liveTimes.Add(CounterType.AiVehicle, new LiveTimeData(CounterType.AiVehicle, new AiFilterCriteria()));
             _liveTimes.Add(CounterType.Unknown, new LiveTimeData(CounterType.Unknown, new AiFilterCriteria()));
         }
 
@@ -19,8 +19,8 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
         {
             var result = base.GenModel(histModel);
             // These calls must run after base.GenModel so that the Common lifetime is set first.
-            GenFor(CounterType.Ai, result);
-            GenFor(CounterType.Movement, result);
+            GenFor(CounterType.AiPedestrian, result);
+            GenFor(CounterType.AiVehicle, result);
             GenFor(CounterType.Unknown, result);
             return result;
         }

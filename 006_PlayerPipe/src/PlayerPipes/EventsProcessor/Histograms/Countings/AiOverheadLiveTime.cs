@@ -10,7 +10,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
     {
         public AiOverheadLiveTime()
         {
-            _liveTimes.Add(CounterType.Ai, new LiveTimeData(CounterType.Ai, new AiOverheadFilterCriteria()));
+            _liveTimes.Add(CounterType.AiPedestrian, new LiveTimeData(CounterType.AiPedestrian, new AiOverheadFilterCriteria()));
             _liveTimes.Add(CounterType.Unknown, new LiveTimeData(CounterType.Unknown, new AiOverheadFilterCriteria()));
         }
 
@@ -18,7 +18,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
         {
             var result = base.GenModel(histModel);
             // GenFor leaves a lifetime unattached when no typed histogram has that ObjectType.
-            GenFor(CounterType.Ai, result);
+            GenFor(CounterType.AiPedestrian, result);
             GenFor(CounterType.Unknown, result);
             return result;
         }

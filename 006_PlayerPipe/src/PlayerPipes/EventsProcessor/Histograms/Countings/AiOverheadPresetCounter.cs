@@ -3,7 +3,6 @@ using System.Linq;
 
 using Loggers;
 using Ixnotro.Common.Models;
-using Player.Contracts.HistogramsAndCountingsModel;
 
 namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
 {
@@ -14,7 +13,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
     {
         public AiOverheadPresetCounter(Guid id) : base(id)
         {
-            _counters.Add(CounterType.Ai, new CounterData(CounterType.Ai, new AiOverheadFilterCriteria()));
+            _counters.Add(CounterType.AiPedestrian, new CounterData(CounterType.AiPedestrian, new AiOverheadFilterCriteria()));
         }
 
         internal override HistogramModelData GenModel()

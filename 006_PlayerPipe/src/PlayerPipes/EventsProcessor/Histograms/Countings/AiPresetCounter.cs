@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Ixnotro.Common.Models;
 using Loggers;
-using Player.Contracts.HistogramsAndCountingsModel;
 
 namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
 {
@@ -14,8 +13,8 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
     {
         public AiPresetCounter(Guid id) : base(id)
         {
-            _counters.Add(CounterType.Ai, new CounterData(CounterType.Ai, new AiFilterCriteria()));
-            _counters.Add(CounterType.Movement, new CounterData(CounterType.Movement, new AiFilterCriteria()));
+            _counters.Add(CounterType.AiPedestrian, new CounterData(CounterType.AiPedestrian, new AiFilterCriteria()));
+            _counters.Add(CounterType.AiVehicle, new CounterData(CounterType.AiVehicle, new AiFilterCriteria()));
 
             LoggerEx.LogDebug1($"Ai preset counters    count:{_counters.Count}");
         }

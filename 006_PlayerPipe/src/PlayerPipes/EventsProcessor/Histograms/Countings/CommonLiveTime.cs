@@ -4,7 +4,6 @@ using System.Linq;
 using Loggers;
 using UtilsCommon;
 using Ixnotro.Common.Models;
-using Player.Contracts.HistogramsAndCountingsModel;
 
 namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
 {

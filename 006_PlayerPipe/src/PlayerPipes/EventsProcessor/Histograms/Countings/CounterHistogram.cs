@@ -5,7 +5,6 @@ using System.Linq;
 using Ixnotro.Common.Models;
 using UtilsCommon;
 using Loggers;
-using Player.Contracts.HistogramsAndCountingsModel;
 
 namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
 {

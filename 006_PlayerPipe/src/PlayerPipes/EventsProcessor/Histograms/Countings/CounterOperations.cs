@@ -68,9 +68,9 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
 
             return new ConcurrentDictionary<CounterType, EventModel[]>()
             {
-                [CounterType.PersonsAI] = enter_all.Where(i => i.Origin == OriginsModels.Human).ToArray(),
-                [CounterType.DogsAI] = enter_all.Where(i => i.Origin == OriginsModels.Dog).ToArray(),
-                [CounterType.CommonAI] = enter_all.Where(i => i.Origin == OriginsModels.None).ToArray(),
+                [CounterType.AiPedestrian] = enter_all.Where(i => i.Origin == OriginsModels.Pedestrian).ToArray(),
+                [CounterType.AiVehicle] = enter_all.Where(i => i.Origin == OriginsModels.Vehicle).ToArray(),
+                [CounterType.Unknown] = enter_all.Where(i => i.Origin == OriginsModels.Unknown).ToArray(),
             };
         }
 
@@ -92,8 +92,8 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
 
             return new ConcurrentDictionary<CounterType, EventModel[]>()
             {
-                [CounterType.DogsAI] = enter_all.Where(i => i.Origin == OriginsModels.Dog).ToArray(),
-                [CounterType.CommonAI] = enter_all.Where(i => i.Origin == OriginsModels.None).ToArray(),
+                [CounterType.AiVehicle] = enter_all.Where(i => i.Origin == OriginsModels.Vehicle).ToArray(),
+                [CounterType.Unknown] = enter_all.Where(i => i.Origin == OriginsModels.Unknown).ToArray(),
             };
         }
 
@@ -113,9 +113,9 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
             // than ||.
             return new ConcurrentDictionary<CounterType, EventModel[]>()
             {
-                [CounterType.WomenAI] = enter_all.Where(i => i.Origin == OriginsModels.Face && i.Gender== GenderModels.Women).ToArray(),
-                [CounterType.MenAI] = enter_all.Where(i => i.Origin == OriginsModels.Face && i.Gender == GenderModels.Men).ToArray(),
-                [CounterType.CommonAI] = enter_all.Where(i => i.Origin == OriginsModels.None || i.Origin == OriginsModels.Face && i.Gender == GenderModels.None).ToArray(),
+                [CounterType.FaceFemale] = enter_all.Where(i => i.Origin == OriginsModels.Face && i.Gender== GenderModels.Female).ToArray(),
+                [CounterType.FaceMale] = enter_all.Where(i => i.Origin == OriginsModels.Face && i.Gender == GenderModels.Male).ToArray(),
+                [CounterType.Unknown] = enter_all.Where(i => i.Origin == OriginsModels.Unknown || i.Origin == OriginsModels.Face && i.Gender == GenderModels.Unknown).ToArray(),
             };
         }
 

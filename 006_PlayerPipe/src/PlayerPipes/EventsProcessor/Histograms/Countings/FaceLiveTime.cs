@@ -1,6 +1,5 @@
 using Loggers;
 using Ixnotro.Common.Models;
-using Player.Contracts.HistogramsAndCountingsModel;
 
 namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
 {
@@ -12,8 +11,8 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
     {
         public FaceLiveTime()
         {
-            _liveTimes.Add(CounterType.Male, new LiveTimeData(CounterType.Male, new FaceCriteria()));
-            _liveTimes.Add(CounterType.Female, new LiveTimeData(CounterType.Female, new FaceCriteria()));
+            _liveTimes.Add(CounterType.FaceMale, new LiveTimeData(CounterType.FaceMale, new FaceCriteria()));
+            _liveTimes.Add(CounterType.FaceFemale, new LiveTimeData(CounterType.FaceFemale, new FaceCriteria()));
             _liveTimes.Add(CounterType.Unknown, new LiveTimeData(CounterType.Unknown, new FaceCriteria()));
         }
 
@@ -22,8 +21,8 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
             var result = base.GenModel(histModel);
             // The order of these calls does not matter, because each one writes a different typed
             // histogram.
-            GenFor(CounterType.Male, result);
-            GenFor(CounterType.Female, result);
+            GenFor(CounterType.FaceMale, result);
+            GenFor(CounterType.FaceFemale, result);
             GenFor(CounterType.Unknown, result);
             return result;
         }

@@ -3,7 +3,6 @@ using System.Linq;
 
 using Loggers;
 using Ixnotro.Common.Models;
-using Player.Contracts.HistogramsAndCountingsModel;
 
 namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
 {
@@ -15,8 +14,8 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
     {
         public FacePresetCounter(Guid id) : base(id)
         {
-            _counters.Add(CounterType.Female, new CounterData(CounterType.Female, new FaceCriteria()));
-            _counters.Add(CounterType.Male, new CounterData(CounterType.Male, new FaceCriteria()));
+            _counters.Add(CounterType.FaceFemale, new CounterData(CounterType.FaceFemale, new FaceCriteria()));
+            _counters.Add(CounterType.FaceMale, new CounterData(CounterType.FaceMale, new FaceCriteria()));
             _counters.Add(CounterType.Unknown, new CounterData(CounterType.Unknown, new FaceCriteria()));
 
             LoggerEx.Log($"Face preset counters    count:{_counters.Count}", "");

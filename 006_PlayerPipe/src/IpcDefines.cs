@@ -1,0 +1,1 @@
+global using PlayerTypeIpc = Ixnotro.Resources.Defines.PlayerType;

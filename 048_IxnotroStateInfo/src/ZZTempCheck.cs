@@ -1,0 +1,1 @@
+namespace DravoDor { static class ResourceManager { public static void InitResource() { } } }

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reactive.Linq;
+using Ixnotro.Common.Configs;
+using Ixnotro.Common.Models;
+using Ixnotro.Common.Types;
+using Ixnotro.Core.Configs;
+using Ixnotro.Core.Configs.PlayBack;
+using Ixnotro.Storage.Configs;
+using Ixnotro.Tests.Foundation;
+using Xunit;
+
+namespace Ixnotro.Tests.Configs
+{
+    public class ChannelConfigTests
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+        internal static CoreChannelConfigModel Channel(string id, string name) => new CoreChannelConfigModel(id, name, DateTime.UtcNow, CameraTypes.Manual,
+            new ManualPlaybackConfigModel("rtsp://127.0.0.1:8554/live", new Credentials { UserName = "u", Password = "p" },
+                Resolutions.p720, StreamTypes.Unknown, StreamFormates.Auto, false, 5, 0, false),
+            new AnalyticsConfigModel(true), true, 0, false, true, false);
+
+        [Fact]
+        public void CoreAndChannelConfigsAreWrittenReadBackAndDiskChangesReachObservers()
+        {
+            var root = TestDirs.New();
+            EnvironmentConfig.InitConfig(root);
+            using var core = CoreConfigManager.Get();
+            core.CreateIfEmpty();
+            core.SetLocationName("Lab");
+            Assert.Equal("Lab", core.ObserveConfig.Select(p => p.Current.LocationName).Where(n => n == "Lab").FirstAsync().Timeout(Wait).Wait());
+
+            var id = Guid.NewGuid().ToString();
+            ChannelConfigManager.Create(id, Channel(id, "Cam1"));
+            Assert.True(File.Exists(Path.Combine(root, "Configs", "CoreConfig", id, "Config.xml")));
+            Assert.DoesNotContain(">p<", File.ReadAllText(Path.Combine(root, "Configs", "CoreConfig", id, "Config.xml")));
+            Assert.Contains(id, core.ObserveChannels.Where(c => c.Contains(id)).FirstAsync().Timeout(Wait).Wait());
+
+            using var chan = ChannelConfigManager.Get(id);
+            var first = chan.ObserveConfig.FirstAsync().Timeout(Wait).Wait().Current;
+            Assert.Equal("Cam1", first.Name);
+            Assert.Equal("p", first.Playback.Credential.Password);
+
+            ChannelConfigManager.Create(id, Channel(id, "Renamed"));
+            var changed = chan.ObserveConfig.Where(p => p.Current.Name == "Renamed").FirstAsync().Timeout(Wait).Wait();
+            Assert.Equal("Cam1", changed.Previous.Name);
+        }
+
+        [Fact]
+        public void StoragePathsComeFromTheDataFolderAndChannel()
+        {
+            var root = TestDirs.New();
+            EnvironmentConfig.InitConfig(root);
+            using var storage = StorageConfigManager.Get();
+            var conf = storage.ObserveConfig.FirstAsync().Timeout(Wait).Wait().Current;
+
+            var data = Path.Combine(root, "Data", "StorageData");
+            Assert.Equal(Path.Combine(data, "Recording"), conf.RecordingPath);
+            Assert.Equal(Path.Combine(data, "Snapshot"), conf.SnapshotPath);
+            Assert.Equal(Path.Combine(data, "Database"), conf.DataBasePath);
+            Assert.Equal(Path.Combine(data, "Snapshot", "cam1"), StorageConfigManager.GetSnapshotPath(conf, "cam1"));
+            Assert.True(Directory.Exists(StorageConfigManager.GetRecordingsPath(conf, "cam1")));
+
+            using var chan = ChannelStorageConfigManager.Get("cam1", new ServiceResources.ServiceResources());
+            var chanConf = chan.ObserveConfig.FirstAsync().Timeout(Wait).Wait().Current;
+            Assert.Null(chanConf.VideoArchivePath);
+            Assert.Equal(1500, chanConf.VideoArchiveSize);
+            Assert.Equal(Enum.GetValues(typeof(EventTypeModels)).Length, chanConf.EventsTypesToStore.Length);
+        }
+    }
+}
