@@ -93,7 +93,7 @@ namespace PanelDevices
                 Credential = info.Credentials,
                 ReducedResolution = Resolutions.HighResolution,
                 StreamType = dev.StreamType,
-                StreamFormat = StreamFormates.RTSP,
+                StreamFormat = StreamFormates.Auto,
                 IsHardWare = true,
                 NoSignalTimeout = noSignalTimeout,
             };
@@ -176,7 +176,7 @@ namespace PanelDevices
                         Credential = patternData.Credentials,
                         ReducedResolution = Resolutions.HighResolution,
                         StreamType = dev.StreamType,
-                        StreamFormat = StreamFormates.RTSP,
+                        StreamFormat = StreamFormates.Auto,
                         IsHardWare = true,
                         NoSignalTimeout = noSignalTimeout,
                         FramesToSkip = 0
@@ -209,7 +209,7 @@ namespace PanelDevices
                         Credential = playback.Credentials,
                         ReducedResolution = Resolutions.HighResolution,
                         StreamType = dev.StreamType,
-                        StreamFormat = StreamFormates.RTSP,
+                        StreamFormat = StreamFormates.Auto,
                         IsHardWare = true,
                         NoSignalTimeout = noSignalTimeout
 

@@ -66,7 +66,10 @@ namespace Updater
                 h => client.DownloadFileCompleted += h,
                 h => client.DownloadFileCompleted -= h).Subscribe(it =>
             {
-                subjUpd.OnCompleted();
+                if (it.EventArgs.Error != null)
+                    subjUpd.OnError(it.EventArgs.Error);
+                else
+                    subjUpd.OnCompleted();
             }, exception => exception.Log(), disp);
             
             client.DownloadFileAsync(new Uri(uri), tempPath);

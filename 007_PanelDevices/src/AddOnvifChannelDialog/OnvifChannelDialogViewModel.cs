@@ -8,6 +8,7 @@ using DiscoveryManagerContract;
 using Ixnotro.Common.Types;
 using Loggers;
 using UtilsCommon;
+using UtilsDisposables;
 using UtilsWpf;
 using Result = PanelDevices.Results.OnvifChannelDialogViewModel.Result;
 

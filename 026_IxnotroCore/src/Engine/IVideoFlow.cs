@@ -10,6 +10,8 @@ namespace Ixnotro.Core.Engine
     {
         IObservable<Unit> ObserveInit { get; }
 
+        PipeProcessState ProcessState { get; }
+
         void Restart();
         
         void StartPipe();

@@ -653,6 +653,10 @@ namespace Ixnotro.Core.Engine
 
             }, e => Loggers.LoggerEx.Log(e));
 
+            // With no channels there is nothing to wait for.
+            if (!_videoChannels.Any())
+                return Observable.Return(true);
+
             // The set of channels is captured when this is called, so channels added afterwards
             // are not awaited.
             return _videoChannels.Select(i => i.Channel.ObserveShutdownReady)

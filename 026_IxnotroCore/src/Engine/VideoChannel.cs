@@ -44,7 +44,7 @@ namespace Ixnotro.Core.Engine
         private readonly ISubject<IObservable<PlayerServiceResult.Result>> _subjChannelResult =
             new ReplaySubject<IObservable<PlayerServiceResult.Result>>(1);
 
-        private readonly ISubject<bool> _subjShutdownReady = new Subject<bool>();
+        private readonly ISubject<bool> _subjShutdownReady = new ReplaySubject<bool>(1);
 
         /// <summary>
         /// Concat over the single ready signal: the player state is only observed after the IPC is
@@ -640,6 +640,13 @@ namespace Ixnotro.Core.Engine
 
         public void PrepareToShutdown()
         {
+            // Without a running player nobody would answer, so the channel is ready at once.
+            if (_pipeFlow.ProcessState == PipeProcessState.NotRunning)
+            {
+                _subjShutdownReady.OnNext(true);
+                return;
+            }
+
             _playerIpcServer.SendPrepateToShutdown(true);
         }
 

@@ -51,6 +51,28 @@ namespace Ixnotro.Core.Engine
 
         private readonly   StateManager _stateManager;
 
+        private int _procId;
+
+        /// <summary>
+        /// Running while the player process launched last is alive.
+        /// </summary>
+        public PipeProcessState ProcessState
+        {
+            get
+            {
+                try
+                {
+                    return _procId != 0 && !Process.GetProcessById(_procId).HasExited
+                        ? PipeProcessState.Running
+                        : PipeProcessState.NotRunning;
+                }
+                catch
+                {
+                    return PipeProcessState.NotRunning;
+                }
+            }
+        }
+
         public VideoPipeFlow(Id<ICoreChannelConfigModel> id, IScheduler syncCtx
             , IObservable<SessionChangeReason> obsSessions, bool dontRestart
             , StateManager stateManager)
@@ -107,7 +129,9 @@ namespace Ixnotro.Core.Engine
             try
             {
                 _processDisposable.Disposable = null;
+                _procId = 0;
                 var dat = CreatePlayerPipe();
+                _procId = dat.ProcId;
                 var disp = StartWatch(dat.ProcId);
 
                 _processDisposable.Disposable = Disposable.Create(() =>

@@ -85,7 +85,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 			LoggerEx.LogDebug1($"RECORDING =>  ------------- {perm}            state:{stat}");
 
 			// Scheduled recording needs bit 25 of the permission mask and event modes need bit 24;
-			// Permanent needs no bit. Any mode whose bit is missing falls back to None, so a
+			// Permanent needs no bit. Any mode whose bit is missing falls back to Disabled, so a
 			// denied mode records nothing instead of failing.
 			if (stat == ERecordingStatuses.OnSchedule && (perm & (1 << 25)) > 0)
 			{

@@ -12,6 +12,7 @@ using PanelDevices.AddCameraWizard.ViewModels.UriSelector;
 using PanelDevices.Config;
 using Loggers;
 using UtilsCommon;
+using UtilsDisposables;
 using UtilsWpf;
 using Result = PanelDevices.Results.WizardAutoViewModel.Result;
 

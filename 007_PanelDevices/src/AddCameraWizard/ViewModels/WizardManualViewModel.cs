@@ -6,6 +6,7 @@ using PanelDevices.Config;
 using Garlebex.NetworkUtilities;
 using Loggers;
 using UtilsCommon;
+using UtilsDisposables;
 using UtilsWpf;
 using Result = PanelDevices.Results.WizardManualViewModel.Result;
 

@@ -49,14 +49,15 @@ namespace Ixnotro.Storage.Ui.Statistics.ViewModels.FilterViewModels
 		{
 			SelectedOrigin = Origins.FirstOrDefault(it => it.Id == _storedOrigin);
 
-			// "All" expands to a fixed list of three origins rather than every enum value.
+			// "All" expands to every origin.
 			var setOriginSubscription = SetOriginCommand
 				.Select(it => it.Id == -1 
 						? new[]
 						{
-							OriginsModels.Normal,
-							OriginsModels.None,
-							OriginsModels.Test
+							OriginsModels.Unknown,
+							OriginsModels.Vehicle,
+							OriginsModels.Pedestrian,
+							OriginsModels.Face
 						}
 						: new[] { (OriginsModels)it.Id },
 					e => e.Log());

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Windows;
@@ -42,6 +43,24 @@ namespace Ixnotro.Storage.Ui.Statistics.ViewModels.FilterViewModels
         public FilterOriginViewModel FilterOriginViewModel { get; }
         public FilterQuickViewModel FilterQuickViewModel { get; }
         public FilterCustomViewModel FilterCustomViewModel { get; }
+
+        public StatisticsFilterViewModel(IObservable<RuleModel[]> observeRules)
+        {
+            FilterSourceViewModel = new FilterSourceViewModel(observeRules);
+            FilterOriginViewModel = new FilterOriginViewModel();
+            FilterQuickViewModel = new FilterQuickViewModel();
+            FilterCustomViewModel = new FilterCustomViewModel();
+
+            // The first query, sent with the source defaults, covers the range the custom panel
+            // shows, for every origin (an empty origin list filters nothing out).
+            FilterModel = new StatisticsFiltersModel
+            {
+                SourceData = new Dictionary<Guid, int[]>(),
+                Origins = new OriginsModels[0],
+                From = FilterCustomViewModel.From.ToUniversalTime(),
+                To = FilterCustomViewModel.To.ToUniversalTime()
+            };
+        }
 
         public IObservable<Result> Start()
         {

@@ -62,7 +62,7 @@ internal static class StorageMaps
             RuleTypesModels.Zone, ERuleType.Zone
         },
         {
-            RuleTypesModels.Line, ERuleType.Line
+            RuleTypesModels.Tripwire, ERuleType.Line
         },
     };
 

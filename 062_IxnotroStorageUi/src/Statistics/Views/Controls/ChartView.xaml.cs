@@ -68,7 +68,7 @@ public partial class ChartView : UserControl
                 shortTime =
                     CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern;
                 break;
-            case GranularityTypesModel.Halfday:
+            case GranularityTypesModel.Month:
             case GranularityTypesModel.Day:
                 shortTime =
                     CultureInfo.CurrentCulture.DateTimeFormat.MonthDayPattern;

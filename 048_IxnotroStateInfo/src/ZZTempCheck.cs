@@ -1,1 +1,0 @@
-namespace DravoDor { static class ResourceManager { public static void InitResource() { } } }
