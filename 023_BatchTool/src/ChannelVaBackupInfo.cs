@@ -45,7 +45,7 @@ namespace BatchTool
             try
             {
                 // A missing file fails validation because it is not checked for existence first.
-                new FileInfo(Config).Deserialize_unsave<PlayerPipes.AnalyticsProcessors.VaExtensions>();
+                new FileInfo(Config).Deserialize_unsave<Player.Pipe.PlayerPipes.AnalyticsProcessors.VaExtensions>();
             }
             catch (Exception)
             {

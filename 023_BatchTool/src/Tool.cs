@@ -1,7 +1,6 @@
 using BrandContract;
 using Ixnotro.Communication.Config;
 using Ixnotro.Core.Configs;
-using Ixnotro.Core.Configs.Analytics;
 using Ixnotro.Storage.Configs;
 using DravoDor.Configs.PanelServiceChannelsConfig;
 using PanelDevices.Config;

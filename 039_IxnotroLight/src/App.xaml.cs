@@ -21,10 +21,8 @@ using DravoDor.Windows;
 using DravoDor.Windows.Presenters;
 using DravoDor.Config;
 using ValvoNia.Interfaces;
-using Logger;
 using Loggers;
 using Microsoft.Win32;
-using Notify.Service.Contract;
 using Notify.Service.IPC;
 using PerChannelDialog;
 using System;
@@ -417,7 +415,7 @@ namespace Ixnotro.Light
                         var presenter = new LicenseDialogPresenter(licenseManager, validationManager);
 
                         var videoArchiveModuleContext = new VideoArchiveModuleContext(syncCtxScheduler, serviceRes);
-                        var modulesDisposable = disp.AddNew(new ModulesDialogsContainer(engineProxy, new ModuleContext[] { videoArchiveModuleContext }));
+                        var modulesDisposable = disp.AddNew(new ModulesDialogsContainer(engineProxy, new ModuleContext[] { videoArchiveModuleContext, new Ixnotro.Storage.Ui.Statistics.StatisticsModuleContext(syncCtxScheduler) }));
 
                         var storageProvider = disp.AddNew(new StorageProviderProxy(_brandId));
 

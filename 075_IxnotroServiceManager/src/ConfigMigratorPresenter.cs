@@ -4,16 +4,13 @@ using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows;
-using Ixnotro.Common.ConfigsParcelable;
 using Ixnotro.Service.Manager.Controls;
 using Ixnotro.Service.Manager.ViewModels;
 using DravoDor;
 using UtilsCommon;
 using UtilsDisposables;
 using Ixnotro.Service.Manager.Results;
-using DravoDor.Controls.Common.ModalDialog;
 using Loggers;
-using UtilsWpf.Views;
 
 namespace Ixnotro.Service.Manager
 {

@@ -56,6 +56,7 @@ namespace SQLCEInstall
                               , e =>
                               {
                                   Console.WriteLine(e);
+                                  waitHandle.Set();
                               }).Subscribe(it =>
                                                          {
                                                              Console.WriteLine("Downloading..   {0} %", it.Percent);

@@ -91,7 +91,7 @@ namespace VideoArchive.ViewModels
 						.ToArray();
 				Events.Clear();
 				Events.AddCollection( es );
-			} );
+			}, e => e.Log() );
 			var t = observeSelection.DoSafe<string>( async( it ) =>
 			{
 				// When several events share the recording, the last one in the list is selected,
@@ -101,7 +101,7 @@ namespace VideoArchive.ViewModels
 					h.Selected = true;
 					await SetSelection( h );
 				}
-			} );
+			}, e => e.Log() );
 			// Only a command selection yields a record path; the other streams keep their side
 			// effects alive by emitting skip results.
 			return
@@ -117,7 +117,7 @@ namespace VideoArchive.ViewModels
 						o.Select( _ => Result.SkipReturn() )
 					}
 				)
-					.FinallySafe( scheduler.Dispose );
+					.FinallySafe( scheduler.Dispose, e => e.Log() );
 		}
 		/// <summary>
 		/// Clearing the selection and yielding before setting it again makes binding see a change
@@ -166,7 +166,7 @@ namespace VideoArchive.ViewModels
 				i.Grouped  = false;
 				i.Selected = false;
 			} );
-			Events.Where( i => i.RecordingName == ev.RecordingName ).ForEach( i => { i.Grouped = true; } );
+			Events.Where( i => i.RecordingName == ev.RecordingName ).ForEach( i => { i.Grouped = true; }, e => e.Log() );
 			ev.Selected = true;
 		}
 		/// <summary>

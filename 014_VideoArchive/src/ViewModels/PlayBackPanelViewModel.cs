@@ -38,8 +38,8 @@ namespace VideoArchive.ViewModels
 			IObservable<DateFilterModel> observeFilter
 		) {
 			// Both selection sources write the same property; whichever emits last wins.
-			var i = selection.DoSafe<PlaybackModel>( model => { SetValue( PlaybackModelProperty, model ); } );
-			var m = observeSelectEvent.DoSafe<PlaybackModel>( model => { SetValue( PlaybackModelProperty, model ); } );
+			var i = selection.DoSafe<PlaybackModel>( model => { SetValue( PlaybackModelProperty, model ); }, e => e.Log() );
+			var m = observeSelectEvent.DoSafe<PlaybackModel>( model => { SetValue( PlaybackModelProperty, model ); }, e => e.Log() );
 			return
 				Result.Merge(
 					new [] {
@@ -49,7 +49,7 @@ namespace VideoArchive.ViewModels
 								// A filter change resets playback to an empty path with zero
 								// duration and offsets, stamped with the current time.
 								SetValue( PlaybackModelProperty, new PlaybackModel( "", DateTime.Now, TimeSpan.Zero, TimeSpan.Zero, new TimeSpan[0] ) );
-							} )
+							}, e => e.Log() )
 							.Select( _ => Result.SkipReturn() ),
 						UpdateDurationCommand.Select( it => Result.ReturnWithUpdate( new MediaDurationModel( PlaybackModel.Path, it ) ) ),
 						i.Select( _ => Result.SkipReturn() ),

@@ -17,13 +17,11 @@ using Ixnotro.Common.Ui.Control.VideoFilesList.Models;
 using Ixnotro.Storage.Interfaces.Types;
 using Loggers;
 using UtilsCommon;
-using UtilsCommon.Collections;
-using UtilsCommon.Settings;
 using UtilsDisposables;
 using UtilsWpf;
-using VideoArchive.Models;
 using VideoArchive.Results;
 using Result = VideoArchive.Results.VideoArchiveViewModel.Result;
+using PlaybackModel = Ixnotro.Common.Ui.Control.ArchivePlayer.Models.PlaybackModel;
 
 namespace VideoArchive.ViewModels
 {

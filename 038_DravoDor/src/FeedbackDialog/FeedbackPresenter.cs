@@ -1,6 +1,7 @@
 using System;
 using System.Reactive;
 using DravoDor.Results;
+using Result = DravoDor.Results.FeedbackPresenter.Result;
 
 namespace DravoDor.FeedbackDialog
 {

@@ -3,6 +3,7 @@ using Ixnotro.Common.Ui.Interfaces;
 using Ixnotro.Common.Types;
 using DravoDor.InfoDialog.Views;
 using DravoDor.Results;
+using Result = DravoDor.Results.InfoDialogPresenter.Result;
 using ValvoNia.Interfaces.Types;
 using Loggers;
 using System;

@@ -16,6 +16,7 @@ using DravoDor.PanelVideoChannels.ViewModels;
 using DravoDor.PanelVideoChannels.Views;
 using DravoDor.Results;
 using DravoDor.Utils;
+using LayoutPanelViewModel = DravoDor.PanelVideoChannels.ViewModels.LayoutPanelViewModel;
 using UtilsCommon;
 using UtilsDisposables;
 using Unit = System.Reactive.Unit;

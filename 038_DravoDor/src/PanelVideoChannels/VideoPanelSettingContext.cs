@@ -3,7 +3,7 @@ using System.Reactive.Linq;
 using System.Windows;
 using Ixnotro.Common.Ui;
 using Ixnotro.Common.Ui.Interfaces;
-using Ixnotro.Common.Ui.Results.SettingsResult;
+using Result = Ixnotro.Common.Ui.Results.SettingsResult.Result;
 using DravoDor.Configs.PanelVideoChannelsConfig;
 using DravoDor.PanelVideoChannels.PanelsSettings.ViewModels;
 using DravoDor.PanelVideoChannels.PanelsSettings.Views.Controls;

@@ -7,7 +7,7 @@ using DravoDor.Configs;
 using Loggers;
 using UtilsCommon;
 using UtilsDisposables;
-using static DravoDor.Configs.PanelVideoChannelsConfig;
+using DravoDor.Configs.PanelVideoChannelsConfig;
 
 namespace DravoDor.Utils
 {

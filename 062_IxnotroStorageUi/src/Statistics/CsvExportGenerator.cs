@@ -111,8 +111,33 @@ namespace Ixnotro.Storage.Ui.Statistics
             }
         }
 
+        /// <summary>
+        /// The channel name, then one line per event: local time with milliseconds, event type,
+        /// origin, rule, object number and snapshot file. Write errors are logged and swallowed,
+        /// as for histograms.
+        /// </summary>
         public static void StoreEventsReport(string filename, ExportEventsModel model)
         {
+            try
+            {
+                using (var w = new StreamWriter(filename))
+                {
+                    w.WriteLine(model.ChannelName);
+                    var timeFormat = GetLocalDateTimeMsFormat();
+                    model.Events.ForEach(e => w.WriteLine(string.Join(",",
+                        e.EventTime.ToLocalTime().ToString(timeFormat),
+                        e.EventType,
+                        e.Origin,
+                        e.Rule?.Name,
+                        e.ObjectNumber,
+                        e.Snapshot == null ? "" : e.Snapshot.FileName + "." + e.Snapshot.FileExtension)), ex => ex.Log());
+                    w.Flush();
+                }
+            }
+            catch (Exception ex)
+            {
+                ex.Log($"Events export error: {filename}");
+            }
         }
     }
 }

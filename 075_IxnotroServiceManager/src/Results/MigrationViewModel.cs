@@ -1,8 +1,6 @@
 using System;
 using System.Reactive;
 using System.Reactive.Linq;
-using Ixnotro.Common.ConfigsParcelable;
-using Ixnotro.Usbs;
 
 namespace Ixnotro.Service.Manager.Results
 {

@@ -7,10 +7,8 @@ using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Windows;
 using Ixnotro.Common.Configs;
-using Ixnotro.Common.ConfigsParcelable;
 using Ixnotro.Common.Migrate;
 using Ixnotro.Common.Utils;
-using Ixnotro.Service.Manager.ServiceCtlr;
 using UtilsCommon;
 using Ixnotro.Service.Manager.Results;
 using Ixnotro.Light.ValvoNia;
@@ -145,7 +143,7 @@ namespace Ixnotro.Service.Manager.ViewModels
 		}
 
 		/// <summary>
-		/// Waits for the first valid licence state, then runs one cloud update with the current and
+		/// Waits for the first active licence state, then runs one cloud update with the current and
 		/// legacy system ids; the whole wait is limited to 15 seconds, after which Timeout raises
 		/// an error.
 		/// </summary>
@@ -159,7 +157,7 @@ namespace Ixnotro.Service.Manager.ViewModels
 			// The first Take(1) stops listening to licence changes after one valid state; the
 			// second keeps only the first update result.
 			return licMngr.ObserveLicenseState
-					.Where(it => it.LicenseLightState == LicenseLightStates.Valid)
+					.Where(it => it.LicenseLightState == LicenseLightStates.Active)
 					.Take(1)
 					.Select(it => ConfMigrator
 						.UpdateCloud(uri, HardwareId.GetSystemId(), HardwareId.GetLegacySystemId(it.Email)), e => e.Log())

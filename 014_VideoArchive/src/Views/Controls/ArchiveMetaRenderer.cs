@@ -18,9 +18,7 @@ using MetadataRenderer.Models;
 using UtilsCommon;
 using UtilsDisposables;
 using UtilsWpf;
-using UtilsWpf.ImagePosition;
-using MetadataRenderer.Models.Objects;
-using Ixnotro.Common.Models.Object;
+using static UtilsWpf.ImagePosition;
 
 namespace VideoArchive.Views.Controls
 {

@@ -1,6 +1,7 @@
 using Ixnotro.Common.Models;
 using Ixnotro.Common.Ui.Control.ArchivePlayer;
 using Loggers;
+using MetadataRenderer;
 using MetadataRenderer.Models;
 using System;
 using System.IO;

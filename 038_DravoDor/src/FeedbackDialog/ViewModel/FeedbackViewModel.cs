@@ -2,6 +2,7 @@ using System;
 using System.Reactive;
 using System.Windows;
 using DravoDor.Results;
+using Result = DravoDor.Results.FeedbackViewModel.Result;
 
 namespace DravoDor.FeedbackDialog.ViewModel
 {

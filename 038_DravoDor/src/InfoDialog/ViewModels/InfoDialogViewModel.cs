@@ -1,5 +1,6 @@
 using Ixnotro.Common.Types;
 using DravoDor.Results;
+using Result = DravoDor.Results.InfoDialogViewModel.Result;
 using ValvoNia.Interfaces.Types;
 using Loggers;
 using System;

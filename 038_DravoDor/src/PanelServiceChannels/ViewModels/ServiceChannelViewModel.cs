@@ -276,7 +276,7 @@ namespace DravoDor.PanelServiceChannels.ViewModels
                                            .ObserveOnSafe(SynchronizationContext.Current)
                                            .ReplayShare();
 
-            _subjAuthorizationRequest.OnNext(obsPlayerState.Select(it => it.State.State == EVideoState.AuthorizationRequired));
+            _subjAuthorizationRequest.OnNext(obsPlayerState.Select(it => it.State.State == EVideoState.PasswordRequest));
 
             // Each player state sets NoSignal from the error flag and Disabled from the Offline
             // state. An offline channel also clears Loading, because no snapshot may arrive to
@@ -284,7 +284,7 @@ namespace DravoDor.PanelServiceChannels.ViewModels
             var errorObs = obsPlayerState.Select(i =>
                                                  {
                                                      NoSignal = i.State.Error;
-                                                     Disabled = i.State.State == EVideoState.Offline;
+                                                     Disabled = i.State.State == EVideoState.Disabled;
                                                      if(Disabled)
                                                          Loading = false;
                                                      UpdateMenu();
@@ -327,14 +327,14 @@ namespace DravoDor.PanelServiceChannels.ViewModels
                                                e => LoggerEx.Log(e));
 
             // Take(1) means only the first InitialSnapshotCommand builds the menu from the
-            // channel's own view config, online flag and permissions. Later executions are
-            // ignored.
+            // latest view config and permissions. Later executions are ignored.
             var initialSnapshotObs = InitialSnapshotCommand.Take(1)
-                                                           .DoSafe(_ =>
+                                                           .WithLatestFrom(Observable.CombineLatest(obsPermissions, observeVideoPanelConfig, (p, conf) => new { p, conf }), (_, item) => item)
+                                                           .DoSafe(item =>
                                                                    {
-                                                                       (AddToViewCommand as SubjectCommand<object>).SetCanExecute(CanAddToView(_videoChan.ViewConfig));
-                                                                       IsOnLive = _videoChan.IsOnline;
-                                                                       var menuItems = CreateMenuItems(IsOnLive, _videoChan.Permission);
+                                                                       (AddToViewCommand as SubjectCommand<object>).SetCanExecute(CanAddToView(item.conf));
+                                                                       IsOnLive = GetIsOnline(item.conf, _videoChan.Id);
+                                                                       var menuItems = CreateMenuItems(IsOnLive, item.p);
                                                                        MenuItems.ReplaceCollection(menuItems);
                                                                    },
                                                                    e => LoggerEx.Log(e));
@@ -403,18 +403,18 @@ namespace DravoDor.PanelServiceChannels.ViewModels
                                 initialSnapshotObs.Select(_ => Result.SkipReturn(), e => LoggerEx.Log(e)),
                                 errorObs.Select(_ => Result.SkipReturn(), e => LoggerEx.Log(e)),
                                 recordingObs.Select(_ => Result.SkipReturn(), e => LoggerEx.Log(e)),
-                                GetSnapshotCommand.DoSafe(_ => _videoChan.GetCurrentSnapshot(),
+                                GetSnapshotCommand.DoSafe(_ => _videoChan.RequestSnapshot(),
                                                           e => Logger.Log(e))
                                                   .Select(_ => Result.SkipReturn()),
                                 HighlightCommand.Select(it => Result.ReturnWithHighlighted(new ChanIdValueRecord<bool>(CoreChannelId, it))),
                                 AddToViewCommand.Select(c => Result.ReturnWithAddToView(CoreChannelId)),
                                 RemoveFromViewCommand.Select(c => Result.ReturnWithRemoveFromView(CoreChannelId)),
-                                OpenInfoCommand.Select(c => Result.ReturnWithShowSettings(new SettingsModel(CoreChannelId, SettingsType.General))),
-                                OpenCalibrationCommand.Select(c => Result.ReturnWithShowSettings(new SettingsModel(CoreChannelId, SettingsType.Dims))),
+                                OpenInfoCommand.Select(c => Result.ReturnWithShowSettings(new SettingsModel(CoreChannelId, SettingsType.Info))),
+                                OpenCalibrationCommand.Select(c => Result.ReturnWithShowSettings(new SettingsModel(CoreChannelId, SettingsType.Calibration))),
                                 OpenHeatmapCommand.Select(c => Result.ReturnWithShowSettings(new SettingsModel(CoreChannelId, SettingsType.Heatmap))),
-                                ObserveAnalyticsProfiles.Select(c => Result.ReturnWithShowSettings(new SettingsModel(CoreChannelId, SettingsType.Analytics))),
+                                ObserveAnalyticsProfiles.Select(c => Result.ReturnWithShowSettings(new SettingsModel(CoreChannelId, SettingsType.AnalyticsProfiles))),
                                 ObserveRecordingSettings.Select(c => Result.ReturnWithShowSettings(new SettingsModel(CoreChannelId, SettingsType.Recording))),
-                                ObserveEventsSettings.Select(c => Result.ReturnWithShowSettings(new SettingsModel(CoreChannelId, SettingsType.Snapshots))),
+                                ObserveEventsSettings.Select(c => Result.ReturnWithShowSettings(new SettingsModel(CoreChannelId, SettingsType.Events))),
                                 DeleteChannelCommand.Select(c => Result.ReturnWithDelete(CoreChannelId)),
                                 SetCredentialsCommand.Select(Result.ReturnWithSetCredentials),
                                 ShowStatisticsCommand.Select(it => Result.ReturnWithShowStatistics(new ChanIdValueRecord<Guid>(CoreChannelId, it))))

@@ -5,7 +5,7 @@ using Ixnotro.Core.Interfaces.Records;
 using DravoDor.Configs;
 using DravoDor.PanelVideoChannels.Models;
 using DravoDor.Results;
-using DravoDor.Results.LayoutResults;
+using Result = DravoDor.Results.LayoutResults.Result;
 using DravoDor.Utils;
 using Loggers;
 using System;
@@ -15,7 +15,6 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows;
-using static DravoDor.Results.ResultMatch;
 using UtilsCommon;
 using UtilsDisposables;
 using UtilsWpf;
@@ -80,7 +79,7 @@ namespace DravoDor.PanelVideoChannels.ViewModels
         /// Returns one merged stream of layout results; panel-level fullscreen, remove and archive
         /// requests are raised through the private subjects and come out of this stream.
         /// </summary>
-        public IObservable<LayoutResults.Result> Start(long ownerHandle, MenuItemModel[] items, IObservable<UtilsCommon.Id<Ixnotro.Common.Types.ICoreChannelConfigModel>> addUiPanel, IObservable<UtilsCommon.Id<Ixnotro.Common.Types.ICoreChannelConfigModel>> removeUiPanel, IObservable<VideoChannelsPresenter.LayoutRecord> obsData)
+        public IObservable<Result> Start(long ownerHandle, MenuItemModel[] items, IObservable<UtilsCommon.Id<Ixnotro.Common.Types.ICoreChannelConfigModel>> addUiPanel, IObservable<UtilsCommon.Id<Ixnotro.Common.Types.ICoreChannelConfigModel>> removeUiPanel, IObservable<Models.VideoChannelsPresenter.LayoutRecord> obsData)
         {
             var layout = LayoutFactory.Instance.GetDefaultLayoutInfo();
             // Until the first layout record arrives, add and remove requests work against an empty

@@ -39,8 +39,8 @@ namespace DravoDor.PanelVideoChannels.ViewModels
 			MenuItemModel[] menuItems,
 			IObservable<Id<ICoreChannelConfigModel>> addUiPanel,
 			IObservable<Id<ICoreChannelConfigModel>> removeUiPanel,
-			IObservable<VideoChannelsPresenter.LayoutRecord> obsData,
-			IObservable<Core.Interfaces.Records.ChanIdValueRecord<bool>> observeHighlighted)
+			IObservable<Models.VideoChannelsPresenter.LayoutRecord> obsData,
+			IObservable<Ixnotro.Core.Interfaces.Records.ChanIdValueRecord<bool>> observeHighlighted)
 		{
 			// The reduce item is always placed first in the channel's context menu, ahead of the
 			// caller's items.
@@ -79,7 +79,7 @@ namespace DravoDor.PanelVideoChannels.ViewModels
 			// stream.
 			IObservable<long> withChangeOwnerChanged = SetHandleCommand.DoSafe(it =>
 																		{
-																			SetChannelContext(channel, VideoContextType.Full, it, owner, mlist.ToArray());
+																			SetChannelContext(channel, VideoContextType.Show, it, owner, mlist.ToArray());
 																		},
 																		(Exception e) =>
 																		{
@@ -138,7 +138,7 @@ namespace DravoDor.PanelVideoChannels.ViewModels
 							return LayoutResult.ReturnWithRemove(chanId);
 						}, serviceId =>
 						{
-							return LayoutResult.ReturnWithShowVideoArchive(new Core.Interfaces.Records.ChanIdValueRecord<Guid>(chanId, serviceId));
+							return LayoutResult.ReturnWithShowVideoArchive(new Ixnotro.Core.Interfaces.Records.ChanIdValueRecord<Guid>(chanId, serviceId));
 						}, _ =>
 						{
 							return LayoutResult.SkipReturn();
@@ -147,7 +147,7 @@ namespace DravoDor.PanelVideoChannels.ViewModels
 					}))
 					.FinallySafe(() => 
 					{
-						SetChannelContext(channel, VideoContextType.Empty, 0, owner, new MenuItemModel[0]);
+						SetChannelContext(channel, VideoContextType.Hide, 0, owner, new MenuItemModel[0]);
 					},
 					(Exception e) =>
 					{

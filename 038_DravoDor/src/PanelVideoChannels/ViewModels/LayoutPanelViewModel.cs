@@ -29,19 +29,19 @@ namespace DravoDor.PanelVideoChannels.ViewModels
 
 		// обобщенный вариант данных объекта
 		private readonly ILorvetiaEngine _engine;
-		private readonly IObservable<Core.Interfaces.Records.ChanIdValueRecord<bool>> _observeHighlighted;
+		private readonly IObservable<Ixnotro.Core.Interfaces.Records.ChanIdValueRecord<bool>> _observeHighlighted;
 
 		// контроллер сообщает вышестоящим компонентам об обновлении
 		// логики отображения панели видеоканалов (полно экран и несколько экранов)
 		private readonly BehaviorSubject<IObservable<Result>> _obsResults = new BehaviorSubject<IObservable<Result>>(null);
 
-		public LayoutPanelViewModel(ILorvetiaEngine engine, IObservable<Core.Interfaces.Records.ChanIdValueRecord<bool>> observeHighlighted)
+		public LayoutPanelViewModel(ILorvetiaEngine engine, IObservable<Ixnotro.Core.Interfaces.Records.ChanIdValueRecord<bool>> observeHighlighted)
 		{
 			_engine = engine;
 			_observeHighlighted = observeHighlighted;
 		}
 
-		private void Match(SwapModel swap, Core.Interfaces.Records.ChanIdValueRecord<Guid> showVideoArchive, Id<ICoreChannelConfigModel> remove)
+		private void Match(SwapModel swap, Ixnotro.Core.Interfaces.Records.ChanIdValueRecord<Guid> showVideoArchive, Id<ICoreChannelConfigModel> remove)
 		{
 		}
 
@@ -49,7 +49,7 @@ namespace DravoDor.PanelVideoChannels.ViewModels
 			MenuItemModel[] items,
 			IObservable<Id<ICoreChannelConfigModel>> createUiPanel,
 			IObservable<Id<ICoreChannelConfigModel>> removeUiPanel,
-			IObservable<VideoChannelsPresenter.LayoutRecord> obsData)
+			IObservable<Models.VideoChannelsPresenter.LayoutRecord> obsData)
 		{
 			Console.WriteLine("UI -> Start LayoutPanelViewModel");
 
@@ -69,7 +69,7 @@ namespace DravoDor.PanelVideoChannels.ViewModels
 			MenuItemModel[] items,
 			IObservable<Id<ICoreChannelConfigModel>> createUiPanel,
 			IObservable<Id<ICoreChannelConfigModel>> removeUiPanel,
-			IObservable<VideoChannelsPresenter.LayoutRecord> obsData)
+			IObservable<Models.VideoChannelsPresenter.LayoutRecord> obsData)
 		{
 			Console.WriteLine("UI -> StartPanels");
 
@@ -116,7 +116,7 @@ namespace DravoDor.PanelVideoChannels.ViewModels
 			MenuItemModel[] items,
 			IObservable<Id<ICoreChannelConfigModel>> createUiPanel,
 			IObservable<Id<ICoreChannelConfigModel>> removeUiPanel,
-			IObservable<VideoChannelsPresenter.LayoutRecord> obsData)
+			IObservable<Models.VideoChannelsPresenter.LayoutRecord> obsData)
 		{
 			Console.WriteLine("UI -> StartFullScreen");
 

@@ -8,6 +8,7 @@ using Result = DravoDor.Results.VideoPanelViewModel.Result;
 using Ixnotro.Common.Types;
 using DravoDor.PanelVideoChannels.Models;
 using UtilsWpf;
+using static Loggers.Logger;
 using Loggers;
 using Ixnotro.Core.Interfaces.Records;
 using UtilsDisposables;
@@ -82,7 +83,7 @@ public class VideoPanelViewModel : DependencyObject
         // Each new window handle re-sends the Video context with the owner handle and the full
         // menu. It produces no result of its own.
         var handleSetted = SetHandleCommand
-            .Do(h => SetChannelContext(VideoContextType.Video, h, ownerHandle, mlist.ToArray()));
+            .Do(h => SetChannelContext(VideoContextType.Show, h, ownerHandle, mlist.ToArray()));
         var archiveExpectRequest = _videoChannel.ObserveChannelRequest
             .ObserveOnSafe(SynchronizationContext.Current!);
         // A drop on the channel becomes a swap between this channel and the channel id that was
@@ -107,7 +108,7 @@ public class VideoPanelViewModel : DependencyObject
                 {
                     // This runs on completion, error or disposal, so the channel is never left
                     // drawing into a window the panel no longer owns.
-                    LogDebug1("VideoPipeView Finalizer send hide");
+                    LoggerEx.LogDebug1("VideoPipeView Finalizer send hide");
                     SetChannelContext(VideoContextType.Hide, 0, 0, new MenuItemModel[0]);
                 },
             e => Log(e));
@@ -115,7 +116,7 @@ public class VideoPanelViewModel : DependencyObject
 
     private void SetChannelContext(VideoContextType cont, long handle, long ownner, MenuItemModel[] items)
     {
-        LogDebug1($"SetVideoPipeContext: {cont}  {handle}");
+        LoggerEx.LogDebug1($"SetVideoPipeContext: {cont}  {handle}");
         _videoChannel.SetVideoPipeContext(new VideoPipeContext(cont, handle, items, ownner));
     }
 }

@@ -267,7 +267,8 @@ namespace DravoDor.Windows.Presenters
             // dialog commands.
             try
             {
-                dlgPresenter.Show(sure, true, resizeable: false);
+                sure.ResizeMode = ResizeMode.NoResize;
+                dlgPresenter.Show(sure, true);
             }
             catch (Exception x)
             {

@@ -8,6 +8,7 @@ using System.Reactive.Subjects;
 using System.Timers;
 using PanelRecentEvents;
 using PanelRecentEvents.Results;
+using RecentEventsPresenter = PanelRecentEvents.RecentEventsPresenter;
 using UtilsCommon;
 using UtilsDisposables;
 

@@ -8,6 +8,7 @@ using DravoDor.PanelServiceChannels;
 using DravoDor.PanelServiceChannels.Models;
 using DravoDor.Configs.PanelVideoChannelsConfig;
 using DravoDor.Results;
+using ServiceChannelsPresenter = DravoDor.PanelServiceChannels.ServiceChannelsPresenter;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;

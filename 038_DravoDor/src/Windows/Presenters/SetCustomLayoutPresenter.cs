@@ -12,6 +12,7 @@ using Ixnotro.Common.Ui.Interfaces;
 using DravoDor.Configs.PanelVideoChannelsConfig;
 using DravoDor.Results;
 using Loggers;
+using UtilsCommon;
 using UtilsDisposables;
 using UtilsWpf;
 using Result = DravoDor.Results.SetCustomLayoutPresenter.Result;

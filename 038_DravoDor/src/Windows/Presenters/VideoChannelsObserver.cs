@@ -8,6 +8,8 @@ using System.Reactive.Linq;
 using Ixnotro.Common.Models;
 using DravoDor.Configs.PanelVideoChannelsConfig;
 using DravoDor.PanelVideoChannels;
+using Ixnotro.Common.Types;
+using VideoChannelsPresenter = DravoDor.PanelVideoChannels.VideoChannelsPresenter;
 using Loggers;
 using UtilsCommon;
 

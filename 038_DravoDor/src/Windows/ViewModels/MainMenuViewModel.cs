@@ -13,13 +13,13 @@ using Ixnotro.Common.Ui;
 using Ixnotro.Common.Utils;
 using Ixnotro.Common.Utils.HardwareInfo;
 using Ixnotro.Core.Interfaces.Permissions;
-using Ixnotro.Core.Interfaces.Types;
 using DravoDor.Configs;
 using DravoDor.Configs.PanelVideoChannelsConfig;
 using UtilsCommon;
 using UtilsDisposables;
 using UtilsWpf;
 using static Loggers.LoggerEx;
+using static Loggers.Logger;
 using ILicenseManager = ValvoNia.Interfaces.ILicenseManager;
 using LightLicense = ValvoNia.Interfaces.Types.LightLicense;
 using Result = DravoDor.Results.MainMenuViewModel.Result;
@@ -234,7 +234,7 @@ namespace DravoDor.Windows.ViewModels
                 .DoSafe(state =>
                 {
                     lastState = state;
-                    LogDebug1($"Main menu. is logged: {state.Logged}");
+                    Loggers.LoggerEx.LogDebug1($"Main menu. is logged: {state.Logged}");
                 }, e => Log(e))
                 .DoSafe(UpdateLicenseState,
                     e => Log(e))

@@ -4,7 +4,6 @@ using System.Reactive.Linq;
 using System.Windows;
 using Ixnotro.Common.Ui.Interfaces;
 using DravoDor.Results;
-using DravoDor.Windows.Resources;
 using Updater;
 using RelayCommand = UtilsWpf.RelayCommand;
 using Result = DravoDor.Results.MainWindowViewModel.Result;

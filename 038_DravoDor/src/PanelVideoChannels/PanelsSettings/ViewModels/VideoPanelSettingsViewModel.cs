@@ -10,6 +10,7 @@ using DravoDor.Configs;
 using DravoDor.Configs.PanelVideoChannelsConfig;
 using DravoDor.Results;
 using DravoDor.Config;
+using Ixnotro.Common.Configs;
 using Loggers;
 using UtilsCommon;
 using UtilsDisposables;
@@ -77,8 +78,8 @@ namespace DravoDor.PanelVideoChannels.PanelsSettings.ViewModels
             // parent's command, so choosing an item raises the one command.
             LayoutTypes = new List<VideoLayoutsTypeViewModel>
             {
-                new VideoLayoutsTypeViewModel(VideoLayoutsTypes.Morph, SelectLayoutCommand),
-                new VideoLayoutsTypeViewModel(VideoLayoutsTypes.Regular, SelectLayoutCommand)
+                new VideoLayoutsTypeViewModel(VideoLayoutsTypes.Default, SelectLayoutCommand),
+                new VideoLayoutsTypeViewModel(VideoLayoutsTypes.Custom, SelectLayoutCommand)
             };
             PlayerTypes = new List<PlayerTypeViewModel>
             {

@@ -5,6 +5,7 @@ using System.Windows.Forms.Integration;
 using System.Windows.Input;
 using UtilsDisposables;
 using UtilsWpf;
+using static Loggers.Logger;
 using WinForms = System.Windows.Forms;
 
 namespace DravoDor.PanelVideoChannels.Views.Behaviors;

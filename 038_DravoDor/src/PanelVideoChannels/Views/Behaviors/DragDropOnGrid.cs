@@ -1,4 +1,5 @@
 using UtilsWpf;
+using static Loggers.Logger;
 using System.Windows;
 using System.Windows.Input;
 using UtilsDisposables;
@@ -31,7 +32,7 @@ public class DragDropOnGrid : ReloadBehavior<FrameworkElement>
     {
         var ret = new CompositeTrack();
 
-        AssociatedObject.ObserveDragEnter(handled: true)
+        AssociatedObject.ObserveDragEnter(true)
             .Subscribe(it =>
             {
                 var r = it.Data?.GetData(typeof(string));
@@ -41,7 +42,7 @@ public class DragDropOnGrid : ReloadBehavior<FrameworkElement>
             },
             e => Log(e), ret);
 
-        AssociatedObject.ObserveDrop(handled: true)
+        AssociatedObject.ObserveDrop(true)
             .Subscribe(it =>
             {
                 var r = it.Data?.GetData(typeof(string));

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using UtilsDisposables;
 using UtilsWpf;
+using static Loggers.Logger;
 using WinForms = System.Windows.Forms;
 using Loggers;
 using DravoDor.PanelVideoChannels.Views.Controls;

@@ -21,6 +21,7 @@ namespace Ixnotro.Storage.Ui.Statistics.ViewModels.DBEventsViewModels
     {
         private IObservable<StorageEventModel[]> _observeEvents;
         private IObservable<string> _observeSnapDir;
+        private StorageEventModel[] _shownEvents = new StorageEventModel[0];
 
         public ObservableRangeCollection<EventViewModel> Events { get; }
 
@@ -46,8 +47,9 @@ namespace Ixnotro.Storage.Ui.Statistics.ViewModels.DBEventsViewModels
                             // Each event's snapshot directory is the snapshot root joined with the
                             // channel id, for example root\<channel id>.
                             var dir = _observeSnapDir.Select(it => Path.Combine(it, channelId.Value));
-                            return ev
-                                .OrderBy(i => i.EventTime)
+                            // Export sends the batch shown, in the same order.
+                            _shownEvents = ev.OrderBy(i => i.EventTime).ToArray();
+                            return _shownEvents
                                 .Select(e => new EventViewModel(e, dir, channelName), e => e.Log())
                                 ;
                         }, e => Logger.Log(e))
@@ -64,7 +66,7 @@ namespace Ixnotro.Storage.Ui.Statistics.ViewModels.DBEventsViewModels
             return
                 Result.Merge(
                     ExportCommand
-                        .Select(_ => Result.ReturnWithExport(new StorageEventModel[0])),
+                        .Select(_ => Result.ReturnWithExport(_shownEvents)),
                     h.Select(_ => Result.SkipReturn())
                 );
         }
