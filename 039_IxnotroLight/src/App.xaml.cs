@@ -324,7 +324,7 @@ namespace Ixnotro.Light
             var ping = _disposables.AddNew(new PingProxy(_brandName, _brandId));
 
             var obsWinServiceState = ping.ObserveWindowsServiceState;
-            var currentState = ServiceStates.NoState;
+            var currentState = ServiceStates.None;
 
             // Duplicate states are dropped, so each transition into Normal starts the main window
             // once; any other state ends the app.
@@ -336,7 +336,7 @@ namespace Ixnotro.Light
                     $"Service State Changed : {i}".LogDebug1();
                     currentState = i;
 
-                    if (i == ServiceStates.Normal)
+                    if (i == ServiceStates.Running)
                     {
                         StartMainWindow(ping, serviceRes);
                     }
