@@ -1,0 +1,52 @@
+using System;
+using System.Reactive.Concurrency;
+using System.Reactive.Linq;
+using System.Threading;
+using Ixnotro.Common.Models;
+using Ixnotro.Common.Types;
+using Ixnotro.Core.Configs;
+using Ixnotro.Player.IPC;
+using Player.Contracts;
+using Xunit;
+
+namespace Ixnotro.Tests.Player
+{
+    public class PlayerIpcTests
+    {
+        [Fact]
+        public void RecordingSettingsChosenInThePlayerReachTheService()
+        {
+            var channel = "ch" + Guid.NewGuid().ToString("N");
+            using var server = new ChannelServiceIPCServer(new EventLoopScheduler(), channel);
+            using var host = new ServiceHost(new EventLoopScheduler(), channel);
+            ChannelRecordingModel got = null;
+            var arrived = new ManualResetEventSlim();
+            using var sub = server.ObservePPRecordModel.Select(w => w.Value1).Subscribe(m => { got = m; arrived.Set(); });
+            server.ObserveReady.Where(r => r).Timeout(TimeSpan.FromSeconds(10)).FirstAsync().Wait();
+            host.ObserveReady.Where(r => r).Timeout(TimeSpan.FromSeconds(10)).FirstAsync().Wait();
+
+            // What RecordingSettingsPresenter sends when the dialog is confirmed.
+            host.SendRecordModel(new ChannelRecordingModel
+            {
+                Status = ERecordingStatuses.OnSchedule,
+                FileFormat = ERecFileFormats.mp4,
+                TimeIntervals = new[] { new WeekDayInterval { Day = WeekDays.Monday, Interval = new[] { 8, 9 } } },
+                SingleEventTypes = new[] { EventTypeModels.ObjectAppear },
+                LongEventPairs = new LongEventPair[0],
+                Origin = new OriginsModels[0],
+                Bitrate = 2000,
+                Fps = 15,
+                ChunkSize = 200
+            });
+
+            Assert.True(arrived.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(ERecordingStatuses.OnSchedule, got.Status);
+            Assert.Equal(ERecFileFormats.mp4, got.FileFormat);
+            Assert.Equal(WeekDays.Monday, got.TimeIntervals[0].Day);
+            Assert.Equal(new[] { 8, 9 }, got.TimeIntervals[0].Interval);
+            Assert.Equal(new[] { EventTypeModels.ObjectAppear }, got.SingleEventTypes);
+            Assert.Equal(2000, got.Bitrate);
+            Assert.Equal(200, got.ChunkSize);
+        }
+    }
+}

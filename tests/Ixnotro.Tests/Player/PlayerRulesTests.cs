@@ -1,0 +1,200 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Reactive.Concurrency;
+using System.Reactive.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Ixnotro.Common.Models;
+using Ixnotro.Common.Types;
+using Ixnotro.Core.Configs;
+using Ixnotro.Core.Configs.PlayBack;
+using Ixnotro.Tests.Foundation;
+using Player.Contracts;
+using Player.Interfaces;
+using Player.Pipe.PlayerPipes;
+using Player.Pipe.PlayerPipes.RecorderProcessors;
+using Player.Pipe.PlayerPipes.SnapshotProcessors;
+using Xunit;
+
+namespace Ixnotro.Tests.Player
+{
+    public class PlayerRulesTests
+    {
+        private static CoreRecordingConfigModel Recording(ERecordingStatuses status, params WeekDayInterval[] schedule) =>
+            new CoreRecordingConfigModel(ERecFileFormats.avi, new EventTypeModels[0], new LongEventPair[0], status,
+                schedule, new OriginsModels[0], false, false, 1000, 25, 100);
+
+        // The private rule BaseRecording.Create switches on; Create itself needs the native flow library.
+        [Theory]
+        [InlineData(ERecordingStatuses.OnSchedule, 1 << 25, ERecordingStatuses.OnSchedule)]
+        [InlineData(ERecordingStatuses.OnSchedule, 1 << 24, ERecordingStatuses.Disabled)]
+        [InlineData(ERecordingStatuses.OnEventsSingle, 1 << 24, ERecordingStatuses.OnEventsSingle)]
+        [InlineData(ERecordingStatuses.OnEventsLong, 1 << 24, ERecordingStatuses.OnEventsLong)]
+        [InlineData(ERecordingStatuses.OnEventsLong, 1 << 25, ERecordingStatuses.Disabled)]
+        [InlineData(ERecordingStatuses.Permanent, 0, ERecordingStatuses.Permanent)]
+        public void RecordingModeNeedsItsPermissionBit(ERecordingStatuses wanted, int permission, ERecordingStatuses expected)
+        {
+            var rule = typeof(BaseRecording).GetMethod("GetStatus", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.Equal(expected, (ERecordingStatuses)rule.Invoke(null, new object[] { wanted, permission }));
+        }
+
+        [Fact]
+        public void ScheduleMatchesOnlyTheListedHourOfToday()
+        {
+            // Without flow data Create hands back the non-recording processor, which still carries the schedule check.
+            var processor = BaseRecording.Create(Scheduler.Immediate, null, Recording(ERecordingStatuses.OnSchedule), null, null, 1 << 25, 25.0);
+            Assert.Equal("NoRecording", processor.GetType().Name);
+            Assert.Equal(ERecordingStatuses.Disabled, processor.RecordingState.Wait().Status);
+
+            var inTime = typeof(BaseRecording).GetMethod("InTimeInterval", BindingFlags.NonPublic | BindingFlags.Instance);
+            bool Check(int dayShift, int hourShift)
+            {
+                DateTime before;
+                bool result;
+                do
+                {
+                    before = DateTime.Now;
+                    var day = (WeekDays)(((int)before.DayOfWeek + dayShift) % 7);
+                    var hour = (before.Hour + hourShift) % 24;
+                    var conf = Recording(ERecordingStatuses.OnSchedule, new WeekDayInterval { Day = day, Interval = new[] { hour } });
+                    result = (bool)inTime.Invoke(processor, new object[] { conf });
+                } while (DateTime.Now.Hour != before.Hour); // retry across an hour boundary
+                return result;
+            }
+
+            Assert.True(Check(0, 0));
+            Assert.False(Check(0, 12));
+            Assert.False(Check(3, 0));
+        }
+
+        private class SnapshotHost : ISnapshotHost
+        {
+            public readonly TaskCompletionSource<SnapshotInfo> Sent = new TaskCompletionSource<SnapshotInfo>();
+            public int Count;
+            public void SendSnapshot(SnapshotInfo inf)
+            {
+                Count++;
+                Sent.TrySetResult(inf);
+            }
+        }
+
+        [Fact]
+        public async Task RequestedSnapshotSendsTheFrameJpegToTheHostOnce()
+        {
+            var host = new SnapshotHost();
+            using var manager = new SendSnapshotManager(host);
+            var jpeg = new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 0xFF, 0xD9 };
+
+            manager.ProcessSnapshot(new FrameInfo { Bytes = new byte[] { 9 } });
+            manager.SendSnapshot();
+            manager.ProcessSnapshot(new FrameInfo { Bytes = jpeg });
+            manager.ProcessSnapshot(new FrameInfo { Bytes = new byte[] { 8 } });
+
+            var sent = await host.Sent.Task.TimeoutAfter(TimeSpan.FromSeconds(10));
+            Assert.Equal(jpeg, sent.Bytes);
+            Assert.Equal(jpeg, await manager.ObserveSnapshot.FirstAsync());
+            await Task.Delay(200);
+            Assert.Equal(1, host.Count);
+        }
+
+        private static PlaybackChangesUtil.CheckResult Check(PlaybackConfigModel config) =>
+            PlaybackChangesUtil.CheckChanges(config, null).Timeout(TimeSpan.FromSeconds(10)).Wait();
+
+        [Fact]
+        public void ManualUrlIsMarkedWithStreamTypeAndCredentials()
+        {
+            var result = Check(new ManualPlaybackConfigModel("rtsp://10.0.0.5:554/live", new Credentials("admin", "secret"),
+                Resolutions.p720, StreamTypes.TCP, StreamFormates.MJPEG, true, 15, 0, false));
+
+            Assert.Equal("[TCP(jpeg)]rtsp://admin:secret@10.0.0.5:554/live", result.MarkedUri);
+            Assert.Equal("rtsp://10.0.0.5:554/live", result.Uri);
+            Assert.True(result.IsHardware);
+            Assert.Equal(15, result.NoSignalTimeout);
+        }
+
+        [Fact]
+        public void UrlPatternIsFilledInAndMarked()
+        {
+            var hikvision = new PatternData("rtsp://", "192.168.1.10", 554, "Streaming/Channels/[CHANNEL]01", "", "", "1");
+            var result = Check(new ManualPatternPlaybackConfigModel(hikvision, new Credentials("user", "pw"),
+                Resolutions.None, StreamTypes.UDP, StreamFormates.Auto, false, 10, 0, false));
+            Assert.Equal("[UDP]rtsp://user:pw@192.168.1.10:554/Streaming/Channels/101", result.MarkedUri);
+            Assert.Equal("rtsp://user:pw@192.168.1.10:554/Streaming/Channels/101", result.Uri);
+
+            // A pattern that takes the login in its query keeps it out of the address part.
+            var tagged = new PatternData("http://", "10.0.0.7", 8080, "video.cgi?user=[USERNAME]&pwd=[PASSWORD]", "", "", "");
+            Assert.Equal("[TCP(jpeg)]http://10.0.0.7:8080/video.cgi?user=user&pwd=pw", Check(new ManualPatternPlaybackConfigModel(tagged,
+                new Credentials("user", "pw"), Resolutions.None, StreamTypes.TCP, StreamFormates.MJPEG, false, 10, 0, false)).MarkedUri);
+        }
+
+        [Fact]
+        public void WebcamIsMarkedByItsDeviceName()
+        {
+            var resolution = new ResolutionModel(1280, 720);
+            var result = Check(new WebCamPlaybackConfigModel("USB Camera", null, Resolutions.p480, resolution, false, 10, 0, false));
+
+            Assert.Equal("[webcam USB Camera]", result.MarkedUri);
+            Assert.Equal("USB Camera", result.Uri);
+            Assert.Same(resolution, Assert.IsType<PlaybackChangesUtil.WebCheckResult>(result).SelectedResolution);
+        }
+
+        public class OnvifProbe : MarshalByRefObject
+        {
+            public string MarkedUri(int port)
+            {
+                // The lookup answers on the caller's context; the test runner's one belongs to the other domain.
+                var context = SynchronizationContext.Current;
+                SynchronizationContext.SetSynchronizationContext(null);
+                try
+                {
+                    return Check(new OnvifPlaybackConfigModel(new[] { $"http://127.0.0.1:{port}/onvif/device_service" }, "profile1", "source1",
+                        new Credentials("admin", "pw"), Resolutions.None, StreamTypes.TCP, StreamFormates.Auto, false, 10, 0, false)).MarkedUri;
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(context);
+                }
+            }
+        }
+
+        [Fact]
+        public void OnvifCameraStreamAddressIsMarkedWithCredentials()
+        {
+            var port = TestDirs.FreePort();
+            using var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            // A camera on loopback answering the capabilities and stream address calls.
+            Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    var ctx = listener.GetContext();
+                    var body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    var reply = body.Contains("GetCapabilities")
+                        ? $"<tds:GetCapabilitiesResponse><tds:Capabilities><tt:Media><tt:XAddr>http://127.0.0.1:{port}/onvif/media_service</tt:XAddr></tt:Media></tds:Capabilities></tds:GetCapabilitiesResponse>"
+                        : "<trt:GetStreamUriResponse><trt:MediaUri><tt:Uri>rtsp://127.0.0.1:8554/profile1</tt:Uri><tt:InvalidAfterConnect>false</tt:InvalidAfterConnect><tt:InvalidAfterReboot>false</tt:InvalidAfterReboot><tt:Timeout>PT60S</tt:Timeout></trt:MediaUri></trt:GetStreamUriResponse>";
+                    var bytes = Encoding.UTF8.GetBytes("<s:Envelope xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:tds=\"http://www.onvif.org/ver10/device/wsdl\" xmlns:trt=\"http://www.onvif.org/ver10/media/wsdl\" xmlns:tt=\"http://www.onvif.org/ver10/schema\"><s:Body>" + reply + "</s:Body></s:Envelope>");
+                    ctx.Response.ContentType = "application/soap+xml";
+                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    ctx.Response.Close();
+                }
+            });
+
+            Assert.Equal("[TCP]rtsp://admin:pw@127.0.0.1:8554/profile1", BinDomain.Run((OnvifProbe p) => p.MarkedUri(port)));
+        }
+    }
+
+    internal static class TaskTimeout
+    {
+        public static async Task<T> TimeoutAfter<T>(this Task<T> task, TimeSpan timeout)
+        {
+            if (await Task.WhenAny(task, Task.Delay(timeout)) != task)
+                throw new TimeoutException();
+            return await task;
+        }
+    }
+}
