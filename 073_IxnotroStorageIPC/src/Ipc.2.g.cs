@@ -62,8 +62,10 @@ namespace Ixnotro.Storage.IPC {
             Subject<StorageEventModel[]> retSubj = new Subject<StorageEventModel[]>();
             bool reset = true;
             PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<StorageEventModel[]>>> replPipe = disp!.AddNew(new PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<StorageEventModel[]>>>(_ctx!, () => new ReceiveMemoryPipe<IPCValueWrapper<StorageEventModel[]>>(id, 209715200, true, reset)));
-            SafeEx.Subscribe(_sendStorageGetEvents!.ObservePipe.Take(1), (it) => {
-                disp.AddNew(replPipe.ObservePipe.SelectMany(i => i.ObserveValue.Take(1)).Select(v => v.Value1).FinallySafe(() => {
+            // The request goes out only once the reply pipe is open and listened to, so a quick answer is not lost.
+            SafeEx.Subscribe(_sendStorageGetEvents!.ObservePipe.Take(1).Zip(replPipe.ObservePipe.Take(1), (it, repl) => (it, repl)), (pair) => {
+                var it = pair.it;
+                disp.AddNew(pair.repl.ObserveValue.Take(1).Select(v => v.Value1).FinallySafe(() => {
                     _sendStorageGetEventsDisposable.Disposable = null;
                 }, (e) => { retSubj.OnCompleted(); LoggerEx.Log(e); }).Subscribe(retSubj));
                 it.Send(new IPCValueWrapper<string, StatisticsFiltersModel>(value1, value2, id));
@@ -79,8 +81,10 @@ namespace Ixnotro.Storage.IPC {
             Subject<MediaStoragePackModel[]> retSubj = new Subject<MediaStoragePackModel[]>();
             bool reset = true;
             PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<MediaStoragePackModel[]>>> replPipe = disp!.AddNew(new PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<MediaStoragePackModel[]>>>(_ctx!, () => new ReceiveMemoryPipe<IPCValueWrapper<MediaStoragePackModel[]>>(id, 2097152, true, reset)));
-            SafeEx.Subscribe(_sendStorageGetRecordings!.ObservePipe.Take(1), (it) => {
-                disp.AddNew(replPipe.ObservePipe.SelectMany(i => i.ObserveValue.Take(1)).Select(v => v.Value1).FinallySafe(() => {
+            // The request goes out only once the reply pipe is open and listened to, so a quick answer is not lost.
+            SafeEx.Subscribe(_sendStorageGetRecordings!.ObservePipe.Take(1).Zip(replPipe.ObservePipe.Take(1), (it, repl) => (it, repl)), (pair) => {
+                var it = pair.it;
+                disp.AddNew(pair.repl.ObserveValue.Take(1).Select(v => v.Value1).FinallySafe(() => {
                     _sendStorageGetRecordingsDisposable.Disposable = null;
                 }, (e) => { retSubj.OnCompleted(); LoggerEx.Log(e); }).Subscribe(retSubj));
                 it.Send(new IPCValueWrapper<string, StatisticsFiltersModel>(value1, value2, id));
@@ -96,8 +100,10 @@ namespace Ixnotro.Storage.IPC {
             Subject<RuleModel[]> retSubj = new Subject<RuleModel[]>();
             bool reset = true;
             PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<RuleModel[]>>> replPipe = disp!.AddNew(new PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<RuleModel[]>>>(_ctx!, () => new ReceiveMemoryPipe<IPCValueWrapper<RuleModel[]>>(id, 1048576, true, reset)));
-            SafeEx.Subscribe(_sendStorageGetRules!.ObservePipe.Take(1), (it) => {
-                disp.AddNew(replPipe.ObservePipe.SelectMany(i => i.ObserveValue.Take(1)).Select(v => v.Value1).FinallySafe(() => {
+            // The request goes out only once the reply pipe is open and listened to, so a quick answer is not lost.
+            SafeEx.Subscribe(_sendStorageGetRules!.ObservePipe.Take(1).Zip(replPipe.ObservePipe.Take(1), (it, repl) => (it, repl)), (pair) => {
+                var it = pair.it;
+                disp.AddNew(pair.repl.ObserveValue.Take(1).Select(v => v.Value1).FinallySafe(() => {
                     _sendStorageGetRulesDisposable.Disposable = null;
                 }, (e) => { retSubj.OnCompleted(); LoggerEx.Log(e); }).Subscribe(retSubj));
                 it.Send(new IPCValueWrapper<string>(value1, id));
@@ -113,8 +119,10 @@ namespace Ixnotro.Storage.IPC {
             Subject<ZoneHistogram[]> retSubj = new Subject<ZoneHistogram[]>();
             bool reset = true;
             PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<ZoneHistogram[]>>> replPipe = disp!.AddNew(new PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<ZoneHistogram[]>>>(_ctx!, () => new ReceiveMemoryPipe<IPCValueWrapper<ZoneHistogram[]>>(id, 1048576, true, reset)));
-            SafeEx.Subscribe(_sendStorageGetZoneHistograms!.ObservePipe.Take(1), (it) => {
-                disp.AddNew(replPipe.ObservePipe.SelectMany(i => i.ObserveValue.Take(1)).Select(v => v.Value1).FinallySafe(() => {
+            // The request goes out only once the reply pipe is open and listened to, so a quick answer is not lost.
+            SafeEx.Subscribe(_sendStorageGetZoneHistograms!.ObservePipe.Take(1).Zip(replPipe.ObservePipe.Take(1), (it, repl) => (it, repl)), (pair) => {
+                var it = pair.it;
+                disp.AddNew(pair.repl.ObserveValue.Take(1).Select(v => v.Value1).FinallySafe(() => {
                     _sendStorageGetZoneHistogramsDisposable.Disposable = null;
                 }, (e) => { retSubj.OnCompleted(); LoggerEx.Log(e); }).Subscribe(retSubj));
                 it.Send(new IPCValueWrapper<StatisticsZoneHistogramFilterModel>(value1, id));

@@ -421,9 +421,9 @@ namespace Ixnotro.Storage.DataBase
                 var info = conn.GetCollection<Events>();
                 var exp = Query.Between(Events.EventTimeName, filter.From, filter.To);
 
-                // Include resolves the Rule reference. Without it, only the rule id would be
-                // loaded.
-                var events = info.Include(i => i.Rule).Find(exp, 0, int.MaxValue)
+                // Include resolves the Rule, Snapshot and Recording references. Without it, only
+                // their ids would be loaded.
+                var events = info.Include(i => i.Rule).Include(i => i.Snapshot).Include(i => i.Recording).Find(exp, 0, int.MaxValue)
                                  .Where(i => Matches(filter, i))
                                  .OrderByDescending(i => i.EventTime).Take(count)
                                  .Select(i =>
