@@ -99,12 +99,12 @@ namespace Ixnotro.Storage.Configs
         
         /// <summary>
         /// The returned subject emits true after the attempt finishes whether or not it succeeded;
-        /// errors are logged instead. A subject has no replay, so subscribe right after the call to
-        /// avoid missing the value.
+        /// errors are logged instead. It replays that value, so a caller that subscribes after the
+        /// attempt finished still gets it.
         /// </summary>
         public IObservable<bool> SetMediaRemoval(bool remove)
         {
-            var subj = new Subject<bool>();
+            var subj = new ReplaySubject<bool>(1);
             _ctx.Invoke(() =>
                         {
                             try

@@ -9,3 +9,4 @@ using System.Reflection;
 [assembly: AssemblyTrademark("")]
 [assembly: AssemblyCulture("")]
 [assembly: AssemblyVersion("3.7.17.0")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Ixnotro.Tests")]
