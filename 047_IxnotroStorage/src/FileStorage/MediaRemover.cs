@@ -51,7 +51,9 @@ namespace Ixnotro.Storage.FileStorage
 
 			if (filesCount == 0)
 			{
-				// Nothing to delete reports completion at once as 1 of 1, avoiding a zero total.
+				// Nothing to delete reports completion at once as 1 of 1, avoiding a zero total;
+				// the channel's storage config still goes.
+				RemoveConfigs();
 				return
 						Observable.Return(
 							new RemoveDataNotifyModel(
