@@ -98,8 +98,9 @@ namespace Player.Pipe.PlayerPipes
 			var manager = disco.CreateOnvifManager(new OnvifCredentials { UserName = curr.Credential.UserName, Password=curr.Credential.Password });
 
 			// The subject never completes, so the caller gets the first of three possible
-			// outcomes: a credentials request, an error, or a resolved address.
-			var subj = new Subject<CheckResult>();
+			// outcomes: a credentials request, an error, or a resolved address. It replays them,
+			// so an outcome that comes before the caller subscribes is not lost.
+			var subj = new ReplaySubject<CheckResult>();
 			manager.ObserveCredentialsRequest.Where(i => i).Subscribe(i => 
 				{
 					// This result has empty addresses and only flags that credentials are

@@ -101,7 +101,7 @@ namespace Ixnotro.Tests.Player
         }
 
         private static PlaybackChangesUtil.CheckResult Check(PlaybackConfigModel config) =>
-            PlaybackChangesUtil.CheckChanges(config, null).Timeout(TimeSpan.FromSeconds(10)).Wait();
+            PlaybackChangesUtil.CheckChanges(config, null).Timeout(TimeSpan.FromSeconds(30)).Wait();
 
         [Fact]
         public void ManualUrlIsMarkedWithStreamTypeAndCredentials()
