@@ -5,7 +5,8 @@ using Loggers;
 namespace UtilsDisposables;
 
 /// <summary>
-/// The Select/Where of SafeEx under their Safe names; without an onErr the failures are logged.
+/// The Select/Where/Subscribe of SafeEx under the Safe names callers use; without an onErr the
+/// failures are logged.
 /// </summary>
 public static class SafeSelectEx
 {
@@ -20,4 +21,10 @@ public static class SafeSelectEx
 
     public static IEnumerable<T> SafeWhere<T>(this IEnumerable<T> source, Func<T, bool> criteria, Action<Exception> onErr = null)
         => source.Where(criteria, onErr ?? (e => LoggerEx.Log(e)));
+
+    public static IDisposable SafeSubscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onErr, IDisposableCollection disp)
+        => source.Subscribe(onNext, onErr, disp);
+
+    public static IDisposable SubscribeSafe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onErr, IDisposableCollection disp)
+        => source.Subscribe(onNext, onErr, disp);
 }
