@@ -1,15 +1,16 @@
 using System;
 
-namespace UtilsCommon;
-
-public static class BoolEx
+namespace UtilsCommon
 {
-    /// <summary>Runs act only when value is true (069 Dispose(disposing) uses it).</summary>
-    public static void IfTrue(this bool value, Action act)
+    public static class BoolEx
     {
-        if (value)
+        /// <summary>Runs act only when value is true (069 Dispose(disposing) uses it).</summary>
+        public static void IfTrue(this bool value, Action act)
         {
-            act();
+            if (value)
+            {
+                act();
+            }
         }
     }
 }

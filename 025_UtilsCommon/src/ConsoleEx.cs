@@ -1,15 +1,16 @@
 using System;
 
-namespace UtilsCommon;
-
-public static class ConsoleEx
+namespace UtilsCommon
 {
-    /// <summary>
-    /// Writes the value to the console and hands it on, so it can end a call chain.
-    /// </summary>
-    public static T ConsoleDebug<T>(this T self)
+    public static class ConsoleEx
     {
-        Console.WriteLine(self);
-        return self;
+        /// <summary>
+        /// Writes the value to the console and hands it on, so it can end a call chain.
+        /// </summary>
+        public static T ConsoleDebug<T>(this T self)
+        {
+            Console.WriteLine(self);
+            return self;
+        }
     }
 }

@@ -33,7 +33,7 @@ namespace Loggers
         /// <summary>
         /// Log the <c>Exception</c>
         /// </summary>
-        public static Exception Log(this Exception extErr, string pref = null, [CallerFilePath] string caller = "", [CallerLineNumber] int ln = 0, string methodName = null)
+        public static Exception Log(this Exception extErr, string pref = null, [CallerFilePath] string caller = "", [CallerLineNumber] int ln = 0)
         {
             // The caller path is shortened here and shortened again in the message, so GetFileName
             // is applied to its own 40-character output.
@@ -42,7 +42,7 @@ namespace Loggers
             {
                 var callingFunction = new StackTrace(1).GetFrame(0)?.GetMethod()?.DeclaringType?.FullName;
                 var logger = Logger.GetLogger(callingFunction);
-                var msg = $"{extErr}{Environment.NewLine}{pref}{Environment.NewLine}{LogUtils.GetFileName(caller)}{methodName}:Ln {ln}";
+                var msg = $"{extErr}{Environment.NewLine}{pref}{Environment.NewLine}{LogUtils.GetFileName(caller)}:Ln {ln}";
                 Logger.Log(logger, msg, Logger.Level.Error);
             }
             catch (Exception e)
@@ -78,7 +78,7 @@ namespace Loggers
             return self;
         }
 
-        public static T Log<T>(this T self, string msg = "", [CallerFilePath] string Caller = "", [CallerLineNumber] int ln = 0, string methodName = null)
+        public static T Log<T>(this T self, string msg = "", [CallerFilePath] string Caller = "", [CallerLineNumber] int ln = 0)
         {
             Caller = LogUtils.GetFileName(Caller);
             try
@@ -93,7 +93,7 @@ namespace Loggers
 
                 // The line number is right-aligned in five columns, for example "Ln    42", so
                 // entries line up.
-                var message = $"{Caller}{methodName}:Ln {ln,5} : {msg}{self}";
+                var message = $"{Caller}:Ln {ln,5} : {msg}{self}";
 
                 Logger.Log(Logger.GetLogger(callingFunction), message, Logger.Level.Info);
             }

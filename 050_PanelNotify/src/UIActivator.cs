@@ -93,28 +93,5 @@ namespace PanelNotify
         {
             _channelSettings.Activate(ctype, chanId);
         }
-
-        /// <summary>
-        /// Runs a notification command with the activator its CommandType names; for channel
-        /// settings Command holds the channel id and InternalType the settings page.
-        /// </summary>
-        public void Activate(CommandModel command)
-        {
-            switch (command.cType)
-            {
-                case CommandType.CMD:
-                    _cmdActivator.Activate(command.Command);
-                    break;
-                case CommandType.LINK:
-                    _linkActivator.Activate(command.Command);
-                    break;
-                case CommandType.CHANNEL_SETTINGS:
-                    ActivateChannelSettings((Ixnotro.Common.Models.SettingsType)command.InternalType, Id<ICoreChannelConfigModel>.NewId(command.Command));
-                    break;
-                case CommandType.COMMON_SETTINGS:
-                    _commonSettings.Activate(command.InternalType, command.Command);
-                    break;
-            }
-        }
     }
 }

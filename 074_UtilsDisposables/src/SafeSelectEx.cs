@@ -5,7 +5,7 @@ using Loggers;
 namespace UtilsDisposables;
 
 /// <summary>
-/// The Select/Where/Subscribe of SafeEx under the Safe names callers use; without an onErr the
+/// The Select/Subscribe of SafeEx under the Safe names callers use; without an onErr the
 /// failures are logged.
 /// </summary>
 public static class SafeSelectEx
@@ -18,9 +18,6 @@ public static class SafeSelectEx
 
     public static IObservable<R> SafeSelect<T, R>(this IObservable<T> source, Func<T, int, R> action, Action<Exception> onErr = null)
         => source.Select(action, onErr ?? (e => LoggerEx.Log(e)));
-
-    public static IEnumerable<T> SafeWhere<T>(this IEnumerable<T> source, Func<T, bool> criteria, Action<Exception> onErr = null)
-        => source.Where(criteria, onErr ?? (e => LoggerEx.Log(e)));
 
     public static IDisposable SafeSubscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onErr, IDisposableCollection disp)
         => source.Subscribe(onNext, onErr, disp);

@@ -26,7 +26,6 @@ namespace Ixnotro.Service.IPC
         private readonly PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<LightLicenseData>>> _receiveLicenseState;
         private string _id;
         public IObservable<IPCValueWrapper<LightLicenseData>> ObserveLicenseState { get; }
-        public IObservable<bool> ObserveReady { get; }
 
         public LicenseManagerIpcClient(IScheduler ctx, string id = "")
         {
@@ -40,7 +39,6 @@ namespace Ixnotro.Service.IPC
             _sendRequestInit = _disposables.AddNew(new PipeWrapper<SendMemoryPipe<IPCValueWrapper<bool>>>(ctx, () => new SendMemoryPipe<IPCValueWrapper<bool>>("RequestInit" + id, 1024, true)));
             _receiveLicenseState = _disposables.AddNew(new PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<LightLicenseData>>>(ctx, () => new ReceiveMemoryPipe<IPCValueWrapper<LightLicenseData>>("LicenseState" + id, 10240, true, false)));
             ObserveLicenseState = _receiveLicenseState.ObservePipe.Select(i => i.ObserveValue, e => e.Log()).Switch();
-            ObserveReady = Observable.CombineLatest(new[] { _receiveLicenseState.ObserveReady, _sendActivate.ObserveReady, _sendRemoveLicense.ObserveReady, _sendRequestInit.ObserveReady }).Select(_ => true);
         }
 
         public void SendActivate(ActivateData value1)

@@ -48,34 +48,34 @@ namespace Ixnotro.Core.Engine
             // renaming a contract method changes the pipe name on this side. Every pipe goes into
             // _disposables and is closed together with the service.
             _videoContextSender = _disposables.AddNew(new SendMemoryPipe<VideoPipeContext>(Id.Value,
-		        nameof(IPipeCallBack.SetVideoContext), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetVideoContext))), false));
+		        nameof(IPipeCallBack.SetVideoContext), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetVideoContext)))));
 		    _permissionSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<int>>(Id.Value,
-		        nameof(IPipeCallBack.SetPermission), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetPermission))), false));
+		        nameof(IPipeCallBack.SetPermission), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetPermission)))));
 		    _stopSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.Stop), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.Stop))), false));
+		        nameof(IPipeCallBack.Stop), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.Stop)))));
 		    _deleteSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.DeleteChannel), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.DeleteChannel))), false));
+		        nameof(IPipeCallBack.DeleteChannel), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.DeleteChannel)))));
 		    _setUserIdSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<string>>(Id.Value,
-		        nameof(IPipeCallBack.SetUserId), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetUserId))), false));
+		        nameof(IPipeCallBack.SetUserId), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetUserId)))));
 		    _enableAnalyticsSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.SetAnalyticsEnabled), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetAnalyticsEnabled))), false));
+		        nameof(IPipeCallBack.SetAnalyticsEnabled), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.SetAnalyticsEnabled)))));
 		    _requestSnapshotSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.RequestSnapshot), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestSnapshot))), false));
+		        nameof(IPipeCallBack.RequestSnapshot), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestSnapshot)))));
 		    _requestTrackmapSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.RequestTracMap), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestTracMap))), false));
+		        nameof(IPipeCallBack.RequestTracMap), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestTracMap)))));
 		    _resetTrackmapSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-                nameof(IPipeCallBack.ResetTrackMap), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.ResetTrackMap))), false));
+                nameof(IPipeCallBack.ResetTrackMap), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.ResetTrackMap)))));
 		    _requestInitialConfigSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<long>>(Id.Value,
-		        nameof(IPipeCallBack.RequestInitialConfigure), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestInitialConfigure))), false));
+		        nameof(IPipeCallBack.RequestInitialConfigure), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestInitialConfigure)))));
 		    _requestChannelSettings = _disposables.AddNew(new SendMemoryPipe<ChannelSettingsModel>(Id.Value,
-		        nameof(IPipeCallBack.RequestChannelSettings), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestChannelSettings))), false));
+		        nameof(IPipeCallBack.RequestChannelSettings), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestChannelSettings)))));
 		    _requestAnalyticsModelSender = _disposables.AddNew(new SendMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-		        nameof(IPipeCallBack.RequestAnalyticsModel), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestAnalyticsModel))), false));
+		        nameof(IPipeCallBack.RequestAnalyticsModel), MemoryPipeUtils.GetBufferSize(typeof(IPipeCallBack).GetMethod(nameof(IPipeCallBack.RequestAnalyticsModel)))));
 
 			// Receive pipes follow the same rule as the senders, but they are named after
 			// IHostContract methods, with the buffer size taken from that method.
 			var started = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(Id.Value, nameof(IHostContract.SetStarted),
-				MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetStarted))), false));
+				MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetStarted)))));
 			// The replay buffer of one lets subscribers that arrive after the player signalled
 			// start still see that signal. Only the fact of starting is kept: the bool carried by
 			// SetStarted is dropped, so a false value also counts as started.
@@ -91,21 +91,21 @@ namespace Ixnotro.Core.Engine
 
             {
                 //EventModel
-                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<EventModelsCollection>(Id.Value, nameof(IHostContract.SetEvents), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetEvents))), false));
+                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<EventModelsCollection>(Id.Value, nameof(IHostContract.SetEvents), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetEvents)))));
                 // Events, heatmaps and analytics models are passed on as received, including
                 // nulls; only the switch to the scheduler is applied.
                 ObserveEvents = pipe.ObserveValue.ObserveOnSafe(_ctx);
             }
             {
                 //HeatMapModel
-                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<HeatMapModel>(Id.Value, nameof(IHostContract.SetHeatmap), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetHeatmap))), false));
+                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<HeatMapModel>(Id.Value, nameof(IHostContract.SetHeatmap), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetHeatmap)))));
 	            ObserveHeatmap = pipe.ObserveValue.ObserveOnSafe(_ctx);
             }
 
             {
                 //SetNoSignal
                 var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-					nameof(IHostContract.ShowNoSignal), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.ShowNoSignal))), false));
+					nameof(IHostContract.ShowNoSignal), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.ShowNoSignal)))));
                 // Null wrappers are dropped and the bool inside is unwrapped. Errors are logged
                 // against this channel's id.
                 ObserveNoSignal =
@@ -114,7 +114,7 @@ namespace Ixnotro.Core.Engine
             }
             {
                 //Recording State
-                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<ERecStatuses>>(Id.Value, nameof(IHostContract.RecordingState), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RecordingState))), false));
+                var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<ERecStatuses>>(Id.Value, nameof(IHostContract.RecordingState), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RecordingState)))));
                 // Null wrappers are dropped and the recording status inside is unwrapped before it
                 // is moved onto the scheduler.
                 ObserveRecordingState = pipe.ObserveValue.Where(i => i != null).Select(it => it.Value, e => e.LogChannel(Id.Value))
@@ -122,13 +122,13 @@ namespace Ixnotro.Core.Engine
             }
             {
                 //AnalyticsModel
-				var pipe = _disposables.AddNew(new ReceiveMemoryPipe<AnalyticsModel>(Id.Value, nameof(IHostContract.SetAnalyticsModel), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetAnalyticsModel))), false));
+				var pipe = _disposables.AddNew(new ReceiveMemoryPipe<AnalyticsModel>(Id.Value, nameof(IHostContract.SetAnalyticsModel), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetAnalyticsModel)))));
 				ObserveAnalyticsModel = pipe.ObserveValue.ObserveOnSafe(_ctx);
             }
             {
                 //AuthorizationRequest
 				var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(Id.Value, 
-					nameof(IHostContract.AuthorizationRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.AuthorizationRequest))), false));
+					nameof(IHostContract.AuthorizationRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.AuthorizationRequest)))));
 				
                 // Only a wrapped true raises a request. Null wrappers and false values are
                 // dropped, and subscribers receive Unit with no payload.
@@ -138,7 +138,7 @@ namespace Ixnotro.Core.Engine
             {
                 //Histogram
                 var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<HistogramModel[]>>(Id.Value, nameof(IHostContract.SetHistogram),
-                    MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetHistogram))), false));
+                    MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetHistogram)))));
                 // Only a null wrapper is dropped here; a wrapper holding a null array is still
                 // passed on as null.
                 ObserveHistogram = pipe.ObserveValue.Where(i => i != null).Select(it => it.Value, e => e.LogChannel(Id.Value)).ObserveOnSafe(_ctx);
@@ -148,19 +148,19 @@ namespace Ixnotro.Core.Engine
 
             // The NewRecording, RecordingDone and DropRequest streams each drop null wrappers and
             // pass on the raw string inside, which may itself be null.
-            var newRecordingPipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.NewRecording), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.NewRecording))), false));
+            var newRecordingPipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.NewRecording), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.NewRecording)))));
             ObserveNewRecording = newRecordingPipe.ObserveValue
                 .Where(i => i != null)
                 .Select(it => it.Value, e => e.LogChannel(Id.Value))
                 .ObserveOnSafe(_ctx);
 
-            var recordingDonePipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.RecordingDone), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RecordingDone))), false));
+            var recordingDonePipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.RecordingDone), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RecordingDone)))));
             ObserveRecordingDone = recordingDonePipe.ObserveValue
                 .Where(i => i != null)
                 .Select(it => it.Value, e => e.LogChannel(Id.Value))
                 .ObserveOnSafe(_ctx);
 
-            var drop = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.DropRequest),  MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.DropRequest))), false));
+            var drop = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value, nameof(IHostContract.DropRequest),  MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.DropRequest)))));
             ObserveDrop = drop.ObserveValue
                 .Where(i => i != null)
                 .Select(it => it.Value, e => e.LogChannel(Id.Value))
@@ -169,13 +169,13 @@ namespace Ixnotro.Core.Engine
 	        {
                 //WindowChannelResults
 				var pipe = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<string>>(Id.Value,
-							nameof(IHostContract.SetSourceError), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetSourceError))), false));
+							nameof(IHostContract.SetSourceError), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetSourceError)))));
 				var doubleClick = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-					nameof(IHostContract.DoubleClickRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.DoubleClickRequest))), false));
+					nameof(IHostContract.DoubleClickRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.DoubleClickRequest)))));
 				var requestRemove = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<bool>>(Id.Value,
-					nameof(IHostContract.RemoveRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RemoveRequest))), false));
+					nameof(IHostContract.RemoveRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.RemoveRequest)))));
 				var videoArchive = _disposables.AddNew(new ReceiveMemoryPipe<IpcValueWrapper<Guid>>(Id.Value,
-					nameof(IHostContract.VideoArchiveRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.VideoArchiveRequest))), false));
+					nameof(IHostContract.VideoArchiveRequest), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.VideoArchiveRequest)))));
 
 				// Four receive pipes are merged into one stream of PlayerServiceResult.Result
 				// values. The source error carries its string and the archive request its Guid;
@@ -194,7 +194,7 @@ namespace Ixnotro.Core.Engine
             #region SnapShot, TrackMap pipes
 
             var snapShotPipe = _disposables.AddNew(new ReceiveMemoryPipe<SnapshotInfo>(Id.Value, nameof(IHostContract.SetSnapshot),
-				MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetSnapshot))), false));
+				MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetSnapshot)))));
             ObserveSetSnapshot =
 				snapShotPipe.ObserveValue.Where(i => i != null)
 					.Select(it =>
@@ -207,7 +207,7 @@ namespace Ixnotro.Core.Engine
 						return res;
 					}, e => e.LogChannel(Id.Value)).ObserveOnSafe(_ctx);
 
-            var setTrackMapPipe = _disposables.AddNew(new ReceiveMemoryPipe<SnapshotInfo>(Id.Value, nameof(IHostContract.SetTrackMap), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetTrackMap))), false));
+            var setTrackMapPipe = _disposables.AddNew(new ReceiveMemoryPipe<SnapshotInfo>(Id.Value, nameof(IHostContract.SetTrackMap), MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetTrackMap)))));
             ObserveSetTrackMap =
 				setTrackMapPipe.ObserveValue.Where(i => i != null)
 					.Select(it=>

@@ -90,13 +90,11 @@ namespace MetadataRenderer.Models
     {
         public Position Start { get; }
         public Position[] Segments { get; }
-        public bool IsClosed { get; }
 
         public RendererPathModel(string caption, RenderLevels renderLevel, RenderTypes renderType, Position start, Position[] segments, bool isClosed) : base(caption, renderLevel, renderType)
         {
             Start = start;
             Segments = segments;
-            IsClosed = isClosed;
         }
     }
 

@@ -40,11 +40,6 @@ namespace VeldaNia.Common
             return Math.Sqrt( (double)X * X + (double)Y * Y );
         }
 
-        public static Point operator +( Point a, Point b )
-        {
-            return new Point( a.X + b.X, a.Y + b.Y );
-        }
-
         public static Point operator -( Point a, Point b )
         {
             return new Point( a.X - b.X, a.Y - b.Y );

@@ -11,7 +11,7 @@ namespace ServiceTool
         {
             // There is no argument check: fewer than two arguments, or fewer than three for
             // INSTALL, throws IndexOutOfRangeException before any try block. Operation names match
-            // case-sensitively, and an unknown one is answered as such.
+            // case-sensitively, and an unknown one does nothing.
             var operation = args[0];
             var name = args[1];
 
@@ -43,10 +43,7 @@ namespace ServiceTool
             if (operation == "UNINSTALL")
             {
                 Uninstall(name);
-                return;
             }
-
-            Console.WriteLine("Unknown command: " + operation);
         }
 
         static void Start(String name)

@@ -16,6 +16,7 @@ using Ixnotro.Common.Models;
 using Ixnotro.Service.Contract;
 using Loggers;
 using static Loggers.LoggerEx;
+using static Loggers.Logger;
 
 namespace Ixnotro.Service.IPC
 {
@@ -89,30 +90,30 @@ namespace Ixnotro.Service.IPC
 			_receiveRecentEventsTypes = _disposables.AddNew(new PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<EventTypeModels[]>>>(ctx,() => new ReceiveMemoryPipe<IPCValueWrapper<EventTypeModels[]>>("RecentEventsTypes"+id, 1048576, false, true)));
 			_receiveCreateNewChannel = _disposables.AddNew(new PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<CoreChannelConfigModelIpc>>>(ctx,() => new ReceiveMemoryPipe<IPCValueWrapper<CoreChannelConfigModelIpc>>("CreateNewChannel"+id, 1048576, false, true)));
 
-			ObserveUiConfig = _receiveUiConfig.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {e.Log();}).Switch();
-			ObserveSetGlobalConfig = _receiveSetGlobalConfig.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {e.Log();}).Switch();
-			ObserveSetGlobalStoragesPath = _receiveSetGlobalStoragesPath.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {e.Log();}).Switch();
-			ObserveRequestInitialize = _receiveRequestInitialize.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {e.Log();}).Switch();
-			ObserveChannelCredentials = _receiveChannelCredentials.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {e.Log();}).Switch();
-			ObserveDeleteVideoChannel = _receiveDeleteVideoChannel.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {e.Log();}).Switch();
-			ObservePingUi = _receivePingUi.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {e.Log();}).Switch();
-			ObserveRecentEventsTypes = _receiveRecentEventsTypes.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {e.Log();}).Switch();
-			ObserveCreateNewChannel = _receiveCreateNewChannel.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {e.Log();}).Switch();
+			ObserveUiConfig = _receiveUiConfig.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {Log(e);}).Switch();
+			ObserveSetGlobalConfig = _receiveSetGlobalConfig.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {Log(e);}).Switch();
+			ObserveSetGlobalStoragesPath = _receiveSetGlobalStoragesPath.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {Log(e);}).Switch();
+			ObserveRequestInitialize = _receiveRequestInitialize.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {Log(e);}).Switch();
+			ObserveChannelCredentials = _receiveChannelCredentials.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {Log(e);}).Switch();
+			ObserveDeleteVideoChannel = _receiveDeleteVideoChannel.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {Log(e);}).Switch();
+			ObservePingUi = _receivePingUi.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {Log(e);}).Switch();
+			ObserveRecentEventsTypes = _receiveRecentEventsTypes.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {Log(e);}).Switch();
+			ObserveCreateNewChannel = _receiveCreateNewChannel.ObservePipe.Select(i => i.ObserveValue, (Exception e)=> {Log(e);}).Switch();
 
 			var getGlobalConfigDisposable = _disposables.AddNew(new SerialTrack());
 			var subjGetGlobalConfigRepl = new Subject<IPCValueWrapper<bool>>();
 			ObserveGetGlobalConfig = subjGetGlobalConfigRepl;
 			_receiveGetGlobalConfig.ObservePipe
-                    .Select(i => i.ObserveValue, (Exception e)=> {e.Log();})
+                    .Select(i => i.ObserveValue, (Exception e)=> {Log(e);})
                     .Switch()
                     .Select(i =>
 					{
 							subjGetGlobalConfigRepl.OnNext(i);
 							return new {Value1 = i.Value1};
-                        }, (Exception e)=> {e.Log();})
+                        }, (Exception e)=> {Log(e);})
 					.Select(i => retModel.RetGetGlobalConfig(i.Value1))
 			.Concat()
-			.Subscribe(it => GetGlobalConfig_peplyPipe.Pipe.Send(new IPCValueWrapper<GlobalConfigIpc>(it, "")), (Exception e)=> {e.Log();}, _disposables);
+			.Subscribe(it => GetGlobalConfig_peplyPipe.Pipe.Send(new IPCValueWrapper<GlobalConfigIpc>(it, "")), (Exception e)=> {Log(e);}, _disposables);
 
 			ObserveReady = new[]
 			{
@@ -140,8 +141,8 @@ namespace Ixnotro.Service.IPC
 			_sendCollectionChangedDisposable.Disposable = null;
 			_sendCollectionChangedDisposable.Disposable = _sendCollectionChanged.ObservePipe
 				.Take(1)
-				.FinallySafe(()=> _sendCollectionChangedDisposable.Disposable = null, (Exception e)=> {e.Log();})
-				.Subscribe(it => it.Send(new IPCValueWrapper<ChannelUiInf[]>(value1, "")), (Exception e)=> {e.Log();});
+				.FinallySafe(()=> _sendCollectionChangedDisposable.Disposable = null, (Exception e)=> {Log(e);})
+				.Subscribe(it => it.Send(new IPCValueWrapper<ChannelUiInf[]>(value1, "")), (Exception e)=> {Log(e);});
 		}
 
 		public void SendInitialised(bool value1)
@@ -149,8 +150,8 @@ namespace Ixnotro.Service.IPC
 			_sendInitialisedDisposable.Disposable = null;
 			_sendInitialisedDisposable.Disposable = _sendInitialised.ObservePipe
 				.Take(1)
-				.FinallySafe(()=> _sendInitialisedDisposable.Disposable = null, (Exception e)=> {e.Log();})
-				.Subscribe(it => it.Send(new IPCValueWrapper<bool>(value1, "")), (Exception e)=> {e.Log();});
+				.FinallySafe(()=> _sendInitialisedDisposable.Disposable = null, (Exception e)=> {Log(e);})
+				.Subscribe(it => it.Send(new IPCValueWrapper<bool>(value1, "")), (Exception e)=> {Log(e);});
 		}
 
 		public void SendIsOnline(bool value1)
@@ -158,8 +159,8 @@ namespace Ixnotro.Service.IPC
 			_sendIsOnlineDisposable.Disposable = null;
 			_sendIsOnlineDisposable.Disposable = _sendIsOnline.ObservePipe
 				.Take(1)
-				.FinallySafe(()=> _sendIsOnlineDisposable.Disposable = null, (Exception e)=> {e.Log();})
-				.Subscribe(it => it.Send(new IPCValueWrapper<bool>(value1, "")), (Exception e)=> {e.Log();});
+				.FinallySafe(()=> _sendIsOnlineDisposable.Disposable = null, (Exception e)=> {Log(e);})
+				.Subscribe(it => it.Send(new IPCValueWrapper<bool>(value1, "")), (Exception e)=> {Log(e);});
 		}
 
 		public void SendWebCameras(String[] value1)
@@ -167,8 +168,8 @@ namespace Ixnotro.Service.IPC
 			_sendWebCamerasDisposable.Disposable = null;
 			_sendWebCamerasDisposable.Disposable = _sendWebCameras.ObservePipe
 				.Take(1)
-				.FinallySafe(()=> _sendWebCamerasDisposable.Disposable = null, (Exception e)=> {e.Log();})
-				.Subscribe(it => it.Send(new IPCValueWrapper<string[]>(value1, "")), (Exception e)=> {e.Log();});
+				.FinallySafe(()=> _sendWebCamerasDisposable.Disposable = null, (Exception e)=> {Log(e);})
+				.Subscribe(it => it.Send(new IPCValueWrapper<string[]>(value1, "")), (Exception e)=> {Log(e);});
 		}
 
 		public void SendGlobalConfig(GlobalConfigIpc value1)
@@ -176,8 +177,8 @@ namespace Ixnotro.Service.IPC
 			_sendGlobalConfigDisposable.Disposable = null;
 			_sendGlobalConfigDisposable.Disposable = _sendGlobalConfig.ObservePipe
 				.Take(1)
-				.FinallySafe(()=> _sendGlobalConfigDisposable.Disposable = null, (Exception e)=> {e.Log();})
-				.Subscribe(it => it.Send(new IPCValueWrapper<GlobalConfigIpc>(value1, "")), (Exception e)=> {e.Log();});
+				.FinallySafe(()=> _sendGlobalConfigDisposable.Disposable = null, (Exception e)=> {Log(e);})
+				.Subscribe(it => it.Send(new IPCValueWrapper<GlobalConfigIpc>(value1, "")), (Exception e)=> {Log(e);});
 		}
 
 		public void SendRequestUiConfig(bool value1)
@@ -185,14 +186,14 @@ namespace Ixnotro.Service.IPC
 			_sendRequestUiConfigDisposable.Disposable = null;
 			_sendRequestUiConfigDisposable.Disposable = _sendRequestUiConfig.ObservePipe
 				.Take(1)
-				.FinallySafe(()=> _sendRequestUiConfigDisposable.Disposable = null, (Exception e)=> {e.Log();})
-				.Subscribe(it => it.Send(new IPCValueWrapper<bool>(value1, "")), (Exception e)=> {e.Log();});
+				.FinallySafe(()=> _sendRequestUiConfigDisposable.Disposable = null, (Exception e)=> {Log(e);})
+				.Subscribe(it => it.Send(new IPCValueWrapper<bool>(value1, "")), (Exception e)=> {Log(e);});
 		}
 
 		protected override void Dispose(Boolean disposing)
 		{
 			if (!disposing) return;
-			_disposables.Dispose((Exception e)=> {e.Log();});
+			_disposables.Dispose((Exception e)=> {Log(e);});
 		}
 	}
 }

@@ -6,6 +6,7 @@ using Ixnotro.Common.Types;
 using Player.Interfaces;
 using UtilsDisposables;
 using static Loggers.LoggerEx;
+using static Loggers.Logger;
 using UtilsCommon;
 using UtilsIPC;
 
@@ -59,12 +60,12 @@ namespace Ixnotro.Service.IPC
 
             _observeRequestUiPassword = SafeEx.Select(_receiveRequestUiPassword.ObservePipe,
                     i => i.ObserveValue,
-                    e => e.Log())
+                    e => Log(e))
                 .Switch();
 
             _observeRequestLocationPermissions = SafeEx.Select(_receiveRequestLocationPermissions.ObservePipe,
                     i => i.ObserveValue,
-                    e => e.Log())
+                    e => Log(e))
                 .Switch();
 
             this.ObserveReady = Observable.CombineLatest(_receiveRequestUiPassword.ObserveReady,
@@ -80,11 +81,11 @@ namespace Ixnotro.Service.IPC
 
             _sendUiPasswordDisposable.Disposable = _sendUiPassword.ObservePipe
                 .Take(1)
-                .FinallySafe(() => { _sendUiPasswordDisposable.Disposable = null; }, e => e.Log())
+                .FinallySafe(() => { _sendUiPasswordDisposable.Disposable = null; }, e => Log(e))
                 .Subscribe(it =>
                 {
                     it.Send(new IPCValueWrapper<uint>(value1, ""));
-                }, e => e.Log());
+                }, e => Log(e));
         }
 
         public void SendLocationPermissions(uint value1)
@@ -93,18 +94,18 @@ namespace Ixnotro.Service.IPC
 
             _sendLocationPermissionsDisposable.Disposable = _sendLocationPermissions.ObservePipe
                 .Take(1)
-                .FinallySafe(() => { _sendLocationPermissionsDisposable.Disposable = null; }, e => e.Log())
+                .FinallySafe(() => { _sendLocationPermissionsDisposable.Disposable = null; }, e => Log(e))
                 .Subscribe(it =>
                 {
                     it.Send(new IPCValueWrapper<uint>(value1, ""));
-                }, e => e.Log());
+                }, e => Log(e));
         }
 
 
         protected override void Dispose(bool disposing)
         {
             if (!disposing) return;
-            ((DisposableBase)this._disposables).Dispose(e => { e.Log(); });
+            ((DisposableBase)this._disposables).Dispose(e => { Log(e); });
         }
     }
 
@@ -154,12 +155,12 @@ namespace Ixnotro.Service.IPC
 
             _observeUiPassword = SafeEx.Select(_receiveUiPassword.ObservePipe,
                     i => i.ObserveValue,
-                    e => e.Log())
+                    e => Log(e))
                 .Switch();
 
             _observeLocationPermissions = SafeEx.Select(_receiveLocationPermissions.ObservePipe,
                     i => i.ObserveValue,
-                    e => e.Log())
+                    e => Log(e))
                 .Switch();
 
             this.ObserveReady = Observable.CombineLatest(_receiveUiPassword.ObserveReady,
@@ -175,11 +176,11 @@ namespace Ixnotro.Service.IPC
 
             _sendRequestUiPasswordDisposable.Disposable = _sendRequestUiPassword.ObservePipe
                 .Take(1)
-                .FinallySafe(() => { _sendRequestUiPasswordDisposable.Disposable = null; }, e => e.Log())
+                .FinallySafe(() => { _sendRequestUiPasswordDisposable.Disposable = null; }, e => Log(e))
                 .Subscribe(it =>
                 {
                     it.Send(new IPCValueWrapper<bool>(value1, ""));
-                }, e => e.Log());
+                }, e => Log(e));
         }
 
         public void SendRequestLocationPermissions(bool value1)
@@ -188,18 +189,18 @@ namespace Ixnotro.Service.IPC
 
             _sendRequestLocationPermissionsDisposable.Disposable = _sendRequestLocationPermissions.ObservePipe
                 .Take(1)
-                .FinallySafe(() => { _sendRequestLocationPermissionsDisposable.Disposable = null; }, e => e.Log())
+                .FinallySafe(() => { _sendRequestLocationPermissionsDisposable.Disposable = null; }, e => Log(e))
                 .Subscribe(it =>
                 {
                     it.Send(new IPCValueWrapper<bool>(value1, ""));
-                }, e => e.Log());
+                }, e => Log(e));
         }
 
 
         protected override void Dispose(bool disposing)
         {
             if (!disposing) return;
-            ((DisposableBase)this._disposables).Dispose(e => { e.Log(); });
+            ((DisposableBase)this._disposables).Dispose(e => { Log(e); });
         }
     }
 }

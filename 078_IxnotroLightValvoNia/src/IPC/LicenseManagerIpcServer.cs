@@ -26,7 +26,6 @@ namespace Ixnotro.Service.IPC
         public IObservable<IPCValueWrapper<ActivateData>> ObserveActivate { get; }
         public IObservable<IPCValueWrapper<bool>> ObserveRemoveLicense { get; }
         public IObservable<IPCValueWrapper<bool>> ObserveRequestInit { get; }
-        public IObservable<bool> ObserveReady { get; }
 
         public LicenseManagerIpcServer(IScheduler ctx, string id = "")
         {
@@ -40,7 +39,6 @@ namespace Ixnotro.Service.IPC
             ObserveActivate = _receiveActivate.ObservePipe.Select(i => i.ObserveValue, e => e.Log()).Switch();
             ObserveRemoveLicense = _receiveRemoveLicense.ObservePipe.Select(i => i.ObserveValue, e => e.Log()).Switch();
             ObserveRequestInit = _receiveRequestInit.ObservePipe.Select(i => i.ObserveValue, e => e.Log()).Switch();
-            ObserveReady = Observable.CombineLatest(new[] { _receiveActivate.ObserveReady, _receiveRemoveLicense.ObserveReady, _receiveRequestInit.ObserveReady, _sendLicenseState.ObserveReady }).Select(_ => true);
         }
 
         public void SendLicenseState(LightLicenseData value1)

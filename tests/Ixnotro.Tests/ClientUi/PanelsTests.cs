@@ -144,6 +144,7 @@ namespace Ixnotro.Tests.ClientUi
         public void RecentEventsKeep30PerChannelWithoutBit30And500WithIt()
         {
             // The count each channel's event batches carry; the list view model trims the channel to it.
+            // Reflection: the presenter's only way in, Start, builds the WPF view, which Mono lacks.
             var presenter = new RecentEventsPresenter(null, Scheduler.Immediate);
             var rule = typeof(RecentEventsPresenter).GetMethod("GetEventsCount", BindingFlags.NonPublic | BindingFlags.Instance);
             int Kept(int permission) => (int)rule.Invoke(presenter, new object[] { permission });
@@ -152,25 +153,6 @@ namespace Ixnotro.Tests.ClientUi
             Assert.Equal(30, Kept(~(1 << 30)));
             Assert.Equal(500, Kept(1 << 30));
             Assert.Equal(500, Kept((1 << 30) | (1 << 25)));
-        }
-
-        [Fact]
-        public void ChannelSettingsNotificationOpensThatChannelsSettings()
-        {
-            var engine = new FakeClientEngine();
-            var activator = new UIActivator(engine);
-
-            var recording = new ChannelRecordingNotificationModel(Id<NotificationModel>.NewId("n1"), "https://example.invalid/activate",
-                "c1", "u1", ChannelSettingsTypes.RECORDING);
-            activator.Activate(recording.Commands.Single(c => c.cType == CommandType.CHANNEL_SETTINGS));
-            activator.Activate(new CommandModel { cType = CommandType.CHANNEL_SETTINGS, InternalType = (int)SettingsType.Calibration, Command = "c2" });
-
-            Assert.Equal(new[] { "c1", "c2" }, engine.ChannelsAsked.Select(i => i.Value));
-            Assert.Equal(new[] { (0L, (SettingsType)recording.Commands[0].InternalType), (0L, SettingsType.Calibration) }, engine.SettingsRequested);
-
-            // A command of another type is not routed to the engine.
-            activator.Activate(new CommandModel { cType = CommandType.COMMON_SETTINGS, InternalType = 1, Command = "c1" });
-            Assert.Equal(2, engine.ChannelsAsked.Count);
         }
     }
 }

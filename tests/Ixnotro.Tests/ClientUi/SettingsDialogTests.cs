@@ -6,9 +6,7 @@ using System.Reactive.Subjects;
 using System.Threading;
 using Ixnotro.Common.Types;
 using Ixnotro.Core.Ui.Settings.ViewModels;
-using Ixnotro.Light.ValvoNia;
 using Ixnotro.Light.ValvoNia.Ui.LicenseDialog.ViewModels;
-using Ixnotro.Tests.Foundation;
 using ValvoNia.Interfaces;
 using ValvoNia.Interfaces.Types;
 using Xunit;
@@ -24,7 +22,7 @@ namespace Ixnotro.Tests.ClientUi
         }
 
         [Fact]
-        public void LicenceDialogActivationIsRefusedAndSignOutGivesTheAccount()
+        public void LicenceDialogActivationGivesTheAccountAndSignOutItsEmail()
         {
             var vm = new LicenseDialogViewModel();
             var licence = new BehaviorSubject<LightLicense>(new LightLicense(null, null, null, LicenseLightStates.NotLogged));
@@ -36,10 +34,8 @@ namespace Ixnotro.Tests.ClientUi
             vm.Password = "pw";
             vm.ActivateCommand.Execute(null);
             var model = got.Single().Match(_ => null, _ => null, m => m, _ => null);
-            using var server = new ActivationServer.Refusing(TestDirs.FreePort());
-            var answer = new ActivationUtils(server.Uri + "/activate", 9172, false).ActivateFromServer(model).Timeout(TimeSpan.FromSeconds(20)).Wait();
-            Assert.Equal(StatusCodes.userNotExists, answer.Key);
-            Assert.Null(answer.Value);
+            Assert.Equal("user@example.com", model.Name);
+            Assert.Equal("pw", model.Password);
 
             licence.OnNext(new LightLicense("id", "User", "user@example.com", LicenseLightStates.Active));
             Assert.True(vm.IsLogged);

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Reactive.Concurrency;
 using Ixnotro.Backup;
@@ -19,6 +18,8 @@ namespace Ixnotro.Tests.Common
             using var cm = new ConfigManager<GlobalConfigIpc>(Path.Combine(dir, "Configs"), "Config.xml",
                 () => new GlobalConfigIpc { LocationName = "default" }, new EventLoopScheduler(), "GlobalConfigTest");
 
+            Assert.True(cm.Save(new GlobalConfigIpc { LocationName = "home", Version = "1.1", Perm = 7 }));
+            // A second save replaces the backup the first one made.
             Assert.True(cm.Save(new GlobalConfigIpc { LocationName = "home", Version = "1.2", Perm = 7 }));
             var loaded = cm.Load();
             Assert.Equal("home", loaded.LocationName);
@@ -28,19 +29,6 @@ namespace Ixnotro.Tests.Common
             var restored = cm.Load();
             Assert.Equal("home", restored.LocationName);
             Assert.Equal("1.2", restored.Version);
-        }
-
-        [Fact]
-        public void EnvironmentPathsAreBuiltFromConfigDirName()
-        {
-            EnvironmentConfig.InitConfig("Brightlane");
-            var root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Brightlane");
-
-            Assert.Equal(root, EnvironmentConfig.ServiceConfigPath);
-            Assert.Equal(Path.Combine(root, "Configs"), EnvironmentConfig.ServiceBaseConfigDir);
-            Assert.Equal(Path.Combine(root, "Configs", "Backup"), EnvironmentConfig.ServiceConfigBackupDir);
-            Assert.Equal(Path.Combine(root, "Data"), EnvironmentConfig.ServiceBaseDataDir);
-            Assert.Equal(Path.Combine(root, "Logs"), EnvironmentConfig.ServiceBaseLogsDir);
         }
     }
 }

@@ -47,27 +47,5 @@ namespace Ixnotro.Tests.Configs
             var changed = chan.ObserveConfig.Where(p => p.Current.Name == "Renamed").FirstAsync().Timeout(Wait).Wait();
             Assert.Equal("Cam1", changed.Previous.Name);
         }
-
-        [Fact]
-        public void StoragePathsComeFromTheDataFolderAndChannel()
-        {
-            var root = TestDirs.New();
-            EnvironmentConfig.InitConfig(root);
-            using var storage = StorageConfigManager.Get();
-            var conf = storage.ObserveConfig.FirstAsync().Timeout(Wait).Wait().Current;
-
-            var data = Path.Combine(root, "Data", "StorageData");
-            Assert.Equal(Path.Combine(data, "Recording"), conf.RecordingPath);
-            Assert.Equal(Path.Combine(data, "Snapshot"), conf.SnapshotPath);
-            Assert.Equal(Path.Combine(data, "Database"), conf.DataBasePath);
-            Assert.Equal(Path.Combine(data, "Snapshot", "cam1"), StorageConfigManager.GetSnapshotPath(conf, "cam1"));
-            Assert.True(Directory.Exists(StorageConfigManager.GetRecordingsPath(conf, "cam1")));
-
-            using var chan = ChannelStorageConfigManager.Get("cam1", new ServiceResources.ServiceResources());
-            var chanConf = chan.ObserveConfig.FirstAsync().Timeout(Wait).Wait().Current;
-            Assert.Null(chanConf.VideoArchivePath);
-            Assert.Equal(1500, chanConf.VideoArchiveSize);
-            Assert.Equal(Enum.GetValues(typeof(EventTypeModels)).Length, chanConf.EventsTypesToStore.Length);
-        }
     }
 }

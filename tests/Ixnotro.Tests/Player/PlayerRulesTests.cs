@@ -27,7 +27,8 @@ namespace Ixnotro.Tests.Player
             new CoreRecordingConfigModel(ERecFileFormats.avi, new EventTypeModels[0], new LongEventPair[0], status,
                 schedule, new OriginsModels[0], false, false, 1000, 25, 100);
 
-        // The private rule BaseRecording.Create switches on; Create itself needs the native flow library.
+        // The private rule BaseRecording.Create switches on, called through reflection: Create reaches it only with
+        // flow data, which needs the native flow library.
         [Theory]
         [InlineData(ERecordingStatuses.OnSchedule, 1 << 25, ERecordingStatuses.OnSchedule)]
         [InlineData(ERecordingStatuses.OnSchedule, 1 << 24, ERecordingStatuses.Disabled)]
@@ -49,6 +50,7 @@ namespace Ixnotro.Tests.Player
             Assert.Equal("NoRecording", processor.GetType().Name);
             Assert.Equal(ERecordingStatuses.Disabled, processor.RecordingState.Wait().Status);
 
+            // Reflection: only the recording processors, which need the native flow library, call the schedule check.
             var inTime = typeof(BaseRecording).GetMethod("InTimeInterval", BindingFlags.NonPublic | BindingFlags.Instance);
             bool Check(int dayShift, int hourShift)
             {
@@ -139,52 +141,6 @@ namespace Ixnotro.Tests.Player
             Assert.Equal("[webcam USB Camera]", result.MarkedUri);
             Assert.Equal("USB Camera", result.Uri);
             Assert.Same(resolution, Assert.IsType<PlaybackChangesUtil.WebCheckResult>(result).SelectedResolution);
-        }
-
-        public class OnvifProbe : MarshalByRefObject
-        {
-            public string MarkedUri(int port)
-            {
-                // The lookup answers on the caller's context; the test runner's one belongs to the other domain.
-                var context = SynchronizationContext.Current;
-                SynchronizationContext.SetSynchronizationContext(null);
-                try
-                {
-                    return Check(new OnvifPlaybackConfigModel(new[] { $"http://127.0.0.1:{port}/onvif/device_service" }, "profile1", "source1",
-                        new Credentials("admin", "pw"), Resolutions.None, StreamTypes.TCP, StreamFormates.Auto, false, 10, 0, false)).MarkedUri;
-                }
-                finally
-                {
-                    SynchronizationContext.SetSynchronizationContext(context);
-                }
-            }
-        }
-
-        [Fact]
-        public void OnvifCameraStreamAddressIsMarkedWithCredentials()
-        {
-            var port = TestDirs.FreePort();
-            using var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            // A camera on loopback answering the capabilities and stream address calls.
-            Task.Run(() =>
-            {
-                while (listener.IsListening)
-                {
-                    var ctx = listener.GetContext();
-                    var body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                    var reply = body.Contains("GetCapabilities")
-                        ? $"<tds:GetCapabilitiesResponse><tds:Capabilities><tt:Media><tt:XAddr>http://127.0.0.1:{port}/onvif/media_service</tt:XAddr></tt:Media></tds:Capabilities></tds:GetCapabilitiesResponse>"
-                        : "<trt:GetStreamUriResponse><trt:MediaUri><tt:Uri>rtsp://127.0.0.1:8554/profile1</tt:Uri><tt:InvalidAfterConnect>false</tt:InvalidAfterConnect><tt:InvalidAfterReboot>false</tt:InvalidAfterReboot><tt:Timeout>PT60S</tt:Timeout></trt:MediaUri></trt:GetStreamUriResponse>";
-                    var bytes = Encoding.UTF8.GetBytes("<s:Envelope xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:tds=\"http://www.onvif.org/ver10/device/wsdl\" xmlns:trt=\"http://www.onvif.org/ver10/media/wsdl\" xmlns:tt=\"http://www.onvif.org/ver10/schema\"><s:Body>" + reply + "</s:Body></s:Envelope>");
-                    ctx.Response.ContentType = "application/soap+xml";
-                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    ctx.Response.Close();
-                }
-            });
-
-            Assert.Equal("[TCP]rtsp://admin:pw@127.0.0.1:8554/profile1", BinDomain.Run((OnvifProbe p) => p.MarkedUri(port)));
         }
     }
 

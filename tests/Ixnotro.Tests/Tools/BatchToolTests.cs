@@ -1,11 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using BatchTool;
 using Ixnotro.Common.Configs;
 using Ixnotro.Core.Configs;
 using Ixnotro.Tests.Configs;
-using Ixnotro.Tests.Foundation;
 using Xunit;
 
 namespace Ixnotro.Tests.Tools
@@ -22,41 +21,53 @@ namespace Ixnotro.Tests.Tools
         public void MenuActionsChangeChannelFilesAndRestoreBringsThemBack()
         {
             using var tool = new Tool(_ => { });
-            EnvironmentConfig.InitConfig(TestDirs.New());
+            // The tool works on the brand's service config folder; one that is there already is set aside meanwhile.
             var conf = EnvironmentConfig.ServiceBaseConfigDir;
-            typeof(Tool).GetField("_baseConfigDir", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tool, conf);
-            Write(Path.Combine(conf, "CoreConfig", "Config.xml"), "<CoreConfig xmlns=\"http://vendor.example/ixnotro/s60development-3.3.8-sp/Core.Config.Xml\"/>");
-            foreach (var (dir, root) in new[] { ("LorvetiaCommunicationsConfig", "IxnotroConfig"), ("ManualDeviceConfig", "DevicesPanelConfig"),
-                         ("RecentEventsConfig", "RecentEventsConfig"), ("ServicePanelConfig", "ServicePanelConfig"), ("VideoPanelConfig", "VideoPanelConfig") })
-                Write(Path.Combine(conf, dir, "Config.xml"), $"<{root}/>");
-            Directory.CreateDirectory(Path.Combine(conf, "StorageConfig"));
-            var id = "0b4a1c2e-0001-4a5b-9c0d-000000000001";
-            ChannelConfigManager.Create(id, ChannelConfigTests.Channel(id, "Cam1"));
-            Write(Path.Combine(conf, "CoreConfig", "VaConfig", id, "vaextensions.xml"), "<VaExtensions><Extensions/></VaExtensions>");
-            Write(Path.Combine(conf, "CoreConfig", "VaConfig", id, "Analytics", "vaconfig.xml"), "<VaConfig><Skip>0</Skip></VaConfig>");
+            var aside = conf + ".aside-" + Guid.NewGuid().ToString("N");
+            if (Directory.Exists(conf))
+                Directory.Move(conf, aside);
+            try
+            {
+                Write(Path.Combine(conf, "CoreConfig", "Config.xml"), "<CoreConfig xmlns=\"http://vendor.example/ixnotro/s60development-3.3.8-sp/Core.Config.Xml\"/>");
+                foreach (var (dir, root) in new[] { ("LorvetiaCommunicationsConfig", "IxnotroConfig"), ("ManualDeviceConfig", "DevicesPanelConfig"),
+                             ("RecentEventsConfig", "RecentEventsConfig"), ("ServicePanelConfig", "ServicePanelConfig"), ("VideoPanelConfig", "VideoPanelConfig") })
+                    Write(Path.Combine(conf, dir, "Config.xml"), $"<{root}/>");
+                Directory.CreateDirectory(Path.Combine(conf, "StorageConfig"));
+                var id = "0b4a1c2e-0001-4a5b-9c0d-000000000001";
+                ChannelConfigManager.Create(id, ChannelConfigTests.Channel(id, "Cam1"));
+                Write(Path.Combine(conf, "CoreConfig", "VaConfig", id, "vaextensions.xml"), "<VaExtensions><Extensions/></VaExtensions>");
+                Write(Path.Combine(conf, "CoreConfig", "VaConfig", id, "Analytics", "vaconfig.xml"), "<VaConfig><Skip>0</Skip></VaConfig>");
 
-            tool.Backup();
-            tool.SetChannelsState(true);
-            tool.SetVideoFramesToSkip(2);
-            tool.SetAnalyticsFramesToSkip(1);
-            tool.EnableHardwareDecode(true);
-            tool.SetNoSignalTimeout(9);
+                tool.Backup();
+                tool.SetChannelsState(true);
+                tool.SetVideoFramesToSkip(2);
+                tool.SetAnalyticsFramesToSkip(1);
+                tool.EnableHardwareDecode(true);
+                tool.SetNoSignalTimeout(9);
 
-            var state = tool.GetCurrentState().Single();
-            Assert.Equal("Cam1", state.Name);
-            Assert.True(state.Disabled);
-            Assert.Equal(2, state.SkipVideoFrames);
-            Assert.Equal(1, state.SkipAnalyticsFranes);
-            Assert.True(state.UseHardware);
-            Assert.Equal(9, state.NoSignalTimeout);
+                var state = tool.GetCurrentState().Single();
+                Assert.Equal("Cam1", state.Name);
+                Assert.True(state.Disabled);
+                Assert.Equal(2, state.SkipVideoFrames);
+                Assert.Equal(1, state.SkipAnalyticsFranes);
+                Assert.True(state.UseHardware);
+                Assert.Equal(9, state.NoSignalTimeout);
 
-            tool.Restore(tool.GetBackups().Single().Backup);
-            var restored = tool.GetCurrentState().Single();
-            Assert.False(restored.Disabled);
-            Assert.Equal(0, restored.SkipVideoFrames);
-            Assert.Equal(0, restored.SkipAnalyticsFranes);
-            Assert.False(restored.UseHardware);
-            Assert.Equal(5, restored.NoSignalTimeout);
+                tool.Restore(tool.GetBackups().Single().Backup);
+                var restored = tool.GetCurrentState().Single();
+                Assert.False(restored.Disabled);
+                Assert.Equal(0, restored.SkipVideoFrames);
+                Assert.Equal(0, restored.SkipAnalyticsFranes);
+                Assert.False(restored.UseHardware);
+                Assert.Equal(5, restored.NoSignalTimeout);
+            }
+            finally
+            {
+                if (Directory.Exists(conf))
+                    Directory.Delete(conf, true);
+                if (Directory.Exists(aside))
+                    Directory.Move(aside, conf);
+            }
         }
     }
 }

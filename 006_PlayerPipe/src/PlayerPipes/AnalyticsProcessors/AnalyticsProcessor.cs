@@ -30,6 +30,7 @@ using IFrame = Player.Interfaces.IFrame;
 using VAPreset = VAnalytics.CYVIVIA.VaConfig.VaPreset;
 using VaPresetModel = VAnalytics.CYVIVIA.VaConfig.VaPresetModel;
 using static Loggers.LoggerEx;
+using static Loggers.Logger;
 using Loggers;
 
 namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
@@ -64,10 +65,10 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
         public IObservable<Unit>                  ObserveAnalyticsReset   => _subjResetAnalytics;
         public IObservable<VAMetadata>            ObserveMetadata         => ObservwMetadata;
         public IObservable<EventModelsCollection> ObserveEvents           => ObservwMetadata
-            .Select(_eventConverter.Convert, e => LoggerEx.Log(e)).Share();
+            .Select(_eventConverter.Convert, e => Log(e)).Share();
         public IObservable<HeatMapModel>          ObserveHeatmap          => _subjHeatmap;
         public IObservable<VaPresetModel[]>       ObservePresetsCollection => _subjPresetsCollection.Switch();
-        public IObservable<PresetDescription>     ObserveActivePreset      => _subjActivePreset.Switch().Select(i => new PresetDescription(i, CyviviaModule.GetPresetType(i.Preset)), e => LoggerEx.Log(e)).Share();
+        public IObservable<PresetDescription>     ObserveActivePreset      => _subjActivePreset.Switch().Select(i => new PresetDescription(i, CyviviaModule.GetPresetType(i.Preset)), e => Log(e)).Share();
         /// <summary>
         /// Switch drops the previous module's metadata stream as soon as Init or StopMetadate
         /// pushes a new one.
@@ -114,7 +115,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             // still triggers no restart.
             _statConfManager.ObserveConfig.CombineLatest(obsHistogramDisabled, (stat, histDisabled) => new { stat, histDisabled })
                 .ObserveOnSafe(_uiContext)
-                .DoSafe(i=> Loggers.LoggerEx.LogDebug1(Environment.NewLine + $"Histogram disabled: {i}"), e=> LoggerEx.Log(e))
+                .DoSafe(i=> Loggers.LoggerEx.LogDebug1(Environment.NewLine + $"Histogram disabled: {i}"), e=> Log(e))
                 .DoOnce(it =>
                     {
                         // The running statistics are disposed before new ones start, so two runs
@@ -125,7 +126,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                             statisticsDisposable.Disposable = RunStatistics(it.stat.Current);
                         }
                     
-                }, e=> LoggerEx.Log(e))
+                }, e=> Log(e))
                 .Skip(1)
                 .Subscribe(it =>
                     {
@@ -137,7 +138,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                                 statisticsDisposable.Disposable = RunStatistics(it.stat.Current);
                             }
                         }
-                    }, e => LoggerEx.Log(e),
+                    }, e => Log(e),
                     _disposables);
         }
 
@@ -405,12 +406,12 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 {
                     // Failures while deleting individual entries are logged and do not stop the
                     // rest of the deletion.
-                    IOExtensions.DeleteAll(dir, e => LoggerEx.Log(e));
+                    IOExtensions.DeleteAll(dir, e => Log(e));
                 }
             }
             catch (Exception e)
             {
-                LoggerEx.Log(e);
+                Log(e);
             }
         }
 
@@ -569,7 +570,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             }
             catch (Exception e)
             {
-                LoggerEx.Log(e);
+                Log(e);
             }
         }
 
@@ -603,7 +604,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 }
                 catch (Exception e)
                 {
-                    LoggerEx.Log(e);
+                    Log(e);
                 }
             }
             finally
@@ -735,13 +736,13 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                             StartMetadata();
                         else
                             StopMetadate();
-                    }, e => LoggerEx.Log(e), comp);
+                    }, e => Log(e), comp);
                 CyviviaModule.Config.ObserveActivePreset
                     .Subscribe(i =>
                     {
                         LoggerEx.LogDebug1("Reset analytics      ObserveActivePreset");
                         _subjResetAnalytics.OnNext(Unit.Default);
-                    }, e => LoggerEx.Log(e), comp);
+                    }, e => Log(e), comp);
                 // The inner observables are pushed into replaying subjects that are switched, so
                 // subscribers move to the new module's streams without having to resubscribe.
                 _subjPresetsCollection.OnNext(CyviviaModule.Config.ObservePresetsCollection);
@@ -752,7 +753,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             }
             catch (Exception e)
             {
-                LoggerEx.Log(e);
+                Log(e);
             }
         }
 
@@ -781,7 +782,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
         {
             // The lock is disposed last, after everything that might still take it has been
             // disposed.
-            _disposables.Dispose(e => LoggerEx.Log(e));
+            _disposables.Dispose(e => Log(e));
             _rwLock.Dispose();
         }
     }

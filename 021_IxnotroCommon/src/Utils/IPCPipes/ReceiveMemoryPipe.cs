@@ -41,7 +41,7 @@ namespace Ixnotro.Common.Utils.IPCPipes
         /// </summary>
         public IObservable<T> ObserveValue => _subjReceived.Where(it => it != null).SubscribeOnSafe(_ctx);
 
-        public ReceiveMemoryPipe(string chanId, string pipe, long buffer, bool open)
+        public ReceiveMemoryPipe(string chanId, string pipe, long buffer, bool open = false)
         {
             _subjReceived = _disposables.AddNew(new Subject<T>());
             var pipeName = MemoryPipeUtils.GetPipeName(chanId, pipe);

@@ -59,7 +59,7 @@ namespace Ixnotro.Common.Utils.IPCPipes
         private Thread _thrd;
         private EventLoopSchedulerExt _ctx;
 
-        public SendMemoryPipe(string chanId, string pipe, long buffer, bool open)
+        public SendMemoryPipe(string chanId, string pipe, long buffer, bool open = false)
         {
             _pipeName = MemoryPipeUtils.GetPipeName(chanId, pipe);
             var mutexName = MemoryPipeUtils.GetMutexName(chanId, pipe);
