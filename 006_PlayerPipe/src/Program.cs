@@ -197,6 +197,7 @@ namespace Player.Pipe
                 DispatcherUnhandledException += PlayerApp_DispatcherUnhandledException;
 
                 ResourceManager.InitResource();
+                Ixnotro.Common.Ui.ResourceManager.InitResource();
                 ResourceLoader.LoadResources();
 
                 // Backup init failure is logged and does not abort startup; the database is kept
