@@ -266,6 +266,27 @@ namespace Ixnotro.Light
                 ex.Log();
             }
 
+            // Configs of an older version are moved once, before the service wait and the main
+            // window: only when the legacy core config exists and the current one does not. The
+            // migration's result stream never completes, so only its first result is awaited.
+            try
+            {
+                var legacyConfig = Path.Combine(Ixnotro.Core.Configs.CoreEnvironmentConfig.LegacyCoreConfigDir, EnvironmentConfig.ConfigName);
+                var currentConfig = Path.Combine(Ixnotro.Core.Configs.CoreEnvironmentConfig.CoreConfigDir, EnvironmentConfig.ConfigName);
+                if (File.Exists(legacyConfig) && !File.Exists(currentConfig))
+                {
+                    "Legacy configs found, migrating".Log();
+                    await new ConfigMigratorPresenter(new SynchronizationContextScheduler(SynchronizationContext.Current))
+                        .Start((string)serviceRes.ResourceDictionary.Get("CloudBaseUri"))
+                        .ObserveOnSafe(SynchronizationContext.Current)
+                        .Take(1);
+                }
+            }
+            catch (Exception ex)
+            {
+                ex.Log();
+            }
+
             try
             {
                 int counter = 0;

@@ -76,11 +76,11 @@ namespace PanelDevices.ViewModels
 
             // Keeps only discovered ONVIF rows in step with the latest discovery set. Rows are
             // matched by endpoint reference, because each row gets a fresh Guid and the Id would
-            // not survive a rebuild.
+            // not survive a rebuild; manual ONVIF rows, which have no endpoint, stay out of it.
             var onvifChanged = observeOnvif
                 .DoSafe(it =>
                 {
-                    var onvifUpdateInfo = Devices.Where(i => i.CameraType == CameraTypes.Onvif)
+                    var onvifUpdateInfo = Devices.Where(i => i.CameraType == CameraTypes.Onvif && i.EndpointReverence != String.Empty)
                         .UpdateJoin(it, d => d.EndpointReverence, i => i.EndpointReference);
 
                     onvifUpdateInfo.ToAdd.ForEach(i =>
@@ -135,14 +135,16 @@ namespace PanelDevices.ViewModels
                 }, e => e.Log());
 
             // Manual rows of all three network kinds are matched by their configured Id, so edits
-            // to a config keep the same row.
+            // to a config keep the same row. A manual ONVIF row has an ONVIF playback model, so it
+            // is told from a discovered one by its empty endpoint.
             var ManualChanged = observeManualDevices
                 .DoSafe(it =>
                 {
                     var manualDeviceInfo = Devices.Where(i =>
                             i.CameraType == CameraTypes.Manual ||
                             i.CameraType == CameraTypes.ManualPattern ||
-                            i.CameraType == CameraTypes.ManualOnvif)
+                            i.CameraType == CameraTypes.ManualOnvif ||
+                            i.CameraType == CameraTypes.Onvif && i.EndpointReverence == String.Empty)
                         .ToArray()
                         .UpdateJoin(it, i => i.Id, i => i.Id);
 

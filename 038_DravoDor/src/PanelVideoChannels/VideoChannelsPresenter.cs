@@ -137,15 +137,12 @@ namespace DravoDor.PanelVideoChannels
                                                     },
                                                     i =>
                                                     {
-                                                        // Opening the archive is the only action passed back
-                                                        // to the caller, carrying the engine's video channel
-                                                        // for the chosen id.
+                                                        // Opening a module dialog is the only action passed back
+                                                        // to the caller, carrying the channel id and the
+                                                        // chosen module's Guid.
                                                         return Result
                                                            .ReturnWithShowVideoArchive(
-                                                                _engine
-                                                                   .GetVideoChannel(
-                                                                        i.Id
-                                                                    )
+                                                                i
                                                             ) ;
                                                     },
                                                     id => 

@@ -27,7 +27,7 @@ namespace DravoDor.Results
       /// <param name="showDialog"></param>
       /// <param name="highlight"></param>
       /// <returns></returns>
-      public abstract T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<IVideoChannel, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight);
+      public abstract T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<ChanIdValueRecord<Guid>, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight);
 
 
       /// <summary>Смерджить поток </summary>
@@ -71,9 +71,9 @@ namespace DravoDor.Results
       /// Сгенерировать событие <see cref="ShowDialogResult"/>
       /// </summary>
       /// <returns></returns>
-      public static Result ReturnWithShowDialog(IVideoChannel showDialog)
+      public static Result ReturnWithShowDialog(ChanIdValueRecord<Guid> showDialog)
       {
-        // The payload is an IVideoChannel reference and may be null if the caller passes null.
+        // The payload is the channel id with the Guid of the module dialog to show.
         return new ShowDialogResult(showDialog);
       }
 
@@ -95,7 +95,7 @@ namespace DravoDor.Results
       /// <remarks>Игнорируется в последующем обработчике</remarks>
       public class SkipResult : Result
       {
-        public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<IVideoChannel, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight)
+        public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<ChanIdValueRecord<Guid>, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight)
         {
           // Returns default(T) and invokes no handler.
           return default(T);
@@ -113,7 +113,7 @@ namespace DravoDor.Results
           _createUiPanel = createUiPanel;
         }
 
-        public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<IVideoChannel, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight)
+        public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<ChanIdValueRecord<Guid>, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight)
         {
           // Only the first handler is invoked.
           return createUiPanel.Invoke(_createUiPanel);
@@ -131,7 +131,7 @@ namespace DravoDor.Results
           _removeUiPanel = removeUiPanel;
         }
 
-        public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<IVideoChannel, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight)
+        public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<ChanIdValueRecord<Guid>, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight)
         {
           // Only the second handler is invoked, with the same id type as creation.
           return removeUiPanel.Invoke(_removeUiPanel);
@@ -143,13 +143,13 @@ namespace DravoDor.Results
       /// </summary>
       public class ShowDialogResult : Result
       {
-        private readonly IVideoChannel _showDialog;
-        public ShowDialogResult(IVideoChannel showDialog)
+        private readonly ChanIdValueRecord<Guid> _showDialog;
+        public ShowDialogResult(ChanIdValueRecord<Guid> showDialog)
         {
           _showDialog = showDialog;
         }
 
-        public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<IVideoChannel, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight)
+        public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<ChanIdValueRecord<Guid>, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight)
         {
           return showDialog.Invoke(_showDialog);
         }
@@ -166,7 +166,7 @@ namespace DravoDor.Results
           _highlight = highlight;
         }
 
-        public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<IVideoChannel, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight)
+        public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> createUiPanel, Func<Id<ICoreChannelConfigModel>, T> removeUiPanel, Func<ChanIdValueRecord<Guid>, T> showDialog, Func<ChanIdValueRecord<bool>, T> highlight)
         {
           // Passes the stored record to the fourth handler.
           return highlight.Invoke(_highlight);

@@ -30,7 +30,7 @@ namespace DravoDor.Results
                 Func<Id<ICoreChannelConfigModel>, T> removeFromView,
                 Func<SettingsModel, T> showSettings,
                 Func<ChanIdValueRecord<bool>, T> highlighted,
-                Func<IVideoChannel, T> showStatistics);
+                Func<ChanIdValueRecord<Guid>, T> showStatistics);
 
             /// <summary>
             /// Merges several action streams into one and drops SkipResult, so subscribers never
@@ -80,7 +80,7 @@ namespace DravoDor.Results
                 return new HighlightedResult(highlighted);
             }
 
-            public static Result ReturnWithShowStatistics(IVideoChannel showStatistics)
+            public static Result ReturnWithShowStatistics(ChanIdValueRecord<Guid> showStatistics)
             {
                 return new ShowStatisticsResult(showStatistics);
             }
@@ -97,7 +97,7 @@ namespace DravoDor.Results
             /// </summary>
             public class SkipResult : Result
             {
-                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<IVideoChannel, T> showStatistics)
+                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return default;
                 }
@@ -112,7 +112,7 @@ namespace DravoDor.Results
                     _delete = delete;
                 }
 
-                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<IVideoChannel, T> showStatistics)
+                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return delete(_delete);
                 }
@@ -127,7 +127,7 @@ namespace DravoDor.Results
                     _addToView = addToView;
                 }
 
-                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<IVideoChannel, T> showStatistics)
+                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return addToView(_addToView);
                 }
@@ -142,7 +142,7 @@ namespace DravoDor.Results
                     _removeFromView = removeFromView;
                 }
 
-                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<IVideoChannel, T> showStatistics)
+                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return removeFromView(_removeFromView);
                 }
@@ -157,7 +157,7 @@ namespace DravoDor.Results
                     _showSettings = showSettings;
                 }
 
-                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<IVideoChannel, T> showStatistics)
+                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return showSettings(_showSettings);
                 }
@@ -175,27 +175,25 @@ namespace DravoDor.Results
                 {
                     _highlighted = highlighted;
                 }
-                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<IVideoChannel, T> showStatistics)
+                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return highlighted(_highlighted);
                 }
             }      
             
             /// <summary>
-            /// This panel passes the whole IVideoChannel, while the per-channel view model below
-            /// passes a ChanIdValueRecord&lt;Guid&gt;. Handlers for the two Result types are not
-            /// interchangeable.
+            /// Carries the channel id with the Guid of the module whose dialog is asked for.
             /// </summary>
             public class ShowStatisticsResult : Result
             {
-                private readonly IVideoChannel _showStatistics;
+                private readonly ChanIdValueRecord<Guid> _showStatistics;
 
-                public ShowStatisticsResult(IVideoChannel showStatistics)
+                public ShowStatisticsResult(ChanIdValueRecord<Guid> showStatistics)
                 {
                     _showStatistics = showStatistics;
                 }
 
-                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<IVideoChannel, T> showStatistics)
+                public override T Match<T>(Func<Id<ICoreChannelConfigModel>, T> delete, Func<Id<ICoreChannelConfigModel>, T> addToView, Func<Id<ICoreChannelConfigModel>, T> removeFromView, Func<SettingsModel, T> showSettings, Func<ChanIdValueRecord<bool>, T> highlighted, Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return showStatistics(_showStatistics);
                 }

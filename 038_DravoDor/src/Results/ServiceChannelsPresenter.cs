@@ -37,7 +37,7 @@ namespace DravoDor.Results
                 Func<Id<ICoreChannelConfigModel>, T> removeFromView,
                 Func<SettingsModel, T> showSettings,
                 Func<ChanIdValueRecord<bool>, T> highlighted,
-                Func<IVideoChannel, T> showStatistics);
+                Func<ChanIdValueRecord<Guid>, T> showStatistics);
 
             #endregion
 
@@ -90,7 +90,7 @@ namespace DravoDor.Results
                 return new HighlightedResult(highlighted);
             }
 
-            public static Result ReturnWithShowStatistics(IVideoChannel showStatistics)
+            public static Result ReturnWithShowStatistics(ChanIdValueRecord<Guid> showStatistics)
             {
                 return new ShowStatisticsResult(showStatistics);
             }
@@ -108,7 +108,7 @@ namespace DravoDor.Results
                     Func<Id<ICoreChannelConfigModel>, T> removeFromView,
                     Func<SettingsModel, T> showSettings,
                     Func<ChanIdValueRecord<bool>, T> highlighted,
-                    Func<IVideoChannel, T> showStatistics)
+                    Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return default;
                 }
@@ -130,7 +130,7 @@ namespace DravoDor.Results
                     Func<Id<ICoreChannelConfigModel>, T> removeFromView,
                     Func<SettingsModel, T> showSettings,
                     Func<ChanIdValueRecord<bool>, T> highlighted,
-                    Func<IVideoChannel, T> showStatistics)
+                    Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return delete.Invoke(_delete);
                 }
@@ -153,7 +153,7 @@ namespace DravoDor.Results
                     Func<Id<ICoreChannelConfigModel>, T> removeFromView,
                     Func<SettingsModel, T> showSettings,
                     Func<ChanIdValueRecord<bool>, T> highlighted,
-                    Func<IVideoChannel, T> showStatistics)
+                    Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return addToView.Invoke(_addToView);
                 }
@@ -172,7 +172,7 @@ namespace DravoDor.Results
                     Func<Id<ICoreChannelConfigModel>, T> removeFromView,
                     Func<SettingsModel, T> showSettings,
                     Func<ChanIdValueRecord<bool>, T> highlighted,
-                    Func<IVideoChannel, T> showStatistics)
+                    Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return removeFromView.Invoke(_removeFromView);
                 }
@@ -194,7 +194,7 @@ namespace DravoDor.Results
                     Func<Id<ICoreChannelConfigModel>, T> removeFromView,
                     Func<SettingsModel, T> showSettings,
                     Func<ChanIdValueRecord<bool>, T> highlighted,
-                    Func<IVideoChannel, T> showStatistics)
+                    Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return showSettings.Invoke(_showSettings);
                 }
@@ -216,19 +216,19 @@ namespace DravoDor.Results
                     Func<Id<ICoreChannelConfigModel>, T> removeFromView,
                     Func<SettingsModel, T> showSettings,
                     Func<ChanIdValueRecord<bool>, T> highlighted,
-                    Func<IVideoChannel, T> showStatistics)
+                    Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return highlighted.Invoke(_highlighted);
                 }
             }
 
             /// <summary>
-            /// Passes the video channel only to the showStatistics handler.
+            /// Passes the channel id and module Guid only to the showStatistics handler.
             /// </summary>
             public class ShowStatisticsResult : Result
             {
-                private readonly IVideoChannel _showStatistics;
-                public ShowStatisticsResult(IVideoChannel showStatistics)
+                private readonly ChanIdValueRecord<Guid> _showStatistics;
+                public ShowStatisticsResult(ChanIdValueRecord<Guid> showStatistics)
                 {
                     _showStatistics = showStatistics;
                 }
@@ -238,7 +238,7 @@ namespace DravoDor.Results
                     Func<Id<ICoreChannelConfigModel>, T> removeFromView,
                     Func<SettingsModel, T> showSettings,
                     Func<ChanIdValueRecord<bool>, T> highlighted,
-                    Func<IVideoChannel, T> showStatistics)
+                    Func<ChanIdValueRecord<Guid>, T> showStatistics)
                 {
                     return showStatistics.Invoke(_showStatistics);
                 }

@@ -1,6 +1,6 @@
 using System;
 using System.Reactive.Linq;
-using Ixnotro.Core.Interfaces;
+using Ixnotro.Core.Interfaces.Records;
 
 namespace DravoDor.Results
 {
@@ -17,7 +17,7 @@ namespace DravoDor.Results
         public abstract class Result
         {
             public abstract T Match<T>(
-                Func<IVideoChannel, T> showVideoArchive);
+                Func<ChanIdValueRecord<Guid>, T> showVideoArchive);
 
             /// <summary>
             /// Merges archive-request streams and drops SkipResult. Completion waits for all
@@ -35,7 +35,7 @@ namespace DravoDor.Results
                 return new SkipResult();
             }
 
-            public static Result ReturnWithShowVideoArchive(IVideoChannel showVideoArchive)
+            public static Result ReturnWithShowVideoArchive(ChanIdValueRecord<Guid> showVideoArchive)
             {
                 return new ShowVideoArchiveResult(showVideoArchive);
             }
@@ -48,7 +48,7 @@ namespace DravoDor.Results
             /// </summary>
             public class SkipResult : Result
             {
-                public override T Match<T>(Func<IVideoChannel, T> showVideoArchive)
+                public override T Match<T>(Func<ChanIdValueRecord<Guid>, T> showVideoArchive)
                 {
                     return default;
                 }
@@ -56,14 +56,14 @@ namespace DravoDor.Results
             
             public class ShowVideoArchiveResult : Result
             {
-                private readonly IVideoChannel _showVideoArchive;
+                private readonly ChanIdValueRecord<Guid> _showVideoArchive;
 
-                public ShowVideoArchiveResult(IVideoChannel showVideoArchive)
+                public ShowVideoArchiveResult(ChanIdValueRecord<Guid> showVideoArchive)
                 {
                     _showVideoArchive = showVideoArchive;
                 }
 
-                public override T Match<T>(Func<IVideoChannel, T> showVideoArchive)
+                public override T Match<T>(Func<ChanIdValueRecord<Guid>, T> showVideoArchive)
                 {
                     return showVideoArchive(_showVideoArchive);
                 }

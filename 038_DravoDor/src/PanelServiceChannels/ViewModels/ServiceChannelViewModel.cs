@@ -253,6 +253,10 @@ namespace DravoDor.PanelServiceChannels.ViewModels
         {
             var disp = new CompositeTrack();
 
+            // The player waits for this flag before a new channel's first-run setup; the finally
+            // below switches it off again.
+            _videoChan.SetWainWindowOn(true);
+
             // The snapshot stream is filtered on the clutch and handled on the scheduler passed in
             // before it is marshalled to the UI context. The first frame that gets through clears
             // Loading. Each frame's value is taken out and the frame released before it is passed

@@ -128,7 +128,7 @@ namespace DravoDor.PanelServiceChannels.ViewModels
                         _engine.SetChannelCredentials(model.Id, cred);
                         return Result.SkipReturn();
                     },
-                    statRequest => Result.ReturnWithShowStatistics(model)), e => e.Log()).Subscribe(sub => subjReturn.OnNext(sub), e => e.Log()));
+                    statRequest => Result.ReturnWithShowStatistics(statRequest)), e => e.Log()).Subscribe(sub => subjReturn.OnNext(sub), e => e.Log()));
 
             return disposables;
         }

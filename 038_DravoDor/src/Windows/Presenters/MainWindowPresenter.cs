@@ -345,10 +345,10 @@ namespace DravoDor.Windows.Presenters
                         chan =>
                         {
                             LoggerEx.Log("SHOW VIDEO ARCHIVE");
-                            // The channel's id value is turned into the Guid that selects the
-                            // module dialog for the archive.
+                            // The record's value is the Guid of the module whose dialog opens
+                            // for the record's channel.
                             dialogContainer.ShowModuleDialog(dlgPresenter,
-                                new Guid(chan.Id.Value), chan, _service.GetEngine(),
+                                chan.Value, _engine.GetVideoChannel(chan.Id), _service.GetEngine(),
                                 _storageProvider);
                             return Result.SkipReturn();
                         },
