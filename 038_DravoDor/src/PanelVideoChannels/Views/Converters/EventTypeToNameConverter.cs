@@ -11,7 +11,7 @@ namespace DravoDor.PanelVideoChannels.Views.Converters;
 /// Looks up an application resource keyed by the bound value and returns null when the value is
 /// null.
 /// </summary>
-internal class EventTypeToNameConverter : MarkupExtension, IValueConverter
+public class EventTypeToNameConverter : MarkupExtension, IValueConverter
 {
     public object? Convert(object? value, Type targetType, object parameter, CultureInfo culture)
     {
