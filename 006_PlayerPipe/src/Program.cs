@@ -175,6 +175,9 @@ namespace Player.Pipe
 
             Resources.MergedDictionaries.Add(new ResourceDictionary { Source = uri });
             Resources.MergedDictionaries.Add(new ResourceDictionary { Source = uri2 });
+            // The templates of the calibration and rules editor (036) and of its shapes (072).
+            foreach (var t in new[] { typeof(Garlebex.Calibration.Views.Controls.CalibrationControl), typeof(ShapesControl.Controls.ShapesHost) })
+                Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/" + t.Assembly.GetName().Name + ";component/General.xaml") });
 
             _info = info;
             _moduleLogger = moduleLogger;

@@ -32,7 +32,7 @@ namespace ShapesControl.Behaviors
                 })
                 .StartWith(Unit.Default);
             // Recomputes whenever the points change or the element is resized.
-            this.FromDependencyProperty<PointCollection>(ShapeCenterBehavior.PointsProperty)
+            this.FromDependencyProperty<PointCollection>(PointsProperty)
                 .Select(_ => Points)
                 .StartWith(Points)
                   .CombineLatest(size, (p, _) => p)
