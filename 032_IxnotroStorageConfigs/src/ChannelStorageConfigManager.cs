@@ -49,6 +49,15 @@ namespace Ixnotro.Storage.Configs
             return Path.Combine(StorageEnvironmentConfig.StorageConfigDir, channelId);
         }
 
+        /// <summary>
+        /// The stored RemoveMediaOnDelete, read from the file now: SetMediaRemoval saves before it
+        /// answers, while a manager watching the file sees the change only a little later.
+        /// </summary>
+        public static bool RemovesMediaOnDelete(string channelId)
+        {
+            return ConfigManager<ChannelStorageConfig>.LoadInitial(Path.Combine(Directory(channelId), "StorageConfig.xml"))?.Convert()?.RemoveMediaOnDelete ?? false;
+        }
+
         private ChannelStorageConfigManager(string channelId, IServiceResources serviceResources)
         {
             _serviceResources = serviceResources;

@@ -84,7 +84,9 @@ namespace Ixnotro.Storage.FileStorage
             ObserveRemoveMedia = Observable.Merge(_pathRecyms.ObservableRemovedMedia, _pathRecymv.ObservableRemovedMedia)
                                            .CombineLatestRight(Observable.Return(chanId), (val, dat) => new { val, dat })
                                            .Select(i => new ChanIdValueRecord<MediaStoragePack[]>(i.dat, i.val));
-            ObserveOlder = Observable.Merge(_pathRecyms.ObservableOldest, _pathRecymv.ObservableOldest).Select(i => new ChanIdValueRecord<DateTime>(chanId, i));
+            // Rows go only where neither folder keeps media as old: the earlier of the two folders'
+            // oldest files, an empty folder (MinValue) keeping nothing.
+            ObserveOlder = Observable.CombineLatest(_pathRecyms.ObservableOldest, _pathRecymv.ObservableOldest, (s, v) => s == DateTime.MinValue || (v != DateTime.MinValue && v < s) ? v : s).Select(i => new ChanIdValueRecord<DateTime>(chanId, i));
         }
 
         /// <summary>

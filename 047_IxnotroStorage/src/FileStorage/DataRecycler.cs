@@ -10,6 +10,7 @@ using System.Reactive.Subjects;
 using UtilsCommon;
 using UtilsDisposables;
 using Ixnotro.Common.Types;
+using Ixnotro.Storage.Configs;
 
 namespace Ixnotro.Storage.FileStorage
 {
@@ -58,7 +59,7 @@ namespace Ixnotro.Storage.FileStorage
 		private void SyncByChannels(Id<ICoreChannelConfigModel>[] actualChannels)
 		{
 			// Diffs current recycler keys against the new channel list: new ids get a recycler,
-			// missing ids get their data deleted.
+			// missing ids get their data deleted (their media only if the channel asked for it).
 			var res = _channelRecyclers.Keys.UpdateJoin(actualChannels, i => i, i => i);
 
 			res.ToAdd
@@ -78,7 +79,7 @@ namespace Ixnotro.Storage.FileStorage
 				_channelRecyclers.Remove(ch);
 				// Progress is shown as notifications while the channel's data is removed; the
 				// notification is cleared when removal ends or fails.
-				remover.RemoveChannelData().FinallySafe(
+				remover.RemoveChannelData(ChannelStorageConfigManager.RemovesMediaOnDelete(ch.ToString())).FinallySafe(
 					() => _notificationService.RemoveNotification(remover.FullId, "", 0),
 					e => LoggerEx.Log(e)
 					).Subscribe(

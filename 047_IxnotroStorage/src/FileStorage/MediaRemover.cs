@@ -28,8 +28,11 @@ namespace Ixnotro.Storage.FileStorage
 			_recPath = recPath;
 		}
 
-		public IObservable<RemoveDataNotifyModel> RemoveChannelData()
-			=> Remove(new[] { _snapPath, _recPath });
+		/// <summary>
+		/// The channel's storage config always goes; its media folders only when asked.
+		/// </summary>
+		public IObservable<RemoveDataNotifyModel> RemoveChannelData(bool removeMedia)
+			=> Remove(removeMedia ? new[] { _snapPath, _recPath } : new string[0]);
 
 		private void RemoveConfigs()
 		{

@@ -263,10 +263,16 @@ namespace Ixnotro.Service.IPC
             // the slot.
             var replPipe = disp.AddNew(new PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<GlobalConfigIpc>>>(_ctx,()=>new ReceiveMemoryPipe<IPCValueWrapper<GlobalConfigIpc>>(id, 1048576, true,reset))); 
             // Adding the subscription to disp lets a later call or Dispose cancel a request that
-            // has not yet been sent.
+            // has not yet been sent. The request goes out only once the reply pipe is open and
+            // listened to, and the first answer on it goes to the caller.
             _sendGetGlobalConfig.ObservePipe
                 .Take(1)
-                .Subscribe(it=>it.Send(new IPCValueWrapper<bool>(value1)), e=>e.Log(), disp) ;
+                .Zip(replPipe.ObservePipe.Take(1), (it, repl) => (it, repl))
+                .Subscribe(p =>
+                {
+                    disp.AddNew(p.repl.ObserveValue.Take(1).Select(v => v.Value1).Subscribe(retSubj));
+                    p.it.Send(new IPCValueWrapper<bool>(value1));
+                }, e=>e.Log(), disp) ;
             return retSubj;
         }
         /// <summary>

@@ -201,9 +201,16 @@ namespace Ixnotro.Service.IPC
             bool reset = true;
             reset = false;
             var replPipe = disp.AddNew(new PipeWrapper<ReceiveMemoryPipe<IPCValueWrapper<AnalyticsModel>>>(_ctx, () => new ReceiveMemoryPipe<IPCValueWrapper<AnalyticsModel>>(id, (long)1048576, true, reset)));
+            // The request goes out only once the reply pipe is open and listened to; the first
+            // answer on it goes to the caller.
             _send_r_ReturnAnalyticsModel.ObservePipe
                 .Take(1)
-                .Subscribe(it => it.Send(new IPCValueWrapper<bool>(value1)), e => LoggerEx.Log(e), disp)
+                .Zip(replPipe.ObservePipe.Take(1), (it, repl) => (it, repl))
+                .Subscribe(p =>
+                {
+                    disp.AddNew(p.repl.ObserveValue.Take(1).Select(v => v.Value1).Subscribe(retSubj));
+                    p.it.Send(new IPCValueWrapper<bool>(value1));
+                }, e => LoggerEx.Log(e), disp)
                 ;
             return retSubj;
         }

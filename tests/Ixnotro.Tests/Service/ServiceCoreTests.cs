@@ -39,6 +39,7 @@ namespace Ixnotro.Tests.Service
         public readonly string Root = TestDirs.New();
         public readonly Core.IxnotroService Service;
         public readonly NotificationService.NotifyService Notify;
+        public readonly StorageManager Storage;
         private readonly List<IDisposable> _owned = new List<IDisposable>();
 
         public RunningService()
@@ -50,11 +51,11 @@ namespace Ixnotro.Tests.Service
             var ping = Own(new ServiceIpcPingServer(sched, brandId.ToString()));
             Notify = Own(new NotificationService.NotifyService(brandId));
             var licence = Own(new LicenseServiceManager(brandId));
-            var storage = new StorageManager(sched, Notify, res);
-            Own(Disposable.Create(storage.Dispose));
+            Storage = new StorageManager(sched, Notify, res);
+            Own(Disposable.Create(Storage.Dispose));
             var connections = new HostConnectionDb(StorageEnvironmentConfig.ConnectionDatabaseName, StorageEnvironmentConfig.ConnectionDatabasePath);
             Service = new Core.IxnotroService(new Subject<SessionChangeReason>(), VersionPlatform.GetVersion(),
-                licence, Notify, res, connections, storage, sched, ping);
+                licence, Notify, res, connections, Storage, sched, ping);
             Own(Service);
             Own(Service.Run());
         }
@@ -107,11 +108,16 @@ namespace Ixnotro.Tests.Service
             _svc.Own(ping.ObserveServiceReady.Subscribe(_ => ready = true));
             Until(() => ready, ping.RequestServiceStatus, 30);
 
-            var proxy = _svc.Own(new IxnotroServiceProxy(BrandId));
+            // Disposed at the end: every proxy in the process reads the same pipes.
+            using var proxy = new IxnotroServiceProxy(BrandId);
             var password = 0U;
             _svc.Own(proxy.ObserveUiPassword.Subscribe(p => password = p));
             ((IServiceLorvetiaEngine)_svc.Service.GetEngine()).SetUiPassword(5);
             Until(() => password == 5, proxy.RequestUiPassword, 20);
+            // The global settings page opens on the stored global config.
+            var global = proxy.GetEngine().GetGlobalConfig().Take(1).Timeout(TimeSpan.FromSeconds(20)).Wait();
+            var stored = _svc.Service.GetEngine().GetGlobalConfig().Wait();
+            Assert.Equal((5U, stored.LocationName, stored.Version), (global.Pass, global.LocationName, global.Version));
 
             var when = new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc);
             NotifyModel[] got = null;
@@ -121,10 +127,10 @@ namespace Ixnotro.Tests.Service
                 () => _svc.Notify.AddNotification(new InvalidTimeNotifyModel(when)), 20);
         }
 
-        [Fact]
-        public void ChannelCreatedThroughTheProxyReportsItsStateAndIsDeletedWithConfigAndMedia()
+        [Theory, InlineData(true), InlineData(false)]
+        public void ChannelCreatedThroughTheProxyReportsItsPlayersStateAndModelAndIsDeletedWithConfigAndMediaIfAsked(bool deleteMedia)
         {
-            var proxy = _svc.Own(new IxnotroServiceProxy(BrandId));
+            using var proxy = new IxnotroServiceProxy(BrandId);
             var eng = proxy.GetEngine();
             IVideoChannel[] channels = null;
             _svc.Own(eng.ObserveCollectionChanged.Subscribe(c => channels = c));
@@ -140,15 +146,27 @@ namespace Ixnotro.Tests.Service
             Until(() => channels.Any(c => c.Id.Value == id), null, 20);
             Assert.True(File.Exists(Path.Combine(_svc.Root, "Configs", "CoreConfig", id, "Config.xml")));
 
-            // The player is a WPF program that does not run here: the test sends its state instead.
-            var player = _svc.Own(new ChannelServiceIPCClient(_svc.Own(new EventLoopScheduler()),
-                new ChannelServiceIPCClientModel(_ => Observable.Never<AnalyticsModel>(), _ => Observable.Never<AnalyticsInfoModel>()), id));
+            // The player is a WPF program that does not run here: the test takes its side of the pipes.
+            using var player = new ServiceHost(_svc.Own(new EventLoopScheduler()), id);
+            var chan = channels.Single(c => c.Id.Value == id);
             ChannelStates state = null;
-            _svc.Own(channels.Single(c => c.Id.Value == id).ObservePlayerState.Subscribe(s => state = s));
+            _svc.Own(chan.ObservePlayerState.Subscribe(s => state = s));
             Until(() => state?.State.State == EVideoState.PasswordRequest,
-                () => player.SendPPChannelState(new VideoStateModel { State = EVideoState.PasswordRequest, Note = "from player" }), 20);
+                () => player.SetChannelState(new VideoStateModel { State = EVideoState.PasswordRequest, Note = "from player" }), 20);
             Assert.Equal("from player", state.State.Note);
             Assert.Equal(id, state.Id.Value);
+
+            // Once started, the player answers the service's requests for its analytics model: its rules
+            // reach the channel's database, and the recent events panel gets the model through the proxy.
+            using var ping = new ChannelIpcPingClient(_svc.Own(new EventLoopScheduler()), id);
+            ping.SendPPPing(true);
+            player.ReturnAnalyticsModel(new AnalyticsModel
+            {
+                TripWires = new[] { new TripWireModel { Guid = Guid.NewGuid(), Name = "door" } }, SpeedWires = new SpeedWireModel[0], RuleRegions = new RegionModel[0]
+            });
+            player.SendRequestInit(true);
+            Until(() => _svc.Storage.GetStoredRules(id).Wait().Any(r => r.Name == "door"), null, 20, () => "no rules stored");
+            Assert.Equal("door", chan.ReturnAnalyticsModel().Take(1).Timeout(TimeSpan.FromSeconds(20)).Wait().TripWires.Single().Name);
 
             // Its player is gone, so the channel does not hold the service's stop up.
             Assert.True(_svc.Service.PrepareShutdown().Timeout(TimeSpan.FromSeconds(10)).Wait());
@@ -156,11 +174,13 @@ namespace Ixnotro.Tests.Service
             var snapshots = Path.Combine(_svc.Root, "Data", "StorageData", "Snapshot", id);
             Directory.CreateDirectory(snapshots);
             File.WriteAllBytes(Path.Combine(snapshots, "snap.jpg"), new byte[] { 0xFF, 0xD8 });
-            eng.DeleteVideoChannel(id, true);
+            eng.DeleteVideoChannel(id, deleteMedia);
             Until(() => channels.All(c => c.Id.Value != id), null, 20, () => "still listed");
-            // Core config, storage config, database and media folders all go.
+            // Core config, storage config and database go; the media folders go only when asked.
             Func<string[]> left = () => Directory.GetFileSystemEntries(_svc.Root, "*", SearchOption.AllDirectories).Where(e => e.Contains(id)).ToArray();
-            Until(() => left().Length == 0, null, 20, () => "left: " + string.Join(", ", left()));
+            Until(() => left().All(e => !deleteMedia && e.StartsWith(snapshots)), null, 20, () => "left: " + string.Join(", ", left()));
+            Thread.Sleep(2000);
+            Assert.Equal(!deleteMedia, File.Exists(Path.Combine(snapshots, "snap.jpg")));
 
         }
     }

@@ -182,5 +182,43 @@ namespace Ixnotro.Tests.Storage
             Assert.Equal(new[] { "s5", "s6" }, Linked());
             Assert.Equal(7, Next(running.Storage.GetEvents(id, all), "stored events").Length);
         }
+
+        [Fact]
+        public void ARecentRecordingLeavesOlderEventsWhoseSnapshotsRemain()
+        {
+            EnvironmentConfig.InitConfig(TestDirs.New());
+            var chan = new FakeVideoChannel(new AnalyticsModel { TripWires = new TripWireModel[0], SpeedWires = new SpeedWireModel[0], RuleRegions = new RegionModel[0] });
+            var id = chan.Id.Value;
+            using var running = new Running(chan);
+            var snapDir = StorageConfigManager.GetSnapshotPath(running.Conf, id);
+            var t0 = new DateTime(DateTime.UtcNow.AddHours(-1).Ticks / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond, DateTimeKind.Utc);
+            // The first event is older than every kept file; the other three keep their snapshots, made an hour ago.
+            for (var i = 0; i < 4; i++)
+            {
+                var snap = i == 0 ? "" : $"s{i}";
+                if (i > 0)
+                {
+                    var file = Path.Combine(snapDir, snap + ".jpg");
+                    File.WriteAllBytes(file, new byte[] { 0xFF, 0xD8 });
+                    File.SetCreationTimeUtc(file, t0);
+                    File.SetLastWriteTimeUtc(file, t0); // Mono takes the creation time from the write time
+                }
+                chan.Events.OnNext(new EventModelsCollection(
+                    new[] { new EventModel { EventType = EventTypeModels.RegionJoin, EventTime = t0.AddMinutes(i == 0 ? -10 : i) } },
+                    new CommonCounter[0], new TypedCounter[0], t0, snap, "", "", ""));
+                Thread.Sleep(50);
+            }
+            File.WriteAllBytes(Path.Combine(StorageConfigManager.GetRecordingsPath(running.Conf, id), "r1.avi"), new byte[] { 1 });
+            var all = new StatisticsFiltersModel { From = t0.AddHours(-1), To = t0.AddHours(1) };
+            StorageEventModel[] Stored() => Next(running.Storage.GetEvents(id, all), "stored events");
+            Until(() => Stored().Length == 4, 20);
+
+            // The folders' oldest files are reported every 36 s; the rows older than both go.
+            Until(() => Stored().Length < 4, 60);
+            Thread.Sleep(2000);
+            var kept = Stored();
+            Assert.Equal(new[] { t0.AddMinutes(3), t0.AddMinutes(2), t0.AddMinutes(1) }, kept.Select(e => e.EventTime));
+            Assert.Equal(new[] { "s3", "s2", "s1" }, kept.Select(e => e.Snapshot?.FileName));
+        }
     }
 }

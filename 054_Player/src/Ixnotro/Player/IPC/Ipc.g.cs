@@ -594,7 +594,12 @@ namespace Ixnotro.Player.IPC
             _sendPPReturnAnalyticsModelDisposable.Disposable = null; _sendPPReturnAnalyticsModelDisposable.Disposable = disp;
             var retSubj = new System.Reactive.Subjects.Subject<Ixnotro.Common.Models.AnalyticsModel>();
             var replPipe = PPReturnAnalyticsModel_peplyPipe;
-            UtilsDisposables.SafeEx.Subscribe(_sendPPReturnAnalyticsModel.ObservePipe.Take(1), it => it.Send(new UtilsIPC.IPCValueWrapper<bool>(value1, "")), (Exception e) => Loggers.LoggerEx.Log(e), disp);
+            // The request names the reply pipe and goes out once that pipe listens; the player
+            // answers on that name and the first answer goes to the caller.
+            UtilsDisposables.SafeEx.Subscribe(_sendPPReturnAnalyticsModel.ObservePipe.Take(1).Zip(replPipe.ObservePipe.Take(1), (it, repl) => (it, repl)), p => {
+                disp.AddNew(p.repl.ObserveValue.Take(1).Select(v => v.Value1).Subscribe(retSubj));
+                p.it.Send(new UtilsIPC.IPCValueWrapper<bool>(value1, id, ""));
+            }, (Exception e) => Loggers.LoggerEx.Log(e), disp);
             return retSubj;
         }
         
@@ -612,7 +617,12 @@ namespace Ixnotro.Player.IPC
             _sendPPReturnPresetModelDisposable.Disposable = null; _sendPPReturnPresetModelDisposable.Disposable = disp;
             var retSubj = new System.Reactive.Subjects.Subject<Ixnotro.Common.Models.AnalyticsInfoModel>();
             var replPipe = PPReturnPresetModel_peplyPipe;
-            UtilsDisposables.SafeEx.Subscribe(_sendPPReturnPresetModel.ObservePipe.Take(1), it => it.Send(new UtilsIPC.IPCValueWrapper<bool>(value1, "")), (Exception e) => Loggers.LoggerEx.Log(e), disp);
+            // The request names the reply pipe and goes out once that pipe listens; the player
+            // answers on that name and the first answer goes to the caller.
+            UtilsDisposables.SafeEx.Subscribe(_sendPPReturnPresetModel.ObservePipe.Take(1).Zip(replPipe.ObservePipe.Take(1), (it, repl) => (it, repl)), p => {
+                disp.AddNew(p.repl.ObserveValue.Take(1).Select(v => v.Value1).Subscribe(retSubj));
+                p.it.Send(new UtilsIPC.IPCValueWrapper<bool>(value1, id, ""));
+            }, (Exception e) => Loggers.LoggerEx.Log(e), disp);
             return retSubj;
         }
         
