@@ -266,14 +266,14 @@ namespace Ixnotro.Light
                 ex.Log();
             }
 
-            // Configs of an older version are moved once, before the service wait and the main
-            // window: only when the legacy core config exists and the current one does not. The
-            // migration's result stream never completes, so only its first result is awaited.
+            // Configs of an older version are moved before the service wait and the main window,
+            // whenever the legacy core config exists (the service has already written the current
+            // one at its first start); the migration deletes the legacy folder, so it runs once.
+            // The migration's result stream never completes, so only its first result is awaited.
             try
             {
                 var legacyConfig = Path.Combine(Ixnotro.Core.Configs.CoreEnvironmentConfig.LegacyCoreConfigDir, EnvironmentConfig.ConfigName);
-                var currentConfig = Path.Combine(Ixnotro.Core.Configs.CoreEnvironmentConfig.CoreConfigDir, EnvironmentConfig.ConfigName);
-                if (File.Exists(legacyConfig) && !File.Exists(currentConfig))
+                if (File.Exists(legacyConfig))
                 {
                     "Legacy configs found, migrating".Log();
                     await new ConfigMigratorPresenter(new SynchronizationContextScheduler(SynchronizationContext.Current))

@@ -174,7 +174,8 @@ namespace PanelDevices.ViewModels
             var onRemove = RemoveCommand
                 .Select(it => it.CameraType == CameraTypes.ManualOnvif ||
                               it.CameraType == CameraTypes.Manual ||
-                              it.CameraType == CameraTypes.ManualPattern
+                              it.CameraType == CameraTypes.ManualPattern ||
+                              it.CameraType == CameraTypes.Onvif && Devices.Any(d => d.Model == it && d.EndpointReverence == String.Empty)
                     ? Result.ReturnWithRemoveDevice(it.Id)
                     : Result.SkipReturn(), e => e.Log());
 

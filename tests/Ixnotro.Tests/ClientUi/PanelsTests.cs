@@ -15,11 +15,14 @@ using Ixnotro.Common.Ui.Control.VideoFilesList;
 using Ixnotro.Common.Ui.Control.VideoFilesList.Models;
 using Ixnotro.Common.Utils.CameraWizard;
 using Ixnotro.Core.Interfaces;
+using Ixnotro.Core.Interfaces.Permissions;
 using Ixnotro.Storage.Interfaces.Types;
 using Ixnotro.Storage.Ui.Statistics;
 using Ixnotro.Storage.Ui.Statistics.ViewModels.Models;
 using Ixnotro.Tests.Foundation;
-using PanelNotify;
+using NotificationService.Contract;
+using PanelNotify.ViewModels;
+using PanelNotify.ViewModels.Notifications;
 using PanelRecentEvents;
 using UtilsCommon;
 using Xunit;
@@ -138,6 +141,40 @@ namespace Ixnotro.Tests.ClientUi
                 $"{Time(t0)},ObjectAppear,Pedestrian,Door,7,snap1.jpg",
                 $"{Time(t0.AddSeconds(5))},Loitering,Vehicle,,3,"
             }, File.ReadAllLines(file));
+        }
+
+        private sealed class ShownNotifications : INotificationService
+        {
+            public IObservable<NotifyModel[]> ObserveNotifications { get; set; }
+            public void AddNotification(NotifyModel model, string Caller = "") { }
+            public void RemoveNotification(Id<NotifyModel> id, string Caller = "", int ln = 0) { }
+            public void RequestInitialInto() { }
+        }
+
+        [Fact]
+        public void WrongAiOverheadPresetGetsItsRowWhichOpensTheChannelsAnalyticsSettings()
+        {
+            // The panel's view model as PanelNotifyPresenter starts it; the presenter builds a WPF control, and a
+            // report link reads the WPF Application, so no report is listed: Mono lacks WPF.
+            var engine = new FakeClientEngine();
+            var panel = new PanelNotifyViewModel();
+            var shown = new ShownNotifications { ObserveNotifications = Observable.Never<NotifyModel[]>().StartWith(new NotifyModel[] { new WrongPresetAiOverheadModel("c1", true, new int[0]) }) };
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new InlineContext());
+            try
+            {
+                using (panel.Start(shown, Observable.Return(new[] { LocationPermissionFlags.WrongPresetAi }), engine).Subscribe())
+                {
+                    var row = Assert.IsType<WrongPresetAiOverheadNotifyViewModel>(Assert.Single(panel.Notifications));
+                    Assert.Equal("Cam 1", row.ChannelName);
+                    row.ChangeSettingsCommand.Execute(null);
+                    Assert.Equal((0L, SettingsType.AnalyticsProfiles), engine.SettingsRequested.Single());
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
         }
 
         [Fact]

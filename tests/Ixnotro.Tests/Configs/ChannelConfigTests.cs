@@ -34,6 +34,10 @@ namespace Ixnotro.Tests.Configs
 
             var id = Guid.NewGuid().ToString();
             ChannelConfigManager.Create(id, Channel(id, "Cam1"));
+            // The engine rescans after writing a channel, as here. Mono raises the watcher's Created events for
+            // VaConfig and the channel folder on two pool threads at once; in the manager's Throttle each then
+            // cancels the other's timer, so the folder events alone can end in no rescan.
+            core.Refresh();
             Assert.True(File.Exists(Path.Combine(root, "Configs", "CoreConfig", id, "Config.xml")));
             Assert.DoesNotContain(">p<", File.ReadAllText(Path.Combine(root, "Configs", "CoreConfig", id, "Config.xml")));
             Assert.Contains(id, core.ObserveChannels.Where(c => c.Contains(id)).FirstAsync().Timeout(Wait).Wait());

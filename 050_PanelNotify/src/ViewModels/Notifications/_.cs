@@ -77,8 +77,8 @@ namespace PanelNotify.ViewModels.Notifications
       ILorvetiaEngine engine, LocationPermissionFlags[] permissions)
     {
       // The dynamic cast moves overload choice to run time, so the overload for the model's real
-      // type is the one called. A model type with no overload throws a runtime binder exception.
-      // Without the cast, this method would call itself for ever.
+      // type is the one called. A model type with no overload binds to this method again and
+      // recurses until the stack overflows.
       return CreateInternal((dynamic)model, engine, permissions);
     }
 
@@ -94,6 +94,12 @@ namespace PanelNotify.ViewModels.Notifications
       ILorvetiaEngine engine, LocationPermissionFlags[] permissions)
     {
       return new WrongPresetAiNotifyViewModel(model, engine, permissions);
+    }
+
+    private static NotificationViewModel CreateInternal(WrongPresetAiOverheadModel model,
+      ILorvetiaEngine engine, LocationPermissionFlags[] permissions)
+    {
+      return new WrongPresetAiOverheadNotifyViewModel(model, engine, permissions);
     }
 
     private static NotificationViewModel CreateInternal(WrongPresetFaceModel model,
@@ -368,8 +374,7 @@ namespace PanelNotify.ViewModels.Notifications
   }
 
   /// <summary>
-  /// Same behaviour as WrongPresetAiNotifyViewModel. Create has no overload that builds this type,
-  /// so it is built only by direct construction.
+  /// Same behaviour as WrongPresetAiNotifyViewModel.
   /// </summary>
   public class WrongPresetAiOverheadNotifyViewModel : NotificationViewModel
   {
