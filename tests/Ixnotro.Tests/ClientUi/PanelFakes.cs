@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reactive;
 using System.Reactive.Linq;
+using System.Threading;
 using Ixnotro.Common.Models;
 using Ixnotro.Common.Types;
 using Ixnotro.Core.Interfaces;
@@ -70,5 +71,25 @@ namespace Ixnotro.Tests.ClientUi
         public void RequestAnalyticsModel() { }
         public void SetVideoPipeContext(VideoPipeContext context) { }
         public void SetWainWindowOn(bool ison) { }
+    }
+
+    /// <summary>Runs posted work at once, as the UI thread would later; Run sets it for one block.</summary>
+    public sealed class InlineContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object state) => d(state);
+
+        public static void Run(Action block)
+        {
+            var context = Current;
+            SetSynchronizationContext(new InlineContext());
+            try
+            {
+                block();
+            }
+            finally
+            {
+                SetSynchronizationContext(context);
+            }
+        }
     }
 }

@@ -32,11 +32,6 @@ namespace Ixnotro.Tests.ClientUi
 {
     public class PanelsTests
     {
-        private class InlineContext : SynchronizationContext
-        {
-            public override void Post(SendOrPostCallback d, object state) => d(state);
-        }
-
         /// <summary>CameraUrls.xml as the wizard loads it: a WPF resource of the devices panel assembly.</summary>
         private static string ShippedCameraUrls()
         {
@@ -106,9 +101,7 @@ namespace Ixnotro.Tests.ClientUi
             };
             var vm = new DBEventsViewModel(Observable.Return("/snapshots"), Observable.Return(shown));
             var exports = new List<StorageEventModel[]>();
-            var context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new InlineContext());
-            try
+            InlineContext.Run(() =>
             {
                 using (vm.Start(Id<ICoreChannelConfigModel>.NewId("c1"), Observable.Return("Cam 1"))
                            .Subscribe(r => exports.Add(r.Match(e => e))))
@@ -116,11 +109,7 @@ namespace Ixnotro.Tests.ClientUi
                     Assert.Equal(2, vm.Events.Count);
                     vm.ExportCommand.Execute(null);
                 }
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(context);
-            }
+            });
 
             var file = Path.Combine(TestDirs.New(), "events.csv");
             var culture = Thread.CurrentThread.CurrentCulture;
@@ -159,9 +148,7 @@ namespace Ixnotro.Tests.ClientUi
             var engine = new FakeClientEngine();
             var panel = new PanelNotifyViewModel();
             var shown = new ShownNotifications { ObserveNotifications = Observable.Never<NotifyModel[]>().StartWith(new NotifyModel[] { new WrongPresetAiOverheadModel("c1", true, new int[0]) }) };
-            var context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new InlineContext());
-            try
+            InlineContext.Run(() =>
             {
                 using (panel.Start(shown, Observable.Return(new[] { LocationPermissionFlags.WrongPresetAi }), engine).Subscribe())
                 {
@@ -170,11 +157,7 @@ namespace Ixnotro.Tests.ClientUi
                     row.ChangeSettingsCommand.Execute(null);
                     Assert.Equal((0L, SettingsType.AnalyticsProfiles), engine.SettingsRequested.Single());
                 }
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(context);
-            }
+            });
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using System.Threading;
 using Ixnotro.Common.Types;
 using Ixnotro.Core.Ui.Settings.ViewModels;
 using Ixnotro.Light.ValvoNia.Ui.LicenseDialog.ViewModels;
@@ -16,11 +15,6 @@ namespace Ixnotro.Tests.ClientUi
 {
     public class SettingsDialogTests
     {
-        private class InlineContext : SynchronizationContext
-        {
-            public override void Post(SendOrPostCallback d, object state) => d(state);
-        }
-
         [Fact]
         public void LicenceDialogActivationGivesTheAccountAndSignOutItsEmail()
         {
@@ -46,20 +40,22 @@ namespace Ixnotro.Tests.ClientUi
         [Fact]
         public void GlobalSettingsChangeOnlyTheUnits()
         {
-            SynchronizationContext.SetSynchronizationContext(new InlineContext());
-            var vm = new GlobalSettingsViewModel();
-            var conf = new GlobalConfigIpc("Loc", DateTime.UtcNow, "1.0", 5, 7, false, false);
-            using var sub = vm.Start(Observable.Return(conf)).Subscribe();
-            Assert.False(vm.UseMetric);
+            InlineContext.Run(() =>
+            {
+                var vm = new GlobalSettingsViewModel();
+                var conf = new GlobalConfigIpc("Loc", DateTime.UtcNow, "1.0", 5, 7, false, false);
+                using var sub = vm.Start(Observable.Return(conf)).Subscribe();
+                Assert.False(vm.UseMetric);
 
-            vm.SelectKmHCommand.Execute(null);
-            var result = vm.GetResults();
-            Assert.True(result.UseMetricUnits);
-            Assert.Equal("Loc", result.LocationName);
-            Assert.Equal(7u, result.Perm);
+                vm.SelectKmHCommand.Execute(null);
+                var result = vm.GetResults();
+                Assert.True(result.UseMetricUnits);
+                Assert.Equal("Loc", result.LocationName);
+                Assert.Equal(7u, result.Perm);
 
-            vm.SelectMlHCommand.Execute(null);
-            Assert.False(vm.GetResults().UseMetricUnits);
+                vm.SelectMlHCommand.Execute(null);
+                Assert.False(vm.GetResults().UseMetricUnits);
+            });
         }
     }
 }
