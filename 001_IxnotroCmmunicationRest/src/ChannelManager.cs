@@ -113,10 +113,9 @@ namespace Ixnotro.Cmmunication.Rest
                     var allEvs = buf.SelectMany(i => i.Events).ToArray();
                     var rulesCounter = buf.LastOrDefault()?.RulesCounter;
                     var reqAna = EventModelsCollectionEx.Convert(new StorageEventsPack(InternalId, rulesCounter, allEvs), CloudId, GetSourceId);
-                    // Every counter is keyed by the channel's CloudId, whatever its source key
-                    // was.
+                    // Every counter is keyed by its rule's source id.
                     var counters = reqAna.counters
-                                         .Select(i => new KeyValuePair<string, int>(CloudId, i.Value), e => LoggerEx.Log(e))
+                                         .Select(i => new KeyValuePair<string, int>(GetSourceId(Guid.Parse(i.Key)), i.Value), e => LoggerEx.Log(e))
                                          .Select(i => new StringIntModel(i.Key, i.Value))
                                          .ToArray();
                     return new RequestAnalytics(reqAna.events, counters);
