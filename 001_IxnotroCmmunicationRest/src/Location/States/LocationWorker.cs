@@ -34,15 +34,29 @@ namespace Ixnotro.Cmmunication.Rest.Location.States
 
         /// <summary>
         /// Replay of size one means a subscriber that attaches late still gets the most recent
-        /// result, and only that one.
+        /// result, and only that one, as long as no subscriber has received it yet.
         /// </summary>
         private readonly ISubject<Results.LocationWorkerResult.Result> _subjResult = new ReplaySubject<Results.LocationWorkerResult.Result>(1);
 
-        public IObservable<Result> ObserveResult => _subjResult;
+        private readonly object _resultGate = new object();
+        private bool _lastResultDelivered;
+
+        public IObservable<Result> ObserveResult => Observable.Create<Result>(observer =>
+        {
+            lock (_resultGate)
+            {
+                var skip = _lastResultDelivered ? 1 : 0;
+                return _subjResult.Skip(skip).Do(_ => _lastResultDelivered = true).Subscribe(observer);
+            }
+        });
 
         protected void SetResult(Result res)
         {
-            _subjResult.OnNext(res);
+            lock (_resultGate)
+            {
+                _lastResultDelivered = false;
+                _subjResult.OnNext(res);
+            }
         }
     }
 }
