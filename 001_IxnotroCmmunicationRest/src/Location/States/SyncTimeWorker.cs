@@ -66,6 +66,7 @@ namespace Ixnotro.Cmmunication.Rest.Location.States
                     return LocationState.StartState;
                 }, e => LoggerEx.Log(e))
                 .Where(i=>i.HasValue)
+                .Take(1)
                 .Select(i=>i.Value, e => LoggerEx.Log(e))
                 ;
 
