@@ -62,7 +62,9 @@ namespace Ixnotro.Communication.Messages
 
         public int Remove(Func<Message, bool> comparer)
         {
-            return _items.RemoveAll(m => comparer(m));
+            var matched = _items.FindAll(m => comparer(m));
+            matched.ForEach(m => Remove(m));
+            return matched.Count;
         }
     }
 }
