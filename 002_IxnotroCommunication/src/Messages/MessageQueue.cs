@@ -46,7 +46,13 @@ namespace Ixnotro.Communication.Messages
         {
             if (msg is MessageInitLocation msgLoc)
             {
-                SendLocaleInit(msgLoc);
+                lock (_sync)
+                {
+                    if (!_locationInitQueue.Any())
+                    {
+                        _locationInitQueue.Add(msgLoc);
+                    }
+                }
             }
             else if (msg is MessagePing msgMess)
             {
@@ -54,7 +60,13 @@ namespace Ixnotro.Communication.Messages
             }
             else if (msg is MessageInitCamera msgCameraInit)
             {
-                SendCameraInit(msgCameraInit);
+                lock (_sync)
+                {
+                    if (!_channelsInitQueue.Any(it => it.ChannelId == msgCameraInit.ChannelId))
+                    {
+                        _channelsInitQueue.Add(msgCameraInit);
+                    }
+                }
             }
             else
             {
