@@ -12,7 +12,7 @@ namespace Ixnotro.Communication.Messages
 
         private readonly byte[] _content;
 
-        protected override string ApiAddress => InitAddr;
+        public override string ApiAddress => InitAddr;
         public override IReadOnlyDictionary<string, string> Headers { get; }
 
         public SetStoredSnapshot(
