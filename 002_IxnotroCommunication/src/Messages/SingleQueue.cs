@@ -61,12 +61,15 @@ namespace Ixnotro.Communication.Messages
         
         /// <summary>
         /// Clears the dedup entry so the next message of this group is queued even with unchanged
-        /// content. Not locked.
+        /// content. Locked on _sync.
         /// </summary>
         public void ResetCache(Guid guid)
         {
-            if (_recentContentMap.ContainsKey(guid))
-                _recentContentMap.Remove(guid);
+            lock (_sync)
+            {
+                if (_recentContentMap.ContainsKey(guid))
+                    _recentContentMap.Remove(guid);
+            }
         }
 
 
