@@ -16,19 +16,19 @@ namespace Ixnotro.Communication.Messages
         }
 
         /// <summary>
-        /// Drops every queued message of the same group before adding, so at most the newest per
-        /// group waits. Guid.Empty groups are exempt.
+        /// Drops every queued message of the same group with other content before adding, so at
+        /// most the newest per group waits. Guid.Empty groups are exempt.
         /// </summary>
         public override void SendMessage(Message msg)
         {
             lock (_sync)
             {
                 if (msg.UniqueGroupId != Guid.Empty)
-                    _queue.Remove((m) => m.UniqueGroupId == msg.UniqueGroupId);
+                    _queue.Remove((m) => m.UniqueGroupId == msg.UniqueGroupId && m.GetStringContent() != msg.GetStringContent());
             }
 
-            // Called outside the lock, so the base dedup check may still reject the new message
-            // after the older ones were removed.
+            // A queued message with equal content is kept, so the group still has one waiting even
+            // when the base dedup check rejects the new message.
             base.SendMessage(msg);
         }
     }
