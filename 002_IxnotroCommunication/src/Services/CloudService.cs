@@ -64,7 +64,11 @@ namespace Ixnotro.Communication.Services
                         // Blocking send; runs on the dedicated send scheduler so the sync
                         // scheduler is never held up by network I/O.
                         return msg.SendSync(_http, true);
-                    }, e => Logger.Log(e))
+                    }, e =>
+                    {
+                        Logger.Log(e);
+                        sync.Schedule(() => _sending = false);
+                    })
                     .ObserveOnSafe(sync)
                     .Do(it => _sending = false)
                     .Select(rm =>
