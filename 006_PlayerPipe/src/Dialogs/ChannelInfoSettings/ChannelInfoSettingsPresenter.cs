@@ -99,13 +99,14 @@ namespace Player.Pipe.Dialogs.ChannelInfoSettings
                             // Seeds the webcam view model with the selected resolution of each
                             // playback config. The cast assumes every later config is also a
                             // webcam config. A null SelectedResolution is logged as -1 x -1 and
-                            // then dereferenced in the next Select.
+                            // then skipped.
                             var obsInitResolutions = obsPlayback.Select(i =>
                                                                         {
                                                                             var s = (i as WebCamPlaybackConfigModel).SelectedResolution;
                                                                             LoggerEx.LogDebug1($"Selected resolution not null:{s != null} {s?.Width ?? -1} {s?.Height ?? -1}");
                                                                             return s;
                                                                         })
+                                                        .Where(i => i != null)
                                                         .Select(i => new Resolution(i.Width, i.Height), e => e.Log());
 
                             LoggerEx.LogDebug1("start viewmodel");
