@@ -376,9 +376,9 @@ internal class ManualPlaybackConfigModelViewModel : PlaybackConfigModelViewModel
         // Start replaces the host entry each time, so the entry in the list always belongs to the
         // returned stream.
         HostAddress.Clear();
-        var res = new HostAddressViewModel(_streamUri);
+        var res = new HostAddressViewModel(_streamUri.IsAbsoluteUri ? _streamUri : null);
         HostAddress.Add(res);
-        return res.Start();
+        return _streamUri.IsAbsoluteUri ? res.Start() : Observable.Never<Result>();
     }
 
     public override ResultModel GetModel(string name, ResolutionResult resolution)
