@@ -112,7 +112,7 @@ internal class EventsSettingsPresenter
         // The dialog is closed only when this sequence ends or is unsubscribed.
         return Merge(sourceAccept)
             .FinallySafe(
-                () => { iPresenter.Close(dialogWindow, null); },
+                () => { iPresenter.Close(dialogWindow, null); track.Dispose(); },
                 e => e.Log()
             );
     }
