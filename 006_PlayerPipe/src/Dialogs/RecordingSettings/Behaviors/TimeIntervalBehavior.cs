@@ -46,10 +46,10 @@ namespace Player.Pipe.Dialogs.RecordingSettings.Behaviors
                     (p, n) => new { prev = p, n.current, n.next })
                 .StartWith(new { prev = (LinkedTimeInterval)null, current = timeItems.FirstOrDefault(), next = timeItems.Skip(1).FirstOrDefault() })
                 .ToList();
-            // Its prev is the current of the last triple built so far. This needs at least three
-            // items: with one or two, the head and tail triples hold the same item twice or a null
-            // current.
-            list.Add(new { prev = list.LastOrDefault()?.current, current = timeItems.LastOrDefault(), next = (LinkedTimeInterval)null });
+            // Its prev is the current of the last triple built so far. With a single item the head
+            // triple already covers it, so no tail triple is added.
+            if (timeItems.Count > 1)
+                list.Add(new { prev = list.LastOrDefault()?.current, current = timeItems.LastOrDefault(), next = (LinkedTimeInterval)null });
 
             var rows = list
                 .Select(it =>
