@@ -101,7 +101,7 @@ namespace Player.Pipe.Dialogs.RecordingSettings
             // Whichever of the confirm result or the window close fires first decides the result.
             return Observable
                 .Merge(Results.RecordingSettingsPresenter.Result.Merge(
-                    result.Select(_ => Results.RecordingSettingsPresenter.Result.ReturnWithDone(Unit.Default))),
+                    result),
                     view.ObserveClosed().Select(_ => Results.RecordingSettingsPresenter.Result.ReturnWithCancel(Unit.Default), e => Logger.Log(e)))
                 .FinallySafe(() => {
                     iPresenter.Close(view);
