@@ -212,6 +212,7 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
                     FrameworkElementEx.FromDependencyProperty<bool>(this, OriginUnknownProperty).Select(_ => Unit.Default),
                     FrameworkElementEx.FromDependencyProperty<bool>(this, OriginVehicleProperty).Select(_ => Unit.Default),
                     FrameworkElementEx.FromDependencyProperty<bool>(this, OriginFaceProperty).Select(_ => Unit.Default),
+                    FrameworkElementEx.FromDependencyProperty<bool>(this, NewRecordingOnSingleEventProperty).Select(_ => Unit.Default),
             }.Merge();
         }
         #endregion
