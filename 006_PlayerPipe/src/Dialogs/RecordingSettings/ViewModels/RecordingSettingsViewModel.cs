@@ -448,7 +448,7 @@ namespace Player.Pipe.Dialogs.RecordingSettings.ViewModels
             Interval = it.EnabledTime.Where(i => i.Enabled).Select(i => i.From).ToArray(),
           }).ToArray(),
           origins.ToArray(),
-          initial.NewRecordOnSingleEvent,
+          data.NewRecordingOnSingleEvent,
           data.UseTimedEvents,
           data.Bitrate,
           data.Fps,
