@@ -111,8 +111,8 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             _convertManager = _disposables.AddNew(new ConvertMetadataManager(Id, ObserveActivePreset, this));
 
             // The first combined value always restarts statistics. Later values restart it only
-            // when the statistics config actually changed, although a change of histDisabled alone
-            // still triggers no restart.
+            // when the statistics config or histDisabled actually changed.
+            bool? lastHistDisabled = null;
             _statConfManager.ObserveConfig.CombineLatest(obsHistogramDisabled, (stat, histDisabled) => new { stat, histDisabled })
                 .ObserveOnSafe(_uiContext)
                 .DoSafe(i=> Loggers.LoggerEx.LogDebug1(Environment.NewLine + $"Histogram disabled: {i}"), e=> Log(e))
@@ -120,6 +120,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                     {
                         // The running statistics are disposed before new ones start, so two runs
                         // never overlap.
+                        lastHistDisabled = it.histDisabled;
                         statisticsDisposable.Disposable = null;
                         if (it.histDisabled == false)
                         {
@@ -130,8 +131,9 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 .Skip(1)
                 .Subscribe(it =>
                     {
-                        if (it.stat.Current != it.stat.Previous)
+                        if (it.stat.Current != it.stat.Previous || it.histDisabled != lastHistDisabled)
                         {
+                            lastHistDisabled = it.histDisabled;
                             statisticsDisposable.Disposable = null;
                             if (it.histDisabled == false)
                             {
@@ -195,6 +197,8 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 if (CyviviaModule.Config.Enabled != v)
                 {
                     Init();
+                    CyviviaModule.Config.SetPresets(presets);
+                    CyviviaModule.Config.ActivatePreset(pre);
                     CyviviaModule.Config.EnableAnlytics(v);
                 }
             }
@@ -475,7 +479,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             _rwLock.EnterWriteLock();
             try
             {
-                if (CyviviaModule?.Config.Enabled ?? false)
+                if (!(CyviviaModule?.Config.Enabled ?? false))
                     return;
                 CyviviaModule?.ResetTrackMap();
             }
