@@ -39,13 +39,13 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 {
                     var male = (ivaModule.GetPresetValue(i.preset.Preset.Preset, "SynetClassifier.detectThresholdMale", i.conf));
                     var female = (ivaModule.GetPresetValue(i.preset.Preset.Preset, "SynetClassifier.detectThresholdFemale", i.conf));
-                    // Both thresholds must be present or the previous values are kept. A value
-                    // that does not parse becomes 0, because TryParse's result is ignored.
+                    // Both thresholds must be present and parse as numbers, or the previous
+                    // values are kept.
                     if (male?.value != null && female?.value != null)
                     {
-                        double.TryParse(male.value.value, NumberStyles.Float, CultureInfo.InvariantCulture, out var m);
-                        double.TryParse(female.value.value, NumberStyles.Float, CultureInfo.InvariantCulture, out var f);
-                        _data = new ConvertData(m, f);
+                        if (double.TryParse(male.value.value, NumberStyles.Float, CultureInfo.InvariantCulture, out var m) &&
+                            double.TryParse(female.value.value, NumberStyles.Float, CultureInfo.InvariantCulture, out var f))
+                            _data = new ConvertData(m, f);
                     }
                 }, e => LoggerEx.Log(e), _disposables);
         }
