@@ -49,7 +49,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                             VAProcessor.GetGenderType(meta, evnt.ObjectId), 0, VAProcessor.GetGenderAge(meta, evnt.ObjectId),
                             rule, obj, VAProcessor.GetNumber(meta, evnt.ObjectId), evnt.Description, evnt.Time, evnt.Timestamp);
                     }, e => { LoggerEx.Log(e); })
-                    .ToArray();
+                    .ToArray() ?? new EventModel[] { };
                 // Tracking-object rules are excluded. Only the first counter of each rule id is
                 // kept.
                 counters = meta.VaRules?.Where(i => i.RuleType != VARule.RuleTypes.TrackingObjects).Select(i => new CommonCounter(i.Id, i.Counter)).DistinctBy(i => i.RuleId).ToArray();
