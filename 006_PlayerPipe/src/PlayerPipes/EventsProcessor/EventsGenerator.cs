@@ -100,10 +100,10 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor {
         }
 
         /// <summary>
-        /// Static, so every ObjectsHolder, and therefore every generator, shares one map of object
-        /// numbers.
+        /// Per instance, so every ObjectsHolder, and therefore every generator, keeps its own map of
+        /// object numbers.
         /// </summary>
-        private static readonly Dictionary<int, ObjectCandidate> _objects = new
+        private readonly Dictionary<int, ObjectCandidate> _objects = new
             Dictionary<int, ObjectCandidate>();
     }
 
