@@ -121,6 +121,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
             double duration = (now - _lastUpdate).TotalMilliseconds;
             var value = _counters.Get(_counter);
             _counters[_counter] = value + duration;
+            _lastUpdate = now;
             var ccarr = _counters.Select((i) => Math.Round(i.Value/1000, 1)).Reverse().SkipWhile((i) => i == 0).Reverse().ToArray();
 
             var counterModel = new TypedHistogramModel()
