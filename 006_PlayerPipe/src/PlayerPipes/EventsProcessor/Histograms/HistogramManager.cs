@@ -178,14 +178,14 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
                 .SelectMany(i=>i)
                 .ToArray();
 
-            // Counters whose type is Unknown go out as plain counters. All others go out as typed
+            // Counters whose type is Common go out as plain counters. All others go out as typed
             // counters.
             evColl.Counters = cntrs
-                .Where(i => i.CounterType == CounterType.Unknown)
+                .Where(i => i.CounterType == CounterType.Common)
                 .Select(i => new CommonCounter(i.RuleId, i.Count))
                 .ToArray();
             evColl.TypedCounters = cntrs
-                .Where(i => i.CounterType != CounterType.Unknown)
+                .Where(i => i.CounterType != CounterType.Common)
                 .Select(i => new TypedCounter(i.RuleId, i.CounterType, i.Count), e => e.Log())
                 .ToArray();
 
