@@ -180,7 +180,7 @@ namespace Player.Pipe.PlayerPipes
 
 			public WebCheckResult(ResolutionModel selectedResolution, string markedUri, string uri
 				, Resolutions resolution
-				, bool isHardware, int nosignaltimeout, bool reqAuth = false) : base(markedUri, uri, default(Resolutions), isHardware, nosignaltimeout, reqAuth)
+				, bool isHardware, int nosignaltimeout, bool reqAuth = false) : base(markedUri, uri, resolution, isHardware, nosignaltimeout, reqAuth)
 			{
 
 				SelectedResolution = selectedResolution;
