@@ -197,9 +197,10 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
                     var accutalDur = DateTime.UtcNow - _startTime;
 
                     // Removes the entries from the first key at or above the time elapsed since
-                    // the backdated start onward. This relies on the dictionary keeping insertion
-                    // order, which holds only while nothing has been removed.
-                    Metadata.SkipWhile(i => i.Key < accutalDur.TotalMilliseconds)
+                    // the backdated start onward. Entries are ordered by key first, since the
+                    // dictionary does not keep insertion order once entries have been removed.
+                    Metadata.OrderBy(i => i.Key)
+                        .SkipWhile(i => i.Key < accutalDur.TotalMilliseconds)
                         .Select(i => i.Key)
                         .ToArray()
                         .ForEach(k =>
