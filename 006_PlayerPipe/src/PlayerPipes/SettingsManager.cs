@@ -81,7 +81,7 @@ namespace Player.Pipe.PlayerPipes
             _observePermissions = observePermissions;
             // Bound to the context current at construction, so channel user id updates reach the
             // recording and events dialogs on that thread.
-            _observeChannelUserId = observeChannelUserId.ObserveOn(SynchronizationContext.Current);
+            _observeChannelUserId = observeChannelUserId.ObserveOnSafe(SynchronizationContext.Current);
 
             _disposables.Add(_dialogsDisposables);
 
