@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Media.Imaging;
 using BrandContract;
@@ -48,9 +49,9 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
                 var snapName = evnts.Events.First().EventName;
                 evnts.RecentSnapshotName = snapName;
                 var time = DateTime.UtcNow;
-                // Fields are concatenated without padding, so names are not fixed width and can
-                // collide, e.g. 1 Nov and 11 Jan both start "2024111".
-                var storageSnapshotName = $"{time.Year}{time.Month}{time.Day}{time.Hour}{time.Minute}{time.Second}{time.Millisecond}";
+                // Fields are zero-padded, so names are fixed width and distinct times give
+                // distinct names.
+                var storageSnapshotName = time.ToString("yyyyMMddHHmmssfff", CultureInfo.InvariantCulture);
                 evnts.StorageSnapshotName = storageSnapshotName;
                 lock (sync)
                 {
@@ -82,6 +83,8 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
                     // GetFrameCopy can return null when no plane had data.
                     using (var fr = GetFrameCopy(input))
                     {
+                        if (fr == null)
+                            return true;
                         var image = BitmapSource.Create(fr.OriginWidth, fr.OriginHeight, 96, 96, PixelFormats.Bgra32,
                             null, fr.Bytes,
                             fr.Stride);
