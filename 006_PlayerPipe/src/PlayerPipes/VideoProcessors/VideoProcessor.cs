@@ -375,6 +375,15 @@ namespace Player.Pipe.PlayerPipes.VideoProcessors
             // Disposes the idle tracking, the size poller and the subscriptions together. Errors
             // are logged, not thrown.
             _disposables.Dispose(e => e.Log());
+            try
+            {
+                VideoVisualizationHost.Child = null;
+                VideoVisualizationHost.Dispose();
+            }
+            catch (Exception ex)
+            {
+                ex.Log();
+            }
         }
     }
 }
