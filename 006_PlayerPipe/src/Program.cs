@@ -72,8 +72,8 @@ namespace Player.Pipe
 
             // Started before the app so the process dies even if the UI never comes up.
             disposables.AddNew(PingProc(startInfo.Pid));
-            // A second, independent watcher on a foreground thread; it never exits, so the process
-            // ends only through Kill.
+            // A second, independent watcher on a background thread; it never exits, but does not
+            // keep the process alive after Main returns.
             RunDestructor();
             var app = new PlayerApp(startInfo, _moduleLogger, serviceResources);
             app.Run();
@@ -87,6 +87,7 @@ namespace Player.Pipe
         private static void RunDestructor()
         {
             _thrd = new System.Threading.Thread(KillStart);
+            _thrd.IsBackground = true;
             _thrd.Start();
         }
 
