@@ -179,9 +179,8 @@ namespace Player.Pipe.UiElements
                     if (BackBuffer != null)
                     {
                         var pixelFormat = PixelFormats.Bgr32;
-                        // Row length in bytes rounded up to whole bytes; for Bgr32 (32 bits) and a
-                        // width of 640 this gives (640*32+7)/8 = 2560.
-                        var stride = (Width * pixelFormat.BitsPerPixel + 7) / 8;
+                        // Row length in bytes as stored with the frame, including any row padding.
+                        var stride = Stride;
                         var src = BitmapSource.Create(Width, Height, 96, 96, pixelFormat, null, BackBuffer, stride);
                         _changed = false;
                         return src;
