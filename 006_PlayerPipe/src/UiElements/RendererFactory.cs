@@ -133,6 +133,7 @@ namespace Player.Pipe.UiElements
         /// </summary>
         class SimpleBitmapHost : ContentControl, IRenderer
         {
+            SerialTrack _renderDisp = new SerialTrack();
             Action<string> _frameLog;
             public int LastFrameRate;
             int _frameRate;
@@ -154,9 +155,9 @@ namespace Player.Pipe.UiElements
                 _img = new System.Windows.Controls.Image();
                 this.Content = _img;
 
-                // The subscription is not kept, so unloading does not stop it; after unload it
-                // keeps calling Draw.
-                Observable.Interval(TimeSpan.FromMilliseconds(100))
+                // The subscription is kept so that unloading stops it, and a new load replaces
+                // any earlier one.
+                _renderDisp.Disposable = Observable.Interval(TimeSpan.FromMilliseconds(100))
                     .ObserveOn(SynchronizationContext.Current)
                     .Subscribe(_ => Draw());
             }
@@ -165,6 +166,7 @@ namespace Player.Pipe.UiElements
             {
                 // Dropping the content and bitmap on unload; Loaded builds a new Image the next
                 // time.
+                _renderDisp.Disposable = null;
                 Content = null;
                 _wbmp = null;
             }
