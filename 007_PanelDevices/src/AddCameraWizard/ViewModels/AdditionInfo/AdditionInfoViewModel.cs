@@ -62,8 +62,8 @@ namespace PanelDevices.AddCameraWizard.ViewModels.AdditionInfo
         }
 
         /// <summary>
-        /// Each emission is a new InfoModel holding the values seen so far, built from the same
-        /// seed, so one emission per edited field rather than one combined value.
+        /// Each emission is a new InfoModel holding the values seen so far, built on the previous
+        /// emission, so one emission per edited field carrying all fields combined.
         /// </summary>
         public IObservable<InfoModel> Start()
         {
@@ -72,17 +72,18 @@ namespace PanelDevices.AddCameraWizard.ViewModels.AdditionInfo
             // Which edits show up depends on when FromDependencyProperty starts listening, so
             // subscribe before the user types.
             var parsedWidth = this.FromDependencyProperty<string>(WidthProperty)
-                .Select(i => model.SetWidth(i));
+                .Select(i => (Func<InfoModel, InfoModel>) (m => m.SetWidth(i)));
 
             var parsedHeight = this.FromDependencyProperty<string>(HeightProperty)
-                .Select(i => model.SetHeight(i));
+                .Select(i => (Func<InfoModel, InfoModel>) (m => m.SetHeight(i)));
 
             var parsedChannel = this.FromDependencyProperty<string>(ChannelProperty)
-                .Select(i => model.SetChannel(i));
+                .Select(i => (Func<InfoModel, InfoModel>) (m => m.SetChannel(i)));
 
             // Merge keeps the three streams independent, so a change to one field alone still
             // produces a result.
-            return Observable.Merge(parsedWidth, parsedHeight, parsedChannel);
+            return Observable.Merge(parsedWidth, parsedHeight, parsedChannel)
+                .Scan(model, (acc, update) => update(acc));
         }
 
         /// <summary>
