@@ -157,7 +157,7 @@ namespace PanelDevices.AddCameraWizard.ViewModels.UriSelector
             _height = height;
             _creds = creds;
             var ip = ipAddress;
-            Text = model.ToUri(ip, channel, _creds.UserName, _creds.Password, width, height);
+            SetText();
         }
 
         public void SetInfo(string channel, string width, string height)
