@@ -74,11 +74,13 @@ namespace Ixnotro.Service.Proxy
             // Each Run gets its own child container so it can be stopped on its own, while Dispose
             // still cleans it up.
             var disp = _disposables.AddNew(new UtilsDisposables.CompositeTrack());
-            _client = new ServiceIpcPingClient(_ctx, _brandId.ToString());
+            var client = new ServiceIpcPingClient(_ctx, _brandId.ToString());
+            _client = client;
             disp.Add(() =>
             {
-                _client.Dispose();
-                _client = null;
+                client.Dispose();
+                if (_client == client)
+                    _client = null;
             });
             _client.ObserveServiceReady.Subscribe(_ => _subjReady.OnNext(Unit.Default), e=>e.Log(), disp);
 
