@@ -41,6 +41,10 @@ namespace DiscoveryManagerProxy
             {
                 err.LogConsole();
             }
+            catch (DirectoryNotFoundException err)
+            {
+                err.LogConsole();
+            }
         }
 
         /// <summary>
