@@ -42,8 +42,11 @@ namespace DiscoveryManager
         {
             // Subscribers first get an empty array so a refresh visibly resets the list before new
             // devices arrive.
-            _discovered.Clear();
-            _subjDevices.OnNext(_discovered.ToArray());
+            ctx.Schedule(() =>
+            {
+                _discovered.Clear();
+                _subjDevices.OnNext(_discovered.ToArray());
+            });
             // Setting null disposes the previous run's subscription and Discover handles before a
             // new run replaces them.
             _refreshDisp.Disposable = null;
