@@ -182,6 +182,8 @@ namespace DiscoveryManager
         {
             IDisposable mainDisp = null;
             IDisposable disp = null;
+            var outerCompleted = false;
+            var innerCompleted = true;
             var subj = new System.Reactive.Subjects.Subject<T>();
 
             mainDisp = self
@@ -189,7 +191,7 @@ namespace DiscoveryManager
                 {
                     try
                     {
-                        disp?.Dispose();
+                        if (!outerCompleted) disp?.Dispose();
                     }
                     catch (Exception e)
                     {
@@ -201,8 +203,17 @@ namespace DiscoveryManager
                     // Drop the previous inner subscription before subscribing to the new inner
                     // sequence.
                     disp?.Dispose();
-                    disp = t.Subscribe(rt => subj.OnNext(rt), e => onErr(e));
-                }, ee => onErr(ee));
+                    innerCompleted = false;
+                    disp = t.Subscribe(rt => subj.OnNext(rt), e => onErr(e), () =>
+                    {
+                        innerCompleted = true;
+                        if (outerCompleted) subj.OnCompleted();
+                    });
+                }, ee => onErr(ee), () =>
+                {
+                    outerCompleted = true;
+                    if (innerCompleted) subj.OnCompleted();
+                });
             // Finally runs per subscriber, so the first subscriber to terminate or unsubscribe
             // tears down the shared outer subscription.
             return subj
@@ -211,6 +222,7 @@ namespace DiscoveryManager
                     try
                     {
                         mainDisp?.Dispose();
+                        disp?.Dispose();
                     }
                     catch (Exception e)
                     {
