@@ -132,7 +132,7 @@ namespace VideoArchive.ViewModels
 		public async void SelectNearest( DateTime arg ) {
 			// The list is newest first, so this skips events more than a second after the time,
 			// then takes the first within a second of it; no match selects nothing.
-			var e = Events.SkipWhile( i => i.EventTime - arg > TimeSpan.FromSeconds( 1 ) ).TakeWhile( i => i.EventTime - arg < TimeSpan.FromSeconds( 1 ) ).FirstOrDefault();
+			var e = Events.SkipWhile( i => i.EventTime - arg > TimeSpan.FromSeconds( 1 ) ).TakeWhile( i => ( i.EventTime - arg ).Duration() <= TimeSpan.FromSeconds( 1 ) ).FirstOrDefault();
 			if ( e != null ) {
 				HighlightByEvent( e );
 				await SetSelection( e );
