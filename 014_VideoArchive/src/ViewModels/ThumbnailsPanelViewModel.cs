@@ -115,7 +115,7 @@ namespace VideoArchive.ViewModels
 
 
 
-            var openArc = OpenArchiveCommand.Select(_ => observeRecordingsPath);
+            var openArc = OpenArchiveCommand.Select(_ => observeRecordingsPath.Take(1));
 
             // The cast holds because the constructor always assigns a SubjectCommand<object>. A
             // null IsAllMarked value leaves delete-all enabled.
