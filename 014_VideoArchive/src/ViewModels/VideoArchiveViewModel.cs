@@ -222,7 +222,7 @@ namespace VideoArchive.ViewModels
 								// Re-reads the descriptor by path so playback uses the panel's
 								// current data rather than the copy carried by the message.
 								model = ThumbnailsPanelViewModel.GetItemForPath(model.Path);
-								var play = CreatePlaybackModel(model, model.Date);
+								var play = CreatePlaybackModel(model, model != null ? model.Date : DateTime.Now);
 								_selection.OnNext(play);
 								return Result.SkipReturn();
 							},
@@ -271,7 +271,11 @@ namespace VideoArchive.ViewModels
 					CloseCommand
 						.Select(c => Result.ReturnWithClose(Unit.Default))
 				)
-				.FinallySafe(compDisp.Dispose, e => LoggerEx.Log(e));
+				.FinallySafe(() =>
+					{
+						compDisp.Dispose();
+						loopSheduler.Dispose();
+					}, e => LoggerEx.Log(e));
 
 		}
 
