@@ -20,34 +20,50 @@ namespace VideoArchive.Views.Controls
 
         ArchiveMetadata _meta;
         string _filePath = "";
+        private readonly object _sync = new object();
 
         public void NextFile(FileTime ftime)
         {
-            if (_filePath != ftime.Path)
+            lock (_sync)
             {
+                if (_filePath == ftime.Path) return;
                 _meta = null;
                 _filePath = ftime.Path;
+            }
+            {
+                ArchiveMetadata meta = null;
                 try
                 {
                     var fileInfo = new FileInfo(ftime.Path + ".bin");
                     if (fileInfo.Exists)
                     {
-                        _meta = fileInfo.BinaryDeserialize<ArchiveMetadata>();
+                        meta = fileInfo.BinaryDeserialize<ArchiveMetadata>();
                     }
                     else
                     {
-                        _meta = null;
+                        meta = null;
                     }
                 }
                 catch (Exception e)
                 {
                     e.Log();
                 }
+                lock (_sync)
+                {
+                    if (_filePath == ftime.Path) _meta = meta;
+                }
             }
 
             
         }
-        public void Stop() => _meta = null;
+        public void Stop()
+        {
+            lock (_sync)
+            {
+                _meta = null;
+                _filePath = "";
+            }
+        }
 
         public RenderModel GetForTime(double milliseconds)
         {
