@@ -39,6 +39,7 @@ namespace Ixnotro.Common.Ui.Behaviors
             SafeEx.Subscribe(AssociatedObject.ObserveClick(), _ =>
             {
                 var content = Application.Current.TryFindResource("PleaseWait").ToString();
+                AssociatedObject.IsEnabled = false;
                     // Ticks are marshalled back to the UI thread that handled the click, so the
                     // button can be changed safely.
                     SafeEx.Subscribe(Observable.Take(Observable.Interval(TimeSpan.FromSeconds(1)), Timeout).ObserveOnSafe(SynchronizationContext.Current).FinallySafe(() =>
