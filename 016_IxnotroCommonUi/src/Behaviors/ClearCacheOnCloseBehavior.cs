@@ -31,7 +31,7 @@ namespace Ixnotro.Common.Ui.Behaviors
             return AssociatedObject.ObserveClosed().Subscribe(_ =>
             {
                 // Runs the command each time the popup closes.
-                ClearCacheCommand.Execute(null);
+                ClearCacheCommand?.Execute(null);
             });
         }
     }
