@@ -43,10 +43,10 @@ public class OnClickedCommandBehavior : ReloadBehavior<FrameworkElement>{
         // setting.
         var doubleClickTime = System.Windows.Forms.SystemInformation.DoubleClickTime;
 
-        // Buffer cuts fixed windows rather than windows started by a click, so two quick clicks
-        // split across a boundary count as two single clicks. Empty windows are dropped.
+        // Each window stays open until no release has come for one double-click interval, so
+        // two quick clicks always fall into the same window. Empty windows are dropped.
         AssociatedObject.ObserveMouseLeftButtonUp(true)
-                        .Buffer(TimeSpan.FromMilliseconds(doubleClickTime))
+                        .Publish(ups => ups.Buffer(ups.Throttle(TimeSpan.FromMilliseconds(doubleClickTime))))
                         .Where(i => i.Count > 0)
                         .ObserveOn(SynchronizationContext.Current)
                         .Subscribe(i => {
