@@ -114,7 +114,7 @@ namespace Ixnotro.Common.Ui
     {
       try
       {
-        dlg.Owner = Window;
+        if (Window.IsVisible) dlg.Owner = Window;
         dlg.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
         var res = dlg.ShowDialog();
         // Both false and null (closed without a result) give default(T).
