@@ -139,9 +139,9 @@ namespace Ixnotro.Common.Ui.Control.ArchivePlayer
                     if (duration.HasTimeSpan)
                         UpdateDurationCommand?.Execute(duration.TimeSpan);
                     loaded.OnNext(Unit.Default);
-                    if (model.FromInterval != TimeSpan.Zero)
-                        PlaybackElement.Clock.Controller.SeekAlignedToLastTick(model.FromInterval, System.Windows.Media.Animation.TimeSeekOrigin.BeginTime);
                     timelineAspect = PlaybackProgress.GetPhysicalAspect(PlaybackElement.Clock, model.PhysicalDuration.TotalMilliseconds);
+                    if (model.FromInterval != TimeSpan.Zero)
+                        PlaybackElement.Clock.Controller.SeekAlignedToLastTick(TimeSpan.FromMilliseconds(model.FromInterval.TotalMilliseconds / timelineAspect), System.Windows.Media.Animation.TimeSeekOrigin.BeginTime);
                     // Plays at the inverse of the aspect, so physical time and media time run
                     // together; an aspect of 2 gives a speed of 0.5.
                     scale = 1 / timelineAspect;
