@@ -197,9 +197,9 @@ public class VerticalItemControl : System.Windows.Controls.Control
         string path = System.IO.Path.Combine(dir, name + "."+SnapshotExtension);
         // A missing or undecodable file yields null, which Run skips until a snapshot loads.
         if (!File.Exists(path)) return null;
-        using FileStream fs = File.OpenRead(path);
         try
         {
+            using FileStream fs = File.OpenRead(path);
             var source = new JpegBitmapDecoder(fs, BitmapCreateOptions.None, BitmapCacheOption.None).Frames[0];
 
             // Copying into a WriteableBitmap pulls the pixels while the stream is still open. With
@@ -224,8 +224,8 @@ public class VerticalItemControl : System.Windows.Controls.Control
         {
             if (DataContext is IListItem frame && frame.Frame.Width > 0d && frame.Frame.Height > 0d)
             {
-                double w    = Full.Width;
-                double h    = Full.Height;
+                double w    = Full.PixelWidth;
+                double h    = Full.PixelHeight;
                 // Frame is in fractions of the image (0..1); these lines turn it into pixels of
                 // the full snapshot.
                 double asp  = w/h;
