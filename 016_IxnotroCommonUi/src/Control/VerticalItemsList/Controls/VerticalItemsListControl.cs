@@ -140,6 +140,7 @@ namespace Ixnotro.Common.Ui.Control.VerticalItemsList.Controls
                         .Select(a => ItemsSource.OfType<IListItem>().ToArray()).StartWith(ItemsSource?.OfType<IListItem>().ToArray() ?? new IListItem[0]);
                 })
                 .Switch()
+                .CombineLatest(size, (i, s) => i)
                 .Subscribe(i =>
                 {
                     // The scroll range is the content height minus the viewport, never below 0.
@@ -151,7 +152,7 @@ namespace Ixnotro.Common.Ui.Control.VerticalItemsList.Controls
                     Scroller.SetValue(RangeBase.ValueProperty, Math.Min(h, Scroller.Value));
 
                     subjItems.OnNext(i);
-                }, e => LoggerEx.Log(e));
+                }, e => LoggerEx.Log(e), c);
 
             var last = DateTime.UtcNow;
 
