@@ -93,6 +93,10 @@ namespace Ixnotro.Common.Ui.Control.VideoFilesList.Controls
             try
             {
                 _sessionDisposable.Disposable = null;
+                foreach (var element in _visibleItems.Values)
+                {
+                    Host?.Children.Remove(element);
+                }
                 _visibleItems.Clear();
             }
             catch (Exception e)
