@@ -213,6 +213,7 @@ namespace Ixnotro.Common.Ui.Control.VideoFilesList
                 return;
 
             _disposables.Dispose(e => LoggerEx.Log(e));
+            (_syncCtx as IDisposable)?.Dispose();
         }
     }
 }
