@@ -52,7 +52,7 @@ namespace Ixnotro.Common.Ui
         var dlgHelper = new WindowInteropHelper(dlg);
         // WPF's Owner property accepts only a Window, so the native parent is attached through
         // Win32. Topmost keeps the dialog above it.
-        var hParentW = Win32API.SetParent(dlgHelper.Handle, (IntPtr) _hwndParent);
+        var hParentW = Win32API.SetParent(dlgHelper.EnsureHandle(), (IntPtr) _hwndParent);
         Console.WriteLine($"SET PARENT              {hParentW}");
         dlg.Topmost = true;
       }
@@ -98,7 +98,7 @@ namespace Ixnotro.Common.Ui
     {
       try
       {
-        var hWndMained = new WindowInteropHelper(dlg).Handle;
+        var hWndMained = new WindowInteropHelper(dlg).EnsureHandle();
         var owner = Win32API.SetParent(hWndMained, (IntPtr) _hwndParent);
         dlg.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
         dlg.Topmost = true;
