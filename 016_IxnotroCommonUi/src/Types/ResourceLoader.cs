@@ -11,9 +11,9 @@ namespace Ixnotro.Common.Ui.Types
     public static ResourceModel LoadResources()
 
     {
-      // The branding assembly is resolved against the current working directory, which may differ
-      // from the executable's folder.
-      var brandAssemblyPath = Path.Combine(Directory.GetCurrentDirectory(), "resources.dll");
+      // The branding assembly is resolved against the application's base directory, not the
+      // current working directory.
+      var brandAssemblyPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources.dll");
       var asm = Assembly.LoadFile(brandAssemblyPath);
       // The first exported type named Brand is used. It must implement IBrand and have a public
       // parameterless constructor. If no type matches, CreateInstance throws.
