@@ -173,9 +173,10 @@ namespace Ixnotro.Common.Configs
 			{
 				ConfigProcessingNotifier.Notify(_dataType, false);
 				LoggerEx.Log(e);
+				return false;
 			}
 
-			// Returns true even when saving threw; only a null argument yields false.
+			// Returns true when saving completed; a null argument or a save that threw yields false.
 			return true;
 		}
 
@@ -291,7 +292,7 @@ namespace Ixnotro.Common.Configs
 							return cip;
 						}
 					}
-					catch (Exception e)
+					catch (Exception e) when (!(e is IOException))
 					{
 						LoggerEx.Log(e);
 						return TryTemp(_configPath);
