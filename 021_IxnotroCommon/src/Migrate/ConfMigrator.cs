@@ -18,7 +18,7 @@ namespace Ixnotro.Common.Migrate
         {
             if (!Directory.Exists(path1)) return Observable.Return(new MigrationProcessItem { I = 0, From = 0 });
 
-            var subjProcess = new Subject<MigrationProcessItem>();
+            var subjProcess = new ReplaySubject<MigrationProcessItem>();
 
             Task.Run(() =>
             {
@@ -73,7 +73,8 @@ namespace Ixnotro.Common.Migrate
         {
             if (!Directory.Exists(path1))  return Observable.Return(new MigrationProcessItem { I = 0, From = 0 });
 
-            var subjProcess = new Subject<MigrationProcessItem>();
+            var subjProcess = new ReplaySubject<MigrationProcessItem>();
+            var failed = false;
 
             Task.Run(() =>
             {
@@ -100,6 +101,7 @@ namespace Ixnotro.Common.Migrate
                         }
                         catch (Exception e)
                         {
+                            failed = true;
                             Console.WriteLine(fi.FullName + Environment.NewLine + e.Message);
                         }
                         subjProcess.OnNext(new MigrationProcessItem { I = i, From = cnt });
@@ -117,7 +119,7 @@ namespace Ixnotro.Common.Migrate
 
                     try
                     {
-                        IOExtensions.DeleteAll(new DirectoryInfo(path1), e => e.Log());
+                        if (!failed) IOExtensions.DeleteAll(new DirectoryInfo(path1), e => e.Log());
                     }
                     catch (Exception e)
                     {
