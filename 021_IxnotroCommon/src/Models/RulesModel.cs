@@ -96,10 +96,9 @@ namespace Ixnotro.Common.Models
 
 
         /// <summary>
-        /// Has no DataContract, unlike its siblings, so its crowd fields carry no DataMember
-        /// marking.
+        /// Carries a DataContract like its siblings, and its crowd fields are data members.
         /// </summary>
-        [Serializable]
+        [DataContract, Serializable]
         public class QueueRuleModel : RuleModel
         {
 
@@ -115,9 +114,9 @@ namespace Ixnotro.Common.Models
                 
             }
 
-            public bool CrowdEnable { get; set; }
-            public int CrowdSizeMin { get; set; }
-            public double TimeTriggerCrowd { get; set; }
+            [DataMember] public bool CrowdEnable { get; set; }
+            [DataMember] public int CrowdSizeMin { get; set; }
+            [DataMember] public double TimeTriggerCrowd { get; set; }
         }
 
         [DataContract, Serializable]
@@ -138,7 +137,7 @@ namespace Ixnotro.Common.Models
         public class LoiteringRuleModel : RuleModel
         {
             /// <summary>
-            /// Time and Radius have no DataMember attribute.
+            /// Time and Radius are data members.
             /// </summary>
             public LoiteringRuleModel(bool enable, double time, double radius) : base(enable)
             {
@@ -150,15 +149,15 @@ namespace Ixnotro.Common.Models
             {
                 
             }
-            public double Time { get; set; }
-            public double Radius { get; set; }
+            [DataMember] public double Time { get; set; }
+            [DataMember] public double Radius { get; set; }
         }
 
         [DataContract, Serializable]
         public class RunningRuleModel : RuleModel
         {
             /// <summary>
-            /// Time and Speed have no DataMember attribute.
+            /// Time and Speed are data members.
             /// </summary>
             public RunningRuleModel(bool enable, double time, double speed) : base(enable)
             {
@@ -170,8 +169,8 @@ namespace Ixnotro.Common.Models
             {
                 
             }
-            public double Time { get; set; }
-            public double Speed { get; set; }
+            [DataMember] public double Time { get; set; }
+            [DataMember] public double Speed { get; set; }
         }
     }
 }
