@@ -84,7 +84,7 @@ namespace Ixnotro.Common.Types
         public TimedClutch(int timeout)
         {
             _resetDisp = _disposables.AddNew(new SerialTrack());
-            _ctx = new EventLoopScheduler();
+            _ctx = _disposables.AddNew(new EventLoopScheduler());
             _timeout = timeout;
         }
 
