@@ -16,12 +16,12 @@ namespace Ixnotro.Common.Types
         public string Channel { get; }
 
         /// <summary>
-        /// Hashes Prefix, Uri and Port, which Equals ignores. Two equal instances that differ in
-        /// those can hash differently, so dictionary and set lookups can miss.
+        /// Hashes only the fields Equals compares, so equal instances
+        /// hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return Tuple.Create(Prefix, Uri, IpAddr, Port,Width,Height,Channel).GetHashCode();
+            return Tuple.Create(IpAddr, Width, Height, Channel).GetHashCode();
         }
 
         public static bool operator ==(PatternData m1, PatternData m2)
