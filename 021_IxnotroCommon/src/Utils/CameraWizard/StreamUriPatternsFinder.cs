@@ -72,7 +72,8 @@ namespace Ixnotro.Common.Utils.CameraWizard
             {
                 // Each url element becomes one pattern that carries its parent manufacturer;
                 // entries that fail to convert come back null and are removed here.
-                return manufactures.Items.SelectMany(manufacturer => manufacturer.url, (manufacturer, url)
+                return (manufactures.Items ?? Enumerable.Empty<ManufacturersManufacturer>())
+                    .SelectMany(manufacturer => manufacturer.url ?? Enumerable.Empty<ManufacturersManufacturerUrl>(), (manufacturer, url)
                     => Convert(manufacturer, url)).Where(p => p != null).ToArray();
             }
 
