@@ -60,7 +60,7 @@ namespace Ixnotro.Common.Utils
                     string[] cred = uri.Take((uint)start, (uint)count).Split(new[] { ':' }, 2);
                     // Without a ':' the split has one element and cred[1] throws, which is caught
                     // below and yields null.
-                    return new Credentials { UserName = cred[0], Password = cred[1] };
+                    return new Credentials { UserName = HttpUtility.UrlDecode(cred[0]), Password = HttpUtility.UrlDecode(cred[1]) };
                 }
             }
             catch (Exception e)
