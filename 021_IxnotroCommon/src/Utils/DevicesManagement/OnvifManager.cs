@@ -214,9 +214,10 @@ namespace Ixnotro.Common.Utils.DevicesManagement
                                     async (a) =>
                                     { 
                                         var uri = await GetMediaUri(creds, uris, profileToken);
-                                        // Sent even when GetMediaUri returned null, which may
-                                        // reset a credentials request ProceedError just raised.
-                                        _subjRequestCreds.OnNext(false);
+                                        // Sent only when GetMediaUri returned a URI, so a
+                                        // credentials request ProceedError just raised stays.
+                                        if (uri != null)
+                                            _subjRequestCreds.OnNext(false);
                                         resSubj.OnNext(uri);
 
                                         // The timer is disposed after the first fetch, so in
