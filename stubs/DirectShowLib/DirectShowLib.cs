@@ -121,25 +121,18 @@ namespace DirectShowLib
     }
 
     /// <summary>
-    /// Hands out one VideoInfoHeader at a time in a buffer reused by every Next; after the last one
-    /// Next returns S_FALSE and sets the slot to null.
+    /// Hands out one VideoInfoHeader at a time in a format block of its own, which the caller frees
+    /// with DsUtils.FreeAMMediaType; after the last one Next returns S_FALSE and sets the slot to null.
     /// </summary>
     class MediaTypes : IEnumMediaTypes
     {
         readonly List<BitmapInfoHeader> _formats;
         readonly int _size = Marshal.SizeOf(typeof(VideoInfoHeader));
-        readonly IntPtr _buffer;
         int _pos;
 
         public MediaTypes(List<BitmapInfoHeader> formats)
         {
             _formats = formats;
-            _buffer = Marshal.AllocHGlobal(_size);
-        }
-
-        ~MediaTypes()
-        {
-            Marshal.FreeHGlobal(_buffer);
         }
 
         public int Next(int cMediaTypes, AMMediaType[] ppMediaTypes, out int pcFetched)
@@ -150,10 +143,23 @@ namespace DirectShowLib
                 pcFetched = 0;
                 return 1;
             }
-            Marshal.StructureToPtr(new VideoInfoHeader { BmiHeader = _formats[_pos++] }, _buffer, false);
-            ppMediaTypes[0] = new AMMediaType { formatPtr = _buffer, formatSize = _size };
+            var block = Marshal.AllocCoTaskMem(_size);
+            Marshal.StructureToPtr(new VideoInfoHeader { BmiHeader = _formats[_pos++] }, block, false);
+            ppMediaTypes[0] = new AMMediaType { formatPtr = block, formatSize = _size };
             pcFetched = 1;
             return 0;
+        }
+    }
+
+    public static class DsUtils
+    {
+        /// <summary>Frees the media type's format block.</summary>
+        public static void FreeAMMediaType(AMMediaType mt)
+        {
+            if (mt.formatPtr != IntPtr.Zero)
+                Marshal.FreeCoTaskMem(mt.formatPtr);
+            mt.formatPtr = IntPtr.Zero;
+            mt.formatSize = 0;
         }
     }
 

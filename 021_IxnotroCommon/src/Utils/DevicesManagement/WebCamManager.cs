@@ -80,8 +80,12 @@ namespace Ixnotro.Common.Utils.DevicesManagement
 
                         result.Add(v.BmiHeader.Width + "x" + v.BmiHeader.Height);
                     }
+                    DsUtils.FreeAMMediaType(mediaTypes[0]);
                     mediaTypeEnum.Next(1, mediaTypes, out res);
                 }
+                // ReleaseComObject throws on an object that is not a COM object, so only those are released.
+                foreach (var o in new object[] { mediaTypeEnum, pRaw, capFilter, m_FilterGraph })
+                    if (o != null && Marshal.IsComObject(o)) Marshal.ReleaseComObject(o);
                 // Sizes go through "WxH" strings so Distinct removes duplicate formats; the result
                 // is ordered by width descending, then height descending within each width.
                 return result.Distinct()
