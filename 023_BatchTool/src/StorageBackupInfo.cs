@@ -36,7 +36,8 @@ namespace BatchTool
             StorageChannelBackupInfo[] chBackups = new StorageChannelBackupInfo[0];
             // Only subfolders named as a GUID and listed in actualChannels are kept; the Join
             // drops folders for channels that are not current. The starting empty array is
-            // replaced here.
+            // replaced here when the folder exists.
+            if (cfgDir.Exists)
             chBackups = cfgDir.EnumerateDirectories()
                 .Where(di => Guid.TryParse(di.Name, out _))
                 .Join(actualChannels, i => i.Name, i => i, (di, n) => di)
