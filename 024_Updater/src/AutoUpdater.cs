@@ -46,7 +46,7 @@ namespace Updater
         /// </summary>
         IObservable<Update> RunInternalUpdater(Version currentVer, string uri, Func<string, Remote> act)
         {
-            var subj = new Subject<Update>();
+            var subj = new ReplaySubject<Update>(1);
             Scheduler.Schedule(new NewThreadScheduler(), () =>
             {
                 try
