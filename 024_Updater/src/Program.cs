@@ -107,6 +107,9 @@ namespace Updater
             catch (Exception e)
             {
                 e.Log();
+                if (File.Exists("Ixnotro.exe"))
+                    Process.Start("Ixnotro.exe");
+                Shutdown();
             }
         }
 
