@@ -89,7 +89,7 @@ namespace UtilsCommon
         {
             CancellationTokenSource tokSource = new CancellationTokenSource();
             CancellationToken tok = tokSource.Token;
-            Subject<T> result = new Subject<T>();
+            ReplaySubject<T> result = new ReplaySubject<T>(1);
 
             Task.Run(async () =>
             {
@@ -446,10 +446,14 @@ namespace UtilsCommon
         public static Task<T> ToTask<T>(IObservable<T> source, CancellationToken ct)
         {
             var disp = new CompositeTrack();
-            ct.Register(() => disp.Dispose(e => LoggerEx.Log(e)));
-
             var compl = new TaskCompletionSource<T>();
-            disp.Add(source.Take(1).Subscribe(it => compl.SetResult(it)));
+            ct.Register(() =>
+            {
+                compl.TrySetCanceled();
+                disp.Dispose(e => LoggerEx.Log(e));
+            });
+
+            disp.Add(source.Take(1).Subscribe(it => compl.TrySetResult(it), e => compl.TrySetException(e), () => compl.TrySetCanceled()));
             return compl.Task;
         }
     }
