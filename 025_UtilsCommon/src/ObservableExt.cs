@@ -60,13 +60,13 @@ namespace UtilsCommon
                 }
             });
 
-            // When a subscription ends, the token is cancelled to stop the loop. A second
+            // When the last subscription ends, the token is cancelled to stop the loop. A later
             // subscriber's end calls Cancel on a disposed source, and FinallySafe logs that error.
             return result.FinallySafe(() => 
             { 
                 tokSource.Cancel();
                 tokSource.Dispose();
-            }, ex => LoggerEx.Log(ex, $"caller: {caller}, line:{ln}"), caller, ln);
+            }, ex => LoggerEx.Log(ex, $"caller: {caller}, line:{ln}"), caller, ln).Share();
         }
 
         public static IObservable<T> ContinueAsync<T>(IScheduler ctx, TimeSpan interval, Func<Task<T>> syncGetter, [CallerFilePath] string caller = "", [CallerLineNumber] int ln = 0) => ContinueAsync(ctx, TimeSpan.Zero ,interval, syncGetter, caller, ln);
@@ -124,7 +124,7 @@ namespace UtilsCommon
                 }
             }, tok);
 
-            return result.FinallySafe(cleanup.Dispose, ex => LoggerEx.Log(ex, $"caller: {caller}, line:{ln}"), caller, ln);
+            return result.FinallySafe(cleanup.Dispose, ex => LoggerEx.Log(ex, $"caller: {caller}, line:{ln}"), caller, ln).Share();
         }
 
         /// <summary>
@@ -238,12 +238,11 @@ namespace UtilsCommon
         public static Task<T> ToTask<T>(this IObservable<T> source, CancellationToken ct)
         {
             var disp = new CompositeTrack();
-            ct.Register(() => disp.Dispose(e => LoggerEx.Log(e)));
             var compl = new TaskCompletionSource<T>();
+            ct.Register(() => { compl.TrySetCanceled(ct); disp.Dispose(e => LoggerEx.Log(e)); });
             // Only the first value completes the task. If the source completes with no value or
-            // fails, the task never finishes, and cancelling ct only unsubscribes without
-            // cancelling the task.
-            disp.Add(source.Take(1).Subscribe(it => compl.SetResult(it)));
+            // fails, the task faults, and cancelling ct unsubscribes and cancels the task.
+            disp.Add(source.Take(1).Subscribe(it => compl.TrySetResult(it), e => compl.TrySetException(e), () => compl.TrySetException(new InvalidOperationException("Sequence contains no elements."))));
             return compl.Task;
         }
 
