@@ -76,7 +76,7 @@ namespace UtilsCommon
          if(output.Contains("\""))
             output = output.Replace("\"", "\"\"");
 
-         if(output.Contains(","))
+         if(output.Contains(",") || output.Contains("\""))
             output = "\"" + output + "\"";
 
          else if(output.Contains(Environment.NewLine))
