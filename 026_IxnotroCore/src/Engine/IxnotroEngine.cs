@@ -570,6 +570,8 @@ namespace Ixnotro.Core.Engine
         {
             Id<ICoreChannelConfigModel> chanId = Id<ICoreChannelConfigModel>.NewId(id);
             var chan = _videoChannels.FirstOrDefault(i => i.Channel.Id == chanId);
+            if (chan == null)
+                return;
 
             IDisposable delDisp = null;
             // The deletion runs only after the channel confirms media removal. The subscription
