@@ -89,9 +89,10 @@ namespace Ixnotro.Core.Engine
             _pingScheduler = new EventLoopScheduler();
             _pingHost = new ChannelIpcPingServer(_pingScheduler, Id.Value);
             // Pings are handled only once the ping server reports ready, and on its own event
-            // loop.
+            // loop. The ready signal counts as the first ping, so the watcher starts even when
+            // the player never pings.
             _pingHost.ObserveReady.Take(1)
-                .Select(_=>_pingHost.ObservePPPing)
+                .SelectMany(_=>_pingHost.ObservePPPing.Select(p => true).StartWith(true))
                 .Subscribe(_ =>
                 {
                     _subjPing.OnNext(Unit.Default);
@@ -163,6 +164,10 @@ namespace Ixnotro.Core.Engine
             {
                 try
                 {
+                    if (procId == 0)
+                    {
+                        throw new InvalidOperationException("player process not started");
+                    }
                     Process.GetProcessById(procId);
                 }
                 catch
