@@ -42,10 +42,10 @@ namespace VAnalytics.Config
             obj is VAnalyticsConfigModel && Equals(this, (VAnalyticsConfigModel)obj);
 
         /// <summary>
-        /// Hashes the array reference, not its contents, so equal models built from different
-        /// arrays usually hash differently.
+        /// Hashes the module names in order, so equal models built from different arrays hash alike.
         /// </summary>
-        public override int GetHashCode() => (MergeModules ?? new PresetMergeModuleModel[0]).GetHashCode();
+        public override int GetHashCode() =>
+            (MergeModules ?? new PresetMergeModuleModel[0]).Aggregate(17, (h, i) => unchecked(h * 31 + (i?.Name?.GetHashCode() ?? 0)));
 
         private static bool Equals(VAnalyticsConfigModel m1, VAnalyticsConfigModel m2)
         {
