@@ -41,11 +41,11 @@ namespace Ixnotro.Core.Configs
 		public override bool Equals(object obj) => obj is CoreRecordingConfigModel && Equals(this, (CoreRecordingConfigModel) obj);
 
 		/// <summary>
-		/// Arrays hash by reference, so two models that Equals calls equal can still hash
-		/// differently unless they share the same array instances.
+		/// Arrays contribute only their lengths, so two models that Equals calls equal also hash
+		/// the same.
 		/// </summary>
-		public override int GetHashCode() => Tuple.Create(Tuple.Create(FileFormat, SingleEventTypes, LongEventPairs, Status),
-		                                                  Tuple.Create(TimeIntervals, Origin, TimedEventsRecording, Bitrate, Fps, NewRecordOnSingleEvent, ChunkSize))
+		public override int GetHashCode() => Tuple.Create(Tuple.Create(FileFormat, SingleEventTypes?.Length, LongEventPairs?.Length, Status),
+		                                                  Tuple.Create(TimeIntervals?.Length, Origin?.Length, TimedEventsRecording, Bitrate, Fps, NewRecordOnSingleEvent, ChunkSize))
 		                                          .GetHashCode();
 
 		private static bool Equals(CoreRecordingConfigModel m1, CoreRecordingConfigModel m2)
