@@ -190,10 +190,11 @@ namespace Ixnotro.Service
 				{
 					switch (command)
 					{
-						// StopService goes through ServiceBase.Stop, which raises OnStop and so
-						// the shutdown path, before Run starts again.
+						// The current run is disposed here, without ServiceBase.Stop and the
+						// shutdown path, before Run starts again.
 						case (int)ServiceStatusCommands.RUN:
-							StopService();
+							_disposables?.Dispose(e => e.Log());
+							_disposables = null;
 							
 							Run();
 							break;
@@ -212,7 +213,8 @@ namespace Ixnotro.Service
 							if (_disposables == null)
 								break;
 
-							StopService();
+							_disposables?.Dispose(e => e.Log());
+							_disposables = null;
 
 							Run();
 							break;
@@ -255,7 +257,11 @@ namespace Ixnotro.Service
 		{
 			base.OnPause();
 
-			Sync(() => StopService());
+			Sync(() =>
+				{
+					_disposables?.Dispose(e => e.Log());
+					_disposables = null;
+				});
 		}
 
 		protected override void OnContinue()
