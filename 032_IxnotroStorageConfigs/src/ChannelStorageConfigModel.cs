@@ -53,9 +53,9 @@ namespace Ixnotro.Storage.Configs
 
         public override int GetHashCode()
         {
-            // RemoveMediaOnDelete is not part of the hash, and the array is hashed by reference,
-            // so equal models can still have different hashes.
-            return Tuple.Create(VideoArchiveSize, SnapshotArchiveSize, EventsTypesToStore, SnapshotsArchivePath, VideoArchivePath).GetHashCode();
+            // The array is compared element by element, so it is left out of the hash
+            // to keep equal models hashing the same.
+            return Tuple.Create(VideoArchiveSize, SnapshotArchiveSize, RemoveMediaOnDelete, SnapshotsArchivePath, VideoArchivePath).GetHashCode();
         }
         
         private static bool Equals(ChannelStorageConfigModel m1, ChannelStorageConfigModel m2)
