@@ -135,7 +135,7 @@ namespace PerChannelDialog
                     .Subscribe(
                         _ =>
                         {
-                            _disposables.Clear();
+                            _modulePresenters.Values.ToList().ForEach(d => _disposables.Remove(d));
                             _dialogContext?.Dispose(e => LoggerEx.Log(e));
                             _dialogContext = null;
                         },
