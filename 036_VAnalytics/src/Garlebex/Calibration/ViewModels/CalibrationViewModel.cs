@@ -278,7 +278,7 @@ namespace Garlebex.Calibration.ViewModels
                     if (markerItem != null)
                         SelectCalibration(markerItem);
                     else
-                        SelectCalibration(ritm);
+                        SelectCalibration(roiItem);
 
                     break;
                 case ECalibrationPage.Rules:
