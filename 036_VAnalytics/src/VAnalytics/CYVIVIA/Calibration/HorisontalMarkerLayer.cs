@@ -75,13 +75,16 @@ namespace VAnalytics.CYVIVIA.Calibration
         static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var layer = d as HorisontalMarkerLayer;
-            // A null source or one that is not a HorizontalMarker gives null here, and the length
-            // read below then throws.
+            // A null source or one that is not a HorizontalMarker gives null here, and the layer
+            // is then left empty.
             var src = e.NewValue as HorizontalMarker;
             layer.shape = new HorisontalMarkerShape(layer.IsTop);
             layer.shape.IsEditable = layer.IsEditableShape;
 
             layer.Children.Clear();
+
+            if (src == null)
+                return;
 
             layer.shape.Length = src.Length;
             // The marker is drawn through its two end points, in order Point1 then Point2.
