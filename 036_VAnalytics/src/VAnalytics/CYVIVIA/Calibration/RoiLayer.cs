@@ -36,12 +36,14 @@ namespace VAnalytics.CYVIVIA.Calibration
             var src = e.NewValue as Polygon;
             var layer = d as RoiLayer;
 
-            // A new shape is made on every source change so no node state carries over; src must
-            // be non-null.
+            // A new shape is made on every source change so no node state carries over; a null src
+            // leaves the shape without nodes.
             layer.shape = new RoiShape();
             layer.Children.Clear();
 
-            layer.shape.Nodes = src.Nodes;
+            if (src != null)
+                layer.shape.Nodes = src.Nodes;
+            layer.shape.SetIsEditable(layer.IsEditableRoi);
 
             layer.Children.Add(layer.shape);
         }
