@@ -26,7 +26,12 @@ namespace VAnalytics.CYVIVIA.Calibration
             var shape = d as RuleShape;
             if (shape == null)
                 return;
+            var previous = e.OldValue as Adapters.RuleRegion;
+            if (previous != null)
+                previous.PropertyChanged -= shape.RuleRegionOnPropertyChanged;
             var tripwire = e.NewValue as Adapters.RuleRegion;
+            if (tripwire == null)
+                return;
             shape.Nodes = tripwire.Nodes;
             shape._label.Text = string.Format("{0}", tripwire.Name);
             tripwire.PropertyChanged += shape.RuleRegionOnPropertyChanged;
