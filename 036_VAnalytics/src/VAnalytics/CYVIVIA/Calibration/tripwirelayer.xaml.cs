@@ -209,6 +209,8 @@ DependencyProperty.Register("SelectedIndex", typeof(int), typeof(TripwireLayer),
                     }
                 }
             }
+            else if (e.Action == NotifyCollectionChangedAction.Reset)
+                ClearChildren(this);
             else
                 Update(this, null);
         }
