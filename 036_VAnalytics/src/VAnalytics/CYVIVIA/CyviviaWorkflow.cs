@@ -30,6 +30,8 @@ namespace VAnalytics.CYVIVIA
         private VAConfig.VaConfig _vaConfig;
 		private readonly string _id;
 		private HeatMap _heatmap;
+		// Keeps the buffer last handed to the native library reachable until it is replaced.
+		private HeatMap _nativeHeatmap;
 
 		private IFrame _trajectoryMap;
 
@@ -161,6 +163,7 @@ namespace VAnalytics.CYVIVIA
 			{
 				_heatmap = new HeatMap(_xCell, _yCell);
 				_cyviviaLib.SetHeatMap(_heatmap);
+				_nativeHeatmap = _heatmap;
 			}
 		}
 
