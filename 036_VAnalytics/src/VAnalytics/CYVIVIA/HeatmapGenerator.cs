@@ -28,8 +28,8 @@ namespace VAnalytics.CYVIVIA
                 var stride = width * ((writeable.Format.BitsPerPixel + 7) / 8);
                 var arr = new byte[height * stride];
                 // The bitmap measures heatmap.Width*step by heatmap.Height*step. If width or
-                // height exceed that, CopyPixels throws and null is returned.
-                writeable.CopyPixels(new Int32Rect(0, 0, width, height), arr, stride, 0);
+                // height exceed that, the uncovered part of the data stays zero.
+                writeable.CopyPixels(new Int32Rect(0, 0, Math.Min(width, writeable.PixelWidth), Math.Min(height, writeable.PixelHeight)), arr, stride, 0);
                 return new BitmapData() { Height = height, Width = width, Stride = stride, Data = arr.ToArray() };
             }
             catch (Exception e)
