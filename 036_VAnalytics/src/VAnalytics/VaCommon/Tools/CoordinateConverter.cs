@@ -131,9 +131,9 @@ namespace VAnalytics.VaCommon.Tools
                 y = _leftTop.Y + (point.Y * _screenSize.Height / _frameSize.Y);
                 if (flipped)
                 {
-                    // The mirror is taken against the screen height after LeftTop.Y has been
-                    // added.
-                    y = _screenSize.Height - y;
+                    // The mirror is taken against the screen height, and LeftTop.Y is added
+                    // after mirroring.
+                    y = _leftTop.Y + _screenSize.Height - (point.Y * _screenSize.Height / _frameSize.Y);
                 }
             }
             return new Point(x, y);
