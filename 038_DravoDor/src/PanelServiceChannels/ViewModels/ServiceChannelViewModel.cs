@@ -263,16 +263,16 @@ namespace DravoDor.PanelServiceChannels.ViewModels
             // on, so subscribers only ever see the plain byte array.
             _subjSnapshot.OnNext(_videoChan.ObserveSnapshot
                                            .ObserveOnSafe(_ctx)
-                                           .Where(c => _clutch.Armed)
-                                           .DoSafe(c => Loading = false,
-                                                   e => LoggerEx.Log(e))
                                            .Select(it =>
                                                    {
                                                        var c = it.Value;
                                                        it.Release();
                                                        return c;
                                                    })
-                                           .ObserveOnSafe(SynchronizationContext.Current));
+                                           .Where(c => _clutch.Armed)
+                                           .ObserveOnSafe(SynchronizationContext.Current)
+                                           .DoSafe(c => Loading = false,
+                                                   e => LoggerEx.Log(e)));
 
             // The state stream is replayed and shared, so the authorization projection and the
             // error projection read one upstream subscription on the UI context.
