@@ -67,11 +67,11 @@ namespace DravoDor.PanelVideoChannels.ViewModels
 				return LayoutResult.SkipReturn();
 			});
 
-			// The first record is the current state at entry, so only later records send the view
-			// back to the grid.
+			// The first record is the current state at entry, so only later records are considered;
+			// whether they send the view back to the grid is decided by the change detection below.
 			var withUiPanelChanged = obsData.Skip(1).Select(it =>
 			{
-				return LayoutResult.ReturnWithDoubleClick(chanId);
+				return LayoutResult.SkipReturn();
 			});
 
 			// Each handle pushed through SetHandleCommand rebinds the channel's video pipe to
