@@ -26,23 +26,26 @@ namespace DravoDor.Windows.Behaviors
             var defaultWindowStyle = AssociatedObject.WindowStyle;
             var defaultWindowState = AssociatedObject.WindowState;
             var lastStyle = AssociatedObject.Style;
+            var isFullScreen = false;
             var command = new SubjectCommand<object>();
             AssociatedObject.InputBindings.Add(new KeyBinding(command, Key.F11, ModifierKeys.None));
-            // The toggle compares lastStyle with defaultStyle. Both are read from Style before the
-            // subscription and neither is reassigned, so every press takes the first branch.
+            // The toggle tracks whether full screen is active, so each press switches
+            // between the full screen state and the captured starting values.
             return command.Subscribe(_ => 
             {
-                if (lastStyle == defaultStyle)
+                if (!isFullScreen)
                 {
                     AssociatedObject.Topmost = true;
                     AssociatedObject.WindowStyle = WindowStyle.None;
                     AssociatedObject.WindowState = WindowState.Maximized;
+                    isFullScreen = true;
                 }
                 else
                 {
                     AssociatedObject.Topmost = defaultTopMost;
                     AssociatedObject.WindowStyle = defaultWindowStyle;
                     AssociatedObject.WindowState = defaultWindowState;
+                    isFullScreen = false;
                 }                    
             }, ex => ex.Log());
         }
