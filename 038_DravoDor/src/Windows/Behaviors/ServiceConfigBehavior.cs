@@ -54,11 +54,11 @@ namespace DravoDor.Windows.Behaviors
                 .Take(1)
                 .Subscribe(__ =>
                 {
-                    // CombineLatest re-emits the last drag when TotalHeight changes, recomputing
-                    // the saved fraction.
+                    // Each drag is paired with the latest TotalHeight; a TotalHeight change alone
+                    // emits nothing.
                     HSplitter
                         .ObserveDragDelta()
-                        .CombineLatest(this
+                        .WithLatestFrom(this
                                 .FromDependencyProperty<double>(TotalHeightProperty)
                                 .StartWith(TotalHeight),
                             (i, _) => i)
@@ -79,7 +79,7 @@ namespace DravoDor.Windows.Behaviors
                         .Subscribe(d =>
                         {
                             conf.SetHeight(d);
-                        }, e => e.Log());
+                        }, e => e.Log(), disp);
 
                     // Applies the stored fraction once on the UI context, e.g. 0.25 of 1200 gives
                     // 300.
@@ -147,7 +147,7 @@ namespace DravoDor.Windows.Behaviors
                 .Subscribe(d =>
                 {
                     conf.SetEventsWidth(d);
-                }, e => e.Log());
+                }, e => e.Log(), disp);
 
             conf
                 .ObserveConfig
