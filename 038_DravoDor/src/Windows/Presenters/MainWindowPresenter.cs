@@ -359,7 +359,7 @@ namespace DravoDor.Windows.Presenters
                         }));
                 // Every branch returns SkipReturn, so the merged stream only causes side effects;
                 // the returned subscription ends all panels together.
-                return processorResult.Subscribe();
+                return processorResult.Subscribe(_ => { }, e => LoggerEx.Log(e));
             }
         }
 
