@@ -453,11 +453,12 @@ namespace Ixnotro.Light
                         var updater = new AutoUpdater(
                           (string)serviceRes.ResourceDictionary["ServerBaseUri"],
                           (string)serviceRes.ResourceDictionary["UpgradePostfix"]);
+                        var rebuilding = false;
 
                         // Whatever way the presenter sequence ends, completion or error, the app
                         // exits.
                         mwp.Start(conf, modulesDisposable, info, updater)
-                            .FinallySafe(() => ForceExit(false), e => e.Log())
+                            .FinallySafe(() => { if (!rebuilding) ForceExit(false); }, e => e.Log())
                             .Subscribe(
                                 it => it?
                                 .Match(
@@ -480,6 +481,7 @@ namespace Ixnotro.Light
                                         $"main window presenter returns change theme".Log();
                                         Ixnotro.Resources.ResourceManager.SetTheme(theme);
                                         conf.SetTheme(theme);
+                                        rebuilding = true;
                                         // Rebuilds the whole main window with the new theme; the
                                         // previous startup is disposed through the window track.
                                         StartMainWindow(ping, serviceRes);
