@@ -89,6 +89,11 @@ namespace UtilsWpf
         /// </summary>
         private readonly Dictionary<FrameworkElement, CompositeTrack> _disposables = new Dictionary<FrameworkElement, CompositeTrack>();
 
+        /// <summary>
+        /// The properties this extension instance was provided for.
+        /// </summary>
+        private readonly HashSet<DependencyProperty> _ownProperties = new HashSet<DependencyProperty>();
+
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
             ReleaseLocal(sender);
@@ -133,6 +138,7 @@ namespace UtilsWpf
             // Keyed by element, so Unloaded disposes only this element's subscriptions.
             _disposables[control] = disp;
             props
+                .Where(p => _ownProperties.Contains(p))
                 .Select(p => new TargetContext(control, p))
                 .ToList()
                 .ForEach(ctx => Start(ctx, disp));
@@ -269,6 +275,7 @@ namespace UtilsWpf
                     // accumulate in the same list in Tag.
                     var props = (ctrl.Tag as List<DependencyProperty>) ?? new List<DependencyProperty>();
                     props.Add(dp);
+                    _ownProperties.Add(dp);
 
                     ctrl.Tag = props;
                     ctrl.Loaded += OnLoaded;
