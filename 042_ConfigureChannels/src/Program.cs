@@ -139,16 +139,25 @@ namespace ConfigureChannels
 				Console.WriteLine($"[ {b.Number} ]  date:{tstr} channels: {b.Backup.CoreBuckup.ChannelBackups.Length}");
 			}, e => Console.WriteLine(e));
 
+			if (!allbackups.Any())
+			{
+				Console.WriteLine("No backups.");
+				return;
+			}
+
 			BatchTool.BackupInfo info = null;
 			do
 			{
 				Console.WriteLine();
 				Console.WriteLine("Select backup num: ");
 				var sel = Console.ReadLine();
+				if (sel == null)
+				{
+					return;
+				}
 				if (int.TryParse(sel, out int selection))
 				{
-					// Keeps asking until the number matches a listed backup; with no backups at
-					// all this loop never exits.
+					// Keeps asking until the number matches a listed backup.
 					info = (allbackups.FirstOrDefault(i => i.Number == selection))?.Backup;
 				}
 			}
@@ -174,10 +183,15 @@ namespace ConfigureChannels
 					"1- enable" + Environment.NewLine +
 					"2- disable");
 
-				int.TryParse(Console.ReadLine(), out selection);
+				var input = Console.ReadLine();
+				if (input == null)
+				{
+					return;
+				}
+				int.TryParse(input, out selection);
 
 
-			} while (selection < 0 || selection > 2);
+			} while (selection < 1 || selection > 2);
 
 			tool.SetChannelsState(selection == 2);
 		}
@@ -211,10 +225,15 @@ namespace ConfigureChannels
 					"1- on" + Environment.NewLine +
 					"2- off");
 
-				int.TryParse(Console.ReadLine(), out selection);
+				var input = Console.ReadLine();
+				if (input == null)
+				{
+					return;
+				}
+				int.TryParse(input, out selection);
 
 
-			} while (selection < 0 || selection > 2);
+			} while (selection < 1 || selection > 2);
 
 			tool.EnableHardwareDecode(selection == 1);
 		}
