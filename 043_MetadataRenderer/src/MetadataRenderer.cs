@@ -120,8 +120,7 @@ namespace MetadataRenderer
             Geometry? exclusion = BuildExclusionGeometry(rectPairs, width, height);
 
             // Paths are clipped to the area outside the boxes, so tracks never cross a detection.
-            // When there are no boxes, the early return in RenderPolylines means no paths are
-            // drawn.
+            // When there are no boxes, the paths are drawn without a clip.
             RenderPolylines(metadata, overlayContent, width, height, exclusion);
 
             if (exclusion != null)
@@ -180,9 +179,8 @@ namespace MetadataRenderer
         private void RenderPolylines(RenderModel metadata, DrawingGroup dg, double width, double height,
             Geometry? exclusion)
         {
-            // A null exclusion also ends the method here, so paths appear only when at least one
-            // box exists.
-            if (metadata.PolyLines == null || exclusion == null) return;
+            // A null exclusion leaves the paths unclipped.
+            if (metadata.PolyLines == null) return;
 
             DrawingGroup dgPolyLines = new DrawingGroup();
             // Empty paths are skipped because DrawPath without a start point reads points[0].
