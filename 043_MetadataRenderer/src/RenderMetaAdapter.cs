@@ -171,7 +171,7 @@ namespace MetadataRenderer
       // A speed rule is drawn from the snapshot wire whose Guid matches the rule Id. Without
       // analytics, nothing is drawn for it.
       if (meta.RuleType == RuleTypesModels.Speedwire)
-        array = analytics == null ? new BaseModel[0] : (analytics.SpeedWires.FirstOrDefault(s => s.Guid == meta.Id) is SpeedWireModel speedWireModel ? RenderSpeedAdapter.Convert(speedWireModel, 0, 0, level, false, true) : null);
+        array = analytics == null ? new BaseModel[0] : (analytics.SpeedWires?.FirstOrDefault(s => s.Guid == meta.Id) is SpeedWireModel speedWireModel ? RenderSpeedAdapter.Convert(speedWireModel, 0, 0, level, false, true) : null);
       else if (meta.RuleType == RuleTypesModels.Tripwire)
       {
         // With useCounter, the counter is appended to the name, for example "Gate (3)".
@@ -194,7 +194,7 @@ namespace MetadataRenderer
         };
         array = baseModelArray1;
       }
-      return array;
+      return array ?? new BaseModel[0];
     }
 
     /// <summary>
