@@ -46,6 +46,7 @@ namespace Ixnotro.Communication.Rest.Channel.States
                 });
                 
                 var ctx = new EventLoopScheduler();
+                c.Add(() => ctx.Dispose());
                 c.Add(data.RunCacheManagement());
                                
                 return data.ObserveInitChannelReady
