@@ -50,6 +50,10 @@ namespace Ixnotro.Communication.Rest.Location.States
                 cts.Dispose();
             });
             var sch = new System.Reactive.Concurrency.EventLoopScheduler();
+            result.Add(() =>
+            {
+                sch.Dispose();
+            });
 
             #endregion
 
