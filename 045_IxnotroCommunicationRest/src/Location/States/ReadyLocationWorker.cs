@@ -124,11 +124,11 @@ namespace Ixnotro.Communication.Rest.Location.States
 
             // Emits the current channel-state array only when it differs from the previous one by
             // channel id and state, with a full resend on the first pair and on every 60th pair.
-            // Empty arrays are dropped before the Zip, but Skip(1) is applied to the unfiltered
-            // shared stream, so an empty array can still appear as the current value.
+            // Empty arrays are dropped from both sides of the Zip, so prev and curr are always
+            // consecutive non-empty arrays.
             IObservable<CloudChannelState[]> obsDisplayStatesData = shobs
                                           .Where(i => i.Length != 0)
-                                          .Zip(shobs.Skip(1), (prev, curr) => (prev:prev, curr:curr))
+                                          .Zip(shobs.Where(i => i.Length != 0).Skip(1), (prev, curr) => (prev:prev, curr:curr))
                                           .Select((i, c) => (i:i,c:c))
                                           .Where(p =>
                                           {
