@@ -49,6 +49,7 @@ namespace Ixnotro.Communication.Rest.Location.States
                                   cts.Dispose();
                               });
             var ctx = new EventLoopScheduler();
+            compositeDisp.Add(() => ctx.Dispose());
             var tok = cts.Token;
 
             // Log entries map to null and are filtered out below, so they never become a state;
