@@ -36,6 +36,7 @@ namespace Ixnotro.Communication.Rest.Location.States
                                   cts.Dispose();
                               });
             var ctx = new EventLoopScheduler();
+            compositeDisp.Add(() => ctx.Dispose());
             var tok = cts.Token;
 
             // Waits 5 seconds on a dedicated event loop before asking the server for its time.
@@ -45,7 +46,7 @@ namespace Ixnotro.Communication.Rest.Location.States
                        {
                                // Any non-OK or non-Response reply still moves to StartState, so a
                                // failed time request never blocks start-up.
-                               if (i.Response.Code == ResponseCodes.Ok && i.Response is Response response)
+                               if (i?.Response?.Code == ResponseCodes.Ok && i.Response is Response response)
                                {
                                    // The server sends Unix seconds; int.Parse throws on a
                                    // non-integer or on a value past Int32 range, and the exception
