@@ -387,7 +387,8 @@ namespace VeldaNia.Config
 
         public string GetGroupName()
         {
-            return name.Substring( 0, name.IndexOf( '.' ) );
+            int dot = name.IndexOf( '.' );
+            return dot < 0 ? string.Empty : name.Substring( 0, dot );
         }
 
         public string GetParameterName()
