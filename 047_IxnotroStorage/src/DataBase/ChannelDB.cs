@@ -688,7 +688,7 @@ namespace Ixnotro.Storage.DataBase
         {
             var exp = Query.EQ(Rules.UidName, r);
             var s = col.FindOne(exp);
-            if (s != null)
+            if (s != null && s.RuleRemoveTime == default)
             {
                 s.RuleRemoveTime = DateTime.UtcNow;
                 col.Update(s);
