@@ -45,8 +45,8 @@ namespace Ixnotro.Storage.DataBase
             IObservable<AnalyticsModel> observeAnalytics)
         {
             // Replays the last init signal so that a subscriber joining after the database is
-            // ready still sees it. Events and analytics are held back by CombineLatest until the
-            // first signal arrives.
+            // ready still sees it. Events and analytics are held back until the first signal
+            // arrives.
             ISubject<Unit> subjInited = new ReplaySubject<Unit>(1);
 
             SyncCtx = ctx;
@@ -84,7 +84,7 @@ namespace Ixnotro.Storage.DataBase
             // serialized with the deletes and media removals scheduled on the same scheduler.
             obsEvents
                 .ObserveOnSafe(SyncCtx)
-                .CombineLatest(subjInited, (o, _) => o)
+                .Delay(_ => subjInited.Take(1))
                 .Subscribe
                 (StoreEvents, e => e.Log());
 
