@@ -37,6 +37,8 @@ namespace Ixnotro.Storage.DataBase
 
         private readonly IScheduler _syncCommonCtx;
 
+        private string _currentDbPath;
+
         public DatabaseManager(IScheduler commonCtx, StorageConfigManager confMngr) : base(null)
         {
             _syncCommonCtx = commonCtx;
@@ -76,7 +78,15 @@ namespace Ixnotro.Storage.DataBase
         {
             // Diffs the open databases against the current channel list by id: channels without a
             // database are added, databases whose channel vanished are removed, and existing ones
-            // are left untouched.
+            // are reopened only when the database path changed.
+            if (_currentDbPath != null && _currentDbPath != dbPath)
+            {
+                foreach (var stale in _dataBases.Keys.ToArray())
+                {
+                    _dataBases.Remove(stale);
+                }
+            }
+            _currentDbPath = dbPath;
             var update = _dataBases.Keys.UpdateJoin(actualChannels, i => i, i => i.Id);
             update.ToAdd.ForEach(
                 chan =>
