@@ -55,12 +55,19 @@ namespace Ixnotro.Storage.FileStorage
 			if (filesCount == 0)
 			{
 				// Nothing to delete reports completion at once as 1 of 1, avoiding a zero total;
-				// the channel's storage config still goes.
+				// the channel's storage config and its empty folders still go.
 				RemoveConfigs();
 				return
 						Observable.Return(
 							new RemoveDataNotifyModel(
-								new Id<NotifyModel>(NotificationId + _id), 1, 1));
+								new Id<NotifyModel>(NotificationId + _id), 1, 1))
+						.DoSafe(i =>
+						{
+							foreach (var path in paths.Where(Directory.Exists))
+							{
+								Directory.Delete(path);
+							}
+						}, e => e.Log());
 			}
 
 			var buff = 50;
