@@ -79,7 +79,7 @@ namespace Ixnotro.Storage.FileStorage
         {
             try
             {
-                double availableSpace = Math.Min(availableSize, maxSize);
+                double availableSpace = maxSize;
 
                 if (availableSpace >= actualSize)
                     return;
