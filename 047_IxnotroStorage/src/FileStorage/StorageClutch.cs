@@ -35,7 +35,7 @@ namespace Ixnotro.Storage.FileStorage
             if (_events.Count == 0)
             {
                 SnapTime= DateTime.UtcNow;
-                SnapName = $"{SnapTime.Year}{SnapTime.Month}{SnapTime.Day}{SnapTime.Hour}{SnapTime.Minute}{SnapTime.Second}{SnapTime.Millisecond}";
+                SnapName = $"{SnapTime.Year:D4}{SnapTime.Month:D2}{SnapTime.Day:D2}{SnapTime.Hour:D2}{SnapTime.Minute:D2}{SnapTime.Second:D2}{SnapTime.Millisecond:D3}";
             }
             _events.AddRange(events);
             return SnapName;
