@@ -34,13 +34,13 @@ namespace SellaVel.NetworkAddress
 		{
 			get
 			{
-				if(Mask.Equals(IPAddress.Broadcast))
+				if(Mask.Equals(IPAddress.Broadcast) || Mask.GetAddressBytes().All(b => b == 255))
 				{
 					return Address;
 				}
-				// A mask ending in 254 (a /31) has only two addresses and no reserved network or
+				// A mask ending in 254 (a /31 or /127) has only two addresses and no reserved network or
 				// broadcast address, so both are usable.
-				if(Mask.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && Mask.GetAddressBytes().Last() == 254)
+				if(Mask.GetAddressBytes().Last() == 254)
 				{
 					return Network;
 				}
@@ -72,11 +72,11 @@ namespace SellaVel.NetworkAddress
 		{
 			get
 			{
-				if(Mask.Equals(IPAddress.Broadcast))
+				if(Mask.Equals(IPAddress.Broadcast) || Mask.GetAddressBytes().All(b => b == 255))
 				{
 					return Address;
 				}
-				if(Mask.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && Mask.GetAddressBytes().Last() == 254)
+				if(Mask.GetAddressBytes().Last() == 254)
 				{
 					return Broadcast;
 				}
