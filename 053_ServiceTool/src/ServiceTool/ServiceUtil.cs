@@ -353,7 +353,7 @@ namespace ServiceTool
             var path = Path.Combine(arch, "Ixnotro.Service.exe");
             string serviceName = brand + "IxnotroService";
             // https://ss64.com/nt/sc.html
-            var param1 = $"failure \"{serviceName}\" reset= 30 actions= restart/5000 errors \"{serviceName}\" ignore";
+            var param1 = $"failure \"{serviceName}\" reset= 30 actions= restart/5000";
             LoggerEx.Log(param1);
             RunServiceTool(param1);
             
