@@ -251,7 +251,7 @@ namespace Ixnotro.Communication.Core.Messages.Cache
                     event_suborigin = i.event_suborigin, 
                     event_time = i.event_time, 
                     event_type = i.event_type,
-                    metadata = new metacache {coords = i.meta_data?.coords?.ToArray() ?? new double[0]}, 
+                    metadata = i.meta_data != null ? new metacache {coords = i.meta_data.coords?.ToArray() ?? new double[0], speed = i.meta_data.speed} : null, 
                     object_id = i.object_id, 
                     record_id = i.record_id, 
                     snapshot_id = i.snapshot_id, 
