@@ -59,8 +59,11 @@ namespace Ixnotro.Communication.Core.Messages.MessagesQueues
 
         public void ResetCache(string uid)
         {
-            if(_recentContentMap.ContainsKey(uid))
-                _recentContentMap.Remove(uid);
+            lock (_sync)
+            {
+                if(_recentContentMap.ContainsKey(uid))
+                    _recentContentMap.Remove(uid);
+            }
         }
 
         /// <summary>
@@ -86,7 +89,13 @@ namespace Ixnotro.Communication.Core.Messages.MessagesQueues
 
                 if (toRemove > 0)
                 {
+                    var removed = _queue.Take(toRemove).ToList();
                     _queue.RemoveRange(0, toRemove);
+                    foreach (var old in removed)
+                    {
+                        if (!_queue.Any(it => it.UniqueGroupId == old.UniqueGroupId))
+                            _recentContentMap.Remove(old.UniqueGroupId);
+                    }
                 }
 
                 _recentContentMap[uid] = content;
