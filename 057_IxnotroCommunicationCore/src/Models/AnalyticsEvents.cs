@@ -45,7 +45,7 @@ namespace Ixnotro.Communication.Core.Models
 						(byte)(  it.Gender == GenderModels.Male
 								? 1 : it.Gender == GenderModels.Female
 									? 2 : 4),
-						(byte)_agesMap.TakeWhile(i => i.Key < it.Age).Last().Value,
+						(byte)_agesMap.TakeWhile(i => i.Key <= it.Age).Last().Value,
 						(byte)0,
 					}, 0);
 				}
