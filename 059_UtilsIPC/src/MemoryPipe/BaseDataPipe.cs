@@ -38,7 +38,7 @@ namespace UtilsIPC.MemoryPipe
                             try
                             {
                                 CheckConnection();
-                                using (var reader = new StreamReader(Pipe))
+                                using (var reader = new StreamReader(Pipe, Encoding.UTF8, true, _receiveBuffer, true))
                                 {
                                     while (await reader.ReadLineAsync() is { } receivedData)
                                     {
@@ -52,6 +52,8 @@ namespace UtilsIPC.MemoryPipe
                             catch (Exception e)
                             {
                                 e.LogDebug1();
+                                subjReceived.OnError(e);
+                                return;
                             }
                         }
                     }, e => e.Log(_name), _disposables);
