@@ -22,20 +22,20 @@ namespace UtilsIPC.MemoryPipe
 
         public static IDataSend GetSend(string name, int buffer)
         {
-            name = PrepareName(name);
-            return new ClientDataPipe(CreateClientStream(name, PipeDirection.Out), name, buffer, buffer);
+            var preparedName = PrepareName(name);
+            return new ClientDataPipe(CreateClientStream(name, PipeDirection.Out), preparedName, buffer, buffer);
         }
 
         public static IDataSendReceive GetSendReceive(string name, int sendBuffer, int recieveBuffer)
         {
-            name = PrepareName(name);
-            return new ClientDataPipe(CreateClientStream(name, PipeDirection.InOut), name, sendBuffer, recieveBuffer);
+            var preparedName = PrepareName(name);
+            return new ClientDataPipe(CreateClientStream(name, PipeDirection.InOut), preparedName, sendBuffer, recieveBuffer);
         }
 
         public static IDataReceive GetReceive(string name, int buffer)
         {
-            name = PrepareName(name);
-            return new ClientDataPipe(CreateClientStream(name, PipeDirection.In), name, buffer, buffer);
+            var preparedName = PrepareName(name);
+            return new ClientDataPipe(CreateClientStream(name, PipeDirection.In), preparedName, buffer, buffer);
         }
 
         protected override void CheckConnection()
