@@ -19,6 +19,7 @@ namespace UtilsIPC
         private EventLoopSchedulerExt _ctx;
         private readonly string _pipeName;
         private readonly DataContractJsonSerializer _serializer = new DataContractJsonSerializer(typeof(T));
+        private volatile bool _stopped;
 
         public IObservable<T> ObserveValue => _subjReceived.ObserveOnSafe(_ctx);
 
@@ -35,7 +36,7 @@ namespace UtilsIPC
             _ctx.Invoke(async () =>
             {
                 // ReSharper disable once FunctionNeverReturns
-                while (true)
+                while (!_stopped)
                     try
                     {
                         using (var pipeClient = new NamedPipeClientStream(@".", _pipeName, PipeDirection.InOut, PipeOptions.None))
@@ -44,7 +45,7 @@ namespace UtilsIPC
 
                             using (var sr = new StreamReader(pipeClient))
                             {
-                                while (true)
+                                while (!_stopped)
                                 {
                                     var value = await sr.ReadLineAsync();
                                     if (value == null)
@@ -74,6 +75,7 @@ namespace UtilsIPC
         {
             if (!disposing)
                 return;
+            _stopped = true;
             _disposables.Dispose();
         }
 
