@@ -23,7 +23,7 @@ public class ReceiveNamedPipe<T> : DisposableBase, IPipe
 
     public IObservable<T> ObserveValue => _subjReceived
         .Where(it => it != null)
-        .SubscribeOnSafe(_ctx);
+        .SubscribeOnSafe(TaskPoolScheduler.Default);
 
     private readonly ISubject<bool> _subjReady = new ReplaySubject<bool>(1);
     private readonly CompositeTrack _disposables = new();
