@@ -61,7 +61,8 @@ namespace UtilsIPC
                         }
                         catch (Exception)
                         {
-                            // ignored
+                            subjDone.OnNext(false);
+                            return;
                         }
 
 
@@ -76,14 +77,14 @@ namespace UtilsIPC
                         }
                         catch (IOException)
                         {
-                            // ignored
+                            subjDone.OnNext(false);
                         }
                     }
 
                 }
                 catch (Exception)
                 {
-                    // ignored
+                    subjDone.OnNext(false);
                 }
 
             }, exception => exception.Log(_pipeName), disp);
