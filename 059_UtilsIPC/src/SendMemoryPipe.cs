@@ -111,7 +111,7 @@ namespace UtilsIPC
       var disposables = _disposables.AddNew<CompositeTrack>(new());
 
       var trig = new Trigger(() => _disposables.Remove<CompositeTrack>(disposables));
-      _ctx.Schedule(TimeSpan.FromSeconds(20), trig.Stop, e => e.Log(), disposables);
+      Scheduler.Default.Schedule(TimeSpan.FromSeconds(20), trig.Stop, e => e.Log(), disposables);
       _ctx.Schedule(() =>
       {
         try
