@@ -51,12 +51,12 @@ namespace UtilsIPC {
 			this._cts = new CancellationTokenSource();
 			var tok = this._cts.Token;
 			if(!this._open) {
-				this._ctx.Schedule(() => {
+				NewThreadScheduler.Default.Schedule(() => {
 					ServerLoop(tok);
 				}, e => e.LogError(), this._disposables);
 			}
 			else {
-				this._ctx.Schedule(() => {
+				NewThreadScheduler.Default.Schedule(() => {
 					ClientLoop(tok);
 				}, e => e.LogError(), this._disposables);
 			}
