@@ -32,10 +32,15 @@ namespace UtilsIPC
       var ctx = new NewThreadScheduler();
       ctx.Invoke(() =>
       {
+        lock (_pipe)
+        {
         try
         {
           if (!_pipe.IsConnected)
+          {
+            try { _pipe.Disconnect(); } catch (InvalidOperationException) { }
             _pipe.WaitForConnection();
+          }
         }
         catch (Exception e)
         {
@@ -88,6 +93,7 @@ namespace UtilsIPC
         {
           e.LogDebug(_pipeName);
           subjDone.OnError(e);
+        }
         }
       }, e => e.Log(), disposables);
       return subjDone.FinallySafe(() => disposables.Dispose(), e => e.Log());
