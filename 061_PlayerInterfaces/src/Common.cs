@@ -128,9 +128,10 @@ namespace Player.Interfaces
                 buffer = Win32API.MapViewOfFile(_hMMF, Win32API.FileMapAccess.PageWrite, 0, Size);
                 if (buffer == IntPtr.Zero)
                     throw new System.ComponentModel.Win32Exception();
-                byte* pMemory = (byte*)(void*)(IntPtr)ptrByte;                
+                byte* pMemory = (byte*)buffer.ToPointer();
                 var MMS = new UnmanagedMemoryStream(pMemory, Size, Size, FileAccess.Write);
-                _Formatter.Serialize(MMS, ptrByte);
+                var source = new UnmanagedMemoryStream((byte*)ptrByte.ToPointer(), Size);
+                source.CopyTo(MMS);
                 Win32API.FlushViewOfFile(buffer, Size);
             }
             finally
