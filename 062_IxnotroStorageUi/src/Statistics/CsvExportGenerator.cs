@@ -57,7 +57,7 @@ namespace Ixnotro.Storage.Ui.Statistics
                             report.Add(string.Format("{0:yyyy-MM-dd HH-mm},{1}", h.Time, h.CounterHistogram));
                         }, ex => ex.Log());
                     // Totals use "0.#", so 2.25 prints as 2.3 and 3.0 prints as 3.
-                    report.Add((string)Application.Current.FindResource("Total") + "," + string.Join(",", counterTotals.Select(c => c.ToString("0.#"))) + Environment.NewLine);
+                    report.Add((string)Application.Current.FindResource("Total") + "," + string.Join(",", counterTotals.Select(c => c.ToString("0.#", CultureInfo.InvariantCulture))) + Environment.NewLine);
 
                     // lifetime histogram
                     report.Add((string)Application.Current.FindResource("LifetimeHistogram"));
