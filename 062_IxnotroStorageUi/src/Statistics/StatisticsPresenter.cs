@@ -101,7 +101,8 @@ public class StatisticsPresenter : IModulePresenter, IDisposable
 
         var logU =
             subjEvents
-            .Switch();
+            .Switch()
+            .ObserveOnSafe(SynchronizationContext.Current);
 
         var subjHistograms =
             new Subject<IObservable<Communication.Common.Types.ZoneHistogram[]>>();
