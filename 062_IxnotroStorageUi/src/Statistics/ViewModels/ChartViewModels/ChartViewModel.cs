@@ -215,12 +215,15 @@ namespace Ixnotro.Storage.Ui.Statistics.ViewModels.ChartViewModels
                 }
                 else
                 {
-                    // A gap longer than one window moves forward by a single window only, so the
-                    // item is counted there and empty windows in between are not emitted.
+                    // A gap longer than one window moves forward to the window holding the item,
+                    // so the item is counted there and empty windows in between are not emitted.
                     yield return dict;
                     dict   = charts.ToDictionary(i => i, i => 0);
-                    from += buff;
-                    to = from + buff;
+                    do
+                    {
+                        from += buff;
+                        to = from + buff;
+                    } while (time >= to && buff > TimeSpan.Zero);
 
                     var id = getId(it);
                     dict[id]++;
