@@ -4,8 +4,9 @@ using System.Reactive.Subjects;
 namespace Player.Playback
 {
     /// <summary>
-    /// Reports a single frame-rate sample, the count from the last full one-second window, once the
-    /// fiftieth frame arrives; later frames are ignored until Reset.
+    /// Reports a single frame-rate sample, the count from the last full one-second window (or the rate
+    /// measured so far if no window has completed), once the fiftieth frame arrives; later frames are
+    /// ignored until Reset.
     /// </summary>
     class FpsCounter
     {
@@ -47,7 +48,8 @@ namespace Player.Playback
 
             if (fpsCounter == 50)
             {
-                _subjVideoFps.OnNext(_lastFrameRate);
+                int elapsed = Environment.TickCount - _lastTick;
+                _subjVideoFps.OnNext(_lastFrameRate != 0 ? _lastFrameRate : _frameRate * 1000.0 / Math.Max(elapsed, 1));
             }
         }
     }
