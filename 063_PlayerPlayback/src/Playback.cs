@@ -345,13 +345,13 @@ namespace Player.Playback
 
         /// <summary>
         /// Steps the native pipeline in a loop on a high-priority thread, with a short delay
-        /// between steps. Disposing the returned handle only sets the flag; the loop ends after its
-        /// current step.
+        /// between steps. Disposing the returned handle sets the flag and waits until the loop has
+        /// ended after its current step.
         /// </summary>
         private IDisposable StartPlayBackLoop(PlayFlowData dllData)
         {
             bool stop = false;
-            Task.Run(async () =>
+            var loop = Task.Run(async () =>
             {
                 try
                 {
@@ -372,7 +372,18 @@ namespace Player.Playback
                 LoggerEx.LogDebug1(Environment.NewLine + " ## STOP PLAYBACK LOOP ##");
             });
 
-            return Disposable.Create(() => { stop = true; });
+            return Disposable.Create(() =>
+            {
+                stop = true;
+                try
+                {
+                    loop.Wait();
+                }
+                catch (Exception e)
+                {
+                    e.Log();
+                }
+            });
         }
 
         private void SetCallBack(PlayFlowData dllData)
@@ -501,6 +512,7 @@ namespace Player.Playback
 
         public void Dispose()
         {
+            _playbackDisposable.Disposable = null;
             _disposables.Dispose(e => e.Log());
             _syncDisp.Dispose(e => e.Log());
             dllData.Dispose();
@@ -672,7 +684,7 @@ namespace Player.Playback
             if (!disposing)
                 return;
 
-            Dll?.MainManager_Destroy(Handle);
+            Clear();
             Dll?.Dispose(e => e.Log());
         }
     }
