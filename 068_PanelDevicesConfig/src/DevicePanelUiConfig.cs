@@ -197,9 +197,9 @@ namespace PanelDevices.Config
         
         public static DevicesPanelUiConfig Convert(this DevicesPanelUiConfigModel dev)
         {
-            // EventsSize is not copied here, so a model passed through this conversion is saved
-            // with the EventsSize default.
-            return new DevicesPanelUiConfig {Size = dev.Size, Collapsed = dev.Collapsed, Conf0 = new DevicesPanelUiConfig.Config
+            // EventsSize is copied here, so a model passed through this conversion is saved
+            // with its own EventsSize.
+            return new DevicesPanelUiConfig {Size = dev.Size, EventsSize = dev.EventsSize, Collapsed = dev.Collapsed, Conf0 = new DevicesPanelUiConfig.Config
             {
                 CollapsedHeaders = dev.CollapsedHeaders
             }};
