@@ -111,8 +111,8 @@ namespace Ixnotro.Service.IPC
             ObserveGlobalConfig= _receiveGlobalConfig.ObservePipe.Select(i=>i.ObserveValue, e=>e.Log()).Switch();
             ObserveRequestUiConfig= _receiveRequestUiConfig.ObservePipe.Select(i=>i.ObserveValue, e=>e.Log()).Switch();
             // ObserveReady emits nothing until every one of the sixteen pipes has reported
-            // readiness at least once. After that it yields true on every change of any of them,
-            // because the combined readiness values themselves are ignored.
+            // readiness at least once. After that, on every change of any of them, it yields true
+            // only when all of them are ready.
             ObserveReady = new[]
                 {
                 _receiveCollectionChanged.ObserveReady
@@ -132,7 +132,7 @@ namespace Ixnotro.Service.IPC
                 , _sendRecentEventsTypes.ObserveReady
                 , _sendCreateNewChannel.ObserveReady
                 }
-                .CombineLatest(_ => true);
+                .CombineLatest(l => !l.Contains(false));
         }
 
         public void SendUiConfig(UiConfigIpc value1)
