@@ -21,7 +21,7 @@ namespace ShapesControl.Behaviors {
         public static readonly DependencyProperty TriangleTypeProperty = PropDpEx.Register<Directions> ("TriangleType");
         public static readonly DependencyProperty VmProperty = PropDpEx.Register<SpeedwareShapeViewModel> ("Vm");
 
-        public DirectionSpeedBehavior() : base (StopPointProperty, StartPointProperty, TriangleTypeProperty, VmProperty) { }
+        public DirectionSpeedBehavior() : base (StopPointProperty, StartPointProperty, OtherStartProperty, OtherStopProperty, TriangleTypeProperty, VmProperty) { }
 
         public PointViewModel OtherStart {
             get => (PointViewModel) GetValue (OtherStartProperty);
