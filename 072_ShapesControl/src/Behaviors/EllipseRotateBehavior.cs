@@ -42,8 +42,8 @@ namespace ShapesControl.Behaviors
             var disp = new CompositeTrack();
             /// Отображает основную точку в нужное положение относительно принадлежащего элемента и остальных точек
             var l = new[] { StartPoint, StopPoint, OtherStart, OtherStop }
-            .SelectMany(p => new IObservable<double>[] { p!.FromDependencyProperty<double>(PointViewModel.VisualXProperty), p.FromDependencyProperty<double>(PointViewModel.VisualYProperty) }).
-            CombineLatest().Share();
+            .SelectMany(p => new IObservable<double>[] { p!.FromDependencyProperty<double>(PointViewModel.VisualXProperty).StartWith(p.VisualX), p.FromDependencyProperty<double>(PointViewModel.VisualYProperty).StartWith(p.VisualY) }).
+            CombineLatest().ReplayShare();
 
             l.SubscribeSafe(_ =>
             {
