@@ -49,7 +49,7 @@ namespace ShapesControl.Behaviors
                     // Mean Y of the two smallest Y values minus the full height puts the element's
                     // bottom edge at that level.
                     var averageY = o.Take(2).Aggregate(0.0, (a, p) => a + p.Y) / 2 - AssociatedObject.ActualHeight;
-                    var lastYPoint = o.Last().Y;
+                    var lastYPoint = o.LastOrDefault().Y;
                     Canvas.SetLeft(AssociatedObject, averageX);
                     Canvas.SetTop(AssociatedObject, averageY);
                 }, e => { }, c);
