@@ -23,6 +23,8 @@ namespace ShapesControl.Converters
         {
             if(values == null || values.Length != 3)
                 return Binding.DoNothing;
+            if(values.Any(v => v == DependencyProperty.UnsetValue))
+                return Binding.DoNothing;
 
             var dir       = (Directions) values[0];
             var direction = (Directions) values[1];
@@ -56,6 +58,8 @@ namespace ShapesControl.Converters
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
             if(values == null || values.Length != 3)
+                return Binding.DoNothing;
+            if(values.Any(v => v == DependencyProperty.UnsetValue))
                 return Binding.DoNothing;
 
             var dir        = (Directions) values[0];
@@ -93,7 +97,7 @@ namespace ShapesControl.Converters
             var h = (double) values[2];
             // Before layout a zero size gives nothing, so no polygon is built from stale
             // positions.
-            if(w > 0 && h > 0)
+            if(pnts != null && w > 0 && h > 0)
             {
                 return new PointCollection(pnts.Select(p => new Point(p.VisualX, p.VisualY)).ToList());
             }
