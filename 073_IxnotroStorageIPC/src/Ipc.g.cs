@@ -108,7 +108,8 @@ namespace Ixnotro.Storage.IPC
                         subjStorageGetEventsRepl.OnNext(i);
                         return new { i.Value1, i.Value2 };
                     },e => e.Log())
-                .Select(i => retModel.RetStorageGetEvents(i.Value1, i.Value2))
+                .Select(i => Observable.Defer(() => retModel.RetStorageGetEvents(i.Value1, i.Value2) ?? Observable.Empty<StorageEventModel  []>())
+                    .Catch<StorageEventModel  [], Exception>(e => { e.Log(); return Observable.Empty<StorageEventModel  []>(); }))
                 .Concat()
                 .Subscribe
                 (
@@ -129,7 +130,8 @@ namespace Ixnotro.Storage.IPC
                         subjStorageGetRecordingsRepl.OnNext(i);
                         return new { i.Value1, i.Value2 };
                     },e => e.Log())
-                .Select(i => retModel.RetStorageGetRecordings(i.Value1, i.Value2))
+                .Select(i => Observable.Defer(() => retModel.RetStorageGetRecordings(i.Value1, i.Value2) ?? Observable.Empty<MediaStoragePackModel  []>())
+                    .Catch<MediaStoragePackModel  [], Exception>(e => { e.Log(); return Observable.Empty<MediaStoragePackModel  []>(); }))
                 .Concat()
                 .Subscribe
                 (
@@ -150,7 +152,8 @@ namespace Ixnotro.Storage.IPC
                         subjStorageGetRulesRepl.OnNext(i);
                         return new { i.Value1 };
                     },e => e.Log())
-                .Select(i => retModel.RetStorageGetRules(i.Value1))
+                .Select(i => Observable.Defer(() => retModel.RetStorageGetRules(i.Value1) ?? Observable.Empty<RuleModel  []>())
+                    .Catch<RuleModel  [], Exception>(e => { e.Log(); return Observable.Empty<RuleModel  []>(); }))
                 .Concat()
                 .Subscribe
                 (
@@ -171,7 +174,8 @@ namespace Ixnotro.Storage.IPC
                         subjStorageGetZoneHistogramsRepl.OnNext(i);
                         return new { i.Value1 };
                     },e => e.Log())
-                .Select(i => retModel.RetStorageGetZoneHistograms(i.Value1))
+                .Select(i => Observable.Defer(() => retModel.RetStorageGetZoneHistograms(i.Value1) ?? Observable.Empty<ZoneHistogram  []>())
+                    .Catch<ZoneHistogram  [], Exception>(e => { e.Log(); return Observable.Empty<ZoneHistogram  []>(); }))
                 .Concat()
                 .Subscribe
                 (
