@@ -19,16 +19,16 @@ namespace Garlebex.NetworkUtilities
                 var path = uriProcessedBuilder.Path;
                 // A null cred yields null user and password, which clears any credentials already
                 // in the uri.
-                var user = HttpUtility.UrlEncode(cred?.UserName);
-                var pass = HttpUtility.UrlEncode(cred?.Password);
+                var user = cred?.UserName == null ? null : Uri.EscapeDataString(cred.UserName);
+                var pass = cred?.Password == null ? null : Uri.EscapeDataString(cred.Password);
                 uriProcessedBuilder.Password = pass;
                 uriProcessedBuilder.UserName = user;
                 return uriProcessedBuilder.Uri.ToString();
             }
             catch (Exception e)
             {
-                // Logged with the full uri, then rethrown so callers still see the parse failure.
-                LoggerEx.Log(e, "Can't proceed with uri: " + uri);
+                // Logged without the uri, then rethrown so callers still see the parse failure.
+                LoggerEx.Log(e, "Can't proceed with uri");
                 throw;
             }
         }
