@@ -12,9 +12,9 @@ namespace Garlebex.NetworkUtilities
             var @from = range.MinAddress.ToLong();
             var to = range.MaxAddress.ToLong();
 
-            for (var it = @from; it <= to; it++)
+            for (long it = @from; it <= to; it++)
             {
-                yield return FromLong(it);
+                yield return FromLong((uint)it);
             }
         }
 
