@@ -46,9 +46,9 @@ namespace Garlebex.NetworkUtilities
                 {
                     // loop through the entries and copy the computer name
                     // into the list that is returned
-                    for (var i = 0; i < totalEntries; i++)
+                    for (var i = 0; i < entriesRead; i++)
                     {
-                        // Iterates totalEntries, which can exceed the entries actually read into
+                        // Iterates entriesRead, the number of entries actually read into
                         // the buffer.
                         tmpBuffer = new IntPtr(buffer.ToInt64() + (i*sizeofInfo));
                         var svrInfo = (ServerInfo100) Marshal.PtrToStructure(tmpBuffer, typeof (ServerInfo100));
