@@ -37,7 +37,16 @@ namespace Garlebex.NetworkUtilities
                     }
 
                     var hostName = it.Trim('\\');
-                    var hent = Dns.GetHostEntry(hostName);
+                    IPHostEntry hent;
+                    try
+                    {
+                        hent = Dns.GetHostEntry(hostName);
+                    }
+                    catch (SocketException resolveEx)
+                    {
+                        Trace.TraceError(resolveEx.ToString());
+                        continue;
+                    }
                     foreach (var p in hent.AddressList.Where(p => p.AddressFamily == AddressFamily.InterNetwork))
                     {
                         var device = NetworkDeviceInfo.From(p, hostName);
