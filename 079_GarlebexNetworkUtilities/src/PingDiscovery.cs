@@ -27,6 +27,7 @@ namespace Garlebex.NetworkUtilities
         {
             try
             {
+                observer = Observer.Synchronize(observer);
                 Parallel.ForEach(addresses, new ParallelOptions{CancellationToken = ct, TaskScheduler = TaskScheduler.Default}, () => new Ping(),
                   (addr, state, ping) =>
                   {
