@@ -18,8 +18,8 @@ namespace Ixnotro.Communication.Core.Messages.MessagesQueues
         }
 
         /// <summary>
-        /// Any queued message from the same group is replaced by the newer one, unless the group id
-        /// is the empty Guid.
+        /// Any queued message from the same group with other content is replaced by the newer one,
+        /// unless the group id is the empty Guid.
         /// </summary>
         public override void SendMessage(Message msg)
         {
@@ -29,12 +29,12 @@ namespace Ixnotro.Communication.Core.Messages.MessagesQueues
 
                 if (uid != Guid.Empty.ToString())
                 {
-                    _queue.Remove(m => m.UniqueGroupId == msg.UniqueGroupId);
+                    _queue.Remove(m => m.UniqueGroupId == msg.UniqueGroupId && m.GetStringContent() != msg.GetStringContent());
                 }
             }
 
-            // The base class still applies its duplicate-content check, so a message whose content
-            // matches the one just replaced can be ignored.
+            // A queued message with equal content is kept, so the group still has one waiting even
+            // when the base duplicate-content check ignores the new message.
             base.SendMessage(msg);
         }
     }
