@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Ixnotro.Communication.Core.Models;
 using Ixnotro.Communication.Core.Services;
@@ -30,15 +31,30 @@ namespace Ixnotro.Communication.Rest.Location.States
             IServiceNotificationService notificationService);
 
         /// <summary>
-        /// Replay of one lets a subscriber that arrives late still see the latest result.
+        /// Replay of one lets a subscriber that arrives late still see the latest result, as long
+        /// as no subscriber has received it yet.
         /// </summary>
         private readonly ISubject<Results.LocationWorkerResult.Result> _subjResult = new ReplaySubject<Results.LocationWorkerResult.Result>(1);
         
-        public IObservable<Results.LocationWorkerResult.Result> ObserveResult => _subjResult;
+        private readonly object _resultGate = new object();
+        private bool _lastResultDelivered;
+
+        public IObservable<Results.LocationWorkerResult.Result> ObserveResult => Observable.Create<Results.LocationWorkerResult.Result>(observer =>
+        {
+            lock (_resultGate)
+            {
+                var skip = _lastResultDelivered ? 1 : 0;
+                return _subjResult.Skip(skip).Do(_ => _lastResultDelivered = true).Subscribe(observer);
+            }
+        });
 
         protected void SetResult(Results.LocationWorkerResult.Result res)
         {
-            _subjResult.OnNext(res);
+            lock (_resultGate)
+            {
+                _lastResultDelivered = false;
+                _subjResult.OnNext(res);
+            }
         }
     }
 }
