@@ -1,3 +1,4 @@
+using System;
 using System.IO.Pipes;
 using System.Security.AccessControl;
 using System.Security.Principal;
@@ -49,7 +50,10 @@ namespace UtilsIPC.MemoryPipe
         protected override void CheckConnection()
         {
             if (!_pipe.IsConnected)
+            {
+                try { _pipe.Disconnect(); } catch (InvalidOperationException) { }
                 _pipe.WaitForConnection();
+            }
         }
     }
 }
