@@ -176,9 +176,11 @@ namespace DiscoveryManager
                        {
                            var uriResponse = await GetMediaUri(creds, uris, profileToken);
 
-                           _subjRequestCreds.OnNext(false);
                            if (uriResponse != null)
                            {
+                               // Only a fetched URI withdraws the prompt; a null may follow a
+                               // credentials request ProceedError just raised.
+                               _subjRequestCreds.OnNext(false);
                                resSubj.OnNext(new OnvifMediaUri(uriResponse));
                            }
                            else
