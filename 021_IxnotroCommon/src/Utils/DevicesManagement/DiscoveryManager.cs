@@ -44,8 +44,11 @@ namespace Ixnotro.Common.Utils.DevicesManagement
         {
             // Clearing and publishing an empty array first lets observers drop stale devices
             // before results arrive.
-            _discovered.Clear();
-            _subjDevices.OnNext (_discovered.ToArray ());
+            ctx.Schedule(() =>
+            {
+                _discovered.Clear();
+                _subjDevices.OnNext (_discovered.ToArray ());
+            });
 
             // Setting null first disposes the previous discovery before a new one starts.
             _discoveryDisp.Disposable = null;
