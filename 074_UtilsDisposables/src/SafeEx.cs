@@ -31,11 +31,13 @@ public static class SafeEx
     {
         var subj = new Subject<T>();
         IDisposable disp = null;
-        // When the outer stream ends or is unsubscribed, the current inner subscription is
-        // disposed too.
+        var outerCompleted = false;
+        var innerCompleted = true;
+        // When the outer stream fails or is unsubscribed, the current inner subscription is
+        // disposed too; after the outer completes it runs on, as with Switch.
         var mainDisp = self.Finally(() =>
         {
-            try { disp?.Dispose(); }
+            try { if (!outerCompleted) disp?.Dispose(); }
             catch (Exception e)
             {  LoggerEx.Log( e, $"caller: {caller}, line:{ln}");  }
         })
@@ -45,19 +47,22 @@ public static class SafeEx
                 // the latest inner stream emits.
                 disp?.Dispose();
                 // Inner and outer errors go to onErr and never reach subj, so the result never
-                // errors or completes.
+                // errors; it completes once the outer and the last inner have completed.
+                innerCompleted = false;
                 disp = t.Subscribe(
                     rt => subj.OnNext(rt),
-                    e => onErr(e));
+                    e => onErr(e),
+                    () => { innerCompleted = true; if (outerCompleted) subj.OnCompleted(); });
             },
-            e => onErr(e)
+            e => onErr(e),
+            () => { outerCompleted = true; if (innerCompleted) subj.OnCompleted(); }
             );
 
-        // Disposing any subscription to the result tears down the outer subscription for all
-        // subscribers.
+        // Disposing any subscription to the result tears down the outer and inner subscriptions
+        // for all subscribers.
         return subj.Finally(() =>
         {
-            try { mainDisp?.Dispose(); }
+            try { mainDisp?.Dispose(); disp?.Dispose(); }
             catch (Exception e)
             {  LoggerEx.Log( e, $"caller: {caller}, line:{ln}");  }
         });
