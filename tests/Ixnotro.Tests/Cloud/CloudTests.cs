@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Text;
@@ -11,6 +13,9 @@ using Ixnotro.Common.Models;
 using Ixnotro.Common.Records;
 using Ixnotro.Common.Types;
 using Ixnotro.Communication.Config;
+using Ixnotro.Communication.Core.Messages;
+using Ixnotro.Communication.Core.Messages.MessagesQueues;
+using Ixnotro.Communication.Core.Models;
 using Ixnotro.Communication.Rest;
 using Ixnotro.Storage.Interfaces.Types;
 using Ixnotro.Tests.Fakes;
@@ -163,6 +168,26 @@ namespace Ixnotro.Tests.Cloud
             using var loc = new Location(null);
             Thread.Sleep(8000);
             Assert.Empty(loc.Server.Requests);
+        }
+
+        [Fact]
+        public void AFaceEventOfAgeZeroIsSentInTheFirstAgeBand()
+        {
+            var face = new StorageEventModel { EventType = EventTypeModels.TripwireCrossed, Origin = OriginsModels.Face, Gender = GenderModels.Male, Age = 0, EventTime = DateTime.UtcNow };
+            var req = EventModelsCollectionEx.Convert(new StorageEventsPack(null, new CommonCounter[0], new TypedCounter[0], new[] { face }), "cloud", _ => null);
+            Assert.NotNull(req);
+            // Male in byte 1, the first age band's flag in byte 2.
+            Assert.Equal(BitConverter.ToInt32(new byte[] { 0, 1, 1, 0 }, 0), Assert.Single(req.events).event_suborigin);
+        }
+
+        [Fact]
+        public void ARenameRepeatedWhileTheSameOneIsQueuedStaysQueued()
+        {
+            using var queue = new SingleUniqueQueue(new HttpClient(), 10, new ResponseCodes[0]);
+            var rename = new RequestCameraRename { channel_id = "c1", name = "Gate" };
+            queue.SendMessage(new MessageRenameCamera(rename, "http://localhost/", new Dictionary<string, string>()));
+            queue.SendMessage(new MessageRenameCamera(rename, "http://localhost/", new Dictionary<string, string>()));
+            Assert.Equal(1, queue.Count);
         }
     }
 }
