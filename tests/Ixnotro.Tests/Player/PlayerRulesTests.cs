@@ -15,8 +15,11 @@ using Ixnotro.Tests.Foundation;
 using Player.Contracts;
 using Player.Interfaces;
 using Player.Pipe.PlayerPipes;
+using Player.Pipe.PlayerPipes.AnalyticsProcessors;
+using Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings;
 using Player.Pipe.PlayerPipes.RecorderProcessors;
 using Player.Pipe.PlayerPipes.SnapshotProcessors;
+using VAnalytics.Types;
 using Xunit;
 
 namespace Ixnotro.Tests.Player
@@ -141,6 +144,28 @@ namespace Ixnotro.Tests.Player
             Assert.Equal("[webcam USB Camera]", result.MarkedUri);
             Assert.Equal("USB Camera", result.Uri);
             Assert.Same(resolution, Assert.IsType<PlaybackChangesUtil.WebCheckResult>(result).SelectedResolution);
+        }
+
+        [Fact]
+        public void HistogramChargesTheOpenIntervalOnlyOnce()
+        {
+            var data = new CounterData(CounterType.Common, new CommonFilterCriteria());
+            Thread.Sleep(500);
+
+            // Both models cover the same time at count 0: the second adds only the few
+            // milliseconds since the first.
+            var first = data.GenModel().CounterHist[0];
+            var second = data.GenModel().CounterHist[0];
+            Assert.True(first >= 0.4, $"first {first}");
+            Assert.True(second - first < 0.2, $"first {first}, second {second}");
+        }
+
+        [Fact]
+        public void FrameWithoutEventsGivesAnEmptyEventList()
+        {
+            var events = new MetadataEventConverter().Convert(new VAMetadata(new VAObject[0], new VARule[0], null));
+            Assert.NotNull(events.Events);
+            Assert.Empty(events.Events);
         }
     }
 
