@@ -1,7 +1,10 @@
+using System;
 using System.IO;
 using System.Reactive.Concurrency;
+using System.Reactive.Linq;
 using Ixnotro.Backup;
 using Ixnotro.Common.Configs;
+using Ixnotro.Common.Migrate;
 using Ixnotro.Common.Types;
 using Ixnotro.Tests.Foundation;
 using Xunit;
@@ -29,6 +32,30 @@ namespace Ixnotro.Tests.Common
             var restored = cm.Load();
             Assert.Equal("home", restored.LocationName);
             Assert.Equal("1.2", restored.Version);
+        }
+
+        [Fact]
+        public void MigrationKeepsTheLegacyFolderWhenAFileCannotBeMoved()
+        {
+            var dir = TestDirs.New();
+            var from = Path.Combine(dir, "legacy");
+            var to = Path.Combine(dir, "service");
+            Directory.CreateDirectory(from);
+            File.WriteAllText(Path.Combine(from, "Config.xml"), "legacy");
+            var cwd = Directory.GetCurrentDirectory();
+            try
+            {
+                // The backup copy already stands where the file would be moved, so the move fails.
+                ConfMigrator.Backup(from, to).LastOrDefaultAsync().Timeout(TimeSpan.FromSeconds(20)).Wait();
+                Assert.Single(Directory.GetFiles(to, "*", SearchOption.AllDirectories));
+
+                ConfMigrator.Migrate(from, to).LastOrDefaultAsync().Timeout(TimeSpan.FromSeconds(20)).Wait();
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
+            Assert.Equal("legacy", File.ReadAllText(Path.Combine(from, "Config.xml")));
         }
     }
 }
