@@ -48,5 +48,34 @@ namespace Ixnotro.Tests.Player
             Assert.Equal(2000, got.Bitrate);
             Assert.Equal(200, got.ChunkSize);
         }
+
+        [Fact]
+        public void ZoneRulesSetInThePlayerReachTheService()
+        {
+            var channel = "ch" + Guid.NewGuid().ToString("N");
+            using var server = new ChannelServiceIPCServer(new EventLoopScheduler(), channel);
+            using var host = new ServiceHost(new EventLoopScheduler(), channel);
+            AnalyticsModel got = null;
+            var arrived = new ManualResetEventSlim();
+            using var sub = server.ObservePPSetAnalyticsModel.Select(w => w.Value1).Subscribe(m => { got = m; arrived.Set(); });
+            server.ObserveReady.Where(r => r).Timeout(TimeSpan.FromSeconds(10)).FirstAsync().Wait();
+            host.ObserveReady.Where(r => r).Timeout(TimeSpan.FromSeconds(10)).FirstAsync().Wait();
+
+            var rules = RulesModel.GetDefault();
+            rules.LoiteringRule.Radius = 3;
+            host.SendSetAnalyticsModel(new AnalyticsModel
+            {
+                TripWires = new TripWireModel[0],
+                SpeedWires = new SpeedWireModel[0],
+                RuleRegions = new[] { new RegionModel(1, Guid.NewGuid(), "zone 1", new PointModel[0], rules) }
+            });
+
+            Assert.True(arrived.Wait(TimeSpan.FromSeconds(10)));
+            var r = got.RuleRegions[0].Rules;
+            Assert.Equal(10, r.LoiteringRule.Time);
+            Assert.Equal(3, r.LoiteringRule.Radius);
+            Assert.Equal(1.5, r.RunningRule.Speed);
+            Assert.Equal(10, r.QueueRule.CrowdSizeMin);
+        }
     }
 }
