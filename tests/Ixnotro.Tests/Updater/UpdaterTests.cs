@@ -72,6 +72,14 @@ namespace Ixnotro.Tests.Updater
         }
 
         [Fact]
+        public void CheckThatEndsBeforeTheSubscriptionStillAnswers()
+        {
+            var check = new AutoUpdater(_base + "upd/", "missing.xml").GetRemoteData(new Version(2, 4, 0, 0));
+            System.Threading.Thread.Sleep(2000);
+            Assert.Null(check.Timeout(TimeSpan.FromSeconds(10)).Wait());
+        }
+
+        [Fact]
         public void SetupIsDownloadedIntoTempWithProgress()
         {
             var steps = UpdaterJob.StartUpdate(_base + "files/setup.msi").ToList().Timeout(TimeSpan.FromSeconds(30)).Wait();
