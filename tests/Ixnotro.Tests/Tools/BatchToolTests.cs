@@ -18,6 +18,21 @@ namespace Ixnotro.Tests.Tools
         }
 
         [Fact]
+        public void StorageBackupOfAConfigFolderWithoutStorageConfigHasNoChannels()
+        {
+            var conf = Ixnotro.Tests.Foundation.TestDirs.New();
+            try
+            {
+                var storage = StorageBackupInfo.Create(conf, new[] { "0b4a1c2e-0001-4a5b-9c0d-000000000001" });
+                Assert.Empty(storage.ChannelBackups);
+            }
+            finally
+            {
+                Directory.Delete(conf, true);
+            }
+        }
+
+        [Fact]
         public void MenuActionsChangeChannelFilesAndRestoreBringsThemBack()
         {
             using var tool = new Tool(_ => { });
