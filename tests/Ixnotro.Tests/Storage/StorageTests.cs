@@ -149,6 +149,31 @@ namespace Ixnotro.Tests.Storage
         }
 
         [Fact]
+        public void ARemovedRuleKeepsItsRemovalTimeWhenLaterRuleSetsComeWithoutIt()
+        {
+            EnvironmentConfig.InitConfig(TestDirs.New());
+            var ruleId = Guid.NewGuid();
+            var analytics = new AnalyticsModel
+            {
+                TripWires = new[] { new TripWireModel { Guid = ruleId, Name = "door" } }, SpeedWires = new SpeedWireModel[0], RuleRegions = new RegionModel[0]
+            };
+            var chan = new FakeVideoChannel(analytics);
+            RuleModel Door(Running r) => Assert.Single(Next(r.Storage.GetStoredRules(chan.Id.Value), "rules"));
+            using (var running = new Running(chan))
+                Assert.Null(Door(running).Removed);
+
+            // Each start stores the channel's current rule set, which no longer has the rule.
+            analytics.TripWires = new TripWireModel[0];
+            DateTime? removed;
+            using (var running = new Running(chan))
+                removed = Door(running).Removed;
+            Assert.NotNull(removed);
+            Thread.Sleep(1100);
+            using (var running = new Running(chan))
+                Assert.Equal(removed, Door(running).Removed);
+        }
+
+        [Fact]
         public void OverTheQuotaTheOldestSnapshotsAndTheirRowsGo()
         {
             EnvironmentConfig.InitConfig(TestDirs.New());
