@@ -42,7 +42,7 @@ namespace Ixnotro.Common.Ui
 
     public void Show(DialogWindow dlg, bool useOwner, bool showIcon = false)
     {
-      var hWndMained = new WindowInteropHelper(dlg).Handle;
+      var dialogHandle = new WindowInteropHelper(dlg).Handle;
       // Screen position of the parent's client origin, passed to SetNullPoint as the dialog's
       // reference point.
       var p = ScreenUtils.PointToScreen((IntPtr) _hwndParent, 0, 0);
@@ -98,8 +98,8 @@ namespace Ixnotro.Common.Ui
     {
       try
       {
-        var hWndMained = new WindowInteropHelper(dlg).EnsureHandle();
-        var owner = Win32API.SetParent(hWndMained, (IntPtr) _hwndParent);
+        var dialogHandle = new WindowInteropHelper(dlg).EnsureHandle();
+        var owner = Win32API.SetParent(dialogHandle, (IntPtr) _hwndParent);
         dlg.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
         dlg.Topmost = true;
         var res = dlg.ShowDialog();

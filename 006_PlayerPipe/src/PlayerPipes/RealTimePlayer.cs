@@ -115,9 +115,9 @@ public class RealTimePlayer
                                     disp.AddNew(new SnapshotProcessor(Id, presetScheduler, _serviceHost, serviceResources,
                                                                       snapshotCriteria));
                             }
-                            catch (Exception ims)
+                            catch (Exception ex)
                             {
-                                LoggerEx.Log(ims);
+                                LoggerEx.Log(ex);
                             }
 
                             _analyticsProcessor =
@@ -185,7 +185,7 @@ public class RealTimePlayer
                             var evSource = new ReplaySubject<long>(1);
                             // Holds whether the main window handle was set. It is used below to
                             // gate the initial configuration.
-                            var camlownhwnd = new ReplaySubject<bool>(1);
+                            var mainWindowSet = new ReplaySubject<bool>(1);
                             var settingsProc = disp.AddNew(new SettingsManager(Id, serviceResources, _analyticsProcessor,
                                                                                _snapshotProcessor,
                                                                                _serviceHost, evSource,
@@ -239,7 +239,7 @@ public class RealTimePlayer
                             // it with the configured flag, whichever arrives first.
                             _serviceHost.ObserveSetMainWindow
                                 .ObserveOnSafe(_syncCurrent)
-                                .SafeSubscribe(camlownhwnd.OnNext, e => LoggerEx.Log(e), disp);
+                                .SafeSubscribe(mainWindowSet.OnNext, e => LoggerEx.Log(e), disp);
 
                             // The owner window handle goes to the settings manager through
                             // evSource, so dialogs can be parented to it.
@@ -350,7 +350,7 @@ public class RealTimePlayer
                             // nothing is requested.
                             var obsCanInit = cfgSource
                                     .DoSafe(i => LoggerEx.LogDebug($"channel configured: {i}"), e => LoggerEx.Log(e))
-                                    .CombineLatest(camlownhwnd
+                                    .CombineLatest(mainWindowSet
                                     .Where(i => i)
                                     .DoSafe(i => LoggerEx.LogDebug($"hwnd: {i}"), e => LoggerEx.Log(e)), (configured, wndOn) => new { configured, wndOn })
                                     .Take(1)

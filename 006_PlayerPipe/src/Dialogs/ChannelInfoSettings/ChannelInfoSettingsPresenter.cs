@@ -214,16 +214,16 @@ namespace Player.Pipe.Dialogs.ChannelInfoSettings
                                         // result stream only finishes on done or cancel.
                                         return Result.SkipReturn();
                                     },
-                                wres =>
+                                webResolution =>
                                 {
                                     const string defName = "TMaximum";
                                     var maxName = Application.Current.TryFindResource(defName)?.ToString();
                                     // The entry nearest to 360 in height from the device's own
                                     // list is the one flagged in the choice dialog.
-                                    var def = Resolution.NearestToHeight(wres.Available, 360);
+                                    var def = Resolution.NearestToHeight(webResolution.Available, 360);
 
 
-                                    var chooseViewModels = wres.Available.Select(res => new ChooseViewModel(res, res.ToString(), wres.Selected == res, (res == def)), e => e.Log()).ToArray();
+                                    var chooseViewModels = webResolution.Available.Select(res => new ChooseViewModel(res, res.ToString(), webResolution.Selected == res, (res == def)), e => e.Log()).ToArray();
 
                                     var viewD = new ChooseDialog
                                                 {
@@ -248,12 +248,12 @@ namespace Player.Pipe.Dialogs.ChannelInfoSettings
                                     // The validity subscription lives only while the modal host
                                     // dialog is open and is disposed on every exit from this
                                     // block.
-                                    using (CompositeTrack comdisp = new CompositeTrack())
+                                    using (CompositeTrack track = new CompositeTrack())
                                     {
                                         var hostSettingControl = new HostSettingsControl();
                                         var vm = new HostAddressViewModel(uri);
                                         hostSettingControl.DataContext = vm;
-                                        var viw = new CustomSettingsDialog
+                                        var hostDialog = new CustomSettingsDialog
                                         {
                                             Title = Application.Current.TryFindResource("Edit")?.ToString(),
                                             Caption = Application.Current.TryFindResource("VideoDeviceUri")?.ToString(),
@@ -264,9 +264,9 @@ namespace Player.Pipe.Dialogs.ChannelInfoSettings
                                         // Keeps the dialog's confirm state in step with the
                                         // address validation.
                                         FrameworkElementEx.FromDependencyProperty<bool>(vm, HostAddressViewModel.IsValidProperty)
-                                            .Subscribe(viw.SetValid, e => e.Log(), comdisp);
+                                            .Subscribe(hostDialog.SetValid, e => e.Log(), track);
 
-                                        if (!iPresenter.ShowModal<bool>(viw))
+                                        if (!iPresenter.ShowModal<bool>(hostDialog))
                                         {
                                             return Result.SkipReturn();
                                         }

@@ -28,7 +28,7 @@ public class ConfigWizardPresenter
     /// Emits exactly one result. It is Done when the window closes or the wizard finishes, and
     /// Calibrate when the wizard asks for it.
     /// </summary>
-    public IObservable<Result> Start(IContentPresenter iPresenter, IServiceResources ires, IVaModule CyviviaModule)
+    public IObservable<Result> Start(IContentPresenter iPresenter, IServiceResources serviceResources, IVaModule CyviviaModule)
     {
         var control = new ConfigWizardControl();
         var dlg = new DialogWindow { Content = control };
@@ -36,7 +36,7 @@ public class ConfigWizardPresenter
 
         // The view model receives dlg.Close, so a close it triggers also ends the sequence with
         // Done.
-        var viewModel = new ConfigWizardViewModel(ires, dlg.Close);
+        var viewModel = new ConfigWizardViewModel(serviceResources, dlg.Close);
         control.DataContext = viewModel;
         iPresenter.Show(dlg, true, false);
 

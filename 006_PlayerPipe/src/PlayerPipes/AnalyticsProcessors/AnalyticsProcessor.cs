@@ -359,8 +359,8 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                              Filename = path,
                              External = true
                          };
-                var dd = new VaPresetModel(p1, PresetDefines.GetOrder(p1.Name));
-                CyviviaModule.Config.AddPreset(dd);
+                var presetModel = new VaPresetModel(p1, PresetDefines.GetOrder(p1.Name));
+                CyviviaModule.Config.AddPreset(presetModel);
                 // SaveConfig re-enters the write lock already held here.
                 SaveConfig();
             }
@@ -587,10 +587,10 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 var model = CyviviaModule.Model;
                 try
                 {
-                    var prest = CyviviaModule.Config.ActivePreset;
-                    var type = CyviviaModule.GetPresetType(prest);
+                    var activePreset = CyviviaModule.Config.ActivePreset;
+                    var type = CyviviaModule.GetPresetType(activePreset);
                     // Orientation comes only from the preset name, through PresetDefines.
-                    var orientation = GetPresetOrientation(prest) == PresetOrientations.Overhead
+                    var orientation = GetPresetOrientation(activePreset) == PresetOrientations.Overhead
                         ? MarkerTypes.Top
                         : MarkerTypes.Tiled;
 
@@ -774,12 +774,12 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             _subjMetadata.OnNext(CyviviaModule.ObserveMetadata);
         }
 
-        private void RunAnalytics(IntPtr input, Garlebex.VaCommon.ConvertData cdat)
+        private void RunAnalytics(IntPtr input, Garlebex.VaCommon.ConvertData convertData)
         {
             IFrame res = null;
             var f = new Frame1(input);
 
-            CyviviaModule.NextFrame(f, out res, cdat);
+            CyviviaModule.NextFrame(f, out res, convertData);
         }
 
         public void Dispose()

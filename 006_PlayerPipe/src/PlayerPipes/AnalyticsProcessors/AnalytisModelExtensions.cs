@@ -76,7 +76,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
         {
             // Throws if extensions failed to load in the constructor and were never set, since the
             // field is then null.
-            var spwd = _extensions.GetSpeedwires().Select(i =>
+            var speedWires = _extensions.GetSpeedwires().Select(i =>
                 {
                     // Both halves of a speed wire take the pair's name and have tailgating off,
                     // whatever the engine wires held.
@@ -91,17 +91,17 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             // Speed-wire trip wires are identified by GUID, so the engine model's wires matching
             // these GUIDs are dropped below and come back only inside the speed wires; wires with
             // a matching GUID never appear as plain trip wires.
-            var swguids = spwd.Select(i => new[] {i.Descriptor.FirstTripWire.Guid, i.Descriptor.SecondTripWire.Guid}).SelectMany(i => i).ToArray();
+            var speedWireGuids = speedWires.Select(i => new[] {i.Descriptor.FirstTripWire.Guid, i.Descriptor.SecondTripWire.Guid}).SelectMany(i => i).ToArray();
             // When the engine model has no trip wire list, the plain trip wires stay null rather
             // than empty.
-            var twlist = onvifModel.tripwires?.Where(i => swguids.All(g => g != i.guid)).Select(ConvertTripWire).ToArray();
+            var tripWires = onvifModel.tripwires?.Where(i => speedWireGuids.All(g => g != i.guid)).Select(ConvertTripWire).ToArray();
 
             var model = new AnalyticsModel(enabled,
                 onvifModel.Ratio,
                 ptype,
                 mtype,
-                twlist,
-                spwd,
+                tripWires,
+                speedWires,
                 onvifModel.ruleRegions?.Select(ConvertRule).ToArray(),
                 hor,
                 onvifModel.Roi.Points.Select(i => new PointModel(i.X, i.Y)).ToArray());

@@ -5,14 +5,14 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor
 {
     internal class SpeedEventsGenerator
     {
-        EventModel[] _candidated = new EventModel[] { };
+        EventModel[] _candidates = new EventModel[] { };
 
         /// <summary>
         /// Each call copies the whole array, so the cost grows with the number of stored events.
         /// </summary>
-        internal void AddStart(EventModel[] sbeg)
+        internal void AddStart(EventModel[] startEvents)
         {
-            _candidated = _candidated.Concat(sbeg).ToArray();
+            _candidates = _candidates.Concat(startEvents).ToArray();
         }
     }
 }

@@ -340,7 +340,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 
 				var evs = evcollection.Events;
 
-				var evss =
+				var matchedEvents =
 					(from i in evs
 						join t in EventsProcessor.EventsPreprocessor.EventTypesCorrect(_conf.SingleEventTypes) 
 							on i.EventType equals t
@@ -358,9 +358,9 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 				
 				// _path stays null until the first NewFrame, so events that arrive before any
 				// frame never write.
-				if (evss.Length > 0 && isReadyToStart && hasOrigin && _path != null)
+				if (matchedEvents.Length > 0 && isReadyToStart && hasOrigin && _path != null)
 				{
-					var e = evss.FirstOrDefault();
+					var e = matchedEvents.FirstOrDefault();
 					var evName = e.EventType.ToString();
 					var rulename = "Scene";
 					if (e.Rule != null)
@@ -643,10 +643,10 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 			   var counters2 = counters;
 			   var typedCounters2 = typedCounters;
 
-			   string sseName = evcollection.RecentSnapshotName;
+			   string snapshotName = evcollection.RecentSnapshotName;
 				string latest = evcollection.StorageSnapshotName;
 				return new EventModelsCollection(events, counters2, typedCounters2,
-				                                 evcollection.RecordingStart, latest, sseName, "", "");
+				                                 evcollection.RecordingStart, latest, snapshotName, "", "");
 			}
 
 			public override void CollectMetadata(VAnalytics.Types.VAMetadata meta)

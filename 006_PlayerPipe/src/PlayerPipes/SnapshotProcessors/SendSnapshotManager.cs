@@ -12,7 +12,7 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
     /// </summary>
     internal class SendSnapshotManager : IDisposable
     {
-        private readonly ISnapshotHost _isnapHost;
+        private readonly ISnapshotHost _snapshotHost;
         private bool _snapRequested;
         /// <summary>
         /// Replay of one lets late subscribers receive the most recent snapshot.
@@ -22,9 +22,9 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
 
         public IObservable<byte[]> ObserveSnapshot => _subjSnapshot;
 
-        public SendSnapshotManager(ISnapshotHost isnapHost)
+        public SendSnapshotManager(ISnapshotHost snapshotHost)
         {
-            _isnapHost = isnapHost;
+            _snapshotHost = snapshotHost;
         }
 
         internal void SendSnapshot()
@@ -55,13 +55,13 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
             if (!CheckSnapshotRequested(true))
                 return;
 
-            var snapinf = new SnapshotInfo {Bytes = frameInfo.Bytes};
+            var snapshotInfo = new SnapshotInfo {Bytes = frameInfo.Bytes};
             // Publishing and the host call run off the frame thread so a slow host does not stall
             // playback.
             Task.Run(() =>
             {
-                _subjSnapshot.OnNext(snapinf.Bytes);
-                _isnapHost.SendSnapshot(snapinf);
+                _subjSnapshot.OnNext(snapshotInfo.Bytes);
+                _snapshotHost.SendSnapshot(snapshotInfo);
             });
         }
 

@@ -31,11 +31,11 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
 
         public IObservable<byte[]> ObserveSnapshot => _snapManager.ObserveSnapshot;
 
-        public SnapshotProcessor(string id, IScheduler ctx, ISnapshotHost isnapHost, IServiceResources serviceResources,
+        public SnapshotProcessor(string id, IScheduler ctx, ISnapshotHost snapshotHost, IServiceResources serviceResources,
             ISnapshotCriteria recCriteria)
         {
             _ctx = ctx;
-            _snapManager = _disposables.AddNew(new SnapshotsManager(_ctx, id, isnapHost, serviceResources, recCriteria));
+            _snapManager = _disposables.AddNew(new SnapshotsManager(_ctx, id, snapshotHost, serviceResources, recCriteria));
             // Requests a snapshot at construction, so the first frame received is sent to the
             // host.
             RequestSnapshot();

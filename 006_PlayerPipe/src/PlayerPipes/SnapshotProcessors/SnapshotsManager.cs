@@ -30,11 +30,11 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
 
         private readonly CompositeTrack _disposables = new CompositeTrack();
 
-        public SnapshotsManager(IScheduler ctx, string id, ISnapshotHost isnapHost, IServiceResources serviceResources, ISnapshotCriteria recCriteria)
+        public SnapshotsManager(IScheduler ctx, string id, ISnapshotHost snapshotHost, IServiceResources serviceResources, ISnapshotCriteria recCriteria)
         {
             _storeSnap = _disposables.AddNew(new StoreSnapshotsManager(ctx, id, serviceResources));
             _recentSnap = _disposables.AddNew(new RecentSnapshotsManager(ctx, id, recCriteria));
-            _sendSnap = _disposables.AddNew(new SendSnapshotManager(isnapHost));
+            _sendSnap = _disposables.AddNew(new SendSnapshotManager(snapshotHost));
         }
 
         internal void RequestSnapshot()

@@ -116,14 +116,14 @@ namespace Player.Pipe.PlayerPipes.VideoProcessors
             var obsPaid = observeIsOnline.ObserveOnSafe(SynchronizationContext.Current).ReplayShare();
             var _obsUserName = observeName.ObserveOnSafe(SynchronizationContext.Current).ReplayShare();
            
-            var obsLvMeterTempl = obsConfig.Select(i => i.Locale.ToString()).ObserveOnSafe(SynchronizationContext.Current).DoSafe(name => name.Log(), e => e.Log());
+            var obsCulture = obsConfig.Select(i => i.Locale.ToString()).ObserveOnSafe(SynchronizationContext.Current).DoSafe(name => name.Log(), e => e.Log());
 
             var metaAdapter = new RenderMetaAdapter(serviceResources);
             // Rendering waits until metadata, locale and analytics model have each produced at
             // least one value. After that, any of them changing re-converts the latest
             // combination.
             var FrameMetadata = observeMetadata
-                .CombineLatest(obsLvMeterTempl, (m, c) => new { meta = m, culture = c })
+                .CombineLatest(obsCulture, (m, c) => new { meta = m, culture = c })
                 .CombineLatest(observeAnalyticsModel, (m, amod)=> new {m.meta, m.culture, analytics = amod})
                 .Select(m => metaAdapter.Convert(m.meta, m.analytics, true, true, m.culture), e => e.LogChannel(_channelId));
 

@@ -31,7 +31,7 @@ namespace Player.Pipe.Dialogs.ConfigWizard.ViewModels
 		/// up the current ConfType here.
 		/// </summary>
 		private readonly Dictionary<EConfigType, Action<IVaModule>> _actions;
-        private readonly BrandContract.IConfigWizard _confWis;
+        private readonly BrandContract.IConfigWizard _configWizard;
 
 		#endregion
 		#region Properties
@@ -51,9 +51,9 @@ namespace Player.Pipe.Dialogs.ConfigWizard.ViewModels
 
 		private Result Result { get; set; }
 
-        public ConfigWizardViewModel(BrandContract.IServiceResources ires, Action<Result> close)
+        public ConfigWizardViewModel(BrandContract.IServiceResources serviceResources, Action<Result> close)
         {
-            _confWis = ires.GetSpecificInstance<BrandContract.IConfigWizard>();
+            _configWizard = serviceResources.GetSpecificInstance<BrandContract.IConfigWizard>();
 			_actions = new()
 			{
 				[EConfigType.None]            = SetDisabled,
@@ -76,8 +76,8 @@ namespace Player.Pipe.Dialogs.ConfigWizard.ViewModels
             // AiSupported is read once per Start. Every preset choice made on save depends on it.
             AiSupported = module.GetAiSupported();
 
-			var sqtypeObs = SetCommand.Do(it => { ConfType = it; });
-            var sqtoptObs = SetIsTopCameraCommand.Do(it => { IsTopCamera = it; });
+			var setTypeObs = SetCommand.Do(it => { ConfType = it; });
+            var setTopCameraObs = SetIsTopCameraCommand.Do(it => { IsTopCamera = it; });
             // Save runs the preset for whatever ConfType holds at that moment, so the last
             // SetCommand value wins. A ConfType with no entry in _actions would throw
             // KeyNotFoundException out of the stream.
@@ -86,8 +86,8 @@ namespace Player.Pipe.Dialogs.ConfigWizard.ViewModels
             // get a Result after a save. The Result is read after the preset action has set it.
             return Observable.Merge(new[]
             {
-                sqtypeObs.Select(_ => (Result)null),
-                sqtoptObs.Select(_ => (Result)null),
+                setTypeObs.Select(_ => (Result)null),
+                setTopCameraObs.Select(_ => (Result)null),
                 saveObs  .Select(it => Result)
             }).Where(it => it != null);
         }
@@ -156,7 +156,7 @@ namespace Player.Pipe.Dialogs.ConfigWizard.ViewModels
             var faceModel = FillDefaultRules();
             // The default model goes through the brand-specific wizard, which may return a
             // different face model object.
-            faceModel = _confWis.GetFaceModel(faceModel);
+            faceModel = _configWizard.GetFaceModel(faceModel);
             module.SetModel(faceModel);
             module.SetPresets("FaceDetectionPreset");
         }

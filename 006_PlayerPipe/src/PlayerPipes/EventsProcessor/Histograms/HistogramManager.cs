@@ -112,8 +112,8 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
             var seconds = tmstmp.Second;
             // Seconds to the next full hour. At 14:37:20 this is (60-37)*60-20 = 1360, so the
             // first tick falls at 15:00:00 and then every 60 minutes.
-            var tmins = (60 - tmstmp.Minute)*60 - seconds;
-            return Observable.Timer(TimeSpan.FromSeconds(tmins), TimeSpan.FromMinutes(60))
+            var secondsToNextHour = (60 - tmstmp.Minute)*60 - seconds;
+            return Observable.Timer(TimeSpan.FromSeconds(secondsToNextHour), TimeSpan.FromMinutes(60))
                 .ObserveOnSafe(_syncCtx)
                 .Select(i => GetHistograms(_analyticsEnabled), e => Logger.Log(e))
                 .Where(it => it != null && it.Length > 0);
@@ -174,17 +174,17 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
                     (evg, hist) => new {hist = hist.Value, evnts = evg.ToArray()})
                 .ForEach(i => i.hist.Update(i.evnts), e => e.Log());
 
-            var cntrs = _histograms.Select(i => i.Value.GetCounters())
+            var counters = _histograms.Select(i => i.Value.GetCounters())
                 .SelectMany(i=>i)
                 .ToArray();
 
             // Counters whose type is Common go out as plain counters. All others go out as typed
             // counters.
-            evColl.Counters = cntrs
+            evColl.Counters = counters
                 .Where(i => i.CounterType == CounterType.Common)
                 .Select(i => new CommonCounter(i.RuleId, i.Count))
                 .ToArray();
-            evColl.TypedCounters = cntrs
+            evColl.TypedCounters = counters
                 .Where(i => i.CounterType != CounterType.Common)
                 .Select(i => new TypedCounter(i.RuleId, i.CounterType, i.Count), e => e.Log())
                 .ToArray();

@@ -330,10 +330,10 @@ public class VerticalItemControl : System.Windows.Controls.Control
 
                             // The negative X mirrors the thumbnail horizontally while shrinking it
                             // to a fifth; the brush then stretches it over the wedge.
-                            ScaleTransform sclt = new ScaleTransform(-0.2,0.2);
-                            sclt.Freeze();
+                            ScaleTransform scaleTransform = new ScaleTransform(-0.2,0.2);
+                            scaleTransform.Freeze();
 
-                            TransformedBitmap tb = new TransformedBitmap(bmp, sclt);
+                            TransformedBitmap tb = new TransformedBitmap(bmp, scaleTransform);
                             tb.Freeze();
                             ImageBrush brush = new ImageBrush(tb);
                             brush.Freeze();

@@ -59,8 +59,8 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
             _startTime = DateTime.UtcNow;
             _counters.Clear();
             // The array serves only as an index source: 360 buckets keyed 0..359, all zero.
-            double[] ccarr=new double[360];
-            _counters.AddRange(ccarr.Select((v,i)=>new KeyValuePair<int,double>(i,0)));
+            double[] buckets=new double[360];
+            _counters.AddRange(buckets.Select((v,i)=>new KeyValuePair<int,double>(i,0)));
             _lastUpdate = _startTime;
             _lasDuration = 0;
         }
@@ -122,12 +122,12 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
             var value = _counters.Get(_counter);
             _counters[_counter] = value + duration;
             _lastUpdate = now;
-            var ccarr = _counters.Select((i) => Math.Round(i.Value/1000, 1)).Reverse().SkipWhile((i) => i == 0).Reverse().ToArray();
+            var counterHist = _counters.Select((i) => Math.Round(i.Value/1000, 1)).Reverse().SkipWhile((i) => i == 0).Reverse().ToArray();
 
             var counterModel = new TypedHistogramModel()
             {
                 ObjectType = (int)(CounterType),
-                CounterHist = ccarr,
+                CounterHist = counterHist,
                 LifetimeHist = new int[] { }
             };
             
