@@ -226,10 +226,10 @@ namespace PanelDevices
         /// </summary>
         static ResourceManager()
         {
-            var generaleDictionaryUri = new Uri("pack://application:,,," + "/" + typeof(PanelDevicesPresenter).Assembly.GetName().Name +
+            var generalDictionaryUri = new Uri("pack://application:,,," + "/" + typeof(PanelDevicesPresenter).Assembly.GetName().Name +
                                                 ";component/General.xaml");
 
-            var dictionary = new ResourceDictionary { Source = generaleDictionaryUri };
+            var dictionary = new ResourceDictionary { Source = generalDictionaryUri };
             Application.Current.Resources.MergedDictionaries.Add(dictionary);
         }
 

@@ -49,7 +49,7 @@ namespace Ixnotro.Service.Proxy
         private IDisposable requestAnalyticsModel;
         private IDisposable setVideoPipeContext;
         private IDisposable requestChannelSettings;
-        private IDisposable setWainWindowOn;
+        private IDisposable setMainWindowOn;
 
         /// <summary>
         /// The id is used both for the IPC client and for Id, so the two always name the same
@@ -211,8 +211,8 @@ namespace Ixnotro.Service.Proxy
 
         public void SetWainWindowOn(bool ison)
         {
-            setWainWindowOn?.Dispose();
-            setWainWindowOn = obsReady.Subscribe(_ =>
+            setMainWindowOn?.Dispose();
+            setMainWindowOn = obsReady.Subscribe(_ =>
                 {
                     _ipcClient.SendMainWindow(ison);
                 },
@@ -236,7 +236,7 @@ namespace Ixnotro.Service.Proxy
             requestAnalyticsModel?.Dispose();
             setVideoPipeContext?.Dispose();
             requestChannelSettings?.Dispose();
-            setWainWindowOn?.Dispose();
+            setMainWindowOn?.Dispose();
             _disposables?.Dispose(e => LoggerEx.Log(e));
         }
     }

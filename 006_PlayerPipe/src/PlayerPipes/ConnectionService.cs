@@ -23,7 +23,7 @@ namespace Player.Pipe.PlayerPipes
         /// </summary>
         private readonly IScheduler _syncCtx;
         private readonly SendMemoryPipe<EventModelsCollection> _eventsSender;
-        private readonly SendMemoryPipe<HeatMapModel> _heatmpSender;
+        private readonly SendMemoryPipe<HeatMapModel> _heatmapSender;
         private readonly SendMemoryPipe<IpcValueWrapper<bool>> _noSignalSender;
         private readonly SendMemoryPipe<AnalyticsModel> _analyticsModelSender;
         private readonly SendMemoryPipe<IpcValueWrapper<string>> _sourceErrorSender;
@@ -32,7 +32,7 @@ namespace Player.Pipe.PlayerPipes
         private readonly SendMemoryPipe<IpcValueWrapper<bool>> _removeSender;
         private readonly SendMemoryPipe<IpcValueWrapper<bool>> _authorizationSender;
         private readonly SendMemoryPipe<IpcValueWrapper<Guid>> _videoArchiveSender;
-        private readonly SendMemoryPipe<IpcValueWrapper<HistogramModel[]>> _historgamSender;
+        private readonly SendMemoryPipe<IpcValueWrapper<HistogramModel[]>> _histogramSender;
         private readonly SendMemoryPipe<IpcValueWrapper<bool>> _startSender;
         private readonly SendMemoryPipe<IpcValueWrapper<ERecStatuses>> _recStateSender;
         private readonly SendMemoryPipe<IpcValueWrapper<string>> _recNewRecordSender;
@@ -94,7 +94,7 @@ namespace Player.Pipe.PlayerPipes
                 new SendMemoryPipe<EventModelsCollection>(chanId, nameof(IHostContract.SetEvents),
                     MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetEvents))),
                     true));
-            this._heatmpSender = _disposables.AddNew(
+            this._heatmapSender = _disposables.AddNew(
                 new SendMemoryPipe<HeatMapModel>(chanId, nameof(IHostContract.SetHeatmap),
                     MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetHeatmap))),
                     true));
@@ -130,7 +130,7 @@ namespace Player.Pipe.PlayerPipes
                     new SendMemoryPipe<IpcValueWrapper<Guid>>(chanId, nameof(IHostContract.VideoArchiveRequest),
                         MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.VideoArchiveRequest))),
                         true));
-            this._historgamSender =
+            this._histogramSender =
                 _disposables.AddNew(
                     new SendMemoryPipe<IpcValueWrapper<HistogramModel[]>>(chanId, nameof(IHostContract.SetHistogram),
                         MemoryPipeUtils.GetBufferSize(typeof(IHostContract).GetMethod(nameof(IHostContract.SetHistogram))), true));
@@ -339,13 +339,13 @@ namespace Player.Pipe.PlayerPipes
 
         public void SetHeatmap(HeatMapModel heatmap)
         {
-            _heatmpSender.Send(heatmap);
+            _heatmapSender.Send(heatmap);
         }
 
         public void SetHistogram(HistogramModel[] histogram)
         {
             // The array is wrapped because the pipe type is IpcValueWrapper of HistogramModel[].
-            _historgamSender.Send(new IpcValueWrapper<HistogramModel[]>(histogram));
+            _histogramSender.Send(new IpcValueWrapper<HistogramModel[]>(histogram));
         }
 
         /// <summary>

@@ -128,7 +128,7 @@ namespace VideoArchive.ViewModels
 			var compDisp = new CompositeTrack();
 			var dateFilterModel = new DateFilterModel(DateTime.Now - TimeSpan.FromDays(1), DateTime.Now);
 
-			var onNamesChnaged =
+			var onNamesChanged =
 				SafeEx.DoSafe(observeName, (it) => ChannelName = it, (e) => LoggerEx.Log(e));
 			var subjBringIntoRecord = new Subject<StorageEventModel>();
 			var subjDateFilter = new BehaviorSubject<DateFilterModel>(dateFilterModel);
@@ -267,7 +267,7 @@ namespace VideoArchive.ViewModels
 					resFromThumbnail,
 					resFromEvents,
 					watchPosition,
-					onNamesChnaged.Select(c => Result.SkipReturn()),
+					onNamesChanged.Select(c => Result.SkipReturn()),
 					CloseCommand
 						.Select(c => Result.ReturnWithClose(Unit.Default))
 				)

@@ -309,15 +309,15 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 			/// BehaviorSubject's initial value, so the constructor call publishes only if the mode
 			/// is already ready.
 			/// </summary>
-			bool metCriterya;
+			bool metCriteria;
 			void CheckIsRecording()
 			{
 				var inTime = InTimeInterval(_conf);
 				var isReadyToStart = _conf.TimedEventsRecording == false 
 						|| (_conf.TimedEventsRecording && inTime);
-				if (metCriterya != isReadyToStart)
+				if (metCriteria != isReadyToStart)
 				{
-					metCriterya = isReadyToStart;
+					metCriteria = isReadyToStart;
 					_subjRecModel.OnNext(
 						new RecordingStatusModel(ERecordingStatuses.OnEventsSingle,
 												 _conf.TimedEventsRecording,

@@ -177,7 +177,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
             {
                 DestinationFile = file;
                 buffer = GetSingleEventBufferAfter();
-                var buferBefore = GetSingleEventBufferBefore();
+                var bufferBefore = GetSingleEventBufferBefore();
 
                 // A NaN buffer (for example 0 frames divided by a source fps of 0) cannot be
                 // scheduled, so the event is refused before the encoder is touched.
@@ -188,19 +188,19 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
 
                 // Backdating the start by the pre-event buffer lines metadata offsets up with the
                 // first buffered frame of the file.
-                _startTime = DateTime.UtcNow - TimeSpan.FromSeconds(buferBefore);
+                _startTime = DateTime.UtcNow - TimeSpan.FromSeconds(bufferBefore);
 
                 var result = _flow.StartEventRecording(file);
 
                 if (result == Result.RESULT_OK)
                 {
-                    var accutalDur = DateTime.UtcNow - _startTime;
+                    var actualDuration = DateTime.UtcNow - _startTime;
 
                     // Removes the entries from the first key at or above the time elapsed since
                     // the backdated start onward. Entries are ordered by key first, since the
                     // dictionary does not keep insertion order once entries have been removed.
                     Metadata.OrderBy(i => i.Key)
-                        .SkipWhile(i => i.Key < accutalDur.TotalMilliseconds)
+                        .SkipWhile(i => i.Key < actualDuration.TotalMilliseconds)
                         .Select(i => i.Key)
                         .ToArray()
                         .ForEach(k =>
@@ -215,7 +215,7 @@ namespace Player.Pipe.PlayerPipes.RecorderProcessors
                     // flush still pending from an earlier event.
                     _metaDisposer.Disposable = SchedulerEx.Schedule(_ctx, TimeSpan.FromSeconds(buffer), () =>
                     {
-                        FlashRecording(TimeSpan.FromSeconds(buferBefore + buffer));
+                        FlashRecording(TimeSpan.FromSeconds(bufferBefore + buffer));
                     }
                     , e => LoggerEx.Log(e));
                 }

@@ -17,7 +17,7 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
     internal class SnapshotCollectorCriteria : ISnapshotCriteria, IDisposable
     {
         private IScheduler _ctx;
-        private IObservable<Guid[]> observetoInclude => _subjRules;
+        private IObservable<Guid[]> observeToInclude => _subjRules;
         private CompositeTrack _disposables = new CompositeTrack();
         private Guid[] _rules = new Guid[0];
         private EventTypeModels[] _types = new EventTypeModels[0];
@@ -28,7 +28,7 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
             _ctx = ctx;
             // CombineLatest emits nothing until both a rule list and a type list have arrived, so
             // until then both arrays stay empty and nothing is collected.
-            observetoInclude
+            observeToInclude
                 .CombineLatest(ObsRecentTypes, (rules, types) => new {rules, types})
                 .ObserveOn(ctx)
                 .Subscribe(i =>

@@ -89,8 +89,8 @@ namespace PanelDevices.AddCameraWizard.ViewModels
             // result.
             var d1 = obsWizardAuto.Select(_ => Results.CameraWizardViewModel.Result.SkipReturn());
             var d2 = obsWizardManual.Select(_ => Results.CameraWizardViewModel.Result.SkipReturn());
-            var canceObs = CancelCommand.Select(_ => Results.CameraWizardViewModel.Result.ReturnWithCancel(Unit.Default));
-            return Results.CameraWizardViewModel.Result.Merge(d1, d2, applyObs, canceObs);
+            var cancelObs = CancelCommand.Select(_ => Results.CameraWizardViewModel.Result.ReturnWithCancel(Unit.Default));
+            return Results.CameraWizardViewModel.Result.Merge(d1, d2, applyObs, cancelObs);
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace VideoArchive.Views.Behaviors
         {
             CompositeTrack disp = new CompositeTrack();
             EventLoopScheduler loopScheduler = new EventLoopScheduler();
-            var mediPath = mediaFile.Path;
+            var mediaPath = mediaFile.Path;
             // Waits until the border has a non-zero size, either now or on Loaded, so the
             // thumbnail is only fetched for a laid-out row.
             AssociatedObject.ObserveLoaded()
@@ -72,7 +72,7 @@ namespace VideoArchive.Views.Behaviors
                 .Take(1)
                 .Select(_ =>
                 {
-                    using (var shellFile = ShellFile.FromFilePath(mediPath))
+                    using (var shellFile = ShellFile.FromFilePath(mediaPath))
                     using (var bmp = shellFile.Thumbnail.Bitmap)
                     {
                         // Guards the division below; a zero-height bitmap is treated as square.

@@ -56,7 +56,7 @@ namespace VideoArchive.Views.Controls
         private Dispatcher _dispatch;
         private static readonly IServiceResources _serviceResources = ServiceResourceLoader.InitServiceResources();
         private double _progress;
-        private IDisposable _loadind;
+        private IDisposable _loading;
         private OutPosition _lastRendSize;
 
 
@@ -71,7 +71,7 @@ namespace VideoArchive.Views.Controls
 
         private void Start(FileTime ftime)
         {
-            _loadind?.Dispose();
+            _loading?.Dispose();
             InvalidateVisual();
             Loading = false;
             _progress = 0;
@@ -84,7 +84,7 @@ namespace VideoArchive.Views.Controls
             }
 
             Loading = true;
-            _loadind = Observable.Return(Unit.Default).SubscribeOnSafe(new NewThreadScheduler())
+            _loading = Observable.Return(Unit.Default).SubscribeOnSafe(new NewThreadScheduler())
                 .DoSafe(_ => _metaProcessor.NextFile(ftime), e => e.Log())
                 .Take(1)
                 .ObserveOnSafe(SynchronizationContext.Current)

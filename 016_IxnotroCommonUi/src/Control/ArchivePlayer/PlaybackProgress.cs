@@ -125,14 +125,14 @@ namespace Ixnotro.Common.Ui.Control.ArchivePlayer
 
             // This is the bar width divided by the click position. For example, width 200 and x 50
             // give a ratio of 4.
-            var xWithtRatio = ActualWidth / x;
+            var xWidthRatio = ActualWidth / x;
 
             // The duration is checked only after the ratio is computed. A live or unknown duration
             // has no TimeSpan to scale.
             if (!clock.NaturalDuration.HasTimeSpan) return;
             // Converts the click position to a time. With a ratio of 4 and a 60000 ms clip, this
             // gives 15000 ms from the start.
-            var msec = TimeSpan.FromMilliseconds(clock.NaturalDuration.TimeSpan.TotalMilliseconds / xWithtRatio);
+            var msec = TimeSpan.FromMilliseconds(clock.NaturalDuration.TimeSpan.TotalMilliseconds / xWidthRatio);
             clock.Controller.SeekAlignedToLastTick(msec, TimeSeekOrigin.BeginTime);
         }
     }

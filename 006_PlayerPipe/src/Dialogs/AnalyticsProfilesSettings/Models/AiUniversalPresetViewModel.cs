@@ -51,12 +51,12 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.Models
          // Defaults are parsed once here and captured by ResetCommand, so Reset always restores
          // these values, not any later defaultValue text.
          double defHuman;
-         double defVeicle;
+         double defVehicle;
          double defBike;
          // A failed parse, including a null string, leaves the out value at 0, so an unreadable
          // threshold shows as 0.
          double.TryParse(thresholdHuman.value.defaultValue, NumberStyles.Float, CultureInfo.InvariantCulture, out defHuman);
-         double.TryParse(thresholdVehicle.value.defaultValue, NumberStyles.Float, CultureInfo.InvariantCulture, out defVeicle);
+         double.TryParse(thresholdVehicle.value.defaultValue, NumberStyles.Float, CultureInfo.InvariantCulture, out defVehicle);
          double.TryParse(thresholdBike.value.defaultValue, NumberStyles.Float, CultureInfo.InvariantCulture, out defBike);
 
 
@@ -73,7 +73,7 @@ namespace Player.Pipe.Dialogs.AnalyticsProfilesSettings.Models
          ResetCommand = new SimpleCommand<object>(_ =>
          {
             DetectThresholdHuman = defHuman;
-            DetectThresholdVehicle = defVeicle;
+            DetectThresholdVehicle = defVehicle;
             DetectThresholdBike = defBike;
          });
       }

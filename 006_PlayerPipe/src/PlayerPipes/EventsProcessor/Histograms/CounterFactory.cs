@@ -20,7 +20,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
             { PresetTypes.FacePreset, (Guid id)=>new FacePresetCounter(id) },
         };
 
-        private static readonly Dictionary<PresetTypes,Func<CommonLiveTime>> _liveTymeMap= new Dictionary<PresetTypes, Func<CommonLiveTime>>
+        private static readonly Dictionary<PresetTypes,Func<CommonLiveTime>> _liveTimeMap= new Dictionary<PresetTypes, Func<CommonLiveTime>>
         {
             { PresetTypes.None, ()=>new CommonLiveTime() },
             { PresetTypes.AiPreset,   ()=>new AiLiveTime() },
@@ -36,6 +36,6 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
             _map.Get(preset, _map[PresetTypes.None])(id);
 
         public static CommonLiveTime CreateLiveTime(PresetTypes preset) =>
-            _liveTymeMap.Get(preset, _liveTymeMap[PresetTypes.None])();
+            _liveTimeMap.Get(preset, _liveTimeMap[PresetTypes.None])();
     }
 }

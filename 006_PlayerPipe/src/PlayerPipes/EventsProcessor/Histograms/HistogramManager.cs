@@ -53,10 +53,10 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
         /// Replays the last signal, so a subscriber that arrives late still learns that the backup
         /// has been used or skipped.
         /// </summary>
-        private ISubject<Unit> _subjBsckupDone = new ReplaySubject<Unit> (1);
+        private ISubject<Unit> _subjBackupDone = new ReplaySubject<Unit> (1);
         public IObservable<Unit> ObserveBackupDone
         {
-            get { return _subjBsckupDone; }
+            get { return _subjBackupDone; }
         }
 
         public HistogramManager(IScheduler ctx, IObservable<AnalyticsModel> observeAnalyticsModel,
@@ -78,7 +78,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
                 }
                 else
                 {
-                    _subjBsckupDone.OnNext(Unit.Default);
+                    _subjBackupDone.OnNext(Unit.Default);
                     LoggerEx.Log("SET RESTORATION MODEL  older than one hour. skip");
                 }
             }
@@ -210,7 +210,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
                     .ToArray();
                 LoggerEx.Log($"UPDATE RULES backup done send event to remove backup");
                 // Signalled after every restore, not only after the last one.
-                _subjBsckupDone.OnNext(Unit.Default);
+                _subjBackupDone.OnNext(Unit.Default);
             }
             _histograms[i] = hc;
         }

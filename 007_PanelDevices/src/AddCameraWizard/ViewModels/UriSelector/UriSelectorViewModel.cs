@@ -81,7 +81,7 @@ namespace PanelDevices.AddCameraWizard.ViewModels.UriSelector
                 uris.ForEach(u => u.SetIpAddress(ip), e => e.Log());
             }, e => e.Log());
 
-            var credsPartten = observeCredentials.DoSafe(creds =>
+            var credsPattern = observeCredentials.DoSafe(creds =>
             {
                 var uris = Uris;
                 if (uris == null)
@@ -95,7 +95,7 @@ namespace PanelDevices.AddCameraWizard.ViewModels.UriSelector
             // removes them.
             return Observable.Merge(uriPattern,
                     ipAddressPattern.Select(_ => (StreamUriPattern) null),
-                    credsPartten.Select(_ => (StreamUriPattern) null),
+                    credsPattern.Select(_ => (StreamUriPattern) null),
                     uriUiPattern)
                 .Where(it => it != null);
         }

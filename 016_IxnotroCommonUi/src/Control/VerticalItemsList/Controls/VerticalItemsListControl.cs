@@ -28,7 +28,7 @@ namespace Ixnotro.Common.Ui.Control.VerticalItemsList.Controls
         public static readonly DependencyProperty InfoProperty =
             PropDpEx.Register(nameof(Info));
 
-        private IListItem _selecton;
+        private IListItem _selection;
 
         private readonly Dictionary<VerticalItemControl, IListItem> _visibleItems = new Dictionary<VerticalItemControl, IListItem>();
         private IDisposable _sessionDisposable;
@@ -254,7 +254,7 @@ namespace Ixnotro.Common.Ui.Control.VerticalItemsList.Controls
 
                 _visibleItems.ForEach(i =>
                     {
-                        i.Key.SetValue(VerticalItemControl.SelectedProperty, i.Value == _selecton);
+                        i.Key.SetValue(VerticalItemControl.SelectedProperty, i.Value == _selection);
                         i.Key.SetValue(Canvas.TopProperty, i.Key.PositionY);
                         i.Key.Width = width;
                         i.Key.Height = ItemHeight;
@@ -269,7 +269,7 @@ namespace Ixnotro.Common.Ui.Control.VerticalItemsList.Controls
         {
             var sel = obj as IListItem;
             // Selecting the already selected item clears the selection, so a click toggles it.
-            _selecton = _selecton == sel ? null : sel;
+            _selection = _selection == sel ? null : sel;
         }
 
         private class ItemPosRecord

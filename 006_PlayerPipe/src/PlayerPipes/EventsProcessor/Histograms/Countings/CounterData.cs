@@ -15,7 +15,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
     {
         private Dictionary<int, double> _counters = new Dictionary<int, double>();
         private int _counter;
-        private double _lasDuration;
+        private double _lastDuration;
         private DateTime _startTime;
         private DateTime _lastUpdate;
 
@@ -23,7 +23,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
 
         public Dictionary<int, double> Counters => _counters;
         public int Counter => _counter;
-        public double LastDuration => _lasDuration;
+        public double LastDuration => _lastDuration;
         public DateTime StartTime => _startTime;
         public DateTime LastUpdate => _lastUpdate;
 
@@ -48,7 +48,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
         internal void UpdateFromBackup(CounterDataModel data)
         {
             _counter=data.Counter;
-            _lasDuration = data.LasDuration;
+            _lastDuration = data.LasDuration;
             _lastUpdate =data.LastUpdate;
             _startTime = data.StartTime;
             _counters = data.Counters.ToDictionary((i) => i.Key, (i) => i.Value);
@@ -62,7 +62,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
             double[] buckets=new double[360];
             _counters.AddRange(buckets.Select((v,i)=>new KeyValuePair<int,double>(i,0)));
             _lastUpdate = _startTime;
-            _lasDuration = 0;
+            _lastDuration = 0;
         }
 
         private void ResetLight() { }
