@@ -46,7 +46,7 @@ namespace Ixnotro.Common.Ui
       // Screen position of the parent's client origin, passed to SetNullPoint as the dialog's
       // reference point.
       var p = ScreenUtils.PointToScreen((IntPtr) _hwndParent, 0, 0);
-      dlg.SetNullPoint((int) p.X, (int) p.Y);
+      dlg.SetNullPoint(p.X, p.Y);
       if (useOwner)
       {
         var dlgHelper = new WindowInteropHelper(dlg);

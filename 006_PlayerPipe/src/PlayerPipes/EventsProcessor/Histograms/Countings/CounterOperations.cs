@@ -15,7 +15,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms.Countings
         {
             
             return evnts.
-                Join(ids,i=>i.Number, i=>(int?)i, (e, n) => e).
+                Join(ids,i=>i.Number, i=>i, (e, n) => e).
                 Where(i => i.EventType == EventTypeModels.Leave).ToArray();
         }
     }
