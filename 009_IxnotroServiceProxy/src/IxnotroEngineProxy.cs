@@ -189,8 +189,7 @@ namespace Ixnotro.Service.Proxy
         private VideoChannelProxy CreateChannel(IScheduler ctx, string id, int chanNum, bool configured,
             DateTime creationTime)
         {
-            var res = new VideoChannelProxy(ctx, id, chanNum, configured, creationTime);
-            return res;
+            return new VideoChannelProxy(ctx, id, chanNum, configured, creationTime);
         }
 
         protected override void Dispose(bool disposing)

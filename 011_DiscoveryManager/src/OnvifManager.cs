@@ -143,8 +143,7 @@ namespace DiscoveryManager
                 var setup = new StreamSetup();
                 setup.stream = StreamType.RTPUnicast;
                 setup.transport = new Transport { protocol = TransportProtocol.RTSP };
-                var media = await Apm.StartAsTask(((IMediaAsync)session).GetStreamUri(setup, profileToken), tok);
-                return media;
+                return await Apm.StartAsTask(((IMediaAsync)session).GetStreamUri(setup, profileToken), tok);
             }
             catch (Exception err)
             {

@@ -404,8 +404,7 @@ namespace Player.Pipe.PlayerPipes
                 var preset = _vaModel.GetPresetModel();
                 var enabled = _vaModel.GetEnableAnlytics();
                 Loggers.LoggerEx.Log($"Preset model requested send");
-                var model = new AnalyticsInfoModel {Preset = preset, Enabled = enabled};
-                return model;
+                return new AnalyticsInfoModel {Preset = preset, Enabled = enabled};
             }
             catch (Exception e)
             {

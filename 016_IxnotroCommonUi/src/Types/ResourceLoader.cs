@@ -20,8 +20,7 @@ namespace Ixnotro.Common.Ui.Types
       var brandType = asm.GetExportedTypes().FirstOrDefault(i => i.Name == "Brand");
       var brand = (IBrand) Activator.CreateInstance(brandType);
 
-      var resLoader = new ResourceModel(asm, brand);
-      return resLoader;
+      return new ResourceModel(asm, brand);
     }
 
     public class ResourceModel

@@ -83,8 +83,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                     var f = new TripWireModel(i.FirstId, i.FirstGuid, i.Name, false, i.FirstPoints, i.FirstDirection);
                     var s = new TripWireModel(i.SecondId, i.SecondGuid, i.Name, false, i.SecondPoints, i.SecondDirection);
                     var d = new SpeedWireModelDescriptor(f, s);
-                    var sw = new SpeedWireModel(i.Id, i.Guid, i.Name, i.Distance, i.Limit, d);
-                    return sw;
+                    return new SpeedWireModel(i.Id, i.Guid, i.Name, i.Distance, i.Limit, d);
                 }, e => LoggerEx.Log(e))
                 .ToArray();
 
@@ -96,7 +95,7 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             // than empty.
             var tripWires = onvifModel.tripwires?.Where(i => speedWireGuids.All(g => g != i.guid)).Select(ConvertTripWire).ToArray();
 
-            var model = new AnalyticsModel(enabled,
+            return new AnalyticsModel(enabled,
                 onvifModel.Ratio,
                 ptype,
                 mtype,
@@ -105,7 +104,6 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
                 onvifModel.ruleRegions?.Select(ConvertRule).ToArray(),
                 hor,
                 onvifModel.Roi.Points.Select(i => new PointModel(i.X, i.Y)).ToArray());
-            return model;
         }
 
         private void Update(AnalyticsModel model)

@@ -43,8 +43,7 @@ namespace Player.Pipe.PlayerPipes.EventsProcessor.Histograms
             // constructor.
             var countersM = counter.Counters?.ToDictionary(
                 kv => kv.Key, kv => ToCounterDataModel(kv.Value));
-            var res = new CounterHistogramModel(counter.RuleId, countersM);
-            return res;
+            return new CounterHistogramModel(counter.RuleId, countersM);
         }
 
         private CounterDataModel ToCounterDataModel(CounterData dat)
