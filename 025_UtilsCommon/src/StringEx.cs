@@ -66,7 +66,6 @@ namespace UtilsCommon
 
 
       /// <summary>
-      /// Z#627
       /// strings must accept comma."abc , abc"
       /// </summary>      
       public static string FormatCsv(this string obj)
