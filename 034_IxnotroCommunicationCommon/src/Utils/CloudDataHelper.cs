@@ -24,7 +24,7 @@ namespace Ixnotro.Communication.Common.Utils
                 new DirectoryInfo(EnvironmentConfig.ServiceBaseConfigDir),
                 new DirectoryInfo(StorageEnvironmentConfig.ConnectionDatabasePath));
             sw.Stop();
-            var time = (TimeSpan) sw.Elapsed;
+            var time = sw.Elapsed;
             // The escaped colons and dot keep the TimeSpan format literal; the hh field drops
             // whole days, so 26 hours prints as 02.
             LoggerEx.Log($"Logs collecting in: {time:hh\\:mm\\:ss\\.fff}");
