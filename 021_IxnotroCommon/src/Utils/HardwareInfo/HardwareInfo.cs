@@ -17,7 +17,7 @@ namespace Ixnotro.Common.Utils.HardwareInfo
 
         private object _sync = new object();
 
-        private Queue<float> _cpu_data = new Queue<float>(60);
+        private Queue<float> _cpu_data = new Queue<float>(QueueSize);
         
         public IObservable<CpuData> ObserveCpuData => _subjCpuData;
 
