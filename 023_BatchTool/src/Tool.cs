@@ -351,8 +351,7 @@ namespace BatchTool
         }
         void SetChannelConfigModel(CoreChannelConfigModel changed, string path)
         {
-            var confun = changed.Convert();
-            SerializeConfig(confun, path);
+            SerializeConfig(changed.Convert(), path);
         }
         /// <summary>
         /// If the file is missing, DeserializeConfig returns null and Convert throws. Callers rely

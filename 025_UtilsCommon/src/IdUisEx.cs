@@ -18,8 +18,7 @@ namespace UtilsCommon
                 string idString = Convert.ToBase64String(sha.ComputeHash(source1AsUTF8Bytes));
                 // Base64 may contain '+', '/' and '=', which are percent-encoded here, so the
                 // result can be longer than 8 characters.
-                string encodedIdString = Uri.EscapeDataString(idString.Substring(0, 8));
-                return encodedIdString;
+                return Uri.EscapeDataString(idString.Substring(0, 8));
             }
         }
 

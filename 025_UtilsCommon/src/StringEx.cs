@@ -127,8 +127,7 @@ namespace UtilsCommon
       {
          try
          {
-            var hash = Crc32.Compute(Encoding.UTF8.GetBytes(source));
-            return hash;
+            return Crc32.Compute(Encoding.UTF8.GetBytes(source));
          }
          catch
          {

@@ -98,8 +98,7 @@ namespace Ixnotro.Storage.Configs
 		{
 			try
 			{
-				var ret = Path.Combine(basePath, channelId);
-				return ret;
+				return Path.Combine(basePath, channelId);
 			}
 			catch(Exception e)
 			{

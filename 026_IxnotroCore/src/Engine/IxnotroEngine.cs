@@ -515,8 +515,7 @@ namespace Ixnotro.Core.Engine
                 return null;
             }
 
-            var res = CreateNew(dir, name);
-            return res;
+            return CreateNew(dir, name);
         }
         private VideoChannel CreateNew(string dir, string name)
         {
@@ -530,7 +529,7 @@ namespace Ixnotro.Core.Engine
             }
 
             string chDir = Path.Combine(dir, name);
-            var ch = VideoChannel.Create(Id<ICoreChannelConfigModel>.NewId(name),
+            return VideoChannel.Create(Id<ICoreChannelConfigModel>.NewId(name),
                                                         chDir,
                                                         _confManager.ObserveConfig,
                                                         _obsSessions,
@@ -540,7 +539,6 @@ namespace Ixnotro.Core.Engine
                                                         _observeUserId,
                                                         chConf.Convert(),
                                                         _ctx);
-            return ch;
         }
 
         private void CreateVideoChannel(string dir, string name)

@@ -115,8 +115,7 @@ namespace Ixnotro.Common.Utils.CameraWizard
             }
             ipAddress = ipAddress.Trim();
             // A missing port is passed on as 0.
-            var uri = PatternUriConstructor.GetUri(new PatternData(_prefix, ipAddress, _port ?? 0, _rightPart, width, height, channel), new Credentials(username, password));
-            return uri;
+            return PatternUriConstructor.GetUri(new PatternData(_prefix, ipAddress, _port ?? 0, _rightPart, width, height, channel), new Credentials(username, password));
         }
     }
 }

@@ -105,8 +105,7 @@ namespace VAnalytics.CYVIVIA
 
         public override bool SetModelAsString(string xml)
         {
-            var result = _cyviviaLib.SetModelAsString(xml);            
-            return result;
+            return _cyviviaLib.SetModelAsString(xml);
         }
 
 		public HeatMap GetHeatmap()

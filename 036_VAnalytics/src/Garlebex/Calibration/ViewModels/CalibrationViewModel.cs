@@ -96,12 +96,11 @@ namespace Garlebex.Calibration.ViewModels
             // Only Apply, Cancel and RefreshSnapshot emit real results; the other streams produce
             // SkipReturn just to keep their side effects subscribed. Finally disposes the command
             // and points subscriptions when the merged stream ends or is unsubscribed.
-            var mServer = Result.Merge(obDisplayImage, obCalChanged, obShaplesChanged,
+            return Result.Merge(obDisplayImage, obCalChanged, obShaplesChanged,
                 ApplyCommand.Select(_ => Result.ReturnWithDone(GetChanges(model))),
                 CancelCommand.Select(_ => Result.ReturnWithCancel(Unit.Default)),
                 RefreshSnapshotCommand.Select(_ => Result.ReturnWithRequestSnapshot(Unit.Default))
             ).Finally(d.Dispose);
-            return mServer;
         }
 
         /// <summary>
@@ -156,8 +155,7 @@ namespace Garlebex.Calibration.ViewModels
             // The aspect ratio comes from the current snapshot, for example 1920x1080 gives about
             // 1.78. It falls back to 1 when the image size is empty.
             var ra = size == Size.Empty ? 1 : size.Width / size.Height;
-            var r = new AnalyticsModel(initial.Enabled, ra, initial.PresetType, initial.MarkerType, tripwires, speedWires, zones, markerLine, roiPoints);
-            return r;
+            return new AnalyticsModel(initial.Enabled, ra, initial.PresetType, initial.MarkerType, tripwires, speedWires, zones, markerLine, roiPoints);
         }
 
         private TripWireModel CreateTripwireModel(int  id, Guid guid, string name, bool tailgating, Directions direction, ICollection<PointViewModel> shapePoints)
@@ -246,9 +244,8 @@ namespace Garlebex.Calibration.ViewModels
                     var i1 = i.Descriptor.SecondTripWire;
                     var ln0 = Constructor.CreateLineViewModel(i0, _selectCommand, _deleteCommand);
                     var ln1 = Constructor.CreateLineViewModel(i1, _selectCommand, _deleteCommand);
-                    var wvm = new SpeedWireVeiewModel(ln0, ln1, i.Distance, i.Limit, i.Name, i.Id, i.Guid,
+                    return new SpeedWireVeiewModel(ln0, ln1, i.Distance, i.Limit, i.Name, i.Id, i.Guid,
                         ObserveUseMetric, _selectCommand, _deleteCommand);
-                    return wvm;
                 }, e => e.Log())
                 .ToArray();
             var ruleSpd = new RuleSpeedsViewModel(spdvm, _addCommand);
@@ -389,8 +386,7 @@ namespace Garlebex.Calibration.ViewModels
         private int GetId(ICollection<RuleViewModel> items)
         {
             var ids = items.Select(i => i.Ids).SelectMany(i => i).ToArray();
-            var id = GetNext(ids);
-            return id;
+            return GetNext(ids);
         }
 
         private Tuple<int, int> GetIds(ICollection<RuleViewModel> items)
@@ -536,9 +532,8 @@ namespace Garlebex.Calibration.ViewModels
         {
             var d = i.Direction;
             // Assumes each tripwire model has at least two points; only the first two are used.
-            var x = new TripWireViewModel(OnvifUtils.FromOnvif(i.Points[0]), OnvifUtils.FromOnvif(i.Points[1]),
+            return new TripWireViewModel(OnvifUtils.FromOnvif(i.Points[0]), OnvifUtils.FromOnvif(i.Points[1]),
                 (Directions)d, i.Name, i.Id, i.Guid, i.Taigating, _selectCommand, _deleteCommand);
-            return x;
         }
     }
 }
