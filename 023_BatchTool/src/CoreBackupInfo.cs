@@ -80,8 +80,8 @@ namespace BatchTool
 
                     // The analytics config and model paths are kept whether or not those files
                     // exist.
-                    var anal = new ChannelAnalyticsBackupInfo(cfg.FullName, model.FullName, presets);
-                    return new ChannelVaBackupInfo(di.Name, extensionCfg.FullName, anal);
+                    var analytics = new ChannelAnalyticsBackupInfo(cfg.FullName, model.FullName, presets);
+                    return new ChannelVaBackupInfo(di.Name, extensionCfg.FullName, analytics);
                 }, e => Console.WriteLine(e.Message))
                 .ToArray());
 

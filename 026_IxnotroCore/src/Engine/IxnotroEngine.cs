@@ -463,10 +463,10 @@ namespace Ixnotro.Core.Engine
             _notifyTrack.Disposable = disp;
 
             _videoChannels.ForEach(i => i.Channel.ChannelsCount = _videoChannels.Count);
-            Core.Interfaces.IVideoChannel[] coreChans2 = _videoChannels.Select(i => i.Channel).ToArray();
+            Core.Interfaces.IVideoChannel[] coreChannels = _videoChannels.Select(i => i.Channel).ToArray();
             // Core subscribers get the channel array before the UI does. The behavior subject
             // starts with an empty array, so late subscribers always receive the latest set.
-            _subjCoreChannelChanged.OnNext(coreChans2);
+            _subjCoreChannelChanged.OnNext(coreChannels);
 
             // An empty collection also clears the info server's state list, because the
             // per-channel state stream produces nothing for zero channels.
