@@ -43,8 +43,8 @@ namespace MetadataRenderer
       double ms)
     {
       // Both bounds are strict, so an object is not shown at exactly its Appear or Disappear time.
-      var meta1 = meta == null ? null : meta.Objects?.Where(i => i.Appear < ms && i.Disappear > ms).ToArray();
-      RendererRectModel[] array1 = (meta1 == null ? null : meta1.SafeSelect(it =>
+      var visibleObjects = meta == null ? null : meta.Objects?.Where(i => i.Appear < ms && i.Disappear > ms).ToArray();
+      RendererRectModel[] frames = (visibleObjects == null ? null : visibleObjects.SafeSelect(it =>
       {
         // TakeWhile stops at the first entry at or after ms, so this only finds the latest box if
         // the timeline is ordered by FromStart. When no entry starts before ms the result is null,
@@ -55,11 +55,11 @@ namespace MetadataRenderer
       .SafeSelect(obj =>
       {
         Position position = new Position(obj.Rect.Left, obj.Rect.Top);
-        Position position2 = new Position(obj.Rect.Right, obj.Rect.Bottom);
-        Dimension dimension = new Dimension(position2.X - position.X, position2.Y - position.Y);
+        Position bottomRight = new Position(obj.Rect.Right, obj.Rect.Bottom);
+        Dimension dimension = new Dimension(bottomRight.X - position.X, bottomRight.Y - position.Y);
         return new RendererRectModel(obj.Name ?? "", RenderLevels.Alarm, RenderTypes.ObjectFrame, position, dimension);
       }, e => Loggers.LoggerEx.Log(e)))?.ToArray() ?? new RendererRectModel[0];
-      RendererPathModel[] array2 = (meta1 == null ? null : meta1.Where(i => i.ObjectsTimeline?.Length > 0))
+      RendererPathModel[] trajectories = (visibleObjects == null ? null : visibleObjects.Where(i => i.ObjectsTimeline?.Length > 0))
         ?.SafeSelect(it =>
         {
           // The trajectory holds the box centres up to ms, and its start point is also kept as the
@@ -69,21 +69,21 @@ namespace MetadataRenderer
         }, e => Loggers.LoggerEx.Log(e))
         .ToArray() ?? new RendererPathModel[0];
       ArchiveRule[] rules = meta == null ? null : meta.Rules;
-      RendererPathModel[] array3 = (rules != null ? rules.Where(i => i.Appear < ms && i.Disappear > ms).ToArray() : null)
+      RendererPathModel[] zones = (rules != null ? rules.Where(i => i.Appear < ms && i.Disappear > ms).ToArray() : null)
         ?.SafeSelect(i =>
         {
-          Position[] array4 = (i.RuleTimeline.Region.Points.Select(item => new Position(item.Left, item.Top))).ToArray();
-          return new RendererPathModel(i.Name, RenderLevels.Info, RenderTypes.RuleZone, array4[0], array4, !i.RuleTimeline.Region.IsPath);
+          Position[] points = (i.RuleTimeline.Region.Points.Select(item => new Position(item.Left, item.Top))).ToArray();
+          return new RendererPathModel(i.Name, RenderLevels.Info, RenderTypes.RuleZone, points[0], points, !i.RuleTimeline.Region.IsPath);
         }, e => Loggers.LoggerEx.Log(e))
         .ToArray() ?? new RendererPathModel[0];
       // Archive data carries no lines, speeds or texts, so those slots are empty.
-      return new RenderModel(PresetTypes.VaPreset, array3, new RendererLineModel[0], new RendererSpeedModel[0], array2, array1, new RendererTextModel[0]);
+      return new RenderModel(PresetTypes.VaPreset, zones, new RendererLineModel[0], new RendererSpeedModel[0], trajectories, frames, new RendererTextModel[0]);
     }
 
     public RenderModel ConvertSnapshot(
       AnalyticsModel model)
     {
-      RendererPathModel[] array1 = model.RuleRegions
+      RendererPathModel[] regions = model.RuleRegions
         ?.SafeSelect(renderer =>
         {
           // When Points is null, this gives one default position, so the zone still has a start
@@ -96,14 +96,14 @@ namespace MetadataRenderer
           return new RendererPathModel("", RenderLevels.Snapshot, RenderTypes.RuleZone, position, rest, true);
         }, e => Loggers.LoggerEx.Log(e))
         .ToArray();
-      RendererPathModel[] array2 = array1 ?? new RendererPathModel[0];
+      RendererPathModel[] zones = regions ?? new RendererPathModel[0];
       TripWireModel[] tripWires = model.TripWires;
-      RendererLineModel[] array3 = (tripWires != null ? tripWires.SafeSelect(it => new RendererLineModel("", RenderLevels.Snapshot, RenderTypes.RuleLine, new Position(X(it.Points[0].X), Y(it.Points[0].Y)), new Position(X(it.Points[1].X), Y(it.Points[1].Y))), e => Loggers.LoggerEx.Log(e)) : null)?.ToArray() ?? new RendererLineModel[0];
+      RendererLineModel[] lines = (tripWires != null ? tripWires.SafeSelect(it => new RendererLineModel("", RenderLevels.Snapshot, RenderTypes.RuleLine, new Position(X(it.Points[0].X), Y(it.Points[0].Y)), new Position(X(it.Points[1].X), Y(it.Points[1].Y))), e => Loggers.LoggerEx.Log(e)) : null)?.ToArray() ?? new RendererLineModel[0];
       SpeedWireModel[] speedWires = model.SpeedWires;
       // Convert can return several model kinds per wire. Only the speed models are kept, and all
       // wires are flattened into one array.
-      RendererSpeedModel[] array4 = (speedWires != null ? speedWires.SafeSelect(sw => RenderSpeedAdapter.Convert(sw, 0, 0, RenderLevels.Snapshot, false, false).OfType<RendererSpeedModel>().ToArray(), e => Loggers.LoggerEx.Log(e)).SelectMany(i => i) : null)?.ToArray() ?? new RendererSpeedModel[0];
-      return new RenderModel((PresetTypes?)model.PresetType, array2, array3, array4, new RendererPathModel[0], new RendererRectModel[0], new RendererTextModel[0]);
+      RendererSpeedModel[] speeds = (speedWires != null ? speedWires.SafeSelect(sw => RenderSpeedAdapter.Convert(sw, 0, 0, RenderLevels.Snapshot, false, false).OfType<RendererSpeedModel>().ToArray(), e => Loggers.LoggerEx.Log(e)).SelectMany(i => i) : null)?.ToArray() ?? new RendererSpeedModel[0];
+      return new RenderModel((PresetTypes?)model.PresetType, zones, lines, speeds, new RendererPathModel[0], new RendererRectModel[0], new RendererTextModel[0]);
     }
 
     public RenderModel Convert(
@@ -114,7 +114,7 @@ namespace MetadataRenderer
       string culture)
     {
       string timeText = localTime;
-      BaseModel[] objes = this.GetObject(model.Object, RenderLevels.Alarm, culture);
+      BaseModel[] objects = this.GetObject(model.Object, RenderLevels.Alarm, culture);
       BaseModel[] rules = this.GetRules(model.Rule, analytics, RenderLevels.Alarm, useCounter);
       // Events are captioned through the resource key "EventsTipDetails_" plus the event type.
       // When the key has no resource, the raw key is shown.
@@ -128,9 +128,9 @@ namespace MetadataRenderer
       RendererPathModel[] paths = rules.OfType<RendererPathModel>().ToArray();
       RendererLineModel[] lines = rules.OfType<RendererLineModel>().ToArray();
       RendererSpeedModel[] speeds = rules.OfType<RendererSpeedModel>().ToArray();
-      RendererPathModel[] paths2 = objes.OfType<RendererPathModel>().ToArray();
-      RendererRectModel[] rects = objes.OfType<RendererRectModel>().ToArray();
-      return new RenderModel(presetType, paths, lines, speeds, paths2, rects, texts);
+      RendererPathModel[] objectPaths = objects.OfType<RendererPathModel>().ToArray();
+      RendererRectModel[] rects = objects.OfType<RendererRectModel>().ToArray();
+      return new RenderModel(presetType, paths, lines, speeds, objectPaths, rects, texts);
     }
 
     private BaseModel[] GetObject(
@@ -149,13 +149,13 @@ namespace MetadataRenderer
         // to two decimals, for example "0.87".
         text = this._faceAnnotate?.GetCaption(caption, $"{meta.Age} [{meta.Probe1:f2}:{meta.Probe2:f2}]") ?? caption;
       }
-      RendererRectModel item1 = new RendererRectModel(text, level, RenderTypes.ObjectFrame, new Position(meta.Rect.Left, meta.Rect.Top), new Dimension(meta.Rect.Right - meta.Rect.Left, meta.Rect.Bottom - meta.Rect.Top));
-      Position[] array = meta.ObjectPath.SafeSelect(i => new Position(i.X, i.Y), e => Loggers.LoggerEx.Log(e)).ToArray();
-      RendererPathModel item2 = new RendererPathModel("", level, RenderTypes.ObjectTrajectory, new Position(meta.Start.X, meta.Start.Y), array, false);
+      RendererRectModel frame = new RendererRectModel(text, level, RenderTypes.ObjectFrame, new Position(meta.Rect.Left, meta.Rect.Top), new Dimension(meta.Rect.Right - meta.Rect.Left, meta.Rect.Bottom - meta.Rect.Top));
+      Position[] path = meta.ObjectPath.SafeSelect(i => new Position(i.X, i.Y), e => Loggers.LoggerEx.Log(e)).ToArray();
+      RendererPathModel trajectory = new RendererPathModel("", level, RenderTypes.ObjectTrajectory, new Position(meta.Start.X, meta.Start.Y), path, false);
       return new BaseModel[2]
       {
-        item1,
-        item2
+        frame,
+        trajectory
       };
     }
 
@@ -167,11 +167,11 @@ namespace MetadataRenderer
     {
       if (meta == null)
         return new BaseModel[0];
-      BaseModel[] array = null;
+      BaseModel[] models = null;
       // A speed rule is drawn from the snapshot wire whose Guid matches the rule Id. Without
       // analytics, nothing is drawn for it.
       if (meta.RuleType == RuleTypesModels.Speedwire)
-        array = analytics == null ? new BaseModel[0] : (analytics.SpeedWires?.FirstOrDefault(s => s.Guid == meta.Id) is SpeedWireModel speedWireModel ? RenderSpeedAdapter.Convert(speedWireModel, 0, 0, level, false, true) : null);
+        models = analytics == null ? new BaseModel[0] : (analytics.SpeedWires?.FirstOrDefault(s => s.Guid == meta.Id) is SpeedWireModel speedWireModel ? RenderSpeedAdapter.Convert(speedWireModel, 0, 0, level, false, true) : null);
       else if (meta.RuleType == RuleTypesModels.Tripwire)
       {
         // With useCounter, the counter is appended to the name, for example "Gate (3)".
@@ -179,22 +179,22 @@ namespace MetadataRenderer
         {
           new RendererLineModel(meta.Name + (useCounter ? $" ({meta.Counter})" : ""), level, RenderTypes.RuleLine, new Position(meta.Points[0].X, meta.Points[0].Y), new Position(meta.Points[1].X, meta.Points[1].Y))
         };
-        array = baseModelArray1;
+        models = baseModelArray1;
       }
       else if (meta.Points.Length > 2)
       {
         // Only rules with more than two points are drawn as closed zones; the first point is the
         // start and the rest follow.
-        Position[] array2 = (meta.Points.SafeSelect(i => new Position(i.X, i.Y), e => Loggers.LoggerEx.Log(e))).ToArray();
-        Position position = array2.FirstOrDefault();
-        Position[] array3 = array2.Skip(1).ToArray();
+        Position[] points = (meta.Points.SafeSelect(i => new Position(i.X, i.Y), e => Loggers.LoggerEx.Log(e))).ToArray();
+        Position position = points.FirstOrDefault();
+        Position[] rest = points.Skip(1).ToArray();
         BaseModel[] baseModelArray1 = new RendererPathModel[1]
         {
-          new RendererPathModel(meta.Name + (useCounter ? $" ({meta.Counter})" : ""), level, RenderTypes.RuleZone, position, array3, true)
+          new RendererPathModel(meta.Name + (useCounter ? $" ({meta.Counter})" : ""), level, RenderTypes.RuleZone, position, rest, true)
         };
-        array = baseModelArray1;
+        models = baseModelArray1;
       }
-      return array ?? new BaseModel[0];
+      return models ?? new BaseModel[0];
     }
 
     /// <summary>
@@ -209,7 +209,7 @@ namespace MetadataRenderer
       bool showCaption,
       string culture)
     {
-      BaseModel[] objes = (meta?.VaObjects ?? new VAObject[0])
+      BaseModel[] objects = (meta?.VaObjects ?? new VAObject[0])
         .SafeSelect(o => this.GetObject(new ObjectModel
         {
           Id = o.Id,
@@ -241,7 +241,7 @@ namespace MetadataRenderer
         .SafeSelect(sw => RenderSpeedAdapter.Convert(sw, 0, 0, RenderLevels.Info, useCounter, showCaption), e => Loggers.LoggerEx.Log(e))
         .SelectMany(i => i).OfType<RendererSpeedModel>().ToArray();
       return new RenderModel(analytics?.PresetType, rules.OfType<RendererPathModel>().ToArray(), rules.OfType<RendererLineModel>().ToArray(), speeds,
-        objes.OfType<RendererPathModel>().ToArray(), objes.OfType<RendererRectModel>().ToArray(), new RendererTextModel[0]);
+        objects.OfType<RendererPathModel>().ToArray(), objects.OfType<RendererRectModel>().ToArray(), new RendererTextModel[0]);
     }
 
     /// <summary>
