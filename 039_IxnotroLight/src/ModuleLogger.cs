@@ -8,9 +8,9 @@ namespace Ixnotro.Light
 {
     class ModuleLogger : Logger
     {
-        public ModuleLogger(string basePath, string preffix) : base(basePath)
+        public ModuleLogger(string basePath, string prefix) : base(basePath)
         {
-            Initialize(basePath, preffix);
+            Initialize(basePath, prefix);
         }
 
         private const string UiBaseName = "UiBase";
@@ -22,11 +22,11 @@ namespace Ixnotro.Light
         private string LicenseShareNamespace = "ValvoNia";
         private string LorvetiaStorageNamespace = "Ixnotro.Storage";
 
-        private void Initialize(string basePath, string preffix)
+        private void Initialize(string basePath, string prefix)
         {
             // The same prefix also goes to CreateAppender below, so the category and its log file
             // share one prefix.
-            var companyModel = new LogModel("CommonLog", "CommonLog", preffix);
+            var companyModel = new LogModel("CommonLog", "CommonLog", prefix);
             SetMap(new Dictionary<string, LogModel>
             {
                 {"CommonLog", companyModel},
@@ -42,7 +42,7 @@ namespace Ixnotro.Light
             
             var appenders = new List<IAppender>()
             {
-                CreateAppender(basePath, companyModel.Name1, preffix, commonLogPattern)
+                CreateAppender(basePath, companyModel.Name1, prefix, commonLogPattern)
             };
             AddAppenders(appenders);
         }

@@ -91,7 +91,7 @@ namespace Ixnotro.Communication.Rest
             IObservable<StorageEventsPack> storChanEvents,
             IObservable<StorageSnapshotModel> storSnapshot,
             IObservable<EventTypeModels[]> restEvTypes,
-            IObservable<bool> observeOlnline)
+            IObservable<bool> observeOnline)
         {
             // Moving every input onto the same loop lets ChannelData be touched from a single
             // thread without locks.
@@ -105,7 +105,7 @@ namespace Ixnotro.Communication.Rest
             var disposables = new CompositeTrack();
 
             /* Channel data and request counter */
-            var channelData = new ChannelData(_chan.Id, observeOlnline);
+            var channelData = new ChannelData(_chan.Id, observeOnline);
             disposables.Add(channelData);
 
             // Each run gets its own HTTP client. It is disposed together with the run, not with

@@ -81,9 +81,9 @@ namespace PanelNotify
         private readonly ExternalLinkActivator _linkActivator;
         private readonly CmdActivator _cmdActivator;
 
-        public UIActivator(ILorvetiaEngine engin)
+        public UIActivator(ILorvetiaEngine engine)
         {
-            _channelSettings = new ChannelSettingsActivator(engin);
+            _channelSettings = new ChannelSettingsActivator(engine);
             _commonSettings = new CommonSettingsActivator();
             _linkActivator = new ExternalLinkActivator();
             _cmdActivator = new CmdActivator();

@@ -21,11 +21,11 @@ namespace DravoDor.Utils
     {
         private LayoutInf _selectedLayout;
         
-        private readonly IVideoPanelConfigManager _congManager;
+        private readonly IVideoPanelConfigManager _configManager;
 
-        public CustomLayoutMapper(IVideoPanelConfigManager congManager)
+        public CustomLayoutMapper(IVideoPanelConfigManager configManager)
         {            
-            _congManager = congManager;
+            _configManager = configManager;
         }
 
         public int MaxAvailable => _selectedLayout.Columns * _selectedLayout.Rows;
@@ -50,7 +50,7 @@ namespace DravoDor.Utils
                 {
                     var newit = new UiChannelConfigModel(chanId, exists.CreatedTime, data.Column, data.Row);
                     models = Enumerable.Where(models, i => i.CoreChannelId != chanId).StartWith(newit).ToArray();
-                    _congManager.SetCustomSettings(col, row, models);
+                    _configManager.SetCustomSettings(col, row, models);
                 }
                 return;
             }
@@ -70,7 +70,7 @@ namespace DravoDor.Utils
                 model = new UiChannelConfigModel(chanId, DateTime.UtcNow, emptyPlace.Column, emptyPlace.Row);
 
             models = models.StartWith(model).ToArray();
-            _congManager.SetCustomSettings(col, row, models);
+            _configManager.SetCustomSettings(col, row, models);
         }
 
         private Position FindFirstEmpty(UiChannelConfigModel[] models)
@@ -88,7 +88,7 @@ namespace DravoDor.Utils
 
         public void SwapPanels(SwapModel sm)
         {                                    
-            _congManager.SwapCustomChannels(sm.Chan1, sm.Chan2);
+            _configManager.SwapCustomChannels(sm.Chan1, sm.Chan2);
         }
 
         public UiChannelConfigModel[] GetPanels(VideoPanelConfigModel config)
@@ -126,12 +126,12 @@ namespace DravoDor.Utils
         public void RemovePanel(Id<ICoreChannelConfigModel> id, UiChannelConfigModel[] models, LayoutInf layoutInf)
         {
             var newMode = models.Where(i => i.CoreChannelId != id).ToArray();
-            _congManager.SetCustomSettings(layoutInf.Columns, layoutInf.Rows, newMode);
+            _configManager.SetCustomSettings(layoutInf.Columns, layoutInf.Rows, newMode);
         }
 
         public void RemovePanels(UiChannelConfigModel[] models)
         {   
-            _congManager.RemoveChannels(models.Select(i => i.CoreChannelId).ToArray());
+            _configManager.RemoveChannels(models.Select(i => i.CoreChannelId).ToArray());
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace DravoDor.Utils
             {
                 e.Log();
             }).Where(i => i.PositionX < layoutInf.Columns && i.PositionY < layoutInf.Rows).ToArray();
-            _congManager.SetCustomSettings(layoutInf.Columns, layoutInf.Rows, uiChannelConfigModels);
+            _configManager.SetCustomSettings(layoutInf.Columns, layoutInf.Rows, uiChannelConfigModels);
         }
 
         public void UpdateLayout(VideoPanelConfigModel config)

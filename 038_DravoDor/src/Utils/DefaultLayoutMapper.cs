@@ -20,7 +20,7 @@ namespace DravoDor.Utils
     /// </summary>
     public class DefaultLayoutMapper : ILayoutMapper
     {
-        private readonly IVideoPanelConfigManager _congManager;
+        private readonly IVideoPanelConfigManager _configManager;
 
         private IDictionary<VideoLayouts, LayoutInf> LayoutMap { get; }
 
@@ -33,9 +33,9 @@ namespace DravoDor.Utils
 
         public int MaxColumns => LayoutMap.Last().Value.Columns;
 
-        public DefaultLayoutMapper(IVideoPanelConfigManager congManager)
+        public DefaultLayoutMapper(IVideoPanelConfigManager configManager)
         {
-            _congManager = congManager;
+            _configManager = configManager;
             LayoutMap = new Dictionary<VideoLayouts, LayoutInf>()
             {
                 [VideoLayouts.l2_1] = new LayoutInf() { Columns = 2, Rows = 1},
@@ -53,7 +53,7 @@ namespace DravoDor.Utils
             if (models.Any(i => i.CoreChannelId == chanId))
             {
                 var layout = this.GetLayout(layoutInf);
-                _congManager.SetDefaultSettings(layout, models);
+                _configManager.SetDefaultSettings(layout, models);
             }
             else
             {
@@ -66,26 +66,26 @@ namespace DravoDor.Utils
 
                 var newLayout = OrderPanel(models, layoutInf);                 
 
-                _congManager.SetDefaultSettings(GetLayout(newLayout.LayoutInf), newLayout.Ordered);
+                _configManager.SetDefaultSettings(GetLayout(newLayout.LayoutInf), newLayout.Ordered);
             }
         }
 
         public void RemovePanel(Id<ICoreChannelConfigModel> id, UiChannelConfigModel[] models, LayoutInf layoutInf)
         {
             var newModes = models.Where(i => i.CoreChannelId != id).OrderBy(i => i.CreatedTime).ToArray();
-            var newLayotu = OrderPanel(newModes, layoutInf);
-            _congManager.SetDefaultSettings(GetLayout(newLayotu.LayoutInf), newLayotu.Ordered);
+            var newLayout = OrderPanel(newModes, layoutInf);
+            _configManager.SetDefaultSettings(GetLayout(newLayout.LayoutInf), newLayout.Ordered);
         }
 
         public void RemovePanels(UiChannelConfigModel[] models)
         {
-            _congManager.RemoveChannels(models.Select(i => i.CoreChannelId).ToArray());
+            _configManager.RemoveChannels(models.Select(i => i.CoreChannelId).ToArray());
         }
 
         public void UpdatePanels(LayoutInf layoutInf, UiChannelConfigModel[] models)
         {
             var ordered = OrderPanel(models, layoutInf);
-            _congManager.SetDefaultSettings(GetLayout(ordered.LayoutInf), ordered.Ordered);
+            _configManager.SetDefaultSettings(GetLayout(ordered.LayoutInf), ordered.Ordered);
         }
 
 
@@ -127,7 +127,7 @@ namespace DravoDor.Utils
 
         public void SwapPanels(SwapModel sm)
         {
-            _congManager.SwapDefaultChannels(sm.Chan1, sm.Chan2);     
+            _configManager.SwapDefaultChannels(sm.Chan1, sm.Chan2);     
         }
 
         public UiChannelConfigModel[] GetPanels(VideoPanelConfigModel config)

@@ -11,11 +11,11 @@ namespace DravoDor.Utils
     {
         private static VideoLayoutsTypes _layoutMode;
         private static ILayoutMapper _instance = null;
-        private static IVideoPanelConfigManager _congManager;
+        private static IVideoPanelConfigManager _configManager;
 
         public static void Init(IVideoPanelConfigManager iconfMngr)
         {
-            _congManager = iconfMngr;
+            _configManager = iconfMngr;
             // Rebuilds the mapper with the new manager and the mode set before. If SetMode has not
             // been called, that is the enum's default value.
             SetMode(_layoutMode);
@@ -26,11 +26,11 @@ namespace DravoDor.Utils
             if (mode == VideoLayoutsTypes.Custom)
             {
                 // A mapper built before Init receives a null manager.
-                _instance = new CustomLayoutMapper(_congManager);
+                _instance = new CustomLayoutMapper(_configManager);
             }
             else
             {
-                _instance = new DefaultLayoutMapper(_congManager);
+                _instance = new DefaultLayoutMapper(_configManager);
             }       
         }
 

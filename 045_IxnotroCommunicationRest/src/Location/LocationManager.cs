@@ -115,12 +115,12 @@ namespace Ixnotro.Communication.Rest.Location
             // Called for every engine collection change, always on insideCtx. It diffs the current
             // channels against the engine's list by id, drops the removed ones, starts the new
             // ones, and queues a channel sync.
-            void LocationModel(IVideoChannel[] chnels)
+            void LocationModel(IVideoChannel[] videoChannels)
             {
-                var lst = chnels.Select(i => (IServiceVideoChannel)i).ToArray();
+                var lst = videoChannels.Select(i => (IServiceVideoChannel)i).ToArray();
                 // Channel states are reset to exactly the ids in the new list before the diff, so
                 // states of removed channels are not reported.
-                channelsStates.Reset(chnels.Select(i => i.Id).ToArray());
+                channelsStates.Reset(videoChannels.Select(i => i.Id).ToArray());
 
                 var dif = channels.Container.UpdateJoin(lst, i => i.Key.InternalId, i => i.Id);
 

@@ -77,16 +77,16 @@ namespace Ixnotro.Storage.FileStorage
                                                                 })
                                         .ObserveOnSafe(_ctx);
             // Snapshots are recycled as Image and recordings as Video, each in its own folder.
-            var _pathRecyms = _disposables.AddNew(new PathRecycler(MimeType.Image, ch_dat_snap));
-            var _pathRecymv = _disposables.AddNew(new PathRecycler(MimeType.Video, ch_dat_rec));
+            var snapshotRecycler = _disposables.AddNew(new PathRecycler(MimeType.Image, ch_dat_snap));
+            var recordingRecycler = _disposables.AddNew(new PathRecycler(MimeType.Video, ch_dat_rec));
             // Pairs removed media from both folders with this channel's id, so downstream code
             // knows which channel's database records to remove.
-            ObserveRemoveMedia = Observable.Merge(_pathRecyms.ObservableRemovedMedia, _pathRecymv.ObservableRemovedMedia)
+            ObserveRemoveMedia = Observable.Merge(snapshotRecycler.ObservableRemovedMedia, recordingRecycler.ObservableRemovedMedia)
                                            .CombineLatestRight(Observable.Return(chanId), (val, dat) => new { val, dat })
                                            .Select(i => new ChanIdValueRecord<MediaStoragePack[]>(i.dat, i.val));
             // Rows go only where neither folder keeps media as old: the earlier of the two folders'
             // oldest files, an empty folder (MinValue) keeping nothing.
-            ObserveOlder = Observable.CombineLatest(_pathRecyms.ObservableOldest, _pathRecymv.ObservableOldest, (s, v) => s == DateTime.MinValue || (v != DateTime.MinValue && v < s) ? v : s).Select(i => new ChanIdValueRecord<DateTime>(chanId, i));
+            ObserveOlder = Observable.CombineLatest(snapshotRecycler.ObservableOldest, recordingRecycler.ObservableOldest, (s, v) => s == DateTime.MinValue || (v != DateTime.MinValue && v < s) ? v : s).Select(i => new ChanIdValueRecord<DateTime>(chanId, i));
         }
 
         /// <summary>

@@ -81,12 +81,12 @@ namespace DravoDor.Configs.PanelVideoChannelsConfig
 		}
 
 
-		public void SetCustomSettings(int customColums, int customRows, UiChannelConfigModel[] panels)
+		public void SetCustomSettings(int customColumns, int customRows, UiChannelConfigModel[] panels)
 		{
 			CommonEx.Invoke(_ctx, () =>
 			{
 				var value = this.Load();
-				var result = new VideoPanelConfigModel(value.VideoPanelsType, value.Layout, customColums, customRows, value.DefaultPanels, panels);
+				var result = new VideoPanelConfigModel(value.VideoPanelsType, value.Layout, customColumns, customRows, value.DefaultPanels, panels);
 				this._confManager.Save(result.Convert());
 			}, e =>
 			{

@@ -55,7 +55,7 @@ namespace DravoDor.PanelServiceChannels.ViewModels
         private readonly IVideoChannel _videoChan;
         private readonly IScheduler _ctx;
 
-        private readonly IReadOnlyDictionary<LocationPermissionFlags, MenuItemViewModel> _fmagsMap;
+        private readonly IReadOnlyDictionary<LocationPermissionFlags, MenuItemViewModel> _flagsMap;
 
         private readonly IReadOnlyDictionary<string, int> _menuOrderMap;
 
@@ -88,7 +88,7 @@ namespace DravoDor.PanelServiceChannels.ViewModels
 
             // There is one menu entry per permission flag. The same instances are reused on every
             // rebuild, so a Disabled value set on the Calibration entry stays on that instance.
-            _fmagsMap = new Dictionary<LocationPermissionFlags, MenuItemViewModel>
+            _flagsMap = new Dictionary<LocationPermissionFlags, MenuItemViewModel>
                         {
                             [LocationPermissionFlags.Settings] =
                                 new MenuItemViewModel(Guid.Empty, "ChannelSettings", OpenInfoCommand, Unit.Default, "SettingsI"),
@@ -147,9 +147,9 @@ namespace DravoDor.PanelServiceChannels.ViewModels
             else
                 res.Add(new MenuItemViewModel(Guid.Empty, "AddCameraToView", AddToViewCommand, Unit.Default, "ShowIcon"));
 
-            // Flags without an entry in _fmagsMap become null and are dropped. The rest are sorted
+            // Flags without an entry in _flagsMap become null and are dropped. The rest are sorted
             // by their rank in _menuOrderMap, and a name missing from that map ranks 0.
-            var temp = p.Select(i => _fmagsMap.Get(i, null),
+            var temp = p.Select(i => _flagsMap.Get(i, null),
                                 e => LoggerEx.Log(e))
                         .Where(i => i != null,
                                e => LoggerEx.Log(e))

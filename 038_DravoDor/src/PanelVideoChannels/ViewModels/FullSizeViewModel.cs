@@ -155,9 +155,9 @@ namespace DravoDor.PanelVideoChannels.ViewModels
 					});
 		}
 
-		private void SetChannelContext(IVideoChannel channel, VideoContextType cont, long handle, long ownner, MenuItemModel[] items)
+		private void SetChannelContext(IVideoChannel channel, VideoContextType cont, long handle, long owner, MenuItemModel[] items)
 		{
-			channel.SetVideoPipeContext(new VideoPipeContext(cont, handle, items, ownner));
+			channel.SetVideoPipeContext(new VideoPipeContext(cont, handle, items, owner));
 		}
 	}
 }

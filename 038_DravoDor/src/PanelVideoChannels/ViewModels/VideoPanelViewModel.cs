@@ -114,9 +114,9 @@ public class VideoPanelViewModel : DependencyObject
             e => Log(e));
     }
 
-    private void SetChannelContext(VideoContextType cont, long handle, long ownner, MenuItemModel[] items)
+    private void SetChannelContext(VideoContextType cont, long handle, long owner, MenuItemModel[] items)
     {
         LoggerEx.LogDebug1($"SetVideoPipeContext: {cont}  {handle}");
-        _videoChannel.SetVideoPipeContext(new VideoPipeContext(cont, handle, items, ownner));
+        _videoChannel.SetVideoPipeContext(new VideoPipeContext(cont, handle, items, owner));
     }
 }

@@ -185,7 +185,7 @@ namespace DravoDor.Windows.ViewModels
                  },
                     e => Log(e));
 
-            var newVersio = obsNewVersion
+            var newVersion = obsNewVersion
                 .DoSafe(upd =>
                     {
                         _lastUpdater = upd;
@@ -243,7 +243,7 @@ namespace DravoDor.Windows.ViewModels
 
             return Result.Merge(
                     isOnline.Select(_ => Result.SkipReturn()),
-                    newVersio.Select(_ => Result.SkipReturn()),
+                    newVersion.Select(_ => Result.SkipReturn()),
                     UpgradeCommand.Select(_ => Result.ReturnWithUpgrade(_lastUpdater)),
                     emailResult.Select(_ => Result.SkipReturn()),
                     ShowInfoCommand.Select(_ => Result.ReturnWithShowInfo(Unit.Default)),

@@ -47,8 +47,8 @@ namespace PanelNotify.ViewModels.Notifications
 
             // A missing OpenLocationsBaseUri resource falls back to empty, leaving only the query
             // part.
-            var baserUri = Application.Current.TryFindResource("OpenLocationsBaseUri")?.ToString() ?? "";
-            ActivateUri = $"{baserUri}?ch={model.ChannelId}_{model.UserId}";
+            var baseUri = Application.Current.TryFindResource("OpenLocationsBaseUri")?.ToString() ?? "";
+            ActivateUri = $"{baseUri}?ch={model.ChannelId}_{model.UserId}";
             UpdatePermissions(permissions);
         }
 
