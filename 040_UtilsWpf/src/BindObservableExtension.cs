@@ -298,8 +298,7 @@ namespace UtilsWpf
             if (methodInfo == null)
                 return null;
             var generic = methodInfo.MakeGenericMethod(to);
-            var res = generic.Invoke(null, new[] { obj });
-            return res;
+            return generic.Invoke(null, new[] { obj });
         }
         private object GetDefault(Type from)
         {
@@ -307,8 +306,7 @@ namespace UtilsWpf
             if (methodInfo == null)
                 return null;
             var generic = methodInfo.MakeGenericMethod(from);
-            var res = generic.Invoke(null, new object[0]);
-            return res;
+            return generic.Invoke(null, new object[0]);
         }
     }
 }

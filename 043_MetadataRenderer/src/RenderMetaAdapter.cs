@@ -49,8 +49,7 @@ namespace MetadataRenderer
         // TakeWhile stops at the first entry at or after ms, so this only finds the latest box if
         // the timeline is ordered by FromStart. When no entry starts before ms the result is null,
         // and the Where below drops it.
-        TimingRect timingRect = it.ObjectsTimeline != null ? it.ObjectsTimeline.TakeWhile(i => i.FromStart < ms).LastOrDefault() : null;
-        return timingRect;
+        return it.ObjectsTimeline != null ? it.ObjectsTimeline.TakeWhile(i => i.FromStart < ms).LastOrDefault() : null;
       }, e => Loggers.LoggerEx.Log(e)).Where(i => i != null)
       .SafeSelect(obj =>
       {
@@ -175,11 +174,10 @@ namespace MetadataRenderer
       else if (meta.RuleType == RuleTypesModels.Tripwire)
       {
         // With useCounter, the counter is appended to the name, for example "Gate (3)".
-        BaseModel[] baseModelArray1 = new RendererLineModel[1]
+        models = new RendererLineModel[1]
         {
           new RendererLineModel(meta.Name + (useCounter ? $" ({meta.Counter})" : ""), level, RenderTypes.RuleLine, new Position(meta.Points[0].X, meta.Points[0].Y), new Position(meta.Points[1].X, meta.Points[1].Y))
         };
-        models = baseModelArray1;
       }
       else if (meta.Points.Length > 2)
       {
@@ -188,11 +186,10 @@ namespace MetadataRenderer
         Position[] points = (meta.Points.SafeSelect(i => new Position(i.X, i.Y), e => Loggers.LoggerEx.Log(e))).ToArray();
         Position position = points.FirstOrDefault();
         Position[] rest = points.Skip(1).ToArray();
-        BaseModel[] baseModelArray1 = new RendererPathModel[1]
+        models = new RendererPathModel[1]
         {
           new RendererPathModel(meta.Name + (useCounter ? $" ({meta.Counter})" : ""), level, RenderTypes.RuleZone, position, rest, true)
         };
-        models = baseModelArray1;
       }
       return models ?? new BaseModel[0];
     }

@@ -238,8 +238,7 @@ namespace Ixnotro.StateInfo
             Ixnotro.Resources.ResourceManager.InitResource();
             DravoDor.ResourceManager.InitResource();
             Ixnotro.Common.Ui.ResourceManager.InitResource();
-            var model = ResourceLoader.LoadResources();
-            return model;
+            return ResourceLoader.LoadResources();
         }
 
         static void CurrentDomainUnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs e)

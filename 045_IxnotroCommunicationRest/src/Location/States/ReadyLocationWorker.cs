@@ -287,8 +287,7 @@ namespace Ixnotro.Communication.Rest.Location.States
                     if (resp?.Code == ResponseCodes.Ok)
                         _subjPing.OnNext(Unit.Default);
 
-                    var results = _serversRequests.ParseResponse(response);
-                    return results;
+                    return _serversRequests.ParseResponse(response);
                 }, e => LoggerEx.Log(e))
                 .SelectMany(i => i)
                 .Select(resp => resp.Match<LocationState?>(
