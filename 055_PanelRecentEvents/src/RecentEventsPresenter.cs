@@ -125,10 +125,10 @@ namespace PanelRecentEvents {
             var snap = new ReplaySubject<string>(1);
             snap.OnNext(snapPath);
 
-            var useImpUnits = _service.GetEngine().ObserveGlobalConfig.Select(i => i.UseMetricUnits, e => e.Log())
+            var useMetricUnits = _service.GetEngine().ObserveGlobalConfig.Select(i => i.UseMetricUnits, e => e.Log())
                 .ObserveOn(SynchronizationContext.Current).ReplayShare();
 
-            var views = viewModel.Start(snap, eventModels, useImpUnits, observAnalyt, _ctx)
+            var views = viewModel.Start(snap, eventModels, useMetricUnits, observAnalyt, _ctx)
                     .Select((Results.RecentEventsViewModel.Result it) =>
                         it.Match(_ => {
                             // The previous settings subscription is disposed before a new one is

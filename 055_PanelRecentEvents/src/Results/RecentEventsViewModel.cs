@@ -86,7 +86,7 @@ namespace PanelRecentEvents.ViewModels
 
         /////////////////////////////////////////
         // Имплементация MVI Model-Intent-Presenter
-        internal IObservable<Result> Start(IObservable<String> snapDir, IObservable<EventsModel> observeEvents, IObservable<Boolean> obsIsMertic, IObservable<IReadOnlyDictionary<Id<ICoreChannelConfigModel>, AnalyticsModel>> obsAnalytics, IScheduler ctx)
+        internal IObservable<Result> Start(IObservable<String> snapDir, IObservable<EventsModel> observeEvents, IObservable<Boolean> obsIsMetric, IObservable<IReadOnlyDictionary<Id<ICoreChannelConfigModel>, AnalyticsModel>> obsAnalytics, IScheduler ctx)
         {
             var f = observeEvents.Where(it => it.Events != null).CombineLatestRight(snapDir, (evModel, sDir) => new { evModel, sDir })
                 .CombineLatestRight(obsAnalytics,(a, am) => new{ a.evModel, a.sDir, aModels = am })
@@ -96,7 +96,7 @@ namespace PanelRecentEvents.ViewModels
                     // models are still built.
                     var amodel = it.aModels.Get(it.evModel.ChannelId, null);
                     var count = it.evModel.Count;
-                    var events = it.evModel.Events.Select(e => new EventViewModel(e, amodel, Path.Combine(it.sDir, it.evModel.ChannelId.Value), it.evModel.RecentSnapshotName, it.evModel.ChannelId, obsIsMertic, it.evModel.ObserveChannelName), e => Log(e)).ToArray();
+                    var events = it.evModel.Events.Select(e => new EventViewModel(e, amodel, Path.Combine(it.sDir, it.evModel.ChannelId.Value), it.evModel.RecentSnapshotName, it.evModel.ChannelId, obsIsMetric, it.evModel.ObserveChannelName), e => Log(e)).ToArray();
 
                     Events.AddCollection(events);
 
