@@ -11,7 +11,7 @@ namespace Ixnotro.Communication.Core.Messages
 
         void Add(Message msg);
 
-        void RemoveRange(int v, int dif);
+        void RemoveRange(int index, int count);
 
         bool Remove(Message msg);
 
