@@ -252,8 +252,7 @@ namespace UtilsIPC {
 
 			try {
 				using(var ms = new MemoryStream(data)) {
-					var val = (T)this._serializer.ReadObject(ms);
-					return val;
+					return (T)this._serializer.ReadObject(ms);
 				}
 			}
 			catch(Exception e) {

@@ -94,8 +94,7 @@ namespace Garlebex.NetworkUtilities
             // "user:@host".
             string escapedUserPass = index >= 0 ? escapedUser + ":" + escapedPassword : escapedUser;
 
-            string rebuiltUri = uri.Substring(0, serverClientSeparator + 3) + escapedUserPass + "@" + server + path;
-            return rebuiltUri;
+            return uri.Substring(0, serverClientSeparator + 3) + escapedUserPass + "@" + server + path;
         }
 
         /// <summary>
