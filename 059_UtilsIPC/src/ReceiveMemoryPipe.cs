@@ -51,7 +51,7 @@ namespace UtilsIPC {
 
 		public ReceiveMemoryPipe(string name, long buffer, bool open, bool reset = true) : base(name) {
 			var json = new DataContractJsonSerializerSettings {
-				DateTimeFormat = new DateTimeFormat("yyyy-MM-ddTHH:mm:ss.fffZ")
+				DateTimeFormat = new DateTimeFormat(MemoryPipeUtils.DateTimeFormat)
 			};
 			this._serializer = new DataContractJsonSerializer(typeof(T), json);
 

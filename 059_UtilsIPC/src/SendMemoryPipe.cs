@@ -28,7 +28,7 @@ namespace UtilsIPC
     private readonly string _mutexName;
     private readonly string _eventName;
     private IScheduler _ctx;
-    private readonly DataContractJsonSerializer _serializer = new DataContractJsonSerializer(typeof(T), new DataContractJsonSerializerSettings { DateTimeFormat = new DateTimeFormat("yyyy-MM-ddTHH:mm:ss.fffZ") });
+    private readonly DataContractJsonSerializer _serializer = new DataContractJsonSerializer(typeof(T), new DataContractJsonSerializerSettings { DateTimeFormat = new DateTimeFormat(MemoryPipeUtils.DateTimeFormat) });
     public IObservable<bool> ObserveReady => _subjReady;
     private readonly CompositeTrack _disposables = new();
     public SendMemoryPipe(string chanId, string pipe, long buffer, bool open) : this($"{chanId}_{pipe}", buffer, open) { }
