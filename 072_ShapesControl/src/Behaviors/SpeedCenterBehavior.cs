@@ -38,10 +38,6 @@ namespace ShapesControl.Behaviors
                   .CombineLatest(size, (p, _) => p)
                 .Subscribe(pts =>
                 {
-                    var c1 = AssociatedObject.ActualWidth / 2;
-                    var c2 = AssociatedObject.ActualHeight / 2;
-                    var c1c2p = pts.Count();
-                    Point averagePoint = new Point(pts.Aggregate(0.0, (a, p) => p.X + a) / c1c2p - c1, pts.Aggregate(0.0, (a, p) => p.Y + a) / c1c2p - c2);
                     // Mean X minus half the width centres the element on the points; points at X
                     // 100 and 200 with width 40 give a left of 130.
                     var averageX = pts.Aggregate(0.0, (a, p) => p.X + a) / pts.Count() - AssociatedObject.ActualWidth / 2;
@@ -49,7 +45,6 @@ namespace ShapesControl.Behaviors
                     // Mean Y of the two smallest Y values minus the full height puts the element's
                     // bottom edge at that level.
                     var averageY = o.Take(2).Aggregate(0.0, (a, p) => a + p.Y) / 2 - AssociatedObject.ActualHeight;
-                    var lastYPoint = o.LastOrDefault().Y;
                     Canvas.SetLeft(AssociatedObject, averageX);
                     Canvas.SetTop(AssociatedObject, averageY);
                 }, e => { }, c);
