@@ -35,7 +35,6 @@ namespace UtilsIPC
         {
             _ctx.Invoke(async () =>
             {
-                // ReSharper disable once FunctionNeverReturns
                 while (!_stopped)
                     try
                     {
