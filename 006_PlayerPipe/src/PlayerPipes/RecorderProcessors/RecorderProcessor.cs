@@ -1,244 +1,179 @@
+using System;
+using System.IO;
+using System.Diagnostics;
+using System.Reactive;
+using System.Reactive.Concurrency;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using Ixnotro.Core.Configs;
+using Ixnotro.Common;
 using Ixnotro.Common.Models;
 using Ixnotro.Common.Types;
 using Loggers;
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Reactive.Concurrency;
-using System.Reactive.Disposables;
-using static Ffmpeg.PlayflowDll;
-using static System.Runtime.InteropServices.Marshal;
-using System.Reactive.Linq;
-using System.IO;
-using Player.Interfaces;
+using Player.Pipe.PlayerPipes.AnalyticsProcessors;
 using Player.Playback;
-using System.Reactive.Subjects;
 using UtilsCommon;
 using UtilsDisposables;
+using VAnalytics.Types;
+using UtilsWpf;
+using Ixnotro.Storage.Configs;
+using BrandContract;
 
 namespace Player.Pipe.PlayerPipes.RecorderProcessors
 {
     /// <summary>
-    /// Decides which end event lets an event recording stop, based on the event that started it.
+    /// Per-channel recorder host: rebuilds the recording on any input change and forwards frames,
+    /// events, metadata and flush signals to whichever instance is current.
     /// </summary>
-    internal abstract class StopCriteria
+    internal class RecorderProcessor : IRecordingProcessor
     {
-        protected readonly EventTypeModels _eventType;
-        protected readonly Guid _ruleId = Guid.Empty;
+        private readonly Subject<Unit> _subjNewFrame = new Subject<Unit>();
 
-        public static StopCriteria CreateCriteria(EventModel[] ev)
-        {
-            // Types are ordered by their numeric enum value, so the lowest-valued type that has a
-            // criterion wins. Null or empty input, or no supported type, gives null.
-            return (ev ?? new EventModel[0])
-                .OrderBy(e => (int)e.EventType)
-                .Select(StopCriteria.Create)
-                .FirstOrDefault(it => it != null);
-        }
-
-        private static StopCriteria Create(EventModel model)
-        {
-            // A missing rule maps to Guid.Empty, and a missing object maps to -1. MeetConditions
-            // uses the same defaults, so events without a rule or object can still match each
-            // other.
-            if (model.EventType == EventTypeModels.MotionInRegion)
-                return new MotionInRegionCriteria((model.Rule?.Id).GetValueOrDefault(Guid.Empty));
-
-            if (model.EventType == EventTypeModels.CrowdingInRegion)
-                return new CrowdCriteria((model.Rule?.Id).GetValueOrDefault(Guid.Empty));
-
-            if (model.EventType == EventTypeModels.TotalBorderedByre)
-                return new ObjectCriteria((model.Rule?.Id).GetValueOrDefault(Guid.Empty), (model.Object?.Num).GetValueOrDefault(-1));
-
-            if (model.EventType == EventTypeModels.InterectionWithBorder)
-                return new LoiteringCriteria((model.Rule?.Id).GetValueOrDefault(Guid.Empty), (model.Object?.Num).GetValueOrDefault(-1));
-
-            return null;
-        }
-
-        protected StopCriteria(EventTypeModels eventType, Guid ruleId)
-        {
-            _eventType = eventType;
-            _ruleId = ruleId;
-        }
-
-        /// <summary>
-        /// Matches when any event has the end type and the same rule id. Null input never matches.
-        /// </summary>
-        public virtual bool MeetConditions(EventModel[] ev)
-        {
-            return (ev ?? new EventModel[0])
-                .Any(it => it.EventType == _eventType &&
-                           (it.Rule?.Id).GetValueOrDefault(Guid.Empty) == _ruleId);
-        }
-    }
-
-    internal class MotionInRegionCriteria : StopCriteria
-    {
-        public MotionInRegionCriteria(Guid ruleId)
-            : base(EventTypeModels.MotionInRegionEventEnd, ruleId)
-        {
-        }
-    }
-
-    internal class CrowdCriteria : StopCriteria
-    {
-        public CrowdCriteria(Guid ruleId)
-            : base(EventTypeModels.CrowdingInRegionEventEnd, ruleId)
-        {
-        }
-    }
-
-    internal class ObjectCriteria : StopCriteria
-    {
-        private readonly int _objectId;
-
-        public ObjectCriteria(Guid ruleId, int objectId)
-            : base(EventTypeModels.TotalBorderedByreEnd, ruleId)
-        {
-            _objectId = objectId;
-        }
-
-        /// <summary>
-        /// Matches on end type and object number only. The rule id is not compared, so an end event
-        /// for the same object under a different rule also stops the recording.
-        /// </summary>
-        public override bool MeetConditions(EventModel[] ev)
-        {
-            return (ev ?? new EventModel[0])
-                .Any(it => it.EventType == _eventType &&
-                           (it.Object?.Num).GetValueOrDefault(-1) == _objectId);
-
-        }
-    }
-
-    internal class LoiteringCriteria : StopCriteria
-    {
-        private readonly int _objectId;
-
-        /// <summary>
-        /// This criterion waits for TotalBorderedByreEnd, not an end type tied to
-        /// InterectionWithBorder, and matches by object number like ObjectCriteria.
-        /// </summary>
-        public LoiteringCriteria(Guid ruleId, int objectId)
-            : base(EventTypeModels.TotalBorderedByreEnd, ruleId)
-        {
-            _objectId = objectId;
-        }
-
-        public override bool MeetConditions(EventModel[] ev)
-        {
-            return (ev ?? new EventModel[0])
-                .Any(it => it.EventType == _eventType &&
-                           (it.Object?.Num).GetValueOrDefault(-1) == _objectId);
-        }
-    }
-
-    public class RecordingHost : IRecordingHost
-    {
-        /// <summary>
-        /// ReplaySubject(1) keeps only the latest state source, and Switch drops the previous
-        /// source when a new one is added. Late subscribers get the current source at once.
-        /// </summary>
-        private readonly ISubject<IObservable<RecordingStatusModel>>
-                        _subjRecordingState = new ReplaySubject<IObservable<RecordingStatusModel>>(1);
-
-        public IObservable<RecordingStatusModel> ObserveRecordingState =>
-            _subjRecordingState.Switch();
-
-        internal void AddStateSource(IObservable<RecordingStatusModel> observeRecordingState)
-        {
-            _subjRecordingState.OnNext(observeRecordingState);
-        }
-    }
-
-    /// <summary>
-    /// Used when recording is off: it forwards every event array unchanged as a collection and
-    /// never reports a recording state, a new recording or a finished recording.
-    /// </summary>
-    internal class NoRecordingProcessor : IRecordingProcessor
-    {
+        private readonly Subject<EventModelsCollection> _subjRecordedEvents = new Subject<EventModelsCollection>();
         public IObservable<EventModelsCollection> ObserveRecordedEvents => _subjRecordedEvents;
 
-        readonly Subject<EventModelsCollection> _subjRecordedEvents = new Subject<EventModelsCollection>();
+        private readonly IScheduler _syncCtx;
+        private readonly CompositeTrack _disposables = new CompositeTrack();
+        private readonly CompositeTrack _syncDisp = new CompositeTrack();
+        private BaseRecording _recording;
+        private readonly string _channelId;
+        private readonly IObservable<int> _observePermissions;
+        /// <summary>
+        /// Replay of one keeps the latest recording's state stream available to subscribers that
+        /// attach after the recording was created.
+        /// </summary>
+        private readonly ISubject<IObservable<RecordingStatusModel>> _subjRecordingState = new ReplaySubject<IObservable<RecordingStatusModel>>(1);
+        /// <summary>
+        /// Switch drops the previous recording's state stream as soon as a new recording is
+        /// published.
+        /// </summary>
+        public IObservable<RecordingStatusModel> ObserveRecordingState => _subjRecordingState.Switch();
 
-        public IObservable<RecordingStatusModel> ObserveRecordingState => Observable.Empty<RecordingStatusModel>();
+        private readonly ISubject<IObservable<string>> _subjNewRecord = new Subject<IObservable<string>>();
+        /// <summary>
+        /// Subscribers only see recordings started after they subscribe, since this subject does
+        /// not replay.
+        /// </summary>
+        public IObservable<string> ObserveNewRecording => _subjNewRecord.Switch();
 
-        public IObservable<String> ObserveNewRecording => Observable.Empty<string>();
+        private readonly ISubject<IObservable<string>> _subjRecordingDone = new Subject<IObservable<string>>();
+        public IObservable<string> ObserveRecordingDone => _subjRecordingDone.Switch();
 
-        public IObservable<String> ObserveRecordingDone => Observable.Empty<string>();
-
-        readonly CompositeTrack _disposables = new CompositeTrack();
-
-        private string id;
-        private IScheduler _playbackCtx;
-        private IObservable<PlayFlowData> _playFlowDll;
-
-        public NoRecordingProcessor(string id, IScheduler playbackCtx, IObservable<EventModel[]> obsEventsCollection, IObservable<PlayFlowData> playFlowDll)
+        public RecorderProcessor(
+            IScheduler ctx, 
+            string channelId,
+            IObservable<StorageConfigModel> observeStorageConfig,
+            IObservable<ChannelStorageConfigModel> observeChannelStorageConfig,
+            IObservable<CoreRecordingConfigModel> observeRecordingConfig, 
+            IObservable<EventModelsCollection> observeEvents, 
+            IAnalyticsHost analyticsHost,
+            IServiceResources resources,
+            IObservable<PlayFlowData> observePlayFlow,
+            IObservable<int> observePermissions,
+            IObservable<double> observeVideoFps
+            )
         {
-            this.id = id;
-            this._playbackCtx = playbackCtx;
-            this._playFlowDll = playFlowDll;
-
-            obsEventsCollection
-                .Subscribe(it =>
-                    {
-                        // EventModelsCollection.Default is the base for each message, with only
-                        // Events replaced.
-                        var msg = EventModelsCollection.Default;
-                        msg.Events = it;
-                        _subjRecordedEvents.OnNext(msg);
-                    }
-                    ,
-                    e => LoggerEx.Log(e),
-                    _disposables);
-
-
+            _channelId = channelId;
+            _observePermissions = observePermissions;
+            _syncCtx = ctx;
+            var obsConfigured = analyticsHost.ObserveAnalyticsConfigured.ObserveOnSafe(_syncCtx);
+            ProcessRecording(observeRecordingConfig, observeStorageConfig, observeChannelStorageConfig, analyticsHost.ObserveMetadata, observeEvents, observePlayFlow, obsConfigured, analyticsHost.ObserveAnalyticsModel, observeVideoFps);
         }
 
+        private void ProcessRecording(IObservable<CoreRecordingConfigModel> observeConfigs, IObservable<StorageConfigModel> observeStorageConfigs,
+            IObservable<ChannelStorageConfigModel> observeChannelStorageConfig,
+            IObservable<VAMetadata> observeMetadata, IObservable<EventModelsCollection> obsEventsCollection, IObservable<PlayFlowData> observeDll,
+            IObservable<Unit> observeFlash, IObservable<AnalyticsModel> observeAnalyticsModel, IObservable<double> observeVideoFps)
+        {
+            // Nothing is created until config, play flow, permissions, analytics model and fps
+            // have each emitted at least once; after that any change rebuilds the recording.
+            observeConfigs.CombineLatest(observeDll, (c, d) => new {conf = c, dll = d})
+                .CombineLatest(_observePermissions, observeAnalyticsModel, observeVideoFps, (c, p, m, f) => new { c.conf, c.dll, perm = p, model = m, vidFps = f})
+                .ObserveOnSafe(_syncCtx)
+                .Subscribe(it => 
+                {
+                    (Environment.NewLine + ">>>>>>> CREATE RECORDING").LogDebug1();
+                    // Не разбираемся в существующих Environment, просто создаем и инициализируем новый. Сборщик мусора почистит
+                    _recording = BaseRecording.Create(_syncCtx, it.model, it.conf, it.dll, _recording, it.perm, it.vidFps);
+
+                    // Create may return null; the previous streams then stay switched in, and
+                    // frames and events are dropped until a later rebuild succeeds.
+                    if (_recording != null)
+                    {
+                        _subjNewRecord.OnNext(_recording.ObserveNewRecording);
+                        _subjRecordingDone.OnNext(_recording.ObserveRecordingDone);
+                        _subjRecordingState.OnNext(_recording.RecordingState);
+                    }
+                }, e => e.Log(), _disposables);
+
+            // Passing through to desired temporoary events source -- preferable, generator producing events
+            obsEventsCollection?
+                .ObserveOnSafe(_syncCtx)
+                .Where(_ => _recording != null)
+                .Subscribe(ev =>
+                {
+                    // Events are only forwarded after a recording exists; the collection it
+                    // returns is what subscribers receive, not the raw input.
+                    var collection = _recording.SetEvent(ev);
+                    _subjRecordedEvents.OnNext(collection);
+                }, e => e.Log(), _disposables);
+
+            // Store into recording, where metainformation is separate from temporary and original events
+            observeMetadata?
+                .ObserveOnSafe(_syncCtx)
+                .Where(_ => _recording != null)
+                .Subscribe(i => _recording?.CollectMetadata(i),
+                e => e.Log(), _disposables);
+
+            // Since max chunk size supposed to be changed we store it in recording
+            var obsStorage = observeStorageConfigs
+                .Where(i => !string.IsNullOrWhiteSpace(i?.RecordingPath), e => e.Log())
+                .CombineLatest(observeChannelStorageConfig, observeConfigs, (s, chs, rec) =>
+                {
+                    // A per-channel archive path overrides the path derived from the global
+                    // storage config.
+                    var storagePath = chs.VideoArchivePath ?? StorageConfigManager.GetRecordingsPath(s, _channelId); ;
+                    // A failed directory creation is only logged; the path is still passed on, so
+                    // writing fails later instead of here.
+                    try
+                    {
+                        // path for video recording
+                        Directory.CreateDirectory(storagePath);
+                    }
+                    catch (Exception e)
+                    {
+                        e.Log();
+                    }
+                    return new {recSize = rec.ChunkSize, path = storagePath};
+                })
+                .Where(i => !string.IsNullOrWhiteSpace(i.path), e => e.Log());
+
+            observeFlash
+                .ObserveOnSafe(_syncCtx)
+                .Subscribe(_ => _recording?.Flash(), e => e.Log(), _disposables);
+
+            // Frames are ignored until the storage path and chunk size are known, because
+            // CombineLatest waits for both sides.
+            _subjNewFrame
+                .CombineLatest(obsStorage, (_, c) => c)
+                .ObserveOnSafe(_syncCtx)
+                .Subscribe(r => _recording?.NewFrame(r.recSize,  r.path), e => e.Log(), _disposables);
+        }
+
+        // Метод для получения нового кадра
         public bool NewFrame(IntPtr frame, Action<Exception> onErr)
         {
-            // Always returns true so the frame pipeline carries on without recording.
+            // The frame pointer is not used; each call only signals that a frame arrived.
+            _subjNewFrame.OnNext(Unit.Default);
+            // Always reports success; failures are logged on the scheduler, and onErr is never
+            // called.
             return true;
-        }
-
-        /// <summary>
-        /// Drops TotalBorderedByre events and their end events, and maps DateTime.MinValue times to
-        /// CDateTime.DateTime.Min. Counters and names are copied across unchanged.
-        /// </summary>
-        EventModelsCollection CorrectEvents(EventModelsCollection model)
-        {
-            var counters = model.Counters.ToArray();
-            var typedCounters = model.TypedCounters.ToArray();
-            var snapshotName = model.RecentSnapshotName;
-            var storageSnapshotName = model.StorageSnapshotName;
-            var recordingName = model.RecordingName;
-            var recordingPath = model.RecordingPath;
-            var recordingStart = model.RecordingStart == DateTime.MinValue ? CDateTime.DateTime.Min : model.RecordingStart;
-
-            var events = model.Events
-                .Where(i => !(i.EventType == EventTypeModels.TotalBorderedByre || i.EventType == EventTypeModels.TotalBorderedByreEnd))
-                .Select(e => new EventModel(e.EventName,
-                    e.EventFrameId, e.EventType, 
-                    e.Origin, e.SubOrigin, 
-                    e.Gender, e.Speed, e.Age, 
-                    e.Rule, e.Object, 
-                    e.Number.GetValueOrDefault(-1), //because in common Event.cs is nullable
-                    e.Description,
-                    e.EventTime == DateTime.MinValue ? CDateTime.DateTime.Min : e.EventTime, e.EventTimestamp))
-                .ToArray();
-
-            return new EventModelsCollection(events, counters, typedCounters, recordingStart,
-                                                storageSnapshotName, snapshotName, recordingName, recordingPath);
-        }
-
-        public void NewFrame(IntPtr frame)
-        {
         }
 
         public void Dispose()
         {
-            _disposables.Dispose(e => LoggerEx.Log(e));
+            _disposables.Dispose(e => e.Log());
+            _syncDisp.Dispose(e => e.Log());
         }
     }
 }
