@@ -13,20 +13,30 @@ namespace Ixnotro.Tests.Player
 {
     public class PlayerIpcTests
     {
-        [Fact]
-        public void RecordingSettingsChosenInThePlayerReachTheService()
+        /// <summary>
+        /// Joins a player's ServiceHost to the service's channel server over the pipes, sends with the host and
+        /// returns what the server receives.
+        /// </summary>
+        static T SentToService<T>(Func<ChannelServiceIPCServer, IObservable<T>> observe, Action<ServiceHost> send) where T : class
         {
             var channel = "ch" + Guid.NewGuid().ToString("N");
             using var server = new ChannelServiceIPCServer(new EventLoopScheduler(), channel);
             using var host = new ServiceHost(new EventLoopScheduler(), channel);
-            ChannelRecordingModel got = null;
+            T got = null;
             var arrived = new ManualResetEventSlim();
-            using var sub = server.ObservePPRecordModel.Select(w => w.Value1).Subscribe(m => { got = m; arrived.Set(); });
+            using var sub = observe(server).Subscribe(m => { got = m; arrived.Set(); });
             server.ObserveReady.Where(r => r).Timeout(TimeSpan.FromSeconds(10)).FirstAsync().Wait();
             host.ObserveReady.Where(r => r).Timeout(TimeSpan.FromSeconds(10)).FirstAsync().Wait();
+            send(host);
+            Assert.True(arrived.Wait(TimeSpan.FromSeconds(10)));
+            return got;
+        }
 
+        [Fact]
+        public void RecordingSettingsChosenInThePlayerReachTheService()
+        {
             // What RecordingSettingsPresenter sends when the dialog is confirmed.
-            host.SendRecordModel(new ChannelRecordingModel
+            var got = SentToService(server => server.ObservePPRecordModel.Select(w => w.Value1), host => host.SendRecordModel(new ChannelRecordingModel
             {
                 Status = ERecordingStatuses.OnSchedule,
                 FileFormat = ERecFileFormats.mp4,
@@ -37,9 +47,8 @@ namespace Ixnotro.Tests.Player
                 Bitrate = 2000,
                 Fps = 15,
                 ChunkSize = 200
-            });
+            }));
 
-            Assert.True(arrived.Wait(TimeSpan.FromSeconds(10)));
             Assert.Equal(ERecordingStatuses.OnSchedule, got.Status);
             Assert.Equal(ERecFileFormats.mp4, got.FileFormat);
             Assert.Equal(WeekDays.Monday, got.TimeIntervals[0].Day);
@@ -52,25 +61,15 @@ namespace Ixnotro.Tests.Player
         [Fact]
         public void ZoneRulesSetInThePlayerReachTheService()
         {
-            var channel = "ch" + Guid.NewGuid().ToString("N");
-            using var server = new ChannelServiceIPCServer(new EventLoopScheduler(), channel);
-            using var host = new ServiceHost(new EventLoopScheduler(), channel);
-            AnalyticsModel got = null;
-            var arrived = new ManualResetEventSlim();
-            using var sub = server.ObservePPSetAnalyticsModel.Select(w => w.Value1).Subscribe(m => { got = m; arrived.Set(); });
-            server.ObserveReady.Where(r => r).Timeout(TimeSpan.FromSeconds(10)).FirstAsync().Wait();
-            host.ObserveReady.Where(r => r).Timeout(TimeSpan.FromSeconds(10)).FirstAsync().Wait();
-
             var rules = RulesModel.GetDefault();
             rules.LoiteringRule.Radius = 3;
-            host.SendSetAnalyticsModel(new AnalyticsModel
+            var got = SentToService(server => server.ObservePPSetAnalyticsModel.Select(w => w.Value1), host => host.SendSetAnalyticsModel(new AnalyticsModel
             {
                 TripWires = new TripWireModel[0],
                 SpeedWires = new SpeedWireModel[0],
                 RuleRegions = new[] { new RegionModel(1, Guid.NewGuid(), "zone 1", new PointModel[0], rules) }
-            });
+            }));
 
-            Assert.True(arrived.Wait(TimeSpan.FromSeconds(10)));
             var r = got.RuleRegions[0].Rules;
             Assert.Equal(10, r.LoiteringRule.Time);
             Assert.Equal(3, r.LoiteringRule.Radius);
