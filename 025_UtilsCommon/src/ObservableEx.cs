@@ -260,22 +260,26 @@ namespace UtilsCommon
         /// </summary>
         public static IObservable<T> Changed<T>(this IObservable<T> source, Func<T, T, bool> comparer)
         {
-            T prev = default(T);
-            bool inited = false;
-            return source
-                .Where(i =>
-                {
-                    bool pass = true;
-                    if (inited)
+            // Each subscription gets its own previous value.
+            return Observable.Defer(() =>
+            {
+                T prev = default(T);
+                bool inited = false;
+                return source
+                    .Where(i =>
                     {
-                        pass = !comparer(prev, i);
-                    }
-                    prev = i;
-                    inited = true;
-                    return pass;
+                        bool pass = true;
+                        if (inited)
+                        {
+                            pass = !comparer(prev, i);
+                        }
+                        prev = i;
+                        inited = true;
+                        return pass;
 
-                })
-                .Do(i => { Console.WriteLine($"has pass criteria.  {i}"); });
+                    })
+                    .Do(i => { Console.WriteLine($"has pass criteria.  {i}"); });
+            });
         }
 
         public static IObservable<Unit> ObserveExit(this Process proc)

@@ -122,15 +122,14 @@ namespace Ixnotro.Storage.Configs
                                 ChannelStorageConfigModel confModel = null;
                                 if (conf == null)
                                 {
-                                    DefaultConfig();
+                                    conf = DefaultConfig().Convert();
                                 }
-                                else
-                                    confModel = new ChannelStorageConfigModel(conf.VideoArchiveSize,
-                                                                              conf.SnapshotArchiveSize,
-                                                                              conf.EventsTypesToStore,
-                                                                              conf.VideoArchivePath,
-                                                                              conf.SnapshotsArchivePath,
-                                                                              remove);
+                                confModel = new ChannelStorageConfigModel(conf.VideoArchiveSize,
+                                                                          conf.SnapshotArchiveSize,
+                                                                          conf.EventsTypesToStore,
+                                                                          conf.VideoArchivePath,
+                                                                          conf.SnapshotsArchivePath,
+                                                                          remove);
                                 _confManager.Save(confModel.Convert());
                             }
                             catch (Exception e)

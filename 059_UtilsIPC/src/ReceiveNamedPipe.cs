@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Principal;
 using System.Security.AccessControl;
@@ -215,7 +218,9 @@ public class ReceiveNamedPipe<T> : DisposableBase, IPipe
 
     private void ReadLoop(Stream stream, CancellationToken tok)
     {
-        BinaryFormatter formatter = new BinaryFormatter();
+        // Only the types a T value is made of are built, so a frame naming any other type is
+        // refused.
+        BinaryFormatter formatter = new BinaryFormatter { Binder = new ExpectedTypesBinder() };
 
         while (!tok.IsCancellationRequested && stream.CanRead)
         {
@@ -229,6 +234,9 @@ public class ReceiveNamedPipe<T> : DisposableBase, IPipe
                 var len = BitConverter.ToInt32(lenBuf, 0);
                 if (len <= 0)
                     continue;
+                // A frame longer than the buffer is not read; the connection is dropped instead.
+                if (len > _bufferBytes)
+                    break;
 
                 // читаем полное тело
                 var data = ReadExact(stream, len, tok);
@@ -279,6 +287,41 @@ public class ReceiveNamedPipe<T> : DisposableBase, IPipe
             return null;
 
         return buf;
+    }
+
+    /// <summary>
+    /// Binds T and the types its serialized fields declare, element and generic argument types
+    /// included; any other type throws.
+    /// </summary>
+    private sealed class ExpectedTypesBinder : SerializationBinder
+    {
+        private readonly HashSet<Type> _expected = new();
+
+        public ExpectedTypesBinder()
+        {
+            Add(typeof(T));
+        }
+
+        private void Add(Type type)
+        {
+            if (type == null || !_expected.Add(type))
+                return;
+            Add(type.GetElementType());
+            foreach (var arg in type.IsGenericType ? type.GetGenericArguments() : Type.EmptyTypes)
+                Add(arg);
+            for (var t = type; t != null; t = t.BaseType)
+                foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!field.IsNotSerialized)
+                        Add(field.FieldType);
+        }
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            var type = Type.GetType($"{typeName}, {assemblyName}");
+            if (type == null || !_expected.Contains(type))
+                throw new SerializationException($"Unexpected type {typeName} on the pipe");
+            return type;
+        }
     }
 
     #endregion

@@ -57,7 +57,11 @@ namespace Ixnotro.Communication.Messages
                 _queue = new CommonQueue();
         }
 
-        private void ReSend(Message msg) =>  SendMessage(msg);
+        private void ReSend(Message msg)
+        {
+            ResetCache(msg.UniqueGroupId);
+            SendMessage(msg);
+        }
         
         /// <summary>
         /// Clears the dedup entry so the next message of this group is queued even with unchanged
@@ -151,8 +155,8 @@ namespace Ixnotro.Communication.Messages
 
                                 Remove(msg);
 
-                                // Resend rebuilds through SendMessage, so dedup applies: identical
-                                // content in the same group is not queued again.
+                                // Resend clears the group's dedup entry first, so the same content
+                                // is queued again.
                                 if (_resendOn.Any((i) =>
                                 {
                                     return i == responseModel.Response.Code;

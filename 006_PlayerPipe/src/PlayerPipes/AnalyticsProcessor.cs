@@ -700,21 +700,21 @@ namespace Player.Pipe.PlayerPipes
                 }
 
                 // Joins each event with its object and rule by id. Events whose id has no match
-                // are left out of the map and get a null Object or Rule. A repeated id would make
-                // ToDictionary throw.
+                // are left out of the map and get a null Object or Rule. A repeated id keeps the
+                // first match.
                 var objectsMap = (meta.VaEvents == null) ?
                     null :
                     (from e in meta.VaEvents
                      join o in meta.VaObjects ?? new VAObject[0] on e.ObjectId equals o.Id
                      select new { ev = e, obj = GetObject(o) })
-                     .ToDictionary(i => i.ev, i => i.obj);
+                     .DistinctBy(i => i.ev).ToDictionary(i => i.ev, i => i.obj);
 
                 var rulesMap = (meta.VaEvents == null) ?
                     null :
                     (from e in meta.VaEvents
                      join o in meta.VaRules ?? new VARule[0] on e.RuleId equals o.Id
                      select new { ev = e, rule = GetRule(o) })
-                     .ToDictionary(i => i.ev, i => i.rule);
+                     .DistinctBy(i => i.ev).ToDictionary(i => i.ev, i => i.rule);
 
                 OriginsModels getOrigin(VAMetadata m, Guid? id)
                 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reactive;
 using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Threading;
 using Ixnotro.Common.Models;
 using Ixnotro.Common.Types;
@@ -14,7 +15,7 @@ namespace Ixnotro.Tests.ClientUi
 {
     /// <summary>
     /// The client engine with a single channel (itself): GetVideoChannel records the id asked for,
-    /// RequestChannelSettings records the settings page asked for.
+    /// RequestChannelSettings records the settings page asked for, Name is the channel's name.
     /// </summary>
     public sealed class FakeClientEngine : ILorvetiaEngine, IVideoChannel
     {
@@ -53,7 +54,8 @@ namespace Ixnotro.Tests.ClientUi
         public int ChannelsCount => 1;
         public Id<ICoreChannelConfigModel> Id { get; } = Id<ICoreChannelConfigModel>.NewId("c1");
         public DateTime CreationTime { get; } = DateTime.UtcNow;
-        public IObservable<string> ObserveName => Observable.Return("Cam 1");
+        public readonly BehaviorSubject<string> Name = new BehaviorSubject<string>("Cam 1");
+        public IObservable<string> ObserveName => Name;
         public IObservable<EventModelsCollection> ObserveEvents => Observable.Never<EventModelsCollection>();
         public IObservable<SnapshotModel> ObserveSnapshot => Observable.Never<SnapshotModel>();
         public IObservable<SnapshotModel> ObserveTrackMap => Observable.Never<SnapshotModel>();

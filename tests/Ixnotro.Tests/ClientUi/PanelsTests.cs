@@ -141,7 +141,7 @@ namespace Ixnotro.Tests.ClientUi
         }
 
         [Fact]
-        public void WrongAiOverheadPresetGetsItsRowWhichOpensTheChannelsAnalyticsSettings()
+        public void WrongAiOverheadPresetGetsItsRowWhichOpensTheChannelsAnalyticsSettingsAndLetsGoOfTheChannelOnClose()
         {
             // The panel's view model as PanelNotifyPresenter starts it; the presenter builds a WPF control, and a
             // report link reads the WPF Application, so no report is listed: Mono lacks WPF.
@@ -157,6 +157,8 @@ namespace Ixnotro.Tests.ClientUi
                     row.ChangeSettingsCommand.Execute(null);
                     Assert.Equal((0L, SettingsType.AnalyticsProfiles), engine.SettingsRequested.Single());
                 }
+                // Closing the panel disposes its rows, and the row stops following the channel's name.
+                Assert.False(engine.Name.HasObservers);
             });
         }
 

@@ -167,6 +167,16 @@ namespace Ixnotro.Tests.Player
             Assert.NotNull(events.Events);
             Assert.Empty(events.Events);
         }
+
+        [Fact]
+        public void AnEventIsKeptWhenTwoRulesShareItsRuleId()
+        {
+            var ruleId = Guid.NewGuid();
+            var rule = new VARule(ruleId, "door", VARule.RuleTypes.Tripwire, 1, 0, new double[0], 1, new VAPoint[0], new int[0]);
+            var evnt = new VAEvent(VAEventTypes.TripwireCrossed, 1, Guid.NewGuid(), ruleId, "", 0, 0, 0, DateTime.UtcNow, DateTime.UtcNow);
+            var events = new MetadataEventConverter().Convert(new VAMetadata(new VAObject[0], new[] { rule, rule }, new[] { evnt })).Events;
+            Assert.Equal("door", Assert.Single(events).Rule.Name);
+        }
     }
 
     internal static class TaskTimeout

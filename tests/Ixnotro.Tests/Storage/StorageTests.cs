@@ -209,6 +209,18 @@ namespace Ixnotro.Tests.Storage
         }
 
         [Fact]
+        public void MediaRemovalIsStoredOverAStorageConfigWithBothSlotsEmpty()
+        {
+            EnvironmentConfig.InitConfig(TestDirs.New());
+            var id = Guid.NewGuid().ToString();
+            Directory.CreateDirectory(ChannelStorageConfigManager.Directory(id));
+            File.WriteAllText(Path.Combine(ChannelStorageConfigManager.Directory(id), "StorageConfig.xml"), "<ChannelStorageConfig />");
+            using (var chanConf = ChannelStorageConfigManager.Get(id, new ServiceResources.ServiceResources()))
+                Assert.True(Next(chanConf.SetMediaRemoval(true), "media removal"));
+            Assert.True(ChannelStorageConfigManager.RemovesMediaOnDelete(id));
+        }
+
+        [Fact]
         public void ARecentRecordingLeavesOlderEventsWhoseSnapshotsRemain()
         {
             EnvironmentConfig.InitConfig(TestDirs.New());

@@ -27,14 +27,13 @@ namespace Player.Pipe.PlayerPipes.AnalyticsProcessors
             var counters = new CommonCounter[] { };
             try
             {
-                // ToDictionary throws if two joined objects or rules match one event, which sends
-                // the whole frame to the catch and returns empty results.
+                // An event that two objects or rules match (a repeated id) keeps the first of each.
                 Dictionary<VAEvent, ObjectModel> objectsMap = meta.VaEvents?.Join(meta.VaObjects ?? new VAObject[] { }, e => e.ObjectId, o => o.Id,
                         (e, o) => new { ev = e, obj = VAProcessor.GetObject(o) })
-                    .ToDictionary(i => i.ev, i => i.obj);
+                    .DistinctBy(i => i.ev).ToDictionary(i => i.ev, i => i.obj);
                 Dictionary<VAEvent, RuleModel> rulesMap = meta.VaEvents?.Join(meta.VaRules ?? new VARule[] { }, e => e.RuleId, o => o.Id,
                         (e, o) => new { ev = e, rule = VAProcessor.GetRule(o) })
-                    .ToDictionary(i => i.ev, i => i.rule);
+                    .DistinctBy(i => i.ev).ToDictionary(i => i.ev, i => i.rule);
                 events = meta.VaEvents?.Select(evnt =>
                     {
                         // Events without a matching object or rule get null for obj or rule.

@@ -15,8 +15,9 @@ using UtilsDisposables;
 namespace Player.Pipe.PlayerPipes.SnapshotProcessors
 {
     /// <summary>
-    /// Queues event collections that match the recent-events criteria and writes one JPEG per
-    /// queued collection into a per-channel folder under the recent-events snapshots directory.
+    /// Queues event collections that match the recent-events criteria and writes one JPEG, with a
+    /// meta file per event, for each queued collection into a per-channel folder under the
+    /// recent-events snapshots directory.
     /// </summary>
     internal class RecentSnapshotsManager : SaveSnapshotManager, IDisposable
     {
@@ -79,7 +80,7 @@ namespace Player.Pipe.PlayerPipes.SnapshotProcessors
                         Directory.CreateDirectory(path);
                         // Images are named by RecentSnapshotName, so collections sharing a first
                         // event name overwrite each other's file.
-                        ImageUtil.SaveImage(path, $"{i.RecentSnapshotName}.{SnapshotExtension}", frameInfo.Bytes);
+                        SaveSnapshot(i.Events, frameInfo.Bytes, i.RecentSnapshotName, path);
                     }
                     catch (Exception ex)
                     {

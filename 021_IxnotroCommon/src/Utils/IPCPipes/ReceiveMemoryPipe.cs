@@ -48,7 +48,8 @@ namespace Ixnotro.Common.Utils.IPCPipes
             var mutexName = MemoryPipeUtils.GetMutexName(chanId, pipe);
             var eventName = MemoryPipeUtils.GetEventName(chanId, pipe);
             _pipeName = pipeName;
-            _bufferBytes = buffer;
+            // The buffer counts chars, as the sender's does.
+            _bufferBytes = buffer * sizeof(char);
             _open = open;
             // The mapping is created or opened whatever open says; only the mutex and event need
             // an existing counterpart.

@@ -64,7 +64,8 @@ namespace Ixnotro.Common.Utils.IPCPipes
             _pipeName = MemoryPipeUtils.GetPipeName(chanId, pipe);
             var mutexName = MemoryPipeUtils.GetMutexName(chanId, pipe);
             var eventName = MemoryPipeUtils.GetEventName(chanId, pipe);
-            _bufferBytes = buffer;
+            // The buffer counts the chars of a message; each takes two bytes in the mapping.
+            _bufferBytes = buffer * sizeof(char);
             _open = open;
             // Both processes must pass the same buffer size, since the receiver reads exactly that
             // much.

@@ -58,7 +58,7 @@ namespace PanelNotify.ViewModels.Notifications
             _subjModels.OnNext(model as DuplicateNotifyModel);
         }
 
-        public new void Dispose()
+        public override void Dispose()
         {
             // Ends the name subscriptions before the base cleanup.
             _disposables.Dispose();

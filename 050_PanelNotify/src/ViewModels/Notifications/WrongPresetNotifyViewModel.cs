@@ -70,10 +70,10 @@ namespace PanelNotify.ViewModels.Notifications
             var model = m as WrongPresetNotifyModel;
             // Update replaces all links.
             this.Links.Clear();
-            this.Links.AddCollection(model.Reports.Select(it => new LinkModel(it.ToString())).ToArray());
+            this.Links.AddCollection(model?.Reports?.Select(it => new LinkModel(it.ToString())).ToArray() ?? new LinkModel[0]);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             base.Dispose();
             _disposables.Dispose();

@@ -143,11 +143,10 @@ namespace PanelNotify.ViewModels.Notifications
     #region IDisposable
 
     /// <summary>
-    /// This does nothing. The subclasses declare their own Dispose with "new", so a call through
-    /// this base type or through IDisposable runs only this empty method and never the subclass
-    /// cleanup.
+    /// This does nothing; the subclasses override it with their own cleanup, which a call through
+    /// this base type or through IDisposable reaches.
     /// </summary>
-    public void Dispose() { }
+    public virtual void Dispose() { }
 
     #endregion
   }
@@ -325,7 +324,7 @@ namespace PanelNotify.ViewModels.Notifications
           .Subscribe(it => ChannelName = it, e => LoggerEx.Log(e), _disposables);
       }
 
-      // A null Reports list gives an empty Links collection here, but Update has no such guard.
+      // A null Reports list gives an empty Links collection, here and in Update.
       var links = model?.Reports?.Select(it => new LinkModel(it.ToString()));
       links = links ?? Enumerable.Empty<LinkModel>();
 
@@ -357,14 +356,14 @@ namespace PanelNotify.ViewModels.Notifications
       // The whole list is replaced, not merged. AddCollection takes an array so the new items
       // arrive in one batch.
       Links.Clear();
-      Links.AddCollection(model.Reports.Select(it => new LinkModel(it.ToString())).ToArray());
+      Links.AddCollection(model?.Reports?.Select(it => new LinkModel(it.ToString())).ToArray() ?? new LinkModel[0]);
     }
 
     #endregion
 
     #region IDisposable
 
-    public new void Dispose()
+    public override void Dispose()
     {
       base.Dispose();
       _disposables.Dispose();
@@ -450,14 +449,14 @@ namespace PanelNotify.ViewModels.Notifications
       var model = m as WrongPresetNotifyModel;
 
       Links.Clear();
-      Links.AddCollection(model.Reports.Select(it => new LinkModel(it.ToString())).ToArray());
+      Links.AddCollection(model?.Reports?.Select(it => new LinkModel(it.ToString())).ToArray() ?? new LinkModel[0]);
     }
 
     #endregion
 
     #region IDisposable
 
-    public new void Dispose()
+    public override void Dispose()
     {
       base.Dispose();
       _disposables.Dispose();
@@ -544,14 +543,14 @@ namespace PanelNotify.ViewModels.Notifications
       var model = m as WrongPresetNotifyModel;
 
       Links.Clear();
-      Links.AddCollection(model.Reports.Select(it => new LinkModel(it.ToString())).ToArray());
+      Links.AddCollection(model?.Reports?.Select(it => new LinkModel(it.ToString())).ToArray() ?? new LinkModel[0]);
     }
 
     #endregion
 
     #region IDisposable
 
-    public new void Dispose()
+    public override void Dispose()
     {
       base.Dispose();
       _disposables.Dispose();

@@ -63,9 +63,9 @@ namespace Player.Pipe.Dialogs.RecordingSettings.Behaviors
                 })
                 .ToList();
 
-            // One pass is enough, because ValidateRow finds the row head by itself; this throws on
-            // an empty source.
-            rows.FirstOrDefault().ValidateRow();
+            // One pass is enough, because ValidateRow finds the row head by itself; an empty source
+            // has no row to validate.
+            rows.FirstOrDefault()?.ValidateRow();
 
             AssociatedObject.ItemsSource = rows;
             // Nothing is subscribed, so there is nothing to release.

@@ -96,9 +96,9 @@ namespace VAnalytics.CYVIVIA.Calibration
 
         }
 
-        public Polygon Source
+        public HorizontalMarker Source
         {
-            get { return (Polygon)GetValue(SourceProperty); }
+            get { return (HorizontalMarker)GetValue(SourceProperty); }
             set { SetValue(SourceProperty, value); }
         }
     }

@@ -80,22 +80,14 @@ namespace VAnalytics.CYVIVIA.Calibration
             set { SetValue(SourceProperty, value); }
         }
 
-        /// <summary>
-        /// The property is registered as ObservableCollection&lt;Tripwire&gt; but exposed as
-        /// RuleRegion; reading it with a set value gives an invalid cast.
-        /// </summary>
-        public RuleRegion TripwireSource
+        public ObservableCollection<Tripwire> TripwireSource
         {
-            get { return (RuleRegion)GetValue(TripwireSourceProperty); }
+            get { return (ObservableCollection<Tripwire>)GetValue(TripwireSourceProperty); }
             set { SetValue(TripwireSourceProperty, value); }
         }
-        /// <summary>
-        /// Registered as ObservableCollection&lt;RuleRegion&gt; but typed RuleRegion here, so the
-        /// same cast applies.
-        /// </summary>
-        public RuleRegion RuleSource
+        public ObservableCollection<RuleRegion> RuleSource
         {
-            get { return (RuleRegion)GetValue(RuleSourceProperty); }
+            get { return (ObservableCollection<RuleRegion>)GetValue(RuleSourceProperty); }
             set { SetValue(RuleSourceProperty, value); }
         }
 
