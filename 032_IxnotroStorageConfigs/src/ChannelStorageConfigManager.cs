@@ -101,9 +101,13 @@ namespace Ixnotro.Storage.Configs
                        );
         }
 
+        /// <summary>
+        /// A stored file with neither slot filled gives the default settings, so the setters
+        /// below always have a config to change.
+        /// </summary>
         private ChannelStorageConfigModel Load()
         {
-            return _confManager.Load().Convert();
+            return _confManager.Load().Convert() ?? DefaultConfig().Convert();
         }
         
         /// <summary>
@@ -122,14 +126,15 @@ namespace Ixnotro.Storage.Configs
                                 ChannelStorageConfigModel confModel = null;
                                 if (conf == null)
                                 {
-                                    conf = DefaultConfig().Convert();
+                                    DefaultConfig();
                                 }
-                                confModel = new ChannelStorageConfigModel(conf.VideoArchiveSize,
-                                                                          conf.SnapshotArchiveSize,
-                                                                          conf.EventsTypesToStore,
-                                                                          conf.VideoArchivePath,
-                                                                          conf.SnapshotsArchivePath,
-                                                                          remove);
+                                else
+                                    confModel = new ChannelStorageConfigModel(conf.VideoArchiveSize,
+                                                                              conf.SnapshotArchiveSize,
+                                                                              conf.EventsTypesToStore,
+                                                                              conf.VideoArchivePath,
+                                                                              conf.SnapshotsArchivePath,
+                                                                              remove);
                                 _confManager.Save(confModel.Convert());
                             }
                             catch (Exception e)
